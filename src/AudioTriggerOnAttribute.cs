@@ -1,0 +1,78 @@
+using UnityEngine;
+using FMODUnity;
+
+public class AudioTriggerOnAttribute : MonoBehaviour
+{
+    private PlayerAttributes playerAttributes;
+    public float attributeAmount;
+
+    public string attributeTrigger = string.Empty;
+    public bool equalNotEqual;
+    public bool checkEqual;
+
+    [Header("FMOD Audio Integration")]
+    [Tooltip("FMOD emitter")]
+    public StudioEventEmitter em;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        playerAttributes = PlayerAttributes.Instance;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // When set, the sound plays while the check result is not equal to attributeAmount;
+        // otherwise it plays while it is equal.
+        if (this.equalNotEqual)
+        {
+            if (this.CheckAttribute(this.attributeTrigger) != attributeAmount)
+            {
+                em.Play();
+            }
+            else
+            {
+                em.Stop();
+            }
+        }
+        else if (this.CheckAttribute(this.attributeTrigger) == attributeAmount)
+        {
+            em.Play();
+        }
+        else
+        {
+            em.Stop();
+        }
+    }
+
+    /// <summary>
+    /// Gives -1 when the check fails; otherwise 0 or -1 when checkEqual is set, or floor(value -
+    /// attributeAmount), e.g. 7.5 against 5 gives 2.
+    /// </summary>
+    private int CheckAttribute(string attributeName)
+    {
+        float num = this.playerAttributes.GetAttribute(attributeName);
+        string attributeString = this.playerAttributes.GetAttributeString(attributeName);
+        bool flag = this.playerAttributes.GetAttributeType(attributeName) == typeof(float);
+        if ((num >= this.attributeAmount && flag) || (attributeString != string.Empty && !flag))
+        {
+            if (this.checkEqual)
+            {
+                if (num == this.attributeAmount)
+                {
+                    return 0;
+                }
+                return -1;
+            }
+            else
+            {
+                return Mathf.FloorToInt(num - this.attributeAmount);
+            }
+        }
+        else
+        {
+            return -1;
+        }
+    }
+}

@@ -1,0 +1,398 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Scene-wide effect manager: delays queued effects, tracks spawned effect objects by id, and
+/// reports when all blocking effects have finished.
+/// </summary>
+public class FXManager : MonoBehaviour
+{
+	private void Awake()
+	{
+		FXManager.Instance = this;
+	}
+
+	private void Start()
+	{
+		this.run_effects = true;
+		this.effect_queue = new List<FXEffect>();
+		this.time_until_effect_ends = 0f;
+		this.effects_completed = false;
+		this.open_drawer_on_completion = false;
+		this.effect_references = new Hashtable();
+		this.effectHolders = 0;
+	}
+
+	/// <summary>
+	/// Completion is reported only when nothing holds effects open, so a positive effectHolders
+	/// forces false whatever was stored.
+	/// </summary>
+	public bool effects_completed
+	{
+		get
+		{
+			return this.effectHolders <= 0 && this._effects_completed;
+		}
+		set
+		{
+			this._effects_completed = value;
+		}
+	}
+
+	public void Update()
+	{
+		if (this.run_effects)
+		{
+			// Ids of queued removals are collected and removed after the loop, because
+			// RemoveEffect also edits effect_queue.
+			List<string> list = new List<string>();
+			for (int i = 0; i < this.effect_queue.Count; i++)
+			{
+				if (this.effect_queue[i].start_delay <= 0f)
+				{
+					if (this.effect_queue[i].destroy_effect)
+					{
+						list.Add(this.effect_queue[i].effect_id);
+					}
+					else
+					{
+						this.StartEffect(this.effect_queue[i].effect_name, this.effect_queue[i].effect_id, string.Empty);
+					}
+					// Due entries are removed while iterating forward, so the index steps back to
+					// avoid skipping the next entry.
+					this.effect_queue.RemoveAt(i);
+					i--;
+				}
+				else
+				{
+					this.effect_queue[i].start_delay -= Time.deltaTime;
+				}
+			}
+			foreach (string effect_id in list)
+			{
+				// A zero delay makes RemoveEffect act at once instead of starting another wait.
+				this.RemoveEffect(new FXEffect(string.Empty, 0f, effect_id, false));
+			}
+		}
+		this.time_until_effect_ends -= Time.deltaTime;
+		// Done only when the blocking timer has run out, nothing is queued and no holder is
+		// registered.
+		if (this.time_until_effect_ends <= 0f && this.effect_queue.Count == 0 && this.effectHolders <= 0)
+		{
+			this.effects_completed = true;
+			if (this.open_drawer_on_completion)
+			{
+				GameObject.FindGameObjectWithTag("DrawerBase").GetComponent<AnimationQueue>().Enter(0.5f);
+				this.open_drawer_on_completion = false;
+			}
+		}
+		else if (this.time_until_effect_ends <= 0f && this.effectHolders <= 0)
+		{
+			// With entries still queued, effects count as complete only if every remaining entry
+			// is a pending removal.
+			bool flag = false;
+			foreach (FXEffect fxeffect in this.effect_queue)
+			{
+				if (!fxeffect.destroy_effect)
+				{
+					flag = true;
+				}
+			}
+			this.effects_completed = !flag;
+		}
+		else
+		{
+			this.effects_completed = false;
+		}
+		// Holders are clamped to zero here, so extra releases cannot leave a negative count that
+		// would make later holds ineffective.
+		if (this.effectHolders < 0)
+		{
+			this.effectHolders = 0;
+		}
+	}
+
+	/// <summary>
+	/// An empty id gets a fresh GUID; an id already tied to a live object returns that object
+	/// instead of spawning a duplicate.
+	/// </summary>
+	public GameObject StartEffect(string effect_prefab_name, string effect_id = "", string overwrite_layer = "")
+	{
+		if (effect_id == string.Empty)
+		{
+			effect_id = Guid.NewGuid().ToString();
+		}
+		else if (this.effect_references.Contains(effect_id))
+		{
+			if ((GameObject)this.effect_references[effect_id] != null)
+			{
+				return (GameObject)this.effect_references[effect_id];
+			}
+			// The key still exists but its object was destroyed, so the stale entry is dropped
+			// before the id is reused.
+			this.effect_references.Remove(effect_id);
+		}
+		GameObject gameObject = null;
+		try
+		{
+			// Prefabs load from Resources/Effects; a failed load or cast makes the next line
+			// throw, which is caught and returns null.
+			gameObject = (UnityEngine.Object.Instantiate(Resources.Load("Effects/" + effect_prefab_name)) as GameObject);
+			gameObject.name = effect_prefab_name;
+		}
+		catch
+		{
+			Debug.LogWarning("Error loading " + effect_prefab_name);
+			return null;
+		}
+		if (overwrite_layer != string.Empty)
+		{
+			gameObject.layer = LayerMask.NameToLayer(overwrite_layer);
+		}
+		// Only a self-destroying effect marked prevent_transition can extend the blocking timer,
+		// and only to a longer duration than what remains.
+		if (gameObject.GetComponent<DestroyAfterSeconds>() != null && gameObject.GetComponent<DestroyAfterSeconds>().seconds > this.time_until_effect_ends && gameObject.GetComponent<DestroyAfterSeconds>().destroy_after_seconds && gameObject.GetComponent<DestroyAfterSeconds>().prevent_transition)
+		{
+			this.time_until_effect_ends = gameObject.GetComponent<DestroyAfterSeconds>().seconds;
+			if (this.time_until_effect_ends > 0f)
+			{
+				this.effects_completed = false;
+			}
+		}
+		this.effect_references.Add(effect_id, gameObject);
+		return gameObject;
+	}
+
+	public void PauseforSeconds(float seconds)
+	{
+		this.run_effects = false;
+		base.StartCoroutine(this.PauseForSecondsWaiter(seconds));
+	}
+
+	private IEnumerator PauseForSecondsWaiter(float seconds)
+	{
+		yield return new WaitForSeconds(seconds);
+		this.run_effects = true;
+		yield break;
+	}
+
+	/// <summary>
+	/// Returns true while effects are running, the opposite of what setPause accepts.
+	/// </summary>
+	public bool isPaused()
+	{
+		return this.run_effects;
+	}
+
+	public void setPause(bool new_pause_value)
+	{
+		this.run_effects = !new_pause_value;
+	}
+
+	public void RemoveAllActiveEffects()
+	{
+		foreach (GameObject gameObject in GameObject.FindGameObjectsWithTag("TemporaryEffect"))
+		{
+			// The table is keyed by id strings, so these integer-key lookups and removals do not
+			// match those entries; the object is destroyed regardless.
+			for (int i = 0; i < this.effect_references.Count; i++)
+			{
+				if (this.effect_references[i] == gameObject)
+				{
+					this.effect_references.Remove(i);
+					break;
+				}
+			}
+			UnityEngine.Object.Destroy(gameObject.gameObject);
+		}
+	}
+
+	public void RemoveAllEffects()
+	{
+		List<string> list = new List<string>();
+		// Keys are copied first because a Hashtable cannot be changed while its Keys are
+		// enumerated.
+		foreach (object obj in this.effect_references.Keys)
+		{
+			string item = (string)obj;
+			list.Add(item);
+		}
+		foreach (string key in list)
+		{
+			UnityEngine.Object.Destroy(this.effect_references[key] as GameObject);
+			this.effect_references.Remove(key);
+		}
+		this.RemoveAllActiveEffects();
+	}
+
+	/// <summary>
+	/// A positive start_delay defers the removal by that many seconds through a coroutine.
+	/// </summary>
+	public void RemoveEffect(FXEffect fx)
+	{
+		if (fx.start_delay > 0f)
+		{
+			base.StartCoroutine(this.RemoveWaiter(fx.start_delay, fx.effect_id));
+		}
+		else
+		{
+			this.RemoveEffect(fx.effect_id);
+		}
+	}
+
+	public void RemoveEffect(string effect_id)
+	{
+		if (effect_id == string.Empty)
+		{
+			return;
+		}
+		// A missing key yields null from the Hashtable, so unknown ids skip straight to the queue
+		// check.
+		if (this.effect_references[effect_id] != null)
+		{
+			UnityEngine.Object.Destroy(this.effect_references[effect_id] as GameObject);
+			this.effect_references.Remove(effect_id);
+		}
+		for (int i = 0; i < this.effect_queue.Count; i++)
+		{
+			if (this.effect_queue[i].effect_id == effect_id)
+			{
+				this.effect_queue.RemoveAt(i);
+				// Only the first queued entry with this id is removed.
+				return;
+			}
+		}
+	}
+
+	private IEnumerator RemoveWaiter(float waitTime, string effect_name)
+	{
+		yield return new WaitForSeconds(waitTime);
+		this.RemoveEffect(effect_name);
+		yield break;
+	}
+
+	public void ClearEffects()
+	{
+		foreach (object obj in this.effect_references.Keys)
+		{
+			string key = (string)obj;
+			object obj2 = this.effect_references[key];
+			if (obj2 != null)
+			{
+				if (obj2.GetType() == typeof(GameObject))
+				{
+					UnityEngine.Object.DestroyImmediate((GameObject)obj2);
+				}
+			}
+		}
+		// The table is replaced rather than edited inside the loop over its keys.
+		this.effect_references = new Hashtable();
+		this.effect_queue = new List<FXEffect>();
+	}
+
+	public void CleanHashtable()
+	{
+		List<string> list = new List<string>();
+		foreach (object obj in this.effect_references.Keys)
+		{
+			string text = (string)obj;
+			object obj2 = this.effect_references[text];
+			if (obj2 == null)
+			{
+				list.Add(text);
+			}
+			else if (obj2.GetType() == typeof(GameObject) && (GameObject)obj2 == null)
+			{
+				list.Add(text);
+			}
+		}
+		foreach (string key in list)
+		{
+			this.effect_references.Remove(key);
+		}
+	}
+
+	public List<FXEffect> ExportState()
+	{
+		List<FXEffect> list = new List<FXEffect>();
+		this.CleanHashtable();
+		foreach (object obj in this.effect_references.Keys)
+		{
+			string key = (string)obj;
+			object obj2 = this.effect_references[key];
+			if (obj2 != null)
+			{
+				// Self-destroying effects are left out of the saved state, as they are expected to
+				// end on their own.
+				if (obj2.GetType() == typeof(GameObject) && !((GameObject)obj2).GetComponent<DestroyAfterSeconds>())
+				{
+					// The saved name drops "(Clone)" so it can be reloaded as an Effects/ prefab
+					// name.
+					list.Add(new FXEffect(((GameObject)obj2).name.Replace("(Clone)", string.Empty), 0f, key, false));
+				}
+			}
+		}
+		foreach (FXEffect fxeffect in this.effect_queue)
+		{
+			// A queued removal cancels the matching saved entry; other queued entries are saved as
+			// still pending.
+			if (fxeffect.destroy_effect)
+			{
+				int num = list.FindIndex((FXEffect e) => e.effect_id == fxeffect.effect_id);
+				if (num >= 0)
+				{
+					list.RemoveAt(num);
+				}
+			}
+			else
+			{
+				list.Add(fxeffect);
+			}
+		}
+		return list;
+	}
+
+	public void ImportState(List<FXEffect> state)
+	{
+		// Existing effects are destroyed immediately, then the saved list is queued and spawned by
+		// Update as delays run out.
+		this.ClearEffects();
+		this.effect_queue = new List<FXEffect>();
+		foreach (FXEffect item in state)
+		{
+			this.effect_queue.Add(item);
+		}
+	}
+
+	[ContextMenu("Record State")]
+	public void RecordState()
+	{
+		this.state = this.ExportState();
+	}
+
+	[ContextMenu("Load Recorded State")]
+	public void LoadState()
+	{
+		this.ImportState(this.state);
+	}
+
+	public List<FXEffect> effect_queue;
+
+	public Hashtable effect_references;
+
+	public static FXManager Instance;
+
+	private bool run_effects;
+
+	public bool open_drawer_on_completion;
+
+	public float time_until_effect_ends;
+
+	private bool _effects_completed;
+
+	public int effectHolders;
+
+	private List<FXEffect> state;
+}

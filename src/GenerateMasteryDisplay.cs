@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class GenerateMasteryDisplay : MonoBehaviour {
+	public GameObject masteryDisplayEffect;
+	public GameObject spawnedEffect;
+	private void Start(){
+		// Hides the event UI while the mastery display is shown.
+		PlayerAttributes.Instance.SetAttribute("HIDE_ALL_EVENT_UI", 1f);
+		string masteryName = PlayerAttributes.Instance.GetAttributeString("TEMP_MASTERY_NAME");
+
+		spawnedEffect = Instantiate(masteryDisplayEffect);
+		spawnedEffect.transform.parent = transform;
+	}
+	
+	private void Update(){
+		
+	}
+
+	public void ExitSequence(){
+		// The braced name is passed to EventChanger as it stands.
+		EventChanger.Instance.LoadNewEvent("{POST_MASTERY_LOCATION}", "fade");
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SavePlayerTreasures : MonoBehaviour {
+
+    // Use this for initialization
+    void Start () {
+        TreasureManager.Instance.SaveAllPlayerTreasures();
+        Destroy(this);
+	}
+	
+}

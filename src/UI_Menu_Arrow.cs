@@ -1,0 +1,46 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Slides two arrows to the sides of this entry's box collider when the mouse enters it, or at
+/// start if start_here is set.
+/// </summary>
+public class UI_Menu_Arrow : MonoBehaviour {
+
+	public GameObject arrowLeft;
+	public GameObject arrowRight;
+
+	public float speed;
+	public bool start_here;
+
+	void Awake () {
+		if (start_here) {
+			StartCoroutine (ScaleArrows ());
+		}
+	}
+	
+	void OnMouseEnter () {
+		StartCoroutine (ScaleArrows ());
+	}
+	IEnumerator ScaleArrows(){
+		float t = 0f;
+		Vector3 left = arrowLeft.transform.position;
+		Vector3 right = arrowRight.transform.position;
+		// The loop ends only when the left arrow lands exactly on the collider's minimum corner,
+		// while it is steered to 0.3 left of that corner; each hover also starts another coroutine
+		// alongside any still running.
+		while (arrowLeft.transform.position != GetComponent<BoxCollider>().bounds.min) {
+			left.x = Mathf.Lerp (left.x, GetComponent<BoxCollider>().bounds.min.x - .3f, t);
+			right.x = Mathf.Lerp (right.x, GetComponent<BoxCollider>().bounds.max.x + .3f, t);
+			left.y = Mathf.Lerp (left.y, GetComponent<BoxCollider>().bounds.center.y, t);
+			right.y = Mathf.Lerp (right.y, GetComponent<BoxCollider>().bounds.center.y, t);
+			// t grows by speed per second, so the lerp weight reaches 1 after 1/speed seconds.
+			t += Time.deltaTime * speed;
+			arrowLeft.transform.position = left;
+			arrowRight.transform.position = right;
+			yield return new WaitForEndOfFrame ();
+		}
+		t = 0;
+	}
+}
