@@ -474,7 +474,7 @@ public class ActionManager : MonoBehaviour
     {
         EventActor combatStartEvent = EventHolder.Instance.GetEventByName(eventName);
         if (combatStartEvent != null)
-            EventChanger.Instance.LoadEventIntoUI(combatStartEvent, allowDialogSkip: true);
+            EventChanger.Instance.LoadEventIntoUI(combatStartEvent, load_image: false);
     }
 
     public bool IsAction(string actionID)
@@ -755,7 +755,7 @@ public class ActionManager : MonoBehaviour
             if (actions[id].actionID == "BLINK" || actions[id].actionID == "THOUGHTSPEED")
                 return;
 
-            pc.BeginRound(false, withRefresh: false);
+            pc.BeginRound(false, turnPassed: false);
         }
         else
         {
@@ -1703,7 +1703,7 @@ public class ActionManager : MonoBehaviour
         // resolves.
         pc.disallowedTags.Add("NON_ATTACK", "You must select an attack.");
 
-        pc.ActionChoice("THOUGHTSPEED");
+        pc.ActionChoice("THOUGHTSPEED", true, null);
     }
 
     public void BlinkSetup(string user)
@@ -1712,7 +1712,7 @@ public class ActionManager : MonoBehaviour
 
         pc.disallowedTags.Add("NON_ATTACK", "You must select an attack.");
 
-        pc.ActionChoice("BLINK");
+        pc.ActionChoice("BLINK", true, null);
     }
 
     public void PreRetreat(string target)
@@ -2088,7 +2088,7 @@ public class ActionManager : MonoBehaviour
 
                     PlayerAttributes.Instance.SetAttribute("DEATH", 2f);
                     EventChanger.Instance.ActivateOption("COMBAT_PLAYER_DEATH", true);
-                    EventChanger.Instance.LoadNewEvent(deathLocation, fadeColorType: "whiteout");
+                    EventChanger.Instance.LoadNewEvent(deathLocation, transition_type: "whiteout");
                 }
                 else if (ai.IsDead())
                 {
@@ -2117,24 +2117,24 @@ public class ActionManager : MonoBehaviour
                         if (result.Trim(' ') == string.Empty)
                         {
                             PlayerAttributes.Instance.SetAttribute("TEMP_COMBAT_NUM",0);
-                            EventChanger.Instance.LoadNewEvent("{HUNT_SUCCESS_LOCATION}", fadeColorType: "whiteout");
+                            EventChanger.Instance.LoadNewEvent("{HUNT_SUCCESS_LOCATION}", transition_type: "whiteout");
                         }
                         else
                         {
                             PlayerAttributes.Instance.SetAttribute("TEMP_COMBAT_NUM", Mathf.Round(PlayerAttributes.Instance.GetAttribute("TEMP_COMBAT_NUM"))+1);
                             PlayerAttributes.Instance.SetAttribute("CURRENT_PREY", result);
-                            EventChanger.Instance.LoadNewEvent("HuntingBaseCombat", fadeColorType: "whiteout");
+                            EventChanger.Instance.LoadNewEvent("HuntingBaseCombat", transition_type: "whiteout");
                         }
                     }
                     else
                     {
                         PlayerAttributes.Instance.SetAttribute("TEMP_COMBAT_NUM", 0);
-                        EventChanger.Instance.LoadNewEvent("{HUNT_SUCCESS_LOCATION}", fadeColorType: "whiteout");
+                        EventChanger.Instance.LoadNewEvent("{HUNT_SUCCESS_LOCATION}", transition_type: "whiteout");
                     }
                 }
                 else if (PlayerAttributes.Instance.GetAttribute("ROUND") + 1 > PlayerAttributes.Instance.GetAttribute("COMBAT_ROUND_LIMIT") && PlayerAttributes.Instance.GetAttribute("COMBAT_ROUND_LIMIT") != 0)
                 {
-                    EventChanger.Instance.LoadNewEvent("{HUNT_FAIL_LOCATION}", fadeColorType: "fadewhite");
+                    EventChanger.Instance.LoadNewEvent("{HUNT_FAIL_LOCATION}", transition_type: "fadewhite");
                 }
 
                 sentTrigger = true;

@@ -2,16 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Audio;
 using System.Xml.Serialization;
-using Yarn;
-using Yarn.Unity;
-using UnityEngine.UI;
-using UnityEngine.XR.WSA;
 using UnityEngine.SceneManagement;
-using UnityEngine.XR.WSA;
 using UnityEngine.SceneManagement;
-using UnityEngine.Analytics;
 
 /// <summary>
 /// Ambush quick-time event attached to a prey object. One coroutine runs three phases: the inner

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Anima2D;
 
 //Apply a sprite effect dependent on a player attribute percentage

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using System.Xml.Serialization;
 using UnityEngine.SceneManagement;
-using UnityEditor;
-using UnityEditor.SceneManagement;
 
 /// <summary>
 /// Editor-side class that has no members yet besides its constructor.

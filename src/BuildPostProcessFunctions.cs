@@ -1,8 +1,6 @@
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEditor;
-using UnityEditor.SceneManagement;
 /// <summary>
 /// Editor-side class that has no members yet besides its constructor.
 /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Shows one element gem plus the move icon, and shakes it on request. The alpha field is applied

@@ -54,7 +54,7 @@ public class DragonHeadUI : MonoBehaviour
             if (PlayerAttributes.Instance.GetAttribute("TUTORIAL") != 0 && PlayerAttributes.Instance.GetAttribute("TUTORIAL") < 6) {
                 return;
             } else if(PlayerAttributes.Instance.GetAttribute("TUTORIAL") == 6) {
-                EventChanger.Instance.LoadNewEvent("p8a");
+                EventChanger.Instance.LoadNewEvent("p8a", string.Empty);
                 PlayerAttributes.Instance.SetAttribute("TUTORIAL", 7);
             }
             foreach(Transform t in dragon_head_ui.transform) {

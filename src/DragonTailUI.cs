@@ -1,6 +1,5 @@
 using UnityEngine.Events;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Options tail menu. Options are stacked messages that animate in and out with staggered delays.

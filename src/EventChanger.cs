@@ -1,7 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.EventSystems;
-using UnityEngine.Audio;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System.Linq;

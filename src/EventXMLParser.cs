@@ -371,9 +371,9 @@ public class EventXMLParser {
             else if (inf.Name == "type")
             {
 
-                // Only the exact text "add" gives ADD. Anything else, including "Add" or an empty
-                // value, gives SUBTRACT.
-                returnInfluence.stat_behavior = inf.InnerText == "add" ? EventOptionStatInfluence.InfluenceType.ADD : EventOptionStatInfluence.InfluenceType.SUBTRACT;
+                // Only the exact text "add" gives Add. Anything else, including "Add" or an empty
+                // value, gives Set.
+                returnInfluence.stat_behavior = inf.InnerText == "add" ? EventOptionStatInfluence.InfluenceType.Add : EventOptionStatInfluence.InfluenceType.Set;
             }else if (inf.Name == "mirror_as_temporary") {
                 // Only the exact lowercase text "true" sets the flag. "True" or "1" give false.
                 returnInfluence.mirror_as_temporary = inf.InnerText == "true";

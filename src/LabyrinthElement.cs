@@ -55,9 +55,9 @@ public class LabyrinthElement : MonoBehaviour {
     public void AddReturn() {
 
         // The return message sits between a top divider line and a bottom divider line.
-        MessageManager.Instance.AddMessage(new MessageManager.MessageType(EventChanger.Instance.top_line, beginning:true));
+        MessageManager.Instance.AddMessage(new MessageManager.MessageType(EventChanger.Instance.top_line, is_option:true));
         MessageManager.Instance.AddMessage(returnMessage);
-        MessageManager.Instance.AddMessage(new MessageManager.MessageType(EventChanger.Instance.bottom_line, beginning:true));
+        MessageManager.Instance.AddMessage(new MessageManager.MessageType(EventChanger.Instance.bottom_line, is_option:true));
     }
 
     public void RemoveReturn() {

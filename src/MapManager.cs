@@ -173,8 +173,8 @@ public class MapManager : MonoBehaviour
         // Add all the text here
         MessageManager.Instance.AddMessage(new MessageManager.MessageType("Would you like to explore this area?"), false, false, false);
         MessageManager.Instance.AddMessage(new MessageManager.MessageType(changer.top_line), false, false, false);
-        MessageManager.Instance.AddMessage(new MessageManager.MessageType("Yes.", b1 : true, callback1: () => YesSelected()), false, false, false);
-        MessageManager.Instance.AddMessage(new MessageManager.MessageType("No.", b1: true, callback1: () => NoSelected()), false, false, false);
+        MessageManager.Instance.AddMessage(new MessageManager.MessageType("Yes.", is_option: true, onClick: () => YesSelected()), false, false, false);
+        MessageManager.Instance.AddMessage(new MessageManager.MessageType("No.", is_option: true, onClick: () => NoSelected()), false, false, false);
         MessageManager.Instance.AddMessage(new MessageManager.MessageType(changer.bottom_line), false, false, false);
     }
 

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
 using System.Linq;
-using UnityEngine.EventSystems;
 /*
  * Publically accessible methods                    What they do
  * ---------------------------------------------------------------------------------------------------------------

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 
 /// <summary>
 /// Raises onMouseScroll on frames where the wheel moves while the cursor is inside this object's

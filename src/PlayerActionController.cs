@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using TMPro;
 
-using ExtensionMethods;
 
 public class PlayerActionController : MonoBehaviour
 {

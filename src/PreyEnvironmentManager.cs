@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.UI;
 using TMPro;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using TMPro;
 
-using ExtensionMethods;
 
 public static class RachelFriendshipManager
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using SimpleJSON;
-using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -252,7 +250,7 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
         UpdateImage();
 
         // Load the hunt begin event.
-        EventChanger.Instance.LoadNewEvent("hunt_begin");
+        EventChanger.Instance.LoadNewEvent("hunt_begin", string.Empty);
     }
 
     /// <summary>

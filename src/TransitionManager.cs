@@ -45,7 +45,7 @@ public class TransitionManager : MonoBehaviour {
             TransitionScreen.TransitionState state = TransitionScreen.Instance.GetTransitionState();
 
             // A second request while effects are running is dropped.
-            if(state == TransitionScreen.TransitionState.DuringTransition) {
+            if(state == TransitionScreen.TransitionState.BeforeFullFade) {
                 return;
             } else if(state == TransitionScreen.TransitionState.DuringFullFade) {
                 // Already fully covered, so the screen is swapped at once with no new fade.
@@ -70,7 +70,7 @@ public class TransitionManager : MonoBehaviour {
 
         if(transition_type == TransitionScreen.TransitionType.Fade) {
             return TransitionScreen.Instance.fade_curve[TransitionScreen.Instance.fade_curve.length-1].time/2f;
-        } else if(transition_type == TransitionScreen.TransitionType.Nothing) {
+        } else if(transition_type == TransitionScreen.TransitionType.FadeIn) {
             return 0f;
         } else if(transition_type == TransitionScreen.TransitionType.FadeOut) {
             // FadeOut swaps only when the curve has finished.

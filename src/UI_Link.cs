@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MonoCom;
 
 /// <summary>
 /// Drives one property of this object from another property each frame, as listed in links; each

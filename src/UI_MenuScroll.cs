@@ -1,5 +1,4 @@
 using UnityEngine;
-using MonoCom;
 
 /// <summary>
 /// Scrolls listContainer vertically inside a view, driven by percent, where 1 is the top of the

@@ -1,0 +1,119 @@
+// The console host: does what the Unity player does for the game's one scene. It builds the scene
+// (Scene.cs), runs the player loop at a fixed step, takes the typed commands and prints the screen
+// as text. No game rule lives here.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+
+public class GameHost
+{
+    public const string SceneName = "Main";
+    List<GameObject> clickables = new List<GameObject>();
+
+    public void Start()
+    {
+        EngineHost.Reset();
+        Application.dataPath = AppContext.BaseDirectory.TrimEnd('/');
+        EngineHost.sceneBuilders[SceneName] = Scene.Build;
+        Scene.RegisterPrefabs();
+        EngineHost.LoadScene(SceneName);
+        Settle();
+    }
+
+    public bool Quit { get { return EngineHost.quitRequested; } }
+
+    /// <summary>Runs the loop until the screen stays the same for a second, or 10 s of game time.</summary>
+    public void Settle()
+    {
+        string last = Screen();
+        float stableSince = Time.time, start = Time.time;
+        while (Time.time - start < 10f && !EngineHost.quitRequested)
+        {
+            EngineHost.Step();
+            string now = Screen();
+            if (now != last) { last = now; stableSince = Time.time; }
+            else if (Time.time - stableSince >= 1f) break;
+        }
+    }
+
+    public void Wait(float seconds)
+    {
+        float start = Time.time;
+        while (Time.time - start < seconds && !EngineHost.quitRequested) EngineHost.Step();
+    }
+
+    static bool Clickable(GameObject go)
+    {
+        bool collider = go.GetComponents<Collider>().Any(c => c.enabled) || go.GetComponents<Collider2D>().Any(c => c.enabled);
+        return collider && EngineHost.AnswersMouse(go);
+    }
+
+    static string TextOf(GameObject go)
+    {
+        TMP_Text text = go.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.enabled && !string.IsNullOrEmpty(t.text));
+        return text != null ? text.text.Trim() : "";
+    }
+
+    /// <summary>The screen as text: every active text in hierarchy order, then the clickables numbered.</summary>
+    public string Screen()
+    {
+        StringBuilder sb = new StringBuilder();
+        List<GameObject> active = EngineHost.SceneObjects().Where(go => go.activeInHierarchy).ToList();
+        foreach (GameObject go in active)
+            foreach (TMP_Text text in go.GetComponents<TMP_Text>())
+                if (text.enabled && !string.IsNullOrEmpty(text.text) && text.text.Trim().Length > 0) sb.AppendLine(text.text.Trim());
+        clickables = active.Where(Clickable).ToList();
+        sb.AppendLine("----");
+        for (int i = 0; i < clickables.Count; i++)
+            sb.AppendLine("[" + (i + 1) + "] " + clickables[i].name + (TextOf(clickables[i]) != "" ? ": " + TextOf(clickables[i]) : ""));
+        return sb.ToString();
+    }
+
+    /// <summary>Carries out one typed command; false when it is not understood.</summary>
+    public bool Command(string line)
+    {
+        line = line.Trim();
+        int number;
+        string[] parts = line.Split(new[] { ' ' }, 2);
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        if (int.TryParse(line, out number))
+        {
+            Screen();
+            if (number < 1 || number > clickables.Count) return false;
+            EngineHost.Click(clickables[number - 1]);
+            Settle();
+        }
+        else if (parts[0] == "click")
+        {
+            Screen();
+            GameObject target = clickables.FirstOrDefault(go => go.name == arg) ?? GameObject.Find(arg);
+            if (target == null) return false;
+            EngineHost.Click(target);
+            Settle();
+        }
+        else if (parts[0] == "key")
+        {
+            KeyCode key;
+            if (!Enum.TryParse(arg, true, out key)) return false;
+            EngineHost.PressKey(key);
+            Settle();
+        }
+        else if (parts[0] == "type")
+        {
+            EngineHost.TypeText(arg);
+            Settle();
+        }
+        else if (parts[0] == "wait")
+        {
+            float seconds;
+            if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) return false;
+            Wait(seconds);
+        }
+        else if (parts[0] == "quit") EngineHost.quitRequested = true;
+        else if (parts[0] != "look") return false;
+        return true;
+    }
+}

@@ -1,0 +1,23 @@
+// The start: runs the game in the console, a typed command a line (from the terminal or a file).
+using System;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        GameHost host = new GameHost();
+        host.Start();
+        Console.Write(host.Screen());
+        Console.Write("> ");
+        string line;
+        while (!host.Quit && (line = Console.ReadLine()) != null)
+        {
+            if (line.Trim() == "") { Console.Write("> "); continue; }
+            if (!host.Command(line)) Console.WriteLine("Commands: N, click NAME, key KEYCODE, type TEXT, wait SECONDS, look, quit");
+            if (host.Quit) break;
+            Console.Write(host.Screen());
+            Console.Write("> ");
+        }
+        Console.WriteLine();
+    }
+}
