@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 
@@ -25,7 +26,7 @@ public class GameHost
 
     public bool Quit { get { return EngineHost.quitRequested; } }
 
-    /// <summary>Runs the loop until the screen stays the same for a second, or 10 s of game time.</summary>
+    /// <summary>Runs the loop until the screen stays the same for a second with no transition, or 10 s of game time.</summary>
     public void Settle()
     {
         string last = Screen();
@@ -34,7 +35,8 @@ public class GameHost
         {
             EngineHost.Step();
             string now = Screen();
-            if (now != last) { last = now; stableSince = Time.time; }
+            // A transition holds the click blocker up until it is done.
+            if (now != last || Scene.clickBlocker.activeSelf) { last = now; stableSince = Time.time; }
             else if (Time.time - stableSince >= 1f) break;
         }
     }
@@ -51,10 +53,21 @@ public class GameHost
         return collider && EngineHost.AnswersMouse(go);
     }
 
+    /// <summary>A text as it reads on screen: rich-text tags are drawn, not shown.</summary>
+    static string Plain(string text) { return Regex.Replace(text, "<[^>]*>", "").Trim(); }
+
+    /// <summary>The first text in the object's own part of the hierarchy, not inside another clickable.</summary>
     static string TextOf(GameObject go)
     {
-        TMP_Text text = go.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.enabled && !string.IsNullOrEmpty(t.text));
-        return text != null ? text.text.Trim() : "";
+        foreach (TMP_Text text in go.GetComponents<TMP_Text>())
+            if (text.enabled && Plain(text.text) != "") return Plain(text.text);
+        foreach (Transform child in go.transform)
+        {
+            if (!child.gameObject.activeInHierarchy || Clickable(child.gameObject)) continue;
+            string text = TextOf(child.gameObject);
+            if (text != "") return text;
+        }
+        return "";
     }
 
     /// <summary>The screen as text: every active text in hierarchy order, then the clickables numbered.</summary>
@@ -64,7 +77,7 @@ public class GameHost
         List<GameObject> active = EngineHost.SceneObjects().Where(go => go.activeInHierarchy).ToList();
         foreach (GameObject go in active)
             foreach (TMP_Text text in go.GetComponents<TMP_Text>())
-                if (text.enabled && !string.IsNullOrEmpty(text.text) && text.text.Trim().Length > 0) sb.AppendLine(text.text.Trim());
+                if (text.enabled && Plain(text.text) != "") sb.AppendLine(Plain(text.text));
         clickables = active.Where(Clickable).ToList();
         sb.AppendLine("----");
         for (int i = 0; i < clickables.Count; i++)

@@ -1,17 +1,264 @@
 // The game's one scene and the prefabs that the code loads by path, built in code as the scene and
 // prefab files would hold them: only the objects, components and inspector fields that src/ reads.
+// Art stays blank.
+using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 
 public static class Scene
 {
+    public static GameObject clickBlocker;
+    public const string DataChecksum = "7f609136ee598287cdf2e67df3b64c56";
+
+    static GameObject Make(string name, Transform parent = null, string tag = null)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        if (tag != null) go.tag = tag;
+        return go;
+    }
+
+    static TextMeshPro Text(string name, Transform parent, string text = "")
+    {
+        GameObject go = Make(name, parent);
+        go.AddComponent<RectTransform>();
+        TextMeshPro tmp = go.AddComponent<TextMeshPro>();
+        tmp.text = text;
+        return tmp;
+    }
+
+    static AnimationCurve Curve(float length)
+    {
+        return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(length * 0.4f, 1f), new Keyframe(length * 0.6f, 1f), new Keyframe(length, 0f));
+    }
+
+    /// <summary>A button: a collider, a UI_Button whose click runs the given call, and a label.</summary>
+    static UI_Button Button(string name, Transform parent, string label, Vector3 position)
+    {
+        GameObject go = Make(name, parent);
+        go.transform.localPosition = position;
+        go.AddComponent<BoxCollider>().size = new Vector3(3f, 0.6f, 0.1f);
+        UI_Button button = go.AddComponent<UI_Button>();
+        GameObject visual = Make("Visual", go.transform);
+        visual.AddComponent<SpriteRenderer>();
+        Text("Label", visual.transform, label);
+        return button;
+    }
+
     public static void RegisterPrefabs()
     {
+        EngineHost.RegisterPrefab("UI/UI_Message", BuildMessage);
+        EngineHost.RegisterPrefab("MainMenu", BuildMainMenu);
+    }
+
+    /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
+    static GameObject BuildMessage()
+    {
+        GameObject root = Make("UI_Message");
+        root.AddComponent<BoxCollider2D>();
+        root.AddComponent<UI_Button>();
+        Message message = root.AddComponent<Message>();
+        GameObject visuals = Make("Visuals", root.transform);
+        AnimationQueue queue = visuals.AddComponent<AnimationQueue>();
+        UIMessageFade fade = visuals.AddComponent<UIMessageFade>();
+        TextMeshPro text = Text("Text", visuals.transform);
+        text.gameObject.AddComponent<TextParser>();
+        text.gameObject.AddComponent<TextAnimator>();
+        GameObject image = Make("Image", visuals.transform);
+        image.AddComponent<SpriteRenderer>().enabled = false;
+        GameObject highlight = Make("Highlight", visuals.transform);
+        highlight.AddComponent<SpriteRenderer>();
+        highlight.AddComponent<UI_Object>();
+        GameObject background = Make("Background", visuals.transform);
+        background.AddComponent<SpriteRenderer>();
+        message.text_object = text.gameObject;
+        message.image_object = image;
+        message.highlight_object = highlight;
+        message.background_object = background;
+        message.visuals_container_object = visuals;
+        message.left_arrow = Make("LeftArrow", visuals.transform);
+        message.right_arrow = Make("RightArrow", visuals.transform);
+        message.messageAnimator = queue;
+        message.text_padding = new Vector2(0.1f, 0.1f);
+        message.text_highlight_gradient = new Gradient();
+        message.image_highlight_gradient = new Gradient();
+        fade.text = text;
+        fade.background = background;
+        fade.image = image.GetComponent<SpriteRenderer>();
+        fade.highlight = highlight.GetComponent<SpriteRenderer>();
+        fade.col = root.GetComponent<BoxCollider2D>();
+        queue.on_update.AddPersistentCall(fade, "SetOpacity");
+        return root;
+    }
+
+    /// <summary>The main menu event: GlobalLoader with its buttons.</summary>
+    static GameObject BuildMainMenu()
+    {
+        GameObject root = Make("MainMenu");
+        GlobalLoader loader = root.AddComponent<GlobalLoader>();
+        Text("Title", root.transform, "Main Menu");
+
+        UI_Button newGame = Button("NewGame", root.transform, "New Game", new Vector3(0f, 1f, 0f));
+        EventUIOptionSelect start = newGame.gameObject.AddComponent<EventUIOptionSelect>();
+        start.storeInPlayerAttribute = false;
+        start.event_option = new EventOption();
+        start.event_option.option_destinations = new[] { new EventDestination("intro", "fade") };
+        newGame.OnClick.AddPersistentCall(start, "OnInvoke");
+        RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
+        confirm.barrierText = "Starting a new game will overwrite your saved game. Are you sure?";
+
+        UI_Button loadGame = Button("LoadGame", root.transform, "Load Game", new Vector3(0f, 0f, 0f));
+        EventUIOptionSelect resume = loadGame.gameObject.AddComponent<EventUIOptionSelect>();
+        resume.storeInPlayerAttribute = false;
+        resume.event_option = new EventOption();
+        resume.event_option.option_destinations = new[] { new EventDestination("loadfromsave", "fade") };
+        loadGame.OnClick.AddPersistentCall(resume, "OnInvoke");
+
+        UI_Button gallery = Button("Gallery", root.transform, "Gallery", new Vector3(0f, -1f, 0f));
+
+        UI_Button quit = Button("Quit", root.transform, "Quit", new Vector3(0f, -3f, 0f));
+        QuitButton quitButton = quit.gameObject.AddComponent<QuitButton>();
+        quit.OnClick.AddPersistentCall(quitButton, "ExitGame");
+
+        loader.newGameButton = newGame.gameObject;
+        loader.loadGameButton = loadGame.gameObject;
+        loader.galleryButton = gallery.gameObject;
+        loader.lockedSelectionColor = new Color(0.3f, 0.3f, 0.3f, 1f);
+        loader.hideGallery = true;
+        return root;
     }
 
     public static void Build()
     {
-        GameObject camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
+        GameObject camera = Make("Main Camera", null, "MainCamera");
+        Camera cam = camera.AddComponent<Camera>();
+        cam.orthographic = true;
+        cam.orthographicSize = 5f;
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        camera.AddComponent<SettingsManager>();
+
+        clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
+
+        GameObject transition = Make("TransitionScreen");
+        transition.AddComponent<MeshRenderer>();
+        TransitionScreen screen = transition.AddComponent<TransitionScreen>();
+        screen.fade_curve = Curve(1.5f);
+        screen.linear_curve = Curve(1f);
+        screen.burst_curve = Curve(1.5f);
+        screen.blur_curve = Curve(1.5f);
+        screen.slow_curve = Curve(3f);
+        screen.whiteout_curve = Curve(2f);
+        screen.vignette_curve = Curve(1f);
+        screen.upperBounds = new Vector2(100f, 100f);
+        screen.lowerBounds = new Vector2(-100f, -100f);
+
+        GameObject player = Make("PlayerAttributes");
+        player.AddComponent<StatusEffectsManager>();
+        player.AddComponent<AttributeHardCap>();
+        player.AddComponent<PlayerAttributes>();
+        player.AddComponent<PlayerTemporaryEffectsManager>();
+
+        GameObject managers = Make("Managers");
+        managers.AddComponent<GlobalAttributes>();
+        managers.AddComponent<FXManager>();
+        managers.AddComponent<TreasureManager>();
+        managers.AddComponent<AbilityManager>();
+        managers.AddComponent<TarotManager>();
+        managers.AddComponent<PreyEnvironmentManager>();
+        managers.AddComponent<PreyMasteryManager>();
+        // The checksum of the shipped data files, as ChecksumXML's "Generate checksum" gives it.
+        managers.AddComponent<ChecksumXML>().expectedChecksum = DataChecksum;
+        managers.AddComponent<EventHolder>();
+
+        // The event UI: the drawer with the story's messages.
+        GameObject eventUI = Make("EventUI", null, "EventUI");
+        GameObject drawer = Make("Drawer", eventUI.transform, "DrawerBase");
+        drawer.AddComponent<AnimationQueue>();
+        GameObject messages = Make("Messages", drawer.transform);
+        messages.transform.localPosition = new Vector3(0f, 4f, 0f);
+        messages.AddComponent<BoxCollider>();
+        MessageManager mm = messages.AddComponent<MessageManager>();
+        mm.panel_width = 8f;
+        mm.mask_top = Make("MaskTop", drawer.transform);
+        mm.mask_top.transform.localPosition = new Vector3(0f, 4.2f, 0f);
+        mm.mask_top.transform.localScale = new Vector3(10f, 0.4f, 1f);
+        mm.mask_bottom = Make("MaskBottom", drawer.transform);
+        mm.mask_bottom.transform.localPosition = new Vector3(0f, -40f, 0f);
+        mm.mask_bottom.transform.localScale = new Vector3(10f, 0.4f, 1f);
+        mm.there_is_more_instance = Make("ThereIsMore", drawer.transform);
+        mm.there_is_more_instance.AddComponent<AdditionalTextIndicatorEffect>().effect = Make("Effect", mm.there_is_more_instance.transform);
+        mm.there_is_more_instance.GetComponent<AdditionalTextIndicatorEffect>().effect.AddComponent<ParticleSystem>();
+        mm.scrollbar_instance = Make("Scrollbar", drawer.transform);
+        mm.scrollbar_instance.AddComponent<SpriteRenderer>();
+        mm.scrollbar_instance.AddComponent<UI_Element>();
+        mm.scrollbar_bubble_instance = Make("ScrollbarBubble", mm.scrollbar_instance.transform);
+        mm.scrollbar_bubble_instance.AddComponent<SpriteRenderer>();
+        mm.scrollbar_bubble_instance.AddComponent<BoxCollider2D>();
+        mm.continue_button = ContinueButton("Continue", drawer.transform, new Vector3(0f, -4.5f, 0f), mm);
+        mm.continue_button_2 = ContinueButton("Continue2", drawer.transform, new Vector3(3f, -4.5f, 0f), mm);
+        mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
+        mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
+
+        GameObject changer = Make("EventChanger");
+        TransitionManager tm = changer.AddComponent<TransitionManager>();
+        EventChanger ec = changer.AddComponent<EventChanger>();
+        ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
+        ec.top_line = "<img : UI/line : 6 : 0.2>";
+        ec.bottom_line = "<img : UI/line : 6 : 0.2>";
+
+        GameObject registry = Make("HiddenObjectRegistry");
+        HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
+        hidden.eventUI = eventUI;
+        hidden.StatGainManager = registry.AddComponent<StatGainTextManager>();
+        hidden.PriorityBarrier = BuildBarrier(registry.transform);
+        hidden.SettingsMenu = BuildSettingsMenu();
+    }
+
+    static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
+    {
+        GameObject go = Make(name, parent);
+        go.transform.localPosition = position;
+        go.AddComponent<AnimationQueue>();
+        GameObject clickable = Make("Button", go.transform);
+        BoxCollider2D collider = clickable.AddComponent<BoxCollider2D>();
+        collider.size = new Vector2(2f, 0.6f);
+        collider.enabled = false;
+        UI_Button button = clickable.AddComponent<UI_Button>();
+        button.OnClick.AddPersistentCall(mm, "DoContinue");
+        GameObject label = Text("Label", clickable.transform, "Continue").gameObject;
+        AnimationQueue queue = go.GetComponent<AnimationQueue>();
+        queue.on_enter.AddPersistentCall(label, "SetActive", true);
+        queue.on_exit.AddPersistentCall(label, "SetActive", false);
+        return go;
+    }
+
+    static PriorityBarrier BuildBarrier(Transform parent)
+    {
+        GameObject go = Make("PriorityBarrier", parent);
+        go.AddComponent<UI_Element>();
+        PriorityBarrier barrier = go.AddComponent<PriorityBarrier>();
+        barrier.textBox = Text("Text", go.transform);
+        barrier.bounds = new Vector2(8f, 4f);
+        barrier.startingFontSize = 6f;
+        barrier.fontSizeGradient = 0.9f;
+        barrier.confirmationButtons = Make("Confirmation", go.transform);
+        barrier.yesButton = Button("Yes", barrier.confirmationButtons.transform, "Yes", new Vector3(-1.5f, -2f, 0f));
+        barrier.yesButton.OnClick.AddPersistentCall(barrier, "RunButton");
+        barrier.yesButton.OnClick.AddPersistentCall(go, "SetActive", false);
+        UI_Button no = Button("No", barrier.confirmationButtons.transform, "No", new Vector3(1.5f, -2f, 0f));
+        no.OnClick.AddPersistentCall(barrier, "RunNoButton");
+        no.OnClick.AddPersistentCall(go, "SetActive", false);
+        barrier.continueButtons = Make("Continue", go.transform);
+        UI_Button back = Button("Back", barrier.continueButtons.transform, "Back", new Vector3(0f, -2f, 0f));
+        back.OnClick.AddPersistentCall(barrier, "RunNoButton");
+        back.OnClick.AddPersistentCall(go, "SetActive", false);
+        go.SetActive(false);
+        return barrier;
+    }
+
+    static UI_Manager BuildSettingsMenu()
+    {
+        GameObject go = Make("SettingsMenu");
+        return go.AddComponent<UI_Manager>();
     }
 }

@@ -32,8 +32,6 @@ namespace TMPro {
         public int characterCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
         public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[0];
-
-        internal TMP_Text owner;
     }
 
     public class TMP_Text : MonoBehaviour {
@@ -68,13 +66,12 @@ namespace TMPro {
             get { return transform as RectTransform; }
         }
 
-        // The same object is kept from build to build, as coroutines hold on to it; a copy made by
-        // Instantiate that still points at the original's gets its own.
+        // The same object is kept from build to build, as coroutines hold on to it. It is not
+        // serialized, so a copy made by Instantiate builds its own.
         public TMP_TextInfo textInfo {
             get {
-                if (m_textInfo == null || !ReferenceEquals(m_textInfo.owner, this)) {
+                if (m_textInfo == null) {
                     m_textInfo = new TMP_TextInfo();
-                    m_textInfo.owner = this;
                     BuildTextInfo();
                 }
                 return m_textInfo;

@@ -148,6 +148,8 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectValue = this;
             components.Add(c);
+            // A scene or prefab object has the serializer's defaults before the builder sets its fields, and again after.
+            if (isAsset || lifecycleHeld) EngineHost.ApplySerializerDefaults(c);
             EngineHost.ComponentAdded(c);
             return c;
         }
@@ -483,7 +485,7 @@ namespace UnityEngine
         static void Write(object message, LogType type, string stackTrace = "")
         {
             string text = message == null ? "Null" : message.ToString();
-            if (EngineHost.printLog) Console.Error.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
+            if (EngineHost.printLog) Console.Error.WriteLine((type == LogType.Log ? "" : type + ": ") + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
             Application.OnLog(text, stackTrace ?? "", type);
         }
     }
@@ -839,7 +841,7 @@ namespace UnityEngine
 
         /// <summary>What Unity's serializer does for a scene or prefab object: null strings, arrays,
         /// lists, UnityEvents and [Serializable] classes in serialized fields are created.</summary>
-        public static void ApplySerializerDefaults(object target, int depth = 0)
+        internal static void ApplySerializerDefaults(object target, int depth = 0)
         {
             if (depth > 7) return;
             foreach (FieldInfo f in SerializedFields(target.GetType(), StopType(target.GetType())))
@@ -849,7 +851,10 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 if (value != null)
                 {
-                    if (IsSerializableClass(t) && !(value is Events.UnityEventBase)) ApplySerializerDefaults(value, depth + 1);
+                    if (IsSerializableClass(value.GetType()) && !(value is Events.UnityEventBase)) ApplySerializerDefaults(value, depth + 1);
+                    else if (value is IList && !(value is string))
+                        foreach (object item in (IList)value)
+                            if (item != null && IsSerializableClass(item.GetType())) ApplySerializerDefaults(item, depth + 1);
                     continue;
                 }
                 if (t == typeof(string)) f.SetValue(target, "");
@@ -1071,19 +1076,31 @@ namespace UnityEngine
 
         static void Advance(Coroutine co)
         {
-            if (co.done) return;
-            bool more;
-            try { more = co.routine.MoveNext(); }
-            catch (Exception e) { Debug.LogException(e); more = false; }
-            if (!more || co.done) { Finish(co); return; }
-            object current = co.routine.Current;
-            co.waitingOn = current;
-            co.resumeFrame = Time.frameCount + 1;
-            if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
-            else if (current is IEnumerator)
+            while (!co.done)
             {
-                Coroutine child = StartCoroutine(co.owner, (IEnumerator)current);
-                co.waitingOn = child;
+                bool more;
+                try { more = co.routine.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); more = false; }
+                if (!more || co.done) { Finish(co); return; }
+                object current = co.routine.Current;
+                co.waitingOn = current;
+                co.resumeFrame = Time.frameCount + 1;
+                if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
+                // A WaitUntil, like a nested routine, is run at once when yielded: one already true goes on.
+                else if (current is WaitUntil)
+                {
+                    bool ready;
+                    try { ready = ((WaitUntil)current).predicate(); }
+                    catch (Exception e) { Debug.LogException(e); Finish(co); return; }
+                    if (ready) continue;
+                }
+                else if (current is IEnumerator)
+                {
+                    Coroutine child = StartCoroutine(co.owner, (IEnumerator)current);
+                    co.waitingOn = child;
+                    if (child == null || child.done) continue;
+                }
+                return;
             }
         }
 
