@@ -17,7 +17,6 @@ public class GameHost
     public void Start()
     {
         EngineHost.Reset();
-        Application.dataPath = AppContext.BaseDirectory.TrimEnd('/');
         EngineHost.sceneBuilders[SceneName] = Scene.Build;
         Scene.RegisterPrefabs();
         EngineHost.LoadScene(SceneName);
@@ -56,11 +55,14 @@ public class GameHost
     /// <summary>A text as it reads on screen: rich-text tags are drawn, not shown.</summary>
     static string Plain(string text) { return Regex.Replace(text, "<[^>]*>", "").Trim(); }
 
+    /// <summary>A text that draws something: enabled, not faded out, not empty.</summary>
+    static bool Visible(TMP_Text text) { return text.enabled && text.color.a > 0.01f && Plain(text.text) != ""; }
+
     /// <summary>The first text in the object's own part of the hierarchy, not inside another clickable.</summary>
     static string TextOf(GameObject go)
     {
         foreach (TMP_Text text in go.GetComponents<TMP_Text>())
-            if (text.enabled && Plain(text.text) != "") return Plain(text.text);
+            if (Visible(text)) return Plain(text.text);
         foreach (Transform child in go.transform)
         {
             if (!child.gameObject.activeInHierarchy || Clickable(child.gameObject)) continue;
@@ -77,7 +79,7 @@ public class GameHost
         List<GameObject> active = EngineHost.SceneObjects().Where(go => go.activeInHierarchy).ToList();
         foreach (GameObject go in active)
             foreach (TMP_Text text in go.GetComponents<TMP_Text>())
-                if (text.enabled && Plain(text.text) != "") sb.AppendLine(Plain(text.text));
+                if (Visible(text)) sb.AppendLine(Plain(text.text));
         clickables = active.Where(Clickable).ToList();
         sb.AppendLine("----");
         for (int i = 0; i < clickables.Count; i++)

@@ -49,6 +49,20 @@ public static class Scene
     {
         EngineHost.RegisterPrefab("UI/UI_Message", BuildMessage);
         EngineHost.RegisterPrefab("MainMenu", BuildMainMenu);
+        EngineHost.RegisterPrefab("Effects/HideMenus", () => {
+            GameObject go = Make("HideMenus");
+            go.AddComponent<HideMenu>();
+            return go;
+        });
+        EngineHost.RegisterPrefab("Effects/Audio/UI_Click", () => {
+            GameObject go = Make("UI_Click");
+            go.AddComponent<FMODUnity.StudioEventEmitter>();
+            DestroyAfterSeconds destroy = go.AddComponent<DestroyAfterSeconds>();
+            destroy.destroy_after_seconds = true;
+            destroy.prevent_transition = false;
+            destroy.seconds = 1f;
+            return go;
+        });
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -68,6 +82,7 @@ public static class Scene
         image.AddComponent<SpriteRenderer>().enabled = false;
         GameObject highlight = Make("Highlight", visuals.transform);
         highlight.AddComponent<SpriteRenderer>();
+        highlight.AddComponent<UI_Element>();
         highlight.AddComponent<UI_Object>();
         GameObject background = Make("Background", visuals.transform);
         background.AddComponent<SpriteRenderer>();
@@ -115,6 +130,10 @@ public static class Scene
         loadGame.OnClick.AddPersistentCall(resume, "OnInvoke");
 
         UI_Button gallery = Button("Gallery", root.transform, "Gallery", new Vector3(0f, -1f, 0f));
+
+        UI_Button settings = Button("Settings", root.transform, "Settings", new Vector3(0f, -2f, 0f));
+        OpenSettingsMenu openSettings = settings.gameObject.AddComponent<OpenSettingsMenu>();
+        settings.OnClick.AddPersistentCall(openSettings, "OpenSettings");
 
         UI_Button quit = Button("Quit", root.transform, "Quit", new Vector3(0f, -3f, 0f));
         QuitButton quitButton = quit.gameObject.AddComponent<QuitButton>();
@@ -169,6 +188,13 @@ public static class Scene
         // The checksum of the shipped data files, as ChecksumXML's "Generate checksum" gives it.
         managers.AddComponent<ChecksumXML>().expectedChecksum = DataChecksum;
         managers.AddComponent<EventHolder>();
+        managers.AddComponent<PreyDataHolder>();
+        managers.AddComponent<HuntingGroundDataHolder>();
+        managers.AddComponent<LabyrinthDataHolder>();
+        managers.AddComponent<GalleryDataHolder>();
+        managers.AddComponent<CombatActionHolder>();
+        managers.AddComponent<TimedEventHolder>();
+        managers.AddComponent<SunDialData>();
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -179,6 +205,7 @@ public static class Scene
         messages.AddComponent<BoxCollider>();
         MessageManager mm = messages.AddComponent<MessageManager>();
         mm.panel_width = 8f;
+        mm.upSounds.Add("UI_Click");
         mm.mask_top = Make("MaskTop", drawer.transform);
         mm.mask_top.transform.localPosition = new Vector3(0f, 4.2f, 0f);
         mm.mask_top.transform.localScale = new Vector3(10f, 0.4f, 1f);
@@ -211,7 +238,8 @@ public static class Scene
         hidden.eventUI = eventUI;
         hidden.StatGainManager = registry.AddComponent<StatGainTextManager>();
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
-        hidden.SettingsMenu = BuildSettingsMenu();
+        hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
+        hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
@@ -256,9 +284,49 @@ public static class Scene
         return barrier;
     }
 
-    static UI_Manager BuildSettingsMenu()
+    /// <summary>A label or button of a menu panel: it fades in and takes clicks while its panel is open.</summary>
+    static void FadesWithPanel(GameObject go)
+    {
+        go.AddComponent<UI_Object>();
+        foreach (TextMeshPro label in go.GetComponentsInChildren<TextMeshPro>(true)) label.gameObject.AddComponent<UI_Object>();
+    }
+
+    /// <summary>The settings menu: its toggles set the player's preferences through SettingsManager.</summary>
+    static UI_Manager BuildSettingsMenu(SettingsManager settings)
     {
         GameObject go = Make("SettingsMenu");
-        return go.AddComponent<UI_Manager>();
+        UI_Manager menu = go.AddComponent<UI_Manager>();
+        GameObject panel = Make("SettingsPanel", go.transform);
+        panel.AddComponent<UI_Element>();
+        menu.bg_elements = new[] { panel };
+        GameObject title = Text("Title", panel.transform, "Settings").gameObject;
+        title.AddComponent<UI_Object>();
+
+        UI_Toggle skip = SettingToggle("SKIP_PURSUIT", panel.transform, "Skip pursuits", new Vector3(0f, 1f, 0f), settings);
+        RequiresConfirmation confirm = skip.gameObject.AddComponent<RequiresConfirmation>();
+        confirm.barrierText = "Skipping pursuits makes every chase end as if you had won it. Are you sure?";
+        settings.skipPursuitCheckbox = skip.gameObject;
+        UI_Toggle white = SettingToggle("WHITE_TEXT", panel.transform, "White text", new Vector3(0f, 0f, 0f), settings);
+        settings.toggles = new[] { skip, white };
+        settings.sliders = new UI_Slider[0];
+
+        UI_Button close = Button("CloseSettings", panel.transform, "Close", new Vector3(0f, -2f, 0f));
+        close.OnClick.AddPersistentCall(menu, "AnimateClose");
+        FadesWithPanel(close.gameObject);
+        return menu;
+    }
+
+    static UI_Toggle SettingToggle(string pref, Transform parent, string label, Vector3 position, SettingsManager settings)
+    {
+        UI_Button button = Button(pref, parent, label, position);
+        UI_Toggle toggle = button.gameObject.AddComponent<UI_Toggle>();
+        button.OnClick.AddPersistentCall(toggle, "Toggle");
+        toggle.OnSetTrue.AddPersistentCall(settings, "SetPrefFromToggle", toggle);
+        toggle.OnSetFalse.AddPersistentCall(settings, "SetPrefFromToggle", toggle);
+        GameObject check = Text("Check", button.transform, "(on)").gameObject;
+        toggle.OnSetTrue.AddPersistentCall(check, "SetActive", true);
+        toggle.OnSetFalse.AddPersistentCall(check, "SetActive", false);
+        FadesWithPanel(button.gameObject);
+        return toggle;
     }
 }
