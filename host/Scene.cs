@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "7f609136ee598287cdf2e67df3b64c56";
+    public const string DataChecksum = "2530cf3f2fff968f820d52be1a795e77";
 
     static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -106,6 +106,16 @@ public static class Scene
         return root;
     }
 
+    /// <summary>A new game's starting value of a stat.</summary>
+    static EventOptionStatInfluence StartingStat(string stat)
+    {
+        EventOptionStatInfluence influence = new EventOptionStatInfluence();
+        influence.stat = stat;
+        influence.stat_behavior = EventOptionStatInfluence.InfluenceType.Set;
+        influence.stat_influence = 1f;
+        return influence;
+    }
+
     /// <summary>The main menu event: GlobalLoader with its buttons.</summary>
     static GameObject BuildMainMenu()
     {
@@ -117,7 +127,9 @@ public static class Scene
         EventUIOptionSelect start = newGame.gameObject.AddComponent<EventUIOptionSelect>();
         start.storeInPlayerAttribute = false;
         start.event_option = new EventOption();
-        start.event_option.option_destinations = new[] { new EventDestination("intro", "fade") };
+        EventDestination first = new EventDestination("intro", "fade");
+        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH") };
+        start.event_option.option_destinations = new[] { first };
         newGame.OnClick.AddPersistentCall(start, "OnInvoke");
         RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
         confirm.barrierText = "Starting a new game will overwrite your saved game. Are you sure?";

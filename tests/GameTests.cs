@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game started as the host starts it, driven with the host's own commands.</summary>
+public class GameTests : IDisposable
+{
+    readonly string saves = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+    public GameTests()
+    {
+        Application.persistentDataPath = saves;
+        Application.dataPath = AppContext.BaseDirectory.TrimEnd('/');
+        EngineHost.printLog = false;
+    }
+
+    public void Dispose() { Directory.Delete(saves, true); }
+
+    static GameHost Run()
+    {
+        GameHost host = new GameHost();
+        host.Start();
+        return host;
+    }
+
+    /// <summary>Clicks the clickable whose line on the screen ends with the text.</summary>
+    static void Click(GameHost host, string text)
+    {
+        string line = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.TrimEnd().EndsWith(text));
+        Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
+    }
+
+    static void StartNewGame(GameHost host)
+    {
+        Click(host, "New Game");
+        Click(host, "Continue");
+    }
+
+    [Fact]
+    public void NewGameLeadsFromTheMenuIntoTheStoryAndAnOptionLeadsOn()
+    {
+        GameHost host = Run();
+        Assert.Contains("[1] NewGame: New Game", host.Screen());
+        Assert.DoesNotContain("LoadGame: Load Game", host.Screen());
+
+        Click(host, "New Game");
+        Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
+        Click(host, "Continue");
+        string screen = host.Screen();
+        Assert.Contains("Follow the scent into the valley.", screen);
+        Assert.Contains("Climb to the burning ridge.", screen);
+
+        Click(host, "Follow the scent into the valley.");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+        Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("EARTH"));
+    }
+
+    [Fact]
+    public void AnOptionLeadsOnlyOnceItsStatCheckPasses()
+    {
+        GameHost host = Run();
+        StartNewGame(host);
+        Click(host, "Climb to the burning ridge.");
+        Assert.DoesNotContain("Heat rises from the stones", host.Screen());
+        Assert.Contains("Follow the scent into the valley.", host.Screen());
+
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Rest on the sun-warmed stones, then climb back up.");
+        Assert.Equal(3f, PlayerAttributes.Instance.GetAttribute("FIRE"));
+        Click(host, "Continue");
+        Click(host, "Climb to the burning ridge.");
+        Assert.Contains("Heat rises from the stones", host.Screen());
+    }
+
+    [Fact]
+    public void LoadGameResumesTheSavedEventInAFreshRun()
+    {
+        GameHost host = Run();
+        StartNewGame(host);
+        Click(host, "Follow the scent into the valley.");
+        host.Command("quit");
+        Assert.True(host.Quit);
+
+        host = Run();
+        Click(host, "Load Game");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("IN_GAME"));
+    }
+
+    [Fact]
+    public void WithASaveNewGameAsksFirstAndNoKeepsTheMenu()
+    {
+        GameHost host = Run();
+        StartNewGame(host);
+        Click(host, "Follow the scent into the valley.");
+
+        host = Run();
+        Click(host, "New Game");
+        Assert.Contains("overwrite your saved game", host.Screen());
+        Click(host, "No");
+        Assert.DoesNotContain("overwrite your saved game", host.Screen());
+        Assert.DoesNotContain("You wake in the hollow", host.Screen());
+        Click(host, "New Game");
+        Click(host, "Yes");
+        Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
+    }
+
+    [Fact]
+    public void ASettingChangedInTheMenuHoldsInTheNextRun()
+    {
+        GameHost host = Run();
+        Click(host, "Settings");
+        Click(host, "White text");
+        Assert.Equal(1f, SettingsManager.Instance.GetUserPref("WHITE_TEXT"));
+
+        host = Run();
+        Assert.Equal(1f, SettingsManager.Instance.GetUserPref("WHITE_TEXT"));
+        Assert.Equal(0f, SettingsManager.Instance.skipPursuit);
+    }
+
+    [Fact]
+    public void ChangedDataFilesStopTheGame()
+    {
+        string data = Path.Combine(saves, "data");
+        foreach (string file in Directory.GetFiles(Path.Combine(Application.dataPath, "Resources"), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(data, Path.GetRelativePath(Application.dataPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        File.AppendAllText(Path.Combine(data, "Resources/Main/Data/treasures.xml"), "<!-- changed -->");
+        Application.dataPath = data;
+
+        GameHost host = Run();
+        Assert.Contains("The game's data files have been changed", host.Screen());
+    }
+
+    [Fact]
+    public void QuitEndsTheGame()
+    {
+        GameHost host = Run();
+        Click(host, "Quit");
+        Assert.True(host.Quit);
+    }
+}
