@@ -167,6 +167,7 @@ public static class Scene
         cam.orthographicSize = 5f;
         camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.AddComponent<SettingsManager>();
+        camera.AddComponent<RadialBlur>();
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
 

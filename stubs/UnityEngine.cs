@@ -60,12 +60,6 @@ namespace UnityEngine
             return (Object[])ret;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            Object[] all = FindObjectsOfType(typeof(T));
-            return all.Length > 0 ? (T)all[0] : null;
-        }
-
         public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
@@ -98,11 +92,6 @@ namespace UnityEngine
             transformValue.gameObjectValue = this;
             components.Add(transformValue);
             EngineHost.Register(this);
-        }
-
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (Type t in types) AddComponent(t);
         }
 
         public Transform transform { get { return transformValue; } }
@@ -228,8 +217,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public bool CompareTag(string value) { return tag == value; }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -268,7 +255,6 @@ namespace UnityEngine
         public override string name { get { return gameObjectValue.name; } set { gameObjectValue.name = value; } }
         public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
 
-        public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
         public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
         public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
         public Component GetComponentInChildren(Type type) { return gameObjectValue.GetComponentInChildren(type); }
@@ -280,7 +266,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObjectValue.GetComponentsInParent<T>(includeInactive); }
-        public bool CompareTag(string value) { return gameObjectValue.tag == value; }
     }
 
     public class Behaviour : Component
@@ -300,8 +285,6 @@ namespace UnityEngine
                 if (gameObjectValue != null && gameObjectValue.LifecycleRuns && awoken) EngineHost.EnabledChanged(this, value);
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledValue && gameObjectValue.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -339,7 +322,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public int GetSiblingIndex() { return parentValue != null ? parentValue.children.IndexOf(this) : 0; }
 
         public Vector3 position
         {
@@ -468,8 +450,7 @@ namespace UnityEngine
         public static float deltaTime;
         public static float smoothDeltaTime;
         public static float time;
-        public static float timeScale = 1f;
-        public static int frameCount;
+        internal static int frameCount;
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -479,7 +460,7 @@ namespace UnityEngine
         public static void Log(object message) { Write(message, LogType.Log); }
         public static void LogWarning(object message) { Write(message, LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
-        public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace); }
+        internal static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace); }
         public static void Break() { }
 
         static void Write(object message, LogType type, string stackTrace = "")
@@ -548,11 +529,6 @@ namespace UnityEngine
         }
     }
 
-    public class TextAsset : Object
-    {
-        public string text;
-    }
-
     public static class Resources
     {
         static string Folder { get { return Path.Combine(Application.dataPath, "Resources"); } }
@@ -582,8 +558,6 @@ namespace UnityEngine
                     EngineHost.prefabs[path] = blank;
                     return blank;
                 }
-                if ((file.EndsWith(".xml") || file.EndsWith(".txt")) && type.IsAssignableFrom(typeof(TextAsset)))
-                    return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
             }
             if (artTypes.Contains(type))
             {
@@ -1144,7 +1118,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.frameCount++;
-            Time.deltaTime = FrameStep * Time.timeScale;
+            Time.deltaTime = FrameStep;
             Time.smoothDeltaTime = Time.deltaTime;
             Time.time += Time.deltaTime;
 
@@ -1211,7 +1185,6 @@ namespace UnityEngine
             buildingPrefab = false;
             Time.time = 0f;
             Time.frameCount = 0;
-            Time.timeScale = 1f;
             Input.held.Clear();
             Input.EndFrame();
         }
