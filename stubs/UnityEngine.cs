@@ -1232,7 +1232,11 @@ namespace UnityEngine
         {
             pointed = go;
             Camera cam = Camera.main;
-            Input.mousePosition = cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
+            // The mouse goes to the middle of the object's collider.
+            Collider collider = go.GetComponents<Collider>().FirstOrDefault(c => c.enabled);
+            Collider2D collider2D = go.GetComponents<Collider2D>().FirstOrDefault(c => c.enabled);
+            Vector3 point = collider != null ? collider.bounds.center : collider2D != null ? collider2D.bounds.center : go.transform.position;
+            Input.mousePosition = cam != null ? cam.WorldToScreenPoint(point) : point;
             SendMouse(go, "OnMouseEnter");
             Step();
             Input.mouseDown[0] = true;
