@@ -40,5 +40,6 @@ public class EventXMLParserTests
         Assert.Equal(-2f, inside.influences[0].stat_influence);
         Assert.Equal("forest", e.options[1].option_destinations[0].destination_ID);
         Assert.Null(holder.GetEventByName("nowhere"));
+        Directory.Delete(folder, true);
     }
 }
