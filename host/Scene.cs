@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "9c4666efe51045b8c1c53d3438f9e931";
+    public const string DataChecksum = "c2f867da25cbbd68dfea49e7fe418b91";
 
     static GameObject Make(string name, Transform parent = null, string tag = null)
     {

@@ -32,11 +32,6 @@ public class GameTests : IDisposable
         Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
     }
 
-    static void StartNewGame(GameHost host)
-    {
-        Click(host, "New Game");
-        Click(host, "Continue");
-    }
 
     [Fact]
     public void NewGameLeadsFromTheMenuIntoTheStoryAndAnOptionLeadsOn()
@@ -46,30 +41,32 @@ public class GameTests : IDisposable
         Assert.DoesNotContain("LoadGame: Load Game", host.Screen());
 
         Click(host, "New Game");
-        Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
-        Click(host, "Continue");
         string screen = host.Screen();
+        Assert.Contains("You wake in the hollow of an old cedar.", screen);
         Assert.Contains("Follow the scent into the valley.", screen);
         Assert.Contains("Climb to the burning ridge.", screen);
 
         Click(host, "Follow the scent into the valley.");
         Assert.Contains("The valley floor is soft with moss.", host.Screen());
+        Assert.DoesNotContain("You find the deer's trail", host.Screen());
         Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("EARTH"));
+        Click(host, "Continue");
+        Assert.Contains("You find the deer's trail", host.Screen());
     }
 
     [Fact]
     public void AnOptionLeadsOnlyOnceItsStatCheckPasses()
     {
         GameHost host = Run();
-        StartNewGame(host);
+        Click(host, "New Game");
         Click(host, "Climb to the burning ridge.");
         Assert.DoesNotContain("Heat rises from the stones", host.Screen());
         Assert.Contains("Follow the scent into the valley.", host.Screen());
 
         Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
         Click(host, "Rest on the sun-warmed stones, then climb back up.");
         Assert.Equal(3f, PlayerAttributes.Instance.GetAttribute("FIRE"));
-        Click(host, "Continue");
         Click(host, "Climb to the burning ridge.");
         Assert.Contains("Heat rises from the stones", host.Screen());
     }
@@ -78,7 +75,7 @@ public class GameTests : IDisposable
     public void LoadGameResumesTheSavedEventInAFreshRun()
     {
         GameHost host = Run();
-        StartNewGame(host);
+        Click(host, "New Game");
         Click(host, "Follow the scent into the valley.");
         host.Command("quit");
         Assert.True(host.Quit);
@@ -93,7 +90,7 @@ public class GameTests : IDisposable
     public void WithASaveNewGameAsksFirstAndNoKeepsTheMenu()
     {
         GameHost host = Run();
-        StartNewGame(host);
+        Click(host, "New Game");
         Click(host, "Follow the scent into the valley.");
 
         host = Run();
