@@ -537,7 +537,7 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        public static Object Load(string path, Type type)
+        internal static Object Load(string path, Type type)
         {
             GameObject prefab;
             if (EngineHost.prefabs.TryGetValue(path, out prefab) && prefab)
@@ -547,18 +547,8 @@ namespace UnityEngine
             }
             // Unity's resource paths ignore case.
             string file = FindFile(path);
-            if (file != null)
-            {
-                if (file.EndsWith(".prefab") && type.IsAssignableFrom(typeof(GameObject)))
-                {
-                    bool was = EngineHost.buildingPrefab;
-                    EngineHost.buildingPrefab = true;
-                    GameObject blank = new GameObject(Path.GetFileName(path));
-                    EngineHost.buildingPrefab = was;
-                    EngineHost.prefabs[path] = blank;
-                    return blank;
-                }
-            }
+            if (file != null && file.EndsWith(".prefab") && type.IsAssignableFrom(typeof(GameObject)))
+                return EngineHost.RegisterPrefab(path, () => new GameObject(Path.GetFileName(path)));
             if (artTypes.Contains(type))
             {
                 Object placeholder = (Object)Activator.CreateInstance(type);
@@ -1217,7 +1207,7 @@ namespace UnityEngine
         /// <summary>Whether a script on the object answers a mouse message.</summary>
         public static bool AnswersMouse(GameObject go)
         {
-            string[] messages = { "OnMouseDown", "OnMouseUpAsButton", "OnMouseUp", "OnMouseEnter", "OnMouseClick" };
+            string[] messages = { "OnMouseDown", "OnMouseUpAsButton", "OnMouseUp", "OnMouseEnter", "OnMouseExit", "OnMouseDrag" };
             return go.components.OfType<MonoBehaviour>().Any(m => messages.Any(msg => HasMessage(m, msg)));
         }
 
