@@ -75,7 +75,6 @@ namespace UnityEngine
         internal bool dontDestroy;
         internal bool isAsset;
         internal bool lifecycleHeld;
-        internal int order;
         Transform transformValue;
 
         public string tag = "Untagged";
@@ -621,7 +620,6 @@ namespace UnityEngine
 
         internal static bool buildingPrefab;
         internal static int holdLifecycle;
-        static int objectOrder;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -639,7 +637,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            go.order = objectOrder++;
             if (!go.isAsset) objects.Add(go);
         }
 
@@ -740,9 +737,9 @@ namespace UnityEngine
         }
 
         /// <summary>Holds Awake and OnEnable of the objects created until EndBuild, as a scene file's loading does.</summary>
-        public static void BeginBuild() { holdLifecycle++; }
+        static void BeginBuild() { holdLifecycle++; }
 
-        public static void EndBuild()
+        static void EndBuild()
         {
             if (--holdLifecycle > 0) return;
             List<GameObject> held = objects.Where(go => go.lifecycleHeld).ToList();
