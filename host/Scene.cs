@@ -283,18 +283,21 @@ public static class Scene
         barrier.startingFontSize = 6f;
         barrier.fontSizeGradient = 0.9f;
         barrier.confirmationButtons = Make("Confirmation", go.transform);
-        barrier.yesButton = Button("Yes", barrier.confirmationButtons.transform, "Yes", new Vector3(-1.5f, -2f, 0f));
-        barrier.yesButton.OnClick.AddPersistentCall(barrier, "RunButton");
-        barrier.yesButton.OnClick.AddPersistentCall(go, "SetActive", false);
-        UI_Button no = Button("No", barrier.confirmationButtons.transform, "No", new Vector3(1.5f, -2f, 0f));
-        no.OnClick.AddPersistentCall(barrier, "RunNoButton");
-        no.OnClick.AddPersistentCall(go, "SetActive", false);
+        barrier.yesButton = BarrierButton("Yes", barrier.confirmationButtons.transform, new Vector3(-1.5f, -2f, 0f), barrier, "RunButton");
+        BarrierButton("No", barrier.confirmationButtons.transform, new Vector3(1.5f, -2f, 0f), barrier, "RunNoButton");
         barrier.continueButtons = Make("Continue", go.transform);
-        UI_Button back = Button("Back", barrier.continueButtons.transform, "Back", new Vector3(0f, -2f, 0f));
-        back.OnClick.AddPersistentCall(barrier, "RunNoButton");
-        back.OnClick.AddPersistentCall(go, "SetActive", false);
+        BarrierButton("Back", barrier.continueButtons.transform, new Vector3(0f, -2f, 0f), barrier, "RunNoButton");
         go.SetActive(false);
         return barrier;
+    }
+
+    /// <summary>A button of the barrier: it answers the barrier, then closes it.</summary>
+    static UI_Button BarrierButton(string label, Transform parent, Vector3 position, PriorityBarrier barrier, string answer)
+    {
+        UI_Button button = Button(label, parent, label, position);
+        button.OnClick.AddPersistentCall(barrier, answer);
+        button.OnClick.AddPersistentCall(barrier.gameObject, "SetActive", false);
+        return button;
     }
 
     /// <summary>A label or button of a menu panel: it fades in and takes clicks while its panel is open.</summary>

@@ -63,7 +63,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)EngineHost.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)EngineHost.Clone(original, null, true, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, true, position, rotation); }
     }
@@ -478,7 +477,6 @@ namespace UnityEngine
         public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "game-save");
         public static bool isEditor;
         public static bool runInBackground;
-        public static string openedURL;
         public static event LogCallback logMessageReceived;
 
         internal static void OnLog(string condition, string stackTrace, LogType type)
@@ -486,7 +484,7 @@ namespace UnityEngine
             if (logMessageReceived != null) logMessageReceived(condition, stackTrace, type);
         }
 
-        public static void OpenURL(string url) { openedURL = url; }
+        public static void OpenURL(string url) { }
         public static void Quit() { EngineHost.quitRequested = true; }
     }
 
@@ -504,12 +502,11 @@ namespace UnityEngine
         internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> up = new HashSet<KeyCode>();
         internal static bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
-        internal static Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static string inputString = "";
         public static Vector3 mousePosition;
 
-        public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
+        public static float GetAxis(string axisName) { return 0f; }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
@@ -524,7 +521,6 @@ namespace UnityEngine
             mouseDown = new bool[3];
             mouseUp = new bool[3];
             inputString = "";
-            axes.Clear();
         }
     }
 
@@ -649,18 +645,25 @@ namespace UnityEngine
 
         // ---- lifecycle ----
 
-        internal static object SendMessage(Component target, string message, params object[] args)
+        /// <summary>The script's method for a message, found by name up its classes, private ones too.</summary>
+        static MethodInfo FindMessage(Component target, string message, int argCount)
         {
             Type type = target.GetType();
-            string key = type.FullName + ":" + message;
+            string key = type.FullName + ":" + message + ":" + argCount;
             MethodInfo method;
             if (!messageCache.TryGetValue(key, out method))
             {
                 for (Type t = type; t != null && method == null && t != typeof(MonoBehaviour); t = t.BaseType)
                     method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == message && m.GetParameters().Length == args.Length);
+                        .FirstOrDefault(m => m.Name == message && m.GetParameters().Length == argCount);
                 messageCache[key] = method;
             }
+            return method;
+        }
+
+        internal static object SendMessage(Component target, string message, params object[] args)
+        {
+            MethodInfo method = FindMessage(target, message, args.Length);
             if (method == null) return null;
             try
             {
@@ -673,13 +676,6 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e);
                 return null;
             }
-        }
-
-        internal static bool HasMessage(Component target, string message)
-        {
-            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                if (t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null) return true;
-            return false;
         }
 
         internal static void ComponentAdded(Component c)
@@ -748,7 +744,13 @@ namespace UnityEngine
                 go.lifecycleHeld = false;
                 foreach (Component c in go.components) ApplySerializerDefaults(c);
             }
-            foreach (GameObject go in held)
+            WakeAll(held);
+        }
+
+        /// <summary>Awake and OnEnable of the scripts on the active ones of newly made objects.</summary>
+        static void WakeAll(List<GameObject> made)
+        {
+            foreach (GameObject go in made)
                 if (go.activeInHierarchy)
                     foreach (Component c in go.components.ToList()) if (c is Behaviour) Wake((Behaviour)c);
         }
@@ -859,10 +861,7 @@ namespace UnityEngine
             holdLifecycle--;
             List<GameObject> made = root.Subtree(true).ToList();
             foreach (GameObject go in made) go.lifecycleHeld = holdLifecycle > 0;
-            if (holdLifecycle == 0)
-                foreach (GameObject go in made)
-                    if (go.activeInHierarchy)
-                        foreach (Component c in go.components.ToList()) if (c is Behaviour) Wake((Behaviour)c);
+            if (holdLifecycle == 0) WakeAll(made);
             return map[original];
         }
 
@@ -1195,17 +1194,11 @@ namespace UnityEngine
             Step();
         }
 
-        public static void Scroll(float amount)
-        {
-            Input.axes["Mouse ScrollWheel"] = amount;
-            Step();
-        }
-
         /// <summary>Whether a script on the object answers a mouse message.</summary>
         public static bool AnswersMouse(GameObject go)
         {
             string[] messages = { "OnMouseDown", "OnMouseUpAsButton", "OnMouseUp", "OnMouseEnter", "OnMouseExit", "OnMouseDrag" };
-            return go.components.OfType<MonoBehaviour>().Any(m => messages.Any(msg => HasMessage(m, msg)));
+            return go.components.OfType<MonoBehaviour>().Any(m => messages.Any(msg => FindMessage(m, msg, 0) != null));
         }
 
         static void SendMouse(GameObject go, string message)
