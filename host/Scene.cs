@@ -10,7 +10,7 @@ public static class Scene
     public static GameObject clickBlocker;
     public const string DataChecksum = "c2f867da25cbbd68dfea49e7fe418b91";
 
-    static GameObject Make(string name, Transform parent = null, string tag = null)
+    internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
         GameObject go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
@@ -18,7 +18,7 @@ public static class Scene
         return go;
     }
 
-    static TextMeshPro Text(string name, Transform parent, string text = "")
+    internal static TextMeshPro Text(string name, Transform parent, string text = "")
     {
         GameObject go = Make(name, parent);
         go.AddComponent<RectTransform>();
@@ -27,13 +27,13 @@ public static class Scene
         return tmp;
     }
 
-    static AnimationCurve Curve(float length)
+    internal static AnimationCurve Curve(float length)
     {
         return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(length * 0.4f, 1f), new Keyframe(length * 0.6f, 1f), new Keyframe(length, 0f));
     }
 
     /// <summary>A button: a collider, a UI_Button whose click runs the given call, and a label.</summary>
-    static UI_Button Button(string name, Transform parent, string label, Vector3 position)
+    internal static UI_Button Button(string name, Transform parent, string label, Vector3 position)
     {
         GameObject go = Make(name, parent);
         go.transform.localPosition = position;
@@ -107,7 +107,7 @@ public static class Scene
     }
 
     /// <summary>A new game's starting value of a stat.</summary>
-    static EventOptionStatInfluence StartingStat(string stat)
+    internal static EventOptionStatInfluence StartingStat(string stat)
     {
         EventOptionStatInfluence influence = new EventOptionStatInfluence();
         influence.stat = stat;
@@ -292,7 +292,7 @@ public static class Scene
     }
 
     /// <summary>A button of the barrier: it answers the barrier, then closes it.</summary>
-    static UI_Button BarrierButton(string label, Transform parent, Vector3 position, PriorityBarrier barrier, string answer)
+    internal static UI_Button BarrierButton(string label, Transform parent, Vector3 position, PriorityBarrier barrier, string answer)
     {
         UI_Button button = Button(label, parent, label, position);
         button.OnClick.AddPersistentCall(barrier, answer);
@@ -301,7 +301,7 @@ public static class Scene
     }
 
     /// <summary>A label or button of a menu panel: it fades in and takes clicks while its panel is open.</summary>
-    static void FadesWithPanel(GameObject go)
+    internal static void FadesWithPanel(GameObject go)
     {
         go.AddComponent<UI_Object>();
         foreach (TextMeshPro label in go.GetComponentsInChildren<TextMeshPro>(true)) label.gameObject.AddComponent<UI_Object>();
@@ -332,7 +332,7 @@ public static class Scene
         return menu;
     }
 
-    static UI_Toggle SettingToggle(string pref, Transform parent, string label, Vector3 position, SettingsManager settings)
+    internal static UI_Toggle SettingToggle(string pref, Transform parent, string label, Vector3 position, SettingsManager settings)
     {
         UI_Button button = Button(pref, parent, label, position);
         UI_Toggle toggle = button.gameObject.AddComponent<UI_Toggle>();

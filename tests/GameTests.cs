@@ -5,34 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The game started as the host starts it, driven with the host's own commands.</summary>
-public class GameTests : IDisposable
+public class GameTests : HostTest
 {
-    readonly string saves = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-
-    public GameTests()
-    {
-        Application.persistentDataPath = saves;
-        Application.dataPath = AppContext.BaseDirectory.TrimEnd('/');
-        EngineHost.printLog = false;
-    }
-
-    public void Dispose() { Directory.Delete(saves, true); }
-
-    static GameHost Run()
-    {
-        GameHost host = new GameHost();
-        host.Start();
-        return host;
-    }
-
-    /// <summary>Clicks the clickable whose line on the screen ends with the text.</summary>
-    static void Click(GameHost host, string text)
-    {
-        string line = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.TrimEnd().EndsWith(text));
-        Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
-    }
-
-
     [Fact]
     public void NewGameLeadsFromTheMenuIntoTheStoryAndAnOptionLeadsOn()
     {

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A test of the game as the host runs it: a fresh save folder, the host's start and its commands.</summary>
+public abstract class HostTest : IDisposable
+{
+    protected readonly string saves = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+    protected HostTest()
+    {
+        Application.persistentDataPath = saves;
+        Application.dataPath = AppContext.BaseDirectory.TrimEnd('/');
+        EngineHost.printLog = false;
+    }
+
+    public void Dispose() { Directory.Delete(saves, true); }
+
+    protected static GameHost Run()
+    {
+        GameHost host = new GameHost();
+        host.Start();
+        return host;
+    }
+
+    /// <summary>Clicks the clickable whose line on the screen ends with the text.</summary>
+    protected static void Click(GameHost host, string text)
+    {
+        string line = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.TrimEnd().EndsWith(text));
+        Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
+    }
+}
