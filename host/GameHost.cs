@@ -25,7 +25,7 @@ public class GameHost
 
     public bool Quit { get { return EngineHost.quitRequested; } }
 
-    /// <summary>Runs the loop until the screen stays the same for a second with no transition, or 10 s of game time.</summary>
+    /// <summary>Runs the loop until the screen stays the same for a second with no transition or animation, or 10 s of game time.</summary>
     public void Settle()
     {
         string last = Screen();
@@ -34,8 +34,8 @@ public class GameHost
         {
             EngineHost.Step();
             string now = Screen();
-            // A transition holds the click blocker up until it is done.
-            if (now != last || Scene.clickBlocker.activeSelf) { last = now; stableSince = Time.time; }
+            // A transition holds the click blocker up until it is done; an animation plays until its last event.
+            if (now != last || Scene.clickBlocker.activeSelf || EngineHost.AnimationsPlaying()) { last = now; stableSince = Time.time; }
             else if (Time.time - stableSince >= 1f) break;
         }
     }
