@@ -87,6 +87,25 @@ public class GameHost
         return sb.ToString();
     }
 
+    /// <summary>The editor's context menu: "OBJECT ITEM" runs the [ContextMenu("ITEM")] method of a component on the object named OBJECT.</summary>
+    static bool RunMenuItem(string arg)
+    {
+        for (int split = arg.IndexOf(' '); split > 0; split = arg.IndexOf(' ', split + 1))
+        {
+            string name = arg.Substring(0, split), item = arg.Substring(split + 1).Trim();
+            foreach (GameObject go in EngineHost.SceneObjects().Where(o => o.name == name).ToList())
+                foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+                    foreach (System.Reflection.MethodInfo method in script.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                        if (method.GetCustomAttributes(typeof(ContextMenu), true).Cast<ContextMenu>().Any(m => m.menuItem == item))
+                        {
+                            try { method.Invoke(script, null); }
+                            catch (System.Reflection.TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); }
+                            return true;
+                        }
+        }
+        return false;
+    }
+
     /// <summary>Carries out one typed command; false when it is not understood.</summary>
     public bool Command(string line)
     {
@@ -126,6 +145,11 @@ public class GameHost
             float seconds;
             if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) return false;
             Wait(seconds);
+        }
+        else if (parts[0] == "menu")
+        {
+            if (!RunMenuItem(arg)) return false;
+            Settle();
         }
         else if (parts[0] == "quit") EngineHost.quitRequested = true;
         else if (parts[0] != "look") return false;
