@@ -3,6 +3,7 @@
 // as text. No game rule lives here.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -121,10 +122,42 @@ public class GameHost
             EngineHost.TypeText(arg);
             Settle();
         }
+        else if (parts[0] == "press") EngineHost.Press();
+        else if (parts[0] == "mouse")
+        {
+            string[] xy = arg.Split(' ');
+            float x, y;
+            if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return false;
+            EngineHost.MoveMouse(x, y);
+        }
+        else if (parts[0] == "swipe")
+        {
+            Vector2 direction;
+            if (arg == "left") direction = new Vector2(-1f, 0f);
+            else if (arg == "right") direction = new Vector2(1f, 0f);
+            else if (arg == "up") direction = new Vector2(0f, 1f);
+            else if (arg == "down") direction = new Vector2(0f, -1f);
+            else return false;
+            EngineHost.Swipe(direction);
+        }
+        else if (parts[0] == "hold")
+        {
+            string[] keySeconds = arg.Split(' ');
+            KeyCode key;
+            float seconds;
+            if (keySeconds.Length != 2 || !Enum.TryParse(keySeconds[0], true, out key) || !float.TryParse(keySeconds[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return false;
+            EngineHost.Hold(key, seconds);
+        }
+        else if (parts[0] == "hover")
+        {
+            Screen();
+            if (!int.TryParse(arg, out number) || number < 1 || number > clickables.Count) return false;
+            EngineHost.Hover(clickables[number - 1]);
+        }
         else if (parts[0] == "wait")
         {
             float seconds;
-            if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) return false;
+            if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return false;
             Wait(seconds);
         }
         else if (parts[0] == "quit") EngineHost.quitRequested = true;

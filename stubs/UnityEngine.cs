@@ -506,7 +506,13 @@ namespace UnityEngine
         public static string inputString = "";
         public static Vector3 mousePosition;
 
-        public static float GetAxis(string axisName) { return 0f; }
+        /// <summary>Horizontal and Vertical answer from the held arrow keys (and A/D, W/S); other axes are still.</summary>
+        public static float GetAxis(string axisName)
+        {
+            if (axisName == "Horizontal") return (held.Contains(KeyCode.RightArrow) || held.Contains(KeyCode.D) ? 1f : 0f) - (held.Contains(KeyCode.LeftArrow) || held.Contains(KeyCode.A) ? 1f : 0f);
+            if (axisName == "Vertical") return (held.Contains(KeyCode.UpArrow) || held.Contains(KeyCode.W) ? 1f : 0f) - (held.Contains(KeyCode.DownArrow) || held.Contains(KeyCode.S) ? 1f : 0f);
+            return 0f;
+        }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
@@ -1172,6 +1178,8 @@ namespace UnityEngine
             Time.time = 0f;
             Time.frameCount = 0;
             Input.held.Clear();
+            hovered = null;
+            pointed = null;
             Input.EndFrame();
         }
 
@@ -1207,17 +1215,89 @@ namespace UnityEngine
                 if (!m.destroyed && go) SendMessage(m, message);
         }
 
-        /// <summary>A click as the mouse gives it: enter, down, up as button, up, exit, a frame apart.</summary>
-        public static void Click(GameObject go)
+        static GameObject hovered;
+
+        /// <summary>The mouse leaves the object it rests on, if any.</summary>
+        static void Unhover()
         {
+            if (hovered) SendMouse(hovered, "OnMouseExit");
+            hovered = null;
+            pointed = null;
+        }
+
+        /// <summary>The mouse goes to the middle of the object's collider and enters it.</summary>
+        static void PointAt(GameObject go)
+        {
+            Unhover();
             pointed = go;
             Camera cam = Camera.main;
-            // The mouse goes to the middle of the object's collider.
             Collider collider = go.GetComponents<Collider>().FirstOrDefault(c => c.enabled);
             Collider2D collider2D = go.GetComponents<Collider2D>().FirstOrDefault(c => c.enabled);
             Vector3 point = collider != null ? collider.bounds.center : collider2D != null ? collider2D.bounds.center : go.transform.position;
             Input.mousePosition = cam != null ? cam.WorldToScreenPoint(point) : point;
             SendMouse(go, "OnMouseEnter");
+        }
+
+        /// <summary>The mouse enters the object and stays there until a later input moves it.</summary>
+        public static void Hover(GameObject go)
+        {
+            PointAt(go);
+            hovered = go;
+            Step();
+        }
+
+        /// <summary>The mouse moves to a screen point, over no object.</summary>
+        public static void MoveMouse(float x, float y)
+        {
+            Unhover();
+            Input.mousePosition = new Vector3(x, y, 0f);
+        }
+
+        /// <summary>The left button goes down in one frame and up in the next, where the mouse is, over no object.</summary>
+        public static void Press()
+        {
+            Unhover();
+            Input.mouseDown[0] = true;
+            Input.mouseHeld[0] = true;
+            Step();
+            Input.mouseHeld[0] = false;
+            Input.mouseUp[0] = true;
+            Step();
+        }
+
+        /// <summary>A press, a move of a third of the screen's height over a few frames, and a release.</summary>
+        public static void Swipe(Vector2 direction)
+        {
+            Unhover();
+            Input.mouseDown[0] = true;
+            Input.mouseHeld[0] = true;
+            Step();
+            for (int i = 0; i < 4; i++)
+            {
+                Input.mousePosition += (Vector3)(direction * (Screen.height / 12f));
+                Step();
+            }
+            Input.mouseHeld[0] = false;
+            Input.mouseUp[0] = true;
+            Step();
+        }
+
+        /// <summary>A key held down while the loop runs for the given time, then let go.</summary>
+        public static void Hold(KeyCode key, float seconds)
+        {
+            Input.down.Add(key);
+            Input.held.Add(key);
+            float start = Time.time;
+            do Step(); while (Time.time - start < seconds);
+            Input.held.Remove(key);
+            Input.up.Add(key);
+            Step();
+        }
+
+        /// <summary>A click as the mouse gives it: enter, down, up as button, up, exit, a frame apart.</summary>
+        public static void Click(GameObject go)
+        {
+            PointAt(go);
             Step();
             Input.mouseDown[0] = true;
             Input.mouseHeld[0] = true;
