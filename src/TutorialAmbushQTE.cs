@@ -36,6 +36,7 @@ public class TutorialAmbushQTE : MonoBehaviour
     private bool clicked;
 
     private bool ambushStarted;
+    private float spotlightAlpha;
 
     public UnityEvent onActivate;
 
@@ -55,6 +56,9 @@ public class TutorialAmbushQTE : MonoBehaviour
         innercircle = outercircle.GetComponentInChildren<AmbushCircle>();
         innercircle.gameObject.SetActive(false);
         innercircle.goalCircle.gameObject.SetActive(false);
+
+        // The spotlight's alpha as built: each round fades in to it, after a failed round faded it out.
+        spotlightAlpha = outercircle.GetComponent<SpriteRenderer>().material.color.a;
 
         outercircle.transform.parent = transform;
         outercircle.transform.localPosition = Vector3.zero;
@@ -151,8 +155,6 @@ public class TutorialAmbushQTE : MonoBehaviour
         SpriteRenderer goalSp = innercircle.goalCircle.GetComponent<SpriteRenderer>();
 
         float goalAlpha = goalSp.material.color.a;
-        float spotlightAlpha = tempSpriteRenderer.material.color.a;
-
         innercircle.gameObject.SetActive(true);
         GameObject goalCircle = innercircle.goalCircle;
         goalCircle.transform.localScale = innercircle.finalSize;

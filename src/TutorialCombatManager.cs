@@ -124,8 +124,11 @@ public class TutorialCombatManager : MonoBehaviour
 
         if (winningAttribute != ActionManager.Action.attributeType.None)
         {
-            playerGem.GetComponent<CombatGemElement>().SetGem(playerAttribute);
-            enemyGem.GetComponent<CombatGemElement>().SetGem(enemyAttribute);
+            // As in ActionManager: when the enemy wins, the animator is mirrored and the gems swapped.
+            bool playerWins = winningAttribute == playerAttribute;
+            if (!playerWins) animator.transform.localScale = new Vector3(-1, 1, 1);
+            playerGem.GetComponent<CombatGemElement>().SetGem(playerWins ? playerAttribute : enemyAttribute);
+            enemyGem.GetComponent<CombatGemElement>().SetGem(playerWins ? enemyAttribute : playerAttribute);
 
             // Earth wins fall to the default branch and play the neutral clip.
             switch (winningAttribute)

@@ -130,12 +130,13 @@ public class TutorialZoneManager : MonoBehaviour
         // opens zone 5 for clicking.
         if (!isZoomed && PlayerAttributes.Instance.GetAttribute("TEMP_MAP_TUTORIAL") == 2 && zone_num == 1)
         {
-            // isZoomed stays false until the zoom ends, so this starts a new coroutine each frame
-            // while stage 2 or 3 holds.
+            // Set before the zoom, as OnMouseClick does, so one zoom starts.
+            isZoomed = true;
             StartCoroutine(ZoomInOnZone());
         }
         if(!isZoomed && PlayerAttributes.Instance.GetAttribute("TEMP_MAP_TUTORIAL") == 3 && zone_num == 1)
         {
+            isZoomed = true;
             StartCoroutine(ZoomInOnZone());
         }
 
