@@ -348,7 +348,7 @@ public class NewLifeTreasureSelector : MonoBehaviour{
             yield return new WaitForSeconds(0.1f);
             // The effect must be looked up after a short delay so it has been spawned; if none is
             // found the wait ends immediately.
-            treasureGainEffect = GameObject.Find("TreasureGain(Clone)");
+            treasureGainEffect = GameObject.Find("TreasureGain");
             yield return new WaitUntil(() => treasureGainEffect == null);
             yield return new WaitForSeconds(0.05f);
         }

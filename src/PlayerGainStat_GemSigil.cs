@@ -15,7 +15,7 @@ public class PlayerGainStat_GemSigil : MonoBehaviour {
     public GameObject[] sigil_parts;
 
     public GameObject sparkles;
-    public ParticleSystem.EmissionModule[] internalEffects;
+    public ParticleSystem.EmissionModule[] internalEffects = new ParticleSystem.EmissionModule[0];
 
     public float fadePercent;
 

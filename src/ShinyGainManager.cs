@@ -226,7 +226,7 @@ public class ShinyGainManager : MonoBehaviour {
 	/// </summary>
 	public void End()
 	{
-		OnDestroy();
+		Destroy(this.gameObject);
 	}
 
 	public void OnDestroy()

@@ -33,6 +33,7 @@ public class TarotCardGet : MonoBehaviour
         // before it can darken the screen, hold effects or grant stats again.
         if (GlobalAttributes.Instance.GetAttribute("TAROT_" + attributeName) >= 1)
 		{
+			hasClearedHold = true;
 			DestroyImmediate(this.gameObject);
 			return;
 		}

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// One-shot spawner: it shows the card-get pop-up only when the card's global TAROT_ attribute is
-/// not 1, then destroys itself either way.
+/// 0 (not yet found), then destroys itself either way.
 /// </summary>
 public class TarotGetManager : MonoBehaviour
 {
@@ -23,7 +23,7 @@ public class TarotGetManager : MonoBehaviour
 		// Card names are matched without regard to upper or lower case.
 		TarotManager.TarotCard card = TarotManager.Instance.cards.Find(o => o.cardName.ToUpper() == cardName.ToUpper());
 
-		if (GlobalAttributes.Instance.GetAttribute("TAROT_" + card.cardID.ToUpper()) != 1)
+		if (GlobalAttributes.Instance.GetAttribute("TAROT_" + card.cardID.ToUpper()) < 1)
 		{
 			Transform newCard = Instantiate(cardGetAnimationPrefab, transform).transform;
 			// The pop-up is unparented so it survives when this object is destroyed below.

@@ -39,6 +39,7 @@ public class TarotManager : MonoBehaviour
 		if(Instance != null)
 		{
 			Destroy(this);
+			return;
 		}
 		Instance = this;
 	}
