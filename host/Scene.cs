@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "c2f867da25cbbd68dfea49e7fe418b91";
+    public const string DataChecksum = "c88674cb0a340fd6c2ecc9481b4e910f";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,6 +63,7 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        AfterScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -128,7 +129,9 @@ public static class Scene
         start.storeInPlayerAttribute = false;
         start.event_option = new EventOption();
         EventDestination first = new EventDestination("intro", "fade");
-        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH") };
+        EventOptionStatInfluence lives = StartingStat("LIVES");
+        lives.stat_influence = 3f;
+        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH"), lives };
         start.event_option.option_destinations = new[] { first };
         newGame.OnClick.AddPersistentCall(start, "OnInvoke");
         RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
@@ -253,6 +256,7 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

@@ -61,6 +61,7 @@ public class NewLifeTreasureSelector : MonoBehaviour{
         {
             spending_pool = available_treasures.Count;
         }
+        CalculateLowestValue();
 
         // start up different stuff here based on different statuses
         if(spending_pool <= 0)
@@ -75,11 +76,11 @@ public class NewLifeTreasureSelector : MonoBehaviour{
     }
 
     /// <summary>
-    /// Rescans unselected treasures for a cheaper one, but only lowers lowest_valued_treasure and
-    /// never resets it first, so it cannot rise after the cheapest is taken.
+    /// Rescans the unselected treasures for the cheapest one.
     /// </summary>
     public void CalculateLowestValue()
     {
+        lowest_valued_treasure = int.MaxValue;
         for (int i = 0; i < available_treasures.Count; i += 1)
         {
             TreasureManager.TreasureInformation t = available_treasures[i];

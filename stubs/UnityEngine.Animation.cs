@@ -27,6 +27,9 @@ namespace UnityEngine {
         public string stateName = "";
         public float time;
         public string functionName;
+        // A curve of the clip on a script's field instead: the value the field takes at the time.
+        internal string field;
+        internal object value;
     }
 
     public class Animator : Behaviour {
@@ -53,7 +56,8 @@ namespace UnityEngine {
             stateTime += Time.deltaTime * speed;
             foreach (AnimationEvent e in events.Where(e => e.stateName == state && e.time >= before && e.time < stateTime).ToList())
                 foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
-                    if (this && m) EngineHost.SendMessage(m, e.functionName);
+                    if (this && m && e.field == null) EngineHost.SendMessage(m, e.functionName);
+                    else if (this && m && m.GetType().GetField(e.field) != null) m.GetType().GetField(e.field).SetValue(m, e.value);
         }
 
         internal bool EventsAhead => enabled && gameObject.activeInHierarchy && events.Any(e => e.stateName == state && e.time >= stateTime);
@@ -78,6 +82,11 @@ namespace UnityEngine {
         /// <summary>Registers an animation event on the Animator: the clip of the state calls the method at the time.</summary>
         public static void AddAnimationEvent(Animator animator, string functionName, float time, string stateName = "") {
             animator.events.Add(new AnimationEvent { stateName = stateName, time = time, functionName = functionName });
+        }
+
+        /// <summary>Registers a curve of the state's clip on a public field of the object's scripts: the field takes the value at the time.</summary>
+        public static void AddAnimatedValue(Animator animator, string field, object value, float time, string stateName = "") {
+            animator.events.Add(new AnimationEvent { stateName = stateName, time = time, field = field, value = value });
         }
 
         /// <summary>Whether an active Animator's state still has an event to send.</summary>
