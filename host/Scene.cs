@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "c2f867da25cbbd68dfea49e7fe418b91";
+    public const string DataChecksum = "92bb58fd52d0f87afebdb291eb2a04f1";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,6 +63,7 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        MapScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -208,6 +209,7 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
+        MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -239,12 +241,15 @@ public static class Scene
         mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
         mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
 
-        GameObject changer = Make("EventChanger");
+        GameObject changer = Make("EventChanger", null, "EventBase");
         TransitionManager tm = changer.AddComponent<TransitionManager>();
         EventChanger ec = changer.AddComponent<EventChanger>();
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
+        ec.prefab_events = new[] { "Map", "HuntingGroundGenerator" };
+        // A save at the day's end would pass the day again when loaded.
+        ec.ignored_save_events = new[] { "DayTransition" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();

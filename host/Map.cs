@@ -1,0 +1,150 @@
+// The map and the day: the Map event prefab (MapManager, its zones and their locations), the
+// hunting ground's scent choice (HuntingGroundGenerator), the day's end (DayTransition) and the
+// effects they start, as their prefab files would hold them.
+using UnityEngine;
+
+public static class MapScreens
+{
+    public static void Register()
+    {
+        EngineHost.RegisterPrefab("Map", BuildMap);
+        EngineHost.RegisterPrefab("HuntingGroundGenerator", () => {
+            GameObject go = Scene.Make("HuntingGroundGenerator");
+            go.AddComponent<HuntingGroundEventGenerator>().genericHGData = true;
+            return go;
+        });
+        EngineHost.RegisterPrefab("DayTransition", BuildDayTransition);
+        EngineHost.RegisterPrefab("Effects/OpenTray", () => Tray("OpenTray", OpenTray.DrawBehaviour.Open));
+        EngineHost.RegisterPrefab("Effects/CloseTray", () => Tray("CloseTray", OpenTray.DrawBehaviour.RemainClosed));
+        EngineHost.RegisterPrefab("Effects/CheckHGDepletions", () => {
+            GameObject go = Scene.Make("CheckHGDepletions");
+            go.AddComponent<CheckHGDepletions>();
+            return go;
+        });
+    }
+
+    /// <summary>The scene's part: the timed events that the day's end checks.</summary>
+    public static void Build(TimedEventHolder timed)
+    {
+        EventDestination frost = new EventDestination("first_frost", "fade");
+        frost.stat_check = new[] { new EventOptionStatDependence("TIME", 2f), new EventOptionStatDependence("FIRST_FROST", 0f, 0f) };
+        EventOptionStatInfluence seen = Scene.StartingStat("FIRST_FROST");
+        frost.influences = new[] { seen };
+        timed.dayTransitionEvents = new[] { frost };
+    }
+
+    static GameObject Tray(string name, OpenTray.DrawBehaviour behaviour)
+    {
+        GameObject go = Scene.Make(name);
+        go.AddComponent<OpenTray>().behaviour = behaviour;
+        return go;
+    }
+
+    /// <summary>DayTransition: its clip ends by calling EndTransition; `load` holds where the day goes next.</summary>
+    static GameObject BuildDayTransition()
+    {
+        GameObject root = Scene.Make("DayTransition");
+        Animator animator = root.AddComponent<Animator>();
+        animator.enabled = false;
+        EngineHost.AddAnimationEvent(animator, "EndTransition", 2f);
+        DayTransition day = root.AddComponent<DayTransition>();
+        day.load = root.AddComponent<EventUIOptionSelect>();
+        day.load.storeInPlayerAttribute = false;
+        day.load.event_option = new EventOption();
+        day.load.event_option.option_destinations = new[] { new EventDestination("{LAST_LOCATION}", "fadeIn") };
+        EventOptionStatInfluence time = new EventOptionStatInfluence("TIME", 1f, EventOptionStatInfluence.InfluenceType.Add);
+        day.influencesOnDayPassing = new[] { time };
+        return root;
+    }
+
+    /// <summary>The map of the Cedar Vale: three zones, the first explored, the third behind the second.</summary>
+    static GameObject BuildMap()
+    {
+        GameObject root = Scene.Make("Map");
+        MapManager map = root.AddComponent<MapManager>();
+        map.province_name = "Cedar Vale";
+        map.BaseMessage = "The Cedar Vale lies below the ridge, green and quiet. Where will you go?";
+        map.zoom_box = new Vector2(16f, 9f);
+        GameObject reveal = Scene.Make("Reveal", root.transform);
+        reveal.AddComponent<MapRevealManager>().revealTime = new[] { 0.5f, 0.5f };
+
+        ZoneManager valley = Zone(root, reveal, 1, "The Valley Floor", new Vector3(-4f, 0f, 0f), new[] { 2 });
+        HuntingGround(valley, "forest", "1_Treetail", "Treetail", "The Cedar Forest", new Vector3(-1f, 1f, 0f));
+        UI_Button shrine = Location(valley, "Shrine", "The Old Shrine", new Vector3(1f, -1f, 0f));
+        EventUIOptionSelect visit = shrine.gameObject.AddComponent<EventUIOptionSelect>();
+        visit.event_option = new EventOption();
+        visit.event_option.option_destinations = new[] { new EventDestination("cedar_shrine", "fade") };
+        shrine.gameObject.AddComponent<InteractableLocation>();
+        shrine.OnClick.AddPersistentCall(shrine.GetComponent<InteractableLocation>(), "SelectLocation");
+
+        ZoneManager marsh = Zone(root, reveal, 2, "The Mist Marsh", new Vector3(0f, 2f, 0f), new[] { 1, 3 });
+        marsh.revealText = "The mist parts over the marsh. Beyond it, smoke still hangs over the burning ridge; nothing lives there yet.";
+        EventOptionStatInfluence ridge = new EventOptionStatInfluence("CEDAR_VALE_BLOCKED", 0f, EventOptionStatInfluence.InfluenceType.Add, ",3;");
+        marsh.influences_on_explore = new[] { ridge };
+        HuntingGround(marsh, "marsh", "2_Reedhopper", "Reedhopper", "The Reed Beds", Vector3.zero);
+
+        ZoneManager burnt = Zone(root, reveal, 3, "The Burning Ridge", new Vector3(4f, 0f, 0f), new[] { 2 });
+        burnt.blockedDarken = Scene.Make("RidgeDarkness", root.transform);
+        burnt.blockedDarken.AddComponent<SpriteRenderer>();
+        burnt.blockedDarken.SetActive(false);
+
+        map.zones = new[] { valley.gameObject, marsh.gameObject, burnt.gameObject };
+        return root;
+    }
+
+    /// <summary>A zone: a click zooms in; its cover hides it until explored; its interactables take the click away.</summary>
+    static ZoneManager Zone(GameObject map, GameObject reveal, int number, string name, Vector3 position, int[] adjacent)
+    {
+        GameObject go = Scene.Make("Zone" + number, map.transform);
+        go.transform.localPosition = position;
+        go.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-2f, -2f), new Vector2(2f, -2f), new Vector2(2f, 2f), new Vector2(-2f, 2f) };
+        ZoneManager zone = go.AddComponent<ZoneManager>();
+        zone.zone_num = number;
+        zone.adjacent_locations = adjacent;
+        zone.popinDelay = 1f;
+        zone.reveal = go.AddComponent<FMODUnity.StudioEventEmitter>();
+        UI_Button button = go.AddComponent<UI_Button>();
+        button.OnClick.AddPersistentCall(zone, "ClickZone");
+        Scene.Text("Label", go.transform, name);
+
+        zone.interactables = Scene.Make("Interactables", go.transform);
+        zone.interactables.AddComponent<BoxCollider2D>().size = new Vector2(16f, 9f);
+        zone.interactables.AddComponent<UI_Button>().OnClick.AddPersistentCall(zone, "ClickAway");
+        zone.interactables.SetActive(false);
+
+        GameObject cover = Scene.Make("Cover" + number, reveal.transform);
+        cover.transform.localPosition = position;
+        cover.AddComponent<SpriteRenderer>();
+        zone.coverage = cover.AddComponent<MapCoverage>();
+        go.SetActive(false);
+        return zone;
+    }
+
+    /// <summary>A location in a zone's interactables: it pops in, grows under the mouse and takes a click.</summary>
+    static UI_Button Location(ZoneManager zone, string name, string label, Vector3 position)
+    {
+        GameObject go = Scene.Make(name, zone.interactables.transform);
+        go.transform.localPosition = position;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.6f);
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<LocationDisplayElement>().duration = 0.3f;
+        Scene.Text("Label", go.transform, label);
+        return go.AddComponent<UI_Button>();
+    }
+
+    static void HuntingGround(ZoneManager zone, string id, string groundName, string prey, string label, Vector3 position)
+    {
+        UI_Button button = Location(zone, id, label, position);
+        HuntingGrounds ground = button.gameObject.AddComponent<HuntingGrounds>();
+        ground.prefabName = "HuntingGroundGenerator";
+        ground.huntingGroundID = id;
+        ground.huntingTableID = id;
+        // The ground's name is the id that PreyEnvironmentManager gives it: "<zone>_<prey>".
+        ground.groundName = groundName;
+        ground.preyID = prey;
+        ground.scents = 2;
+        ground.maxHunts = 3;
+        ground.failLocation = "HuntingGroundGenerator";
+        button.OnClick.AddPersistentCall(ground, "GoToHuntingLocation");
+    }
+}
