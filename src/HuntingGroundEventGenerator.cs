@@ -61,8 +61,9 @@ public class HuntingGroundEventGenerator : MonoBehaviour {
         int huntsAttempted = (int)PlayerAttributes.Instance.GetAttribute( "TEMP_HUNTS_ATTEMPTED" );
         int maxHunts = (int)PlayerAttributes.Instance.GetAttribute("TEMP_MAX_HUNTS" );
 
-        //deplete hunting grounds upon entering event/game
-        if ( huntsAttempted == 1 ) {
+        //deplete hunting grounds upon entering event/game; once, though loading the save below runs Start again
+        if ( huntsAttempted == 1 && PlayerAttributes.Instance.GetAttribute( "TEMP_GROUND_DEPLETED" ) == 0 ) {
+            PlayerAttributes.Instance.SetAttribute( "TEMP_GROUND_DEPLETED", 1 );
             PreyEnvironmentManager.Instance.DepleteHuntingGround( 
             PlayerAttributes.Instance.GetAttributeString( "CURRENT_HUNTING_GROUND" ) );
         }

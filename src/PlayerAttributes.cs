@@ -385,7 +385,7 @@ public class PlayerAttributes : MonoBehaviour
 						temp_arr[temp_arr.Length - 1] = string.Empty;
 						flag_name_split = temp_arr;
 					}
-					PreyEnvironmentManager.Instance.SetDepletionResetTime(flag_name_split[2], flag_name_split[3], (int)flag_value);
+					PreyEnvironmentManager.Instance.SetPermanentDepletionLevel(flag_name_split[2], flag_name_split[3], (int)flag_value);
 				}
 			}
             return -1;

@@ -16,7 +16,7 @@ public class PreyEnvironmentManager : MonoBehaviour
     /// </summary>
     public static PreyEnvironmentManager Instance;
     public string currentMap;
-    private MapPreyInfo special;
+    private MapPreyInfo special { get { return MapPopulation.Find(m => m.MapName == "special"); } }
     public List<MapPreyInfo> MapPopulation;
 
     /// <summary>
@@ -60,7 +60,6 @@ public class PreyEnvironmentManager : MonoBehaviour
         MapPreyInfo special = new MapPreyInfo();
         special.MapName = "special";
         MapPopulation.Add(special);
-        this.special = special;
     }
 
     public string GetHuntingGroundId(string preyName = "", int zoneNum = 0, string mapName = "")
