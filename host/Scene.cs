@@ -63,6 +63,7 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        DevToolsScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -245,6 +246,7 @@ public static class Scene
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
+        ec.ignored_save_events = new[] { "SceneLoader" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -253,6 +255,7 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        DevToolsScreens.Build(hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
