@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "c2f867da25cbbd68dfea49e7fe418b91";
+    public const string DataChecksum = "746a6a71ff0b2e346ab0ef252eacc9d8";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,6 +63,7 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        LairScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -208,6 +209,7 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
+        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -245,6 +247,7 @@ public static class Scene
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
+        ec.prefab_events = new[] { "LairUI" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();

@@ -32,7 +32,7 @@ public class LairUIManager : MonoBehaviour {
 
 		// Saving happens first, before any message or attribute changes below, so the restore
 		// point reflects the state on arrival.
-		SaveAndLoad.SaveGame(saveLocation, new string[]{"/savedGame.gt", "RESTORE_POINT"});
+		SaveAndLoad.SaveGame(saveLocation, new string[]{"CURRENT_STATE", "RESTORE_POINT"});
 
 		if(PreyMasteryManager.Instance!=null) {
 			PreyMasteryManager.Instance.CacheInitialValues();
