@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "92bb58fd52d0f87afebdb291eb2a04f1";
+    public const string DataChecksum = "a1f705678ac243f6f698bdc82ff5a1f1";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,6 +63,8 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        DevToolsScreens.Register();
+        LairScreens.Register();
         MapScreens.Register();
     }
 
@@ -209,6 +211,7 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
+        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
         MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
@@ -247,9 +250,9 @@ public static class Scene
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
-        ec.prefab_events = new[] { "Map", "HuntingGroundGenerator" };
         // A save at the day's end would pass the day again when loaded.
-        ec.ignored_save_events = new[] { "DayTransition" };
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -258,6 +261,7 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        DevToolsScreens.Build(hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
