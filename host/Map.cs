@@ -70,12 +70,8 @@ public static class MapScreens
 
         ZoneManager valley = Zone(root, reveal, 1, "The Valley Floor", new Vector3(-4f, 0f, 0f), new[] { 2 });
         HuntingGround(valley, "forest", "1_Treetail", "Treetail", "The Cedar Forest", new Vector3(-1f, 1f, 0f));
-        UI_Button shrine = Location(valley, "Shrine", "The Old Shrine", new Vector3(1f, -1f, 0f));
-        EventUIOptionSelect visit = shrine.gameObject.AddComponent<EventUIOptionSelect>();
-        visit.event_option = new EventOption();
-        visit.event_option.option_destinations = new[] { new EventDestination("cedar_shrine", "fade") };
-        shrine.gameObject.AddComponent<InteractableLocation>();
-        shrine.OnClick.AddPersistentCall(shrine.GetComponent<InteractableLocation>(), "SelectLocation");
+        EventLocation(valley, "Shrine", "The Old Shrine", new Vector3(1f, -1f, 0f), "cedar_shrine");
+        EventLocation(valley, "Den", "Your Den", new Vector3(-1f, -1f, 0f), "LairUI");
 
         ZoneManager marsh = Zone(root, reveal, 2, "The Mist Marsh", new Vector3(0f, 2f, 0f), new[] { 1, 3 });
         marsh.revealText = "The mist parts over the marsh. Beyond it, smoke still hangs over the burning ridge; nothing lives there yet.";
@@ -130,6 +126,16 @@ public static class MapScreens
         go.AddComponent<LocationDisplayElement>().duration = 0.3f;
         Scene.Text("Label", go.transform, label);
         return go.AddComponent<UI_Button>();
+    }
+
+    /// <summary>A location whose option leads to an event; it shows only while a destination's check passes.</summary>
+    static void EventLocation(ZoneManager zone, string name, string label, Vector3 position, string destination)
+    {
+        UI_Button button = Location(zone, name, label, position);
+        EventUIOptionSelect option = button.gameObject.AddComponent<EventUIOptionSelect>();
+        option.event_option = new EventOption();
+        option.event_option.option_destinations = new[] { new EventDestination(destination, "fade") };
+        button.OnClick.AddPersistentCall(button.gameObject.AddComponent<InteractableLocation>(), "SelectLocation");
     }
 
     static void HuntingGround(ZoneManager zone, string id, string groundName, string prey, string label, Vector3 position)

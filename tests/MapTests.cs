@@ -1,40 +1,133 @@
-using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>The map, its zones and hunting grounds, and the day's end, reached from the lair's exit.</summary>
 public class MapTests : HostTest
 {
-    readonly ITestOutputHelper output;
-    public MapTests(ITestOutputHelper output) { this.output = output; }
-
-    [Fact]
-    public void Explore()
+    static GameHost ToTheLair()
     {
         GameHost host = Run();
         Click(host, "New Game");
-        EventChanger.Instance.LoadNewEvent("Map", "fade");
-        host.Settle();
-        output.WriteLine(host.Screen());
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        Click(host, "Make the dry den your lair.");
+        return host;
+    }
+
+    static GameHost ToTheMap()
+    {
+        GameHost host = ToTheLair();
+        Click(host, "EXIT");
+        return host;
+    }
+
+    static void Sleep(GameHost host)
+    {
+        Click(host, "REST");
+        Click(host, "Sleep until the next sun.");
+    }
+
+    static float Attribute(string name) { return PlayerAttributes.Instance.GetAttribute(name); }
+
+    [Fact]
+    public void TheLairsExitShowsTheMapAndAZoneClickShowsItsLocations()
+    {
+        GameHost host = ToTheMap();
+        string screen = host.Screen();
+        Assert.Contains("The Cedar Vale lies below the ridge", screen);
+        Assert.Contains("Zone1: The Valley Floor", screen);
+        Assert.Contains("Zone2: The Mist Marsh", screen);
+        Assert.DoesNotContain("Zone3", screen);
+        Assert.DoesNotContain("Shrine: The Old Shrine", screen);
+
         Click(host, "The Valley Floor");
-        output.WriteLine(host.Screen());
+        screen = host.Screen();
+        Assert.Contains("forest: The Cedar Forest", screen);
+        Assert.Contains("Shrine: The Old Shrine", screen);
+        Assert.DoesNotContain("Zone2", screen);
         Click(host, "The Old Shrine");
-        output.WriteLine(host.Screen());
-        Click(host, "Return to the map.");
-        output.WriteLine(host.Screen());
+        Assert.Contains("Moss covers an old stone shrine", host.Screen());
+    }
+
+    [Fact]
+    public void ExploringAZoneEndsTheDayInTheLairAndLeavesTheRidgeBehindItDark()
+    {
+        GameHost host = ToTheMap();
         Click(host, "The Mist Marsh");
-        output.WriteLine(host.Screen());
+        Assert.Contains("Would you like to explore this area?", host.Screen());
         Click(host, "Yes.");
-        output.WriteLine(host.Screen());
-        Assert.True(host.Command("3"));
-        output.WriteLine(host.Screen());
-        output.WriteLine("TIME " + PlayerAttributes.Instance.GetAttribute("TIME") + " " + PlayerAttributes.Instance.GetAttributeString("CEDAR_VALE_BLOCKED")+ " " + PlayerAttributes.Instance.GetAttributeString("CEDAR_VALE_EXPLORED"));
-        EventChanger.Instance.LoadNewEvent("Map", "fade");
-        host.Settle();
-        output.WriteLine(host.Screen());
-        output.WriteLine(GameObject.Find("RidgeDarkness") + "");
+        Assert.Contains("The mist parts over the marsh.", host.Screen());
+        Assert.Contains("The Reed Beds", host.Screen());
+        Click(host, "UI_Message(Clone)");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+        Assert.Equal(1f, Attribute("TIME"));
+        Assert.Equal("1;2;", PlayerAttributes.Instance.GetAttributeString("CEDAR_VALE_EXPLORED"));
+
+        Click(host, "EXIT");
+        Click(host, "Back away into the den.");
+        Click(host, "EXIT");
+        Assert.Contains("Zone2: The Mist Marsh", host.Screen());
+        Assert.DoesNotContain("Zone3", host.Screen());
+        Assert.NotNull(GameObject.Find("RidgeDarkness"));
+    }
+
+    [Fact]
+    public void TheDayEndTicksStatusEffectsOnTime()
+    {
+        GameHost host = ToTheMap();
+        Click(host, "The Valley Floor");
+        Click(host, "The Old Shrine");
+        Click(host, "Taste the red berries.");
+        Click(host, "The Valley Floor");
+        Click(host, "Your Den");
+        Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+
+        Sleep(host);
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+        Assert.Equal(2f, Attribute("DAMAGE"));
+        Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+        Sleep(host);
+        Assert.Equal(4f, Attribute("DAMAGE"));
+        Assert.False(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+        Assert.Equal(2f, Attribute("TIME"));
+    }
+
+    [Fact]
+    public void ATimedDayEventWinsOverTheWayBack()
+    {
+        GameHost host = ToTheLair();
+        PlayerAttributes.Instance.SetAttribute("TIME", 2f);
+        Sleep(host);
+        Assert.Contains("Frost rimes the grass this morning.", host.Screen());
+        Assert.Equal(3f, Attribute("TIME"));
+        Click(host, "Wake when the Sun returns.");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+        Assert.Equal(4f, Attribute("TIME"));
+
+        Sleep(host);
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+    }
+
+    [Fact]
+    public void ThePermanentDepletionAttributeClosesTheGround()
+    {
+        GameHost host = ToTheMap();
+        Click(host, "The Valley Floor");
+        Click(host, "The Old Shrine");
+        Click(host, "Swear to spare the reed beds; hunt there no more.");
+        Assert.Equal(3f, Attribute("ENV_HGPERMANENTDEPLETION_2reedhopper"));
+        Assert.Equal(3, PreyEnvironmentManager.Instance.GetDepletionLevel("2_Reedhopper"));
+
         Click(host, "The Mist Marsh");
-        output.WriteLine(host.Screen());
+        Click(host, "Yes.");
+        Click(host, "UI_Message(Clone)");
+        Click(host, "EXIT");
+        Click(host, "Back away into the den.");
+        Click(host, "EXIT");
+        Click(host, "The Mist Marsh");
+        Assert.Equal(Color.gray, GameObject.Find("marsh").GetComponent<SpriteRenderer>().color);
+        Click(host, "The Reed Beds");
+        Assert.Equal("map", EventChanger.Instance.event_prefab_name_cache);
+        Assert.Equal("", PlayerAttributes.Instance.GetAttributeString("CURRENT_HUNTING_GROUND"));
     }
 }
