@@ -4,7 +4,7 @@ using Xunit;
 /// <summary>The lair: entered from the story, its greeting and messages, its buttons and menus.</summary>
 public class LairTests : HostTest
 {
-    static GameHost EnterLair()
+    internal static GameHost EnterLair()
     {
         GameHost host = Run();
         Click(host, "New Game");

@@ -4,19 +4,9 @@ using Xunit;
 /// <summary>The map, its zones and hunting grounds, and the day's end, reached from the lair's exit.</summary>
 public class MapTests : HostTest
 {
-    static GameHost ToTheLair()
-    {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
-        Click(host, "Make the dry den your lair.");
-        return host;
-    }
-
     static GameHost ToTheMap()
     {
-        GameHost host = ToTheLair();
+        GameHost host = LairTests.EnterLair();
         Click(host, "EXIT");
         return host;
     }
@@ -95,7 +85,7 @@ public class MapTests : HostTest
     [Fact]
     public void ATimedDayEventWinsOverTheWayBack()
     {
-        GameHost host = ToTheLair();
+        GameHost host = LairTests.EnterLair();
         PlayerAttributes.Instance.SetAttribute("TIME", 2f);
         Sleep(host);
         Assert.Contains("Frost rimes the grass this morning.", host.Screen());
