@@ -68,11 +68,11 @@ public class GalleryEntry
         foreach (var r in requirementsToAppear)
         {
             output += linePrefix + "\t\t" + "<dependence>\n";
+            output += linePrefix + "\t\t\t" + "<stat>" + r.stat + "</stat>\n";
             output += linePrefix + "\t\t\t" + "<min>" + r.stat_dependence_min + "</min>\n";
             output += linePrefix + "\t\t\t" + "<min_multiplier>" + r.stat_min_multiplier + "</min_multiplier>\n";
             output += linePrefix + "\t\t\t" + "<min_stat>" + r.stat_min_stat + "</min_stat>\n";
-            // This element is filled from stat_dependence_min.
-            output += linePrefix + "\t\t\t" + "<max>" + r.stat_dependence_min + "</max>\n";
+            output += linePrefix + "\t\t\t" + "<max>" + r.stat_dependence_max + "</max>\n";
             output += linePrefix + "\t\t\t" + "<max_multiplier>" + r.stat_max_multiplier + "</max_multiplier>\n";
             output += linePrefix + "\t\t\t" + "<max_stat>" + r.stat_max_stat + "</max_stat>\n";
             output += linePrefix + "\t\t" + "</dependence>\n";
@@ -94,6 +94,7 @@ public class GalleryEntry
             output += linePrefix + "\t\t" + "</influence>\n";
         }
         output += linePrefix + "\t" + "</variables_to_set>\n";
+        output += linePrefix + "</gallery_entry>\n";
         return output;
     }
 

@@ -771,6 +771,8 @@ public class LabyrinthManager : MonoBehaviour
                 container.moveName = moveName;
                 container.moveEffectName = moveEffectName;
                 container.fName = fName;
+                container.muteAmbName = muteLabAmb;
+                container.muteMusName = muteLabMusic;
                 // Replaces the entry wholesale. Lists and arrays are assigned by reference, so
                 // they are shared with this manager.
                 LabyrinthDataHolder.Instance.labyrinths[i] = container;

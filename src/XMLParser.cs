@@ -1332,8 +1332,7 @@ public class XMLParser
             output += "\t</ability>\n";
         }
         output += "</abilities>\n";
-        // AppendAllText adds to the end of any existing file and does not replace it.
-        File.AppendAllText(GetMainFolder() + "/Data/abilities.xml", output);
+        File.WriteAllText(GetMainFolder() + "/Data/abilities.xml", output);
     }
 
     /// <summary>
@@ -1401,7 +1400,7 @@ public class XMLParser
             output += "\t</treasure>\n";
         }
         output += "</treasures>\n";
-        File.AppendAllText(GetMainFolder() + "/Data/treasures.xml", output);
+        File.WriteAllText(GetMainFolder() + "/Data/treasures.xml", output);
     }
 
     /// <summary>
@@ -1487,7 +1486,7 @@ public class XMLParser
             output += "\t</action>\n";
         }
         output += "</actions>\n";
-        File.AppendAllText(GetMainFolder() + "/Data/actions.xml", output);
+        File.WriteAllText(GetMainFolder() + "/Data/actions.xml", output);
     }
 
     /// <summary>
@@ -1532,14 +1531,17 @@ public class XMLParser
             // reads.
             foreach (EventDestination destination in effect.specialEffectsDest) {
                 output += "\t\t\t<destination>\n";
-
+                output += "\t\t\t\t<destination_id>" + destination.destination_ID + "</destination_id>\n";
+                output += "\t\t\t\t<transition>" + destination.transition_type + "</transition>\n";
+                output += "\t\t\t\t<start_on_break>" + destination.start_on_break_number + "</start_on_break>\n";
                 output += "\t\t\t\t<dependencies>\n";
                 foreach (EventOptionStatDependence requirement in destination.stat_check) {
                     output += "\t\t\t\t\t<dependence>\n";
+                    output += "\t\t\t\t\t\t<stat>" + requirement.stat + "</stat>\n";
                     
                     output += "\t\t\t\t\t\t<min>" + requirement.stat_dependence_min + "</min>\n";
                     output += "\t\t\t\t\t\t<min_multiplier>" + requirement.stat_min_multiplier + "</min_multiplier>\n";
-                    output += "\t\t\t\t\t\t<min_influencer>" + requirement.stat_min_stat + "</min_influencer>\n";
+                    output += "\t\t\t\t\t\t<min_stat>" + requirement.stat_min_stat + "</min_stat>\n";
                     output += "\t\t\t\t\t\t<max>" + requirement.stat_dependence_max + "</max>\n";
                     output += "\t\t\t\t\t\t<max_multiplier>" + requirement.stat_max_multiplier + "</max_multiplier>\n";
                     output += "\t\t\t\t\t\t<max_stat>" + requirement.stat_max_stat + "</max_stat>\n";
@@ -1574,14 +1576,17 @@ public class XMLParser
             output += "\t\t<on_apply_destinations>\n";
             foreach (EventDestination destination in effect.onApplyDest) {
                 output += "\t\t\t<destination>\n";
-
+                output += "\t\t\t\t<destination_id>" + destination.destination_ID + "</destination_id>\n";
+                output += "\t\t\t\t<transition>" + destination.transition_type + "</transition>\n";
+                output += "\t\t\t\t<start_on_break>" + destination.start_on_break_number + "</start_on_break>\n";
                 output += "\t\t\t\t<dependencies>\n";
                 foreach (EventOptionStatDependence requirement in destination.stat_check) {
                     output += "\t\t\t\t\t<dependence>\n";
+                    output += "\t\t\t\t\t\t<stat>" + requirement.stat + "</stat>\n";
 
                     output += "\t\t\t\t\t\t<min>" + requirement.stat_dependence_min + "</min>\n";
                     output += "\t\t\t\t\t\t<min_multiplier>" + requirement.stat_min_multiplier + "</min_multiplier>\n";
-                    output += "\t\t\t\t\t\t<min_influencer>" + requirement.stat_min_stat + "</min_influencer>\n";
+                    output += "\t\t\t\t\t\t<min_stat>" + requirement.stat_min_stat + "</min_stat>\n";
                     output += "\t\t\t\t\t\t<max>" + requirement.stat_dependence_max + "</max>\n";
                     output += "\t\t\t\t\t\t<max_multiplier>" + requirement.stat_max_multiplier + "</max_multiplier>\n";
                     output += "\t\t\t\t\t\t<max_stat>" + requirement.stat_max_stat + "</max_stat>\n";
@@ -1616,14 +1621,17 @@ public class XMLParser
             output += "\t\t<on_remove_destinations>\n";
             foreach (EventDestination destination in effect.onRemoveDest) {
                 output += "\t\t\t<destination>\n";
-
+                output += "\t\t\t\t<destination_id>" + destination.destination_ID + "</destination_id>\n";
+                output += "\t\t\t\t<transition>" + destination.transition_type + "</transition>\n";
+                output += "\t\t\t\t<start_on_break>" + destination.start_on_break_number + "</start_on_break>\n";
                 output += "\t\t\t\t<dependencies>\n";
                 foreach (EventOptionStatDependence requirement in destination.stat_check) {
                     output += "\t\t\t\t\t<dependence>\n";
+                    output += "\t\t\t\t\t\t<stat>" + requirement.stat + "</stat>\n";
 
                     output += "\t\t\t\t\t\t<min>" + requirement.stat_dependence_min + "</min>\n";
                     output += "\t\t\t\t\t\t<min_multiplier>" + requirement.stat_min_multiplier + "</min_multiplier>\n";
-                    output += "\t\t\t\t\t\t<min_influencer>" + requirement.stat_min_stat + "</min_influencer>\n";
+                    output += "\t\t\t\t\t\t<min_stat>" + requirement.stat_min_stat + "</min_stat>\n";
                     output += "\t\t\t\t\t\t<max>" + requirement.stat_dependence_max + "</max>\n";
                     output += "\t\t\t\t\t\t<max_multiplier>" + requirement.stat_max_multiplier + "</max_multiplier>\n";
                     output += "\t\t\t\t\t\t<max_stat>" + requirement.stat_max_stat + "</max_stat>\n";
@@ -1658,7 +1666,7 @@ public class XMLParser
             output += "\t</status_effect>\n";
         }
         output += "</status_effects>\n";
-        File.AppendAllText(GetMainFolder() + "/Data/status_effects.xml", output);
+        File.WriteAllText(GetMainFolder() + "/Data/status_effects.xml", output);
     }
 
     /// <summary>
@@ -1688,7 +1696,7 @@ public class XMLParser
             output += "\t</mastery>\n";
         }
         output += "</masteries>\n";
-        File.AppendAllText(GetMainFolder() + "/Data/mastery_data.xml", output);
+        File.WriteAllText(GetMainFolder() + "/Data/mastery_data.xml", output);
     }
 
     /// <summary>
@@ -1715,7 +1723,7 @@ public class XMLParser
             output += "\t</hunting_ground>\n";
         }
         output += "</hunting_grounds>\n";
-        File.AppendAllText(GetMainFolder() + "/Data/hunting_ground_data.xml", output);
+        File.WriteAllText(GetMainFolder() + "/Data/hunting_ground_data.xml", output);
 
     }
 
@@ -1728,7 +1736,7 @@ public class XMLParser
             output += ge.ToXML("\t");
         }
         output += "</gallery_entries>\n";
-        File.AppendAllText(GetMainFolder() + "/Gallery/gallery_entries.xml", output);
+        File.WriteAllText(GetMainFolder() + "/Data/gallery.xml", output);
     }
 
     /// <summary>
@@ -1754,9 +1762,9 @@ public class XMLParser
             output += "\t\t<mastery_sprite>" + prey.mastery_sprite + "</mastery_sprite>\n";
             output += "\t\t<scent>" + prey.scent + "</scent>\n";
 
-            // abilities, opener, actions and phase_2_actions have to be non-null, because Count
-            // and foreach are used on them directly.
-            if (prey.abilities.Count != 0) {
+            // actions has to be non-null, because foreach is used on it directly; the optional
+            // lists are left out when null or empty.
+            if (prey.abilities != null && prey.abilities.Count != 0) {
                 output += "\t\t<abilities>\n";
                 foreach(string ability in prey.abilities) {
                     output += "\t\t\t<ability>" + ability + "</ability>\n";
@@ -1768,7 +1776,7 @@ public class XMLParser
                 output += "\t\t<end_combat_health_ratio>" + prey.end_combat_health_ratio + "</end_combat_health_ratio>\n";
             }
 
-            if (prey.opener.Count != 0) {
+            if (prey.opener != null && prey.opener.Count != 0) {
                 output += "\t\t<opening_actions>\n";
                 foreach(string action in prey.opener) {
                     output += "\t\t\t<action>" + action + "</action>\n";
@@ -1790,7 +1798,7 @@ public class XMLParser
 
             // The phase-two threshold is only written together with a non-empty phase-two action
             // list. A threshold without actions is dropped.
-            if (prey.phase_2_actions.Count != 0) {
+            if (prey.phase_2_actions != null && prey.phase_2_actions.Count != 0) {
                 output += "\t\t<health_percent_for_phase_two>" + prey.health_percent_for_phase_2 + "</health_percent_for_phase_two>\n";
                 output += "\t\t<phase_two_combat_actions>\n";
                 foreach (string action in prey.phase_2_actions) {
@@ -1812,9 +1820,7 @@ public class XMLParser
             output += "\t\t<alternate_location_id>" + prey.alternate_location_id + "</alternate_location_id>\n";
             // A zero offset is left out.
             if(prey.ambush_offset != Vector3.zero) {
-                output += "\t\t<ambush_offset>\n";
-                output += Vector3ToXML(prey.ambush_offset, "\t\t\t");
-                output += "\t\t</ambush_offset>\n";
+                output += Vector3ToXML(prey.ambush_offset, "\t\t").Replace("vector>", "ambush_offset>");
             }
 
             if (prey.chase_height_offset != 0) {
@@ -1828,7 +1834,7 @@ public class XMLParser
             output += "\t</prey_data>\n";
         }
         output += "</prey_data_list>\n";
-        System.IO.File.AppendAllText(GetMainFolder() + "/Data/prey_data.xml", output);
+        System.IO.File.WriteAllText(GetMainFolder() + "/Data/prey_data.xml", output);
     }
 
     /// <summary>
@@ -1942,11 +1948,13 @@ public class XMLParser
             output += "\t\t<moveName>" + data.moveName + "</moveName>\n";
             output += "\t\t<moveEffectName>" + data.moveEffectName + "</moveEffectName>\n";
             output += "\t\t<fName>" + data.fName + "</fName>\n";
+            output += "\t\t<muteAmbName>" + data.muteAmbName + "</muteAmbName>\n";
+            output += "\t\t<muteMusName>" + data.muteMusName + "</muteMusName>\n";
 
             output += "\t</labyrinth_data>\n";
         }
         output += "</labyrinth_data_list>\n";
-        File.AppendAllText(GetMainFolder()+"/Data/labyrinth_data.xml", output);
+        File.WriteAllText(GetMainFolder()+"/Data/labyrinth_data.xml", output);
     }
 
     /// <summary>

@@ -94,15 +94,8 @@ public class GameTests : HostTest
     [Fact]
     public void ChangedDataFilesStopTheGame()
     {
-        string data = Path.Combine(saves, "data");
-        foreach (string file in Directory.GetFiles(Path.Combine(Application.dataPath, "Resources"), "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(data, Path.GetRelativePath(Application.dataPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        string data = CopyTheData();
         File.AppendAllText(Path.Combine(data, "Resources/Main/Data/treasures.xml"), "<!-- changed -->");
-        Application.dataPath = data;
 
         GameHost host = Run();
         Assert.Contains("The game's data files have been changed", host.Screen());

@@ -18,6 +18,20 @@ public abstract class HostTest : IDisposable
 
     public void Dispose() { Directory.Delete(saves, true); }
 
+    /// <summary>Points Application.dataPath at a copy of the shipped data in the test's own folder, for a test that writes it.</summary>
+    protected string CopyTheData()
+    {
+        string data = Path.Combine(saves, "data");
+        foreach (string file in Directory.GetFiles(Path.Combine(Application.dataPath, "Resources"), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(data, Path.GetRelativePath(Application.dataPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        Application.dataPath = data;
+        return data;
+    }
+
     protected static GameHost Run()
     {
         GameHost host = new GameHost();
