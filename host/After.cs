@@ -40,7 +40,7 @@ public static class AfterScreens
         foreach (string element in elements)
         {
             StatGainTextManager.WatchStat watch = new StatGainTextManager.WatchStat("RAW_" + element, "Your " + Helpers.Capitalize(element.ToLower()) + " grows [DESCRIPTOR].");
-            watch.levels = new[] { 1, 8 };
+            watch.levels = new[] { 1, 15 };
             watch.descriptors = new[] { "a little", "a great deal" };
             gains.statsToWatch.Add(watch);
         }
@@ -388,7 +388,7 @@ public static class AfterScreens
         EngineHost.AddAnimationEvent(anim, "StartPlace", 0.6f);
         EngineHost.AddAnimationEvent(anim, "StartShimmer", 1f);
         EngineHost.AddAnimatedValue(anim, "canContinue", true, 1.2f);
-        EngineHost.AddAnimationEvent(anim, "ClearEffectHold", 0.5f, "Tarot_Collect");
+        EngineHost.AddAnimationEvent(anim, "ClearEffectHold", 0.2f, "Tarot_Collect");
         get.darken = Scene.Make("Darken", root.transform).AddComponent<SpriteRenderer>();
         GameObject card = Scene.Make("Card", root.transform);
         GameObject front = Scene.Make("CardFrontContainer", card.transform);

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "c88674cb0a340fd6c2ecc9481b4e910f";
+    public const string DataChecksum = "86e0c345c0587c1dfb31e3b3f36609bc";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,6 +63,9 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        DevToolsScreens.Register();
+        LairScreens.Register();
+        MapScreens.Register();
         AfterScreens.Register();
     }
 
@@ -211,6 +214,8 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
+        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
+        MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -242,12 +247,15 @@ public static class Scene
         mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
         mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
 
-        GameObject changer = Make("EventChanger");
+        GameObject changer = Make("EventChanger", null, "EventBase");
         TransitionManager tm = changer.AddComponent<TransitionManager>();
         EventChanger ec = changer.AddComponent<EventChanger>();
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
+        // A save at the day's end would pass the day again when loaded.
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "Results", "MasteryDisplay" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -256,6 +264,7 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
     }
 

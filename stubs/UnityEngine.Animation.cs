@@ -56,8 +56,9 @@ namespace UnityEngine {
             stateTime += Time.deltaTime * speed;
             foreach (AnimationEvent e in events.Where(e => e.stateName == state && e.time >= before && e.time < stateTime).ToList())
                 foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
-                    if (this && m && e.field == null) EngineHost.SendMessage(m, e.functionName);
-                    else if (this && m && m.GetType().GetField(e.field) != null) m.GetType().GetField(e.field).SetValue(m, e.value);
+                    if (!this || !m) continue;
+                    else if (e.field == null) EngineHost.SendMessage(m, e.functionName);
+                    else if (m.GetType().GetField(e.field) != null) m.GetType().GetField(e.field).SetValue(m, e.value);
         }
 
         internal bool EventsAhead => enabled && gameObject.activeInHierarchy && events.Any(e => e.stateName == state && e.time >= stateTime);
