@@ -21,6 +21,12 @@ public static class MapScreens
             go.AddComponent<CheckHGDepletions>();
             return go;
         });
+        EngineHost.RegisterPrefab("Effects/TriggerDailyTreasureEffects", () => {
+            GameObject go = Scene.Make("TriggerDailyTreasureEffects");
+            go.AddComponent<TriggerDailyTreasureEffects>();
+            return go;
+        });
+        EngineHost.RegisterPrefab("UI/MapOverlook", BuildOverlook);
     }
 
     /// <summary>The scene's part: the timed events that the day's end checks.</summary>
@@ -85,6 +91,29 @@ public static class MapScreens
         burnt.blockedDarken.SetActive(false);
 
         map.zones = new[] { valley.gameObject, marsh.gameObject, burnt.gameObject };
+
+        // The overlook: a click moves the camera onto it and opens the view from there.
+        GameObject overlook = Scene.Make("Overlook", root.transform);
+        overlook.transform.localPosition = new Vector3(0f, -3.5f, 0f);
+        overlook.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.6f);
+        overlook.AddComponent<TMPro.TextMeshPro>().text = "The Ridge Overlook";
+        MapZoomInOnSelect zoom = overlook.AddComponent<MapZoomInOnSelect>();
+        zoom.zoom_level = 2f;
+        zoom.zoom_speed = 2f;
+        zoom.UI_to_load = "UI/MapOverlook";
+        return root;
+    }
+
+    /// <summary>The view from the overlook, loaded under it; its back button zooms the camera out again.</summary>
+    static GameObject BuildOverlook()
+    {
+        GameObject root = Scene.Make("MapOverlook");
+        Scene.Text("View", root.transform, "From the overlook the whole vale lies open: the cedars to the west, the marsh in its mist, smoke over the far ridge.");
+        GameObject back = Scene.Make("Back", root.transform);
+        back.transform.localPosition = new Vector3(0f, -1f, 0f);
+        back.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.6f);
+        back.AddComponent<ReturnToMainMap>();
+        Scene.Text("Label", back.transform, "Back to the map");
         return root;
     }
 

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "a1f705678ac243f6f698bdc82ff5a1f1";
+    public const string DataChecksum = "8905de79d474fe36961c1ec7e89d24a6";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

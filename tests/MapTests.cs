@@ -120,4 +120,17 @@ public class MapTests : HostTest
         Assert.Equal("map", EventChanger.Instance.event_prefab_name_cache);
         Assert.Equal("", PlayerAttributes.Instance.GetAttributeString("CURRENT_HUNTING_GROUND"));
     }
+
+    [Fact]
+    public void TheOverlookZoomsTheCameraInOnItsViewAndBack()
+    {
+        GameHost host = ToTheMap();
+        Click(host, "The Ridge Overlook");
+        Assert.Contains("From the overlook the whole vale lies open", host.Screen());
+        Assert.Equal(2f, Camera.main.orthographicSize);
+        Click(host, "Back to the map");
+        Assert.DoesNotContain("From the overlook", host.Screen());
+        Assert.Equal(new Vector3(0f, 0f, -10f), Camera.main.transform.position);
+        Assert.Equal(5f, Camera.main.orthographicSize);
+    }
 }
