@@ -40,6 +40,14 @@ public static class DevToolsScreens
         tools.AddComponent<PlayerAttributeEventEditor>();
         tools.AddComponent<PauseInEditor>();
 
+        // The story-graph analysis, run from the editor's menu ("Test"): switched off, so it does not walk the story at every start.
+        BranchTraversal graph = Scene.Make("StoryGraph", tools.transform).AddComponent<BranchTraversal>();
+        graph.startingLocation = "intro";
+        graph.terminationEvents = new System.Collections.Generic.List<string> { "lairui" };
+        graph.importantStats = new System.Collections.Generic.List<string> { "FIRE", "EARTH" };
+        graph.alwaysPruneRepeatedLocations = true;
+        graph.enabled = false;
+
         // A developer's room: switched on by hand, it logs what the mouse hits and loads effects to look at.
         GameObject room = Scene.Make("DevRoom", tools.transform);
         room.AddComponent<LoadEffectDevRoom>();

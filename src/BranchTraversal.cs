@@ -166,17 +166,17 @@ public class BranchTraversal : MonoBehaviour
 			foreach(EventOption option in currentState.options)
 			{
 				TraversalState newState = new TraversalState();
-				if(ShowOption(newState, option.option_appear_dependence))
+				if(ShowOption(current, option.option_appear_dependence))
 				{
 					
-					if(!HasValidDestination(newState, option))
+					if(!HasValidDestination(current, option))
 					{
 						continue;
 					}
 					visualOptions++;
 					foreach(EventDestination destination in option.option_destinations)
 					{
-						if(StatCheck(newState, destination))
+						if(StatCheck(current, destination))
 						{
 							newState = new TraversalState();
 							
@@ -210,13 +210,11 @@ public class BranchTraversal : MonoBehaviour
 					}
 					
 				}
-				// This check sits inside the options loop, so the state is marked as an end when
-				// the first option isn't shown or has no valid destination, even if a later option
-				// is.
-				if(visualOptions < 1)
-				{
-					current.endState = true;
-				}
+			}
+			// A state none of whose options is shown with a valid destination ends its branch.
+			if(visualOptions < 1)
+			{
+				current.endState = true;
 			}
 			// Every state that gets expanded is stored here so that PrintPath can follow
 			// parentIndex back through completedStates.
@@ -544,7 +542,15 @@ public class BranchTraversal : MonoBehaviour
 		{
 			get
 			{
-				return Helpers.Average(allValues);
+				// The middle value, or the average of the two middle values; no values give NaN.
+				List<float> sorted = new List<float>(allValues);
+				sorted.Sort();
+				int middle = sorted.Count / 2;
+				if(sorted.Count % 2 == 1)
+				{
+					return sorted[middle];
+				}
+				return sorted.Count == 0 ? float.NaN : (sorted[middle - 1] + sorted[middle]) / 2f;
 			}
 		}
 		public List<float> allValues;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -47,5 +48,37 @@ public class DevToolsTests : HostTest
         Assert.Contains("[1] NewGame: New Game", host.Screen());
         Assert.DoesNotContain("LoadGame: Load Game", host.Screen());
         Assert.Equal("MainMenu", SceneReloader.Instance.loadOnStart);
+    }
+
+    static string Option(string destination, string stat, int add, string requires = "")
+    {
+        return "<option><option_text>" + destination + "</option_text><destinations><destination><destination_id>" + destination + "</destination_id>" +
+            (requires == "" ? "" : "<dependencies><dependence><stat>" + requires + "</stat><min>5</min></dependence></dependencies>") +
+            "<influences><influence><stat>" + stat + "</stat><type>add</type><offset>" + add + "</offset></influence></influences></destination></destinations></option>";
+    }
+
+    [Fact]
+    public void TheStoryGraphAnalysisWalksEachBranchToItsEndAndDigestsTheStats()
+    {
+        // g_start's first option is hidden behind FIRE 5; the others lead through g_a, g_b, g_c to the end.
+        File.WriteAllText(Path.Combine(CopyTheData(), "Resources/Main/Events/graph.xml"), "<events>" +
+            "<event><event_name>g_start</event_name><event_body>Start.</event_body><event_options>" +
+            Option("g_locked", "EARTH", 9, "FIRE") + Option("g_a", "EARTH", 1) + Option("g_b", "EARTH", 4) + Option("g_c", "EARTH", 1) + "</event_options></event>" +
+            "<event><event_name>g_a</event_name><event_body>A.</event_body><event_options>" + Option("g_end", "FIRE", 1) + "</event_options></event>" +
+            "<event><event_name>g_b</event_name><event_body>B.</event_body><event_options>" + Option("g_end", "FIRE", 1) + "</event_options></event>" +
+            "<event><event_name>g_c</event_name><event_body>C.</event_body><event_options>" + Option("g_end", "FIRE", 1) + "</event_options></event>" +
+            "</events>");
+        GameHost host = Run();
+        BranchTraversal graph = GameObject.Find("StoryGraph").GetComponent<BranchTraversal>();
+        graph.startingLocation = "g_start";
+        graph.terminationEvents = new List<string> { "g_end" };
+        graph.importantStats = new List<string> { "EARTH" };
+        graph.alwaysPruneRepeatedLocations = false;
+
+        Assert.True(host.Command("menu StoryGraph Test"));
+        Assert.Equal(new[] { "g_start->g_a->g_end", "g_start->g_b->g_end", "g_start->g_c->g_end" },
+            graph.completedStates.Where(s => s.endState).Select(graph.PrintPath).OrderBy(p => p));
+        Assert.Equal(4f, graph.importantStatDigest["EARTH"].max);
+        Assert.Equal(1f, graph.importantStatDigest["EARTH"].median);
     }
 }
