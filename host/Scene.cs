@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "86e0c345c0587c1dfb31e3b3f36609bc";
+    public const string DataChecksum = "fecfdf32fbf76a1f14c6d72c5e78e9f8";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
