@@ -133,4 +133,16 @@ public class MapTests : HostTest
         Assert.Equal(new Vector3(0f, 0f, -10f), Camera.main.transform.position);
         Assert.Equal(5f, Camera.main.orthographicSize);
     }
+
+    [Fact]
+    public void LoadGameResumesOnTheMap()
+    {
+        GameHost host = ToTheMap();
+        host.Command("quit");
+        host = Run();
+        Click(host, "Load Game");
+        Assert.Contains("Zone1: The Valley Floor", host.Screen());
+        Click(host, "The Valley Floor");
+        Assert.Contains("forest: The Cedar Forest", host.Screen());
+    }
 }
