@@ -145,4 +145,15 @@ public class MapTests : HostTest
         Click(host, "The Valley Floor");
         Assert.Contains("forest: The Cedar Forest", host.Screen());
     }
+
+    [Fact]
+    public void KillsMadeAfterALoadAreCounted()
+    {
+        GameHost host = LairTests.EnterLair();
+        host.Command("quit");
+        host = Run();
+        Click(host, "Load Game");
+        PreyEnvironmentManager.Instance.AddPreyKills(1, "Treetail");
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetPreyKills("Treetail"));
+    }
 }
