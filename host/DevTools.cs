@@ -8,6 +8,10 @@ public static class DevToolsScreens
     /// <summary>The word that unlocks the console's commands (CheatManager.DevPassword).</summary>
     public const string DevPassword = "goldenkey";
 
+    /// <summary>Where PostLog sends the test report: the receiver in stubs/ReportReceiver on this machine,
+    /// or the address in GAME_REPORT_URI.</summary>
+    public static string ReportUploadUri = System.Environment.GetEnvironmentVariable("GAME_REPORT_URI") ?? "http://127.0.0.1:5080/";
+
     public static void Register()
     {
         // The SceneLoader event: reloads the scene, which then starts at loadOnStart.
@@ -15,6 +19,17 @@ public static class DevToolsScreens
             GameObject go = Scene.Make("SceneLoader");
             go.AddComponent<SceneLoad>();
             go.AddComponent<SceneReloader>().loadOnStart = "MainMenu";
+            return go;
+        });
+        // Effects that report: one writes the test report when it starts, one uploads it.
+        EngineHost.RegisterPrefab("Effects/GenerateLog", () => {
+            GameObject go = Scene.Make("GenerateLog");
+            go.AddComponent<GenerateLog>();
+            return go;
+        });
+        EngineHost.RegisterPrefab("Effects/PostLog", () => {
+            GameObject go = Scene.Make("PostLog");
+            go.AddComponent<PostLog>().uri = ReportUploadUri;
             return go;
         });
     }
@@ -39,6 +54,13 @@ public static class DevToolsScreens
         setter.valueToSetTo = 5f;
         tools.AddComponent<PlayerAttributeEventEditor>();
         tools.AddComponent<PauseInEditor>();
+
+        // The test report: F9 writes it (with a screenshot), F10 takes a screenshot, quitting writes one too.
+        GameObject reporting = Scene.Make("TestReporting");
+        TestReporting report = reporting.AddComponent<TestReporting>();
+        report.logKeyCode = KeyCode.F9;
+        report.screenshotKeyCode = KeyCode.F10;
+        reporting.AddComponent<ScreenshotManager>();
 
         // The story-graph analysis, run from the editor's menu ("Test"): switched off, so it does not walk the story at every start.
         BranchTraversal graph = Scene.Make("StoryGraph", tools.transform).AddComponent<BranchTraversal>();

@@ -184,7 +184,7 @@ public class GameHost
             if (!RunMenuItem(arg)) return false;
             Settle();
         }
-        else if (parts[0] == "quit") EngineHost.quitRequested = true;
+        else if (parts[0] == "quit") EngineHost.Quit();
         else if (parts[0] != "look") return false;
         return true;
     }

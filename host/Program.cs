@@ -18,6 +18,8 @@ public static class Program
             Console.Write(host.Screen());
             Console.Write("> ");
         }
+        // The end of the input closes the player, as quitting does.
+        if (!host.Quit) host.Command("quit");
         Console.WriteLine();
     }
 }

@@ -48,7 +48,7 @@ public class TestReporting : MonoBehaviour
         if(Instance)
             return;
         Instance = this;
-        filepath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\" + "Golden Treasure";
+        filepath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create) + "/" + "Golden Treasure";
         if(collectDebugLogs)
         {
             // Subscribed only when collectDebugLogs is true at Start; turning it on later never
@@ -87,9 +87,9 @@ public class TestReporting : MonoBehaviour
     {
         if(!Directory.Exists(filepath))
             Directory.CreateDirectory(filepath);
-        if(!Directory.Exists(filepath + "\\" + "Logs"))
+        if(!Directory.Exists(filepath + "/" + "Logs"))
             Directory.CreateDirectory(filepath + "/" + "Logs");
-        if(!Directory.Exists(filepath + "\\" + "Screenshots"))
+        if(!Directory.Exists(filepath + "/" + "Screenshots"))
             Directory.CreateDirectory(filepath + "/" + "Screenshots");
         
     }
@@ -441,12 +441,10 @@ public class TestReporting : MonoBehaviour
     {
         if(logOnExit)
         {
-            // The screenshot path is built with backslashes, while the report path in
-            // GenerateReport uses forward slashes.
             if(makeScreenshotOnLog)
             {
                 string filename = "screenshot-" + dateToString(DateTime.Now) + ".png";
-                ScreenshotManager.Screenshot(filepath + "\\" + "Screenshots" + "\\" + filename);
+                ScreenshotManager.Screenshot(filepath + "/" + "Screenshots" + "/" + filename);
                 Debug.Log("Took screenshot at \\" + filename);
             }
             Debug.Log("Quitting game");
@@ -463,7 +461,7 @@ public class TestReporting : MonoBehaviour
             if(makeScreenshotOnLog)
             {
                 string filename = "screenshot-" + dateToString(DateTime.Now) + ".png";
-                ScreenshotManager.Screenshot(filepath + "\\" + "Screenshots" + "\\" + filename);
+                ScreenshotManager.Screenshot(filepath + "/" + "Screenshots" + "/" + filename);
                 Debug.Log("Took screenshot at \\" + filename);
             }
             GenerateReport();
@@ -471,7 +469,7 @@ public class TestReporting : MonoBehaviour
         if(screenshotOnKeyPress && Input.GetKeyUp(screenshotKeyCode))
         {
             string filename = "screenshot-" + dateToString(DateTime.Now) + ".png";
-            ScreenshotManager.Screenshot(filepath + "\\" + "Screenshots" + "\\" + filename);
+            ScreenshotManager.Screenshot(filepath + "/" + "Screenshots" + "/" + filename);
             Debug.Log("Took screenshot at \\" + filename);
         }
         // Records a name only when it differs from the last one, so staying on an event adds

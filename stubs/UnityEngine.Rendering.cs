@@ -293,9 +293,9 @@ namespace UnityEngine {
         public static int height { get; set; } = 1080;
     }
 
-    // Nothing is drawn, so there is no picture to save and no file is written.
+    // Nothing is drawn, so the picture saved is an empty image file.
     public static class ScreenCapture {
-        public static void CaptureScreenshot(string filename) { }
+        public static void CaptureScreenshot(string filename) { System.IO.File.WriteAllBytes(filename, new byte[0]); }
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

@@ -485,7 +485,7 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { }
-        public static void Quit() { EngineHost.quitRequested = true; }
+        public static void Quit() { EngineHost.Quit(); }
     }
 
     public enum KeyCode
@@ -493,7 +493,8 @@ namespace UnityEngine
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         BackQuote = 96, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
     }
 
     public static class Input
@@ -1142,6 +1143,15 @@ namespace UnityEngine
         }
 
         public static void RequestScene(string name) { sceneToLoad = name; }
+
+        /// <summary>The player quits: every script on an active object gets OnApplicationQuit, once.</summary>
+        public static void Quit()
+        {
+            if (quitRequested) return;
+            quitRequested = true;
+            foreach (Behaviour b in behaviours.ToList())
+                if (!b.destroyed && b.awoken && b.gameObjectValue.activeInHierarchy) SendMessage(b, "OnApplicationQuit");
+        }
 
         static void LoadSceneNow()
         {

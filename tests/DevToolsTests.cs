@@ -81,4 +81,41 @@ public class DevToolsTests : HostTest
         Assert.Equal(4f, graph.importantStatDigest["EARTH"].max);
         Assert.Equal(1f, graph.importantStatDigest["EARTH"].median);
     }
+
+    [Fact]
+    public void TheReportKeyAndQuittingWriteAReportAndAScreenshotInTheDocumentsFolder()
+    {
+        GameHost host = Run();
+        Assert.True(host.Command("key F9"));
+        string folder = Path.Combine(saves, "Documents", "Golden Treasure");
+        string report = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "Logs"), "log-*.log").Single());
+        Assert.Contains("Current event: mainmenu", report);
+        Assert.Single(Directory.GetFiles(Path.Combine(folder, "Screenshots"), "screenshot-*.png"));
+
+        host.Command("quit");
+        Assert.Contains(Directory.GetFiles(Path.Combine(folder, "Logs")).Select(File.ReadAllText), r => r.Contains("Quitting game"));
+    }
+
+    [Fact]
+    public void TheUploadedReportArrivesAtTheReceiver()
+    {
+        System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        string received = Path.Combine(saves, "received");
+        string setting = DevToolsScreens.ReportUploadUri;
+        DevToolsScreens.ReportUploadUri = "http://127.0.0.1:" + port + "/";
+        try
+        {
+            using (new ReportReceiver(port, received))
+            {
+                GameHost host = Run();
+                host.Command("key BackQuote");
+                host.Command("type " + DevToolsScreens.DevPassword + " effect PostLog");
+                Assert.Contains("Current event: mainmenu", File.ReadAllText(Directory.GetFiles(received).Single()));
+            }
+        }
+        finally { DevToolsScreens.ReportUploadUri = setting; }
+    }
 }

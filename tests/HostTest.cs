@@ -9,14 +9,22 @@ public abstract class HostTest : IDisposable
 {
     protected readonly string saves = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
+    readonly string home = Environment.GetEnvironmentVariable("HOME");
+
     protected HostTest()
     {
+        // The home folder too (the user's Documents, where the test report goes) is the test's own.
+        Environment.SetEnvironmentVariable("HOME", saves);
         Application.persistentDataPath = saves;
         Application.dataPath = AppContext.BaseDirectory.TrimEnd('/');
         EngineHost.printLog = false;
     }
 
-    public void Dispose() { Directory.Delete(saves, true); }
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("HOME", home);
+        Directory.Delete(saves, true);
+    }
 
     /// <summary>Points Application.dataPath at a copy of the shipped data in the test's own folder, for a test that writes it.</summary>
     protected string CopyTheData()
