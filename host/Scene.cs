@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "746a6a71ff0b2e346ab0ef252eacc9d8";
+    public const string DataChecksum = "743c6af9b4b42cb37b35e411459c7ee6";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -65,6 +65,8 @@ public static class Scene
         });
         DevToolsScreens.Register();
         LairScreens.Register();
+        LabyrinthScreens.Register();
+        GalleryScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -108,6 +110,17 @@ public static class Scene
         return root;
     }
 
+    /// <summary>A button whose click loads the event through its EventUIOptionSelect.</summary>
+    internal static EventUIOptionSelect LeadsTo(UI_Button button, string destination)
+    {
+        EventUIOptionSelect select = button.gameObject.AddComponent<EventUIOptionSelect>();
+        select.storeInPlayerAttribute = false;
+        select.event_option = new EventOption();
+        select.event_option.option_destinations = new[] { new EventDestination(destination, "fade") };
+        button.OnClick.AddPersistentCall(select, "OnInvoke");
+        return select;
+    }
+
     /// <summary>A new game's starting value of a stat.</summary>
     internal static EventOptionStatInfluence StartingStat(string stat)
     {
@@ -137,13 +150,10 @@ public static class Scene
         confirm.barrierText = "Starting a new game will overwrite your saved game. Are you sure?";
 
         UI_Button loadGame = Button("LoadGame", root.transform, "Load Game", new Vector3(0f, 0f, 0f));
-        EventUIOptionSelect resume = loadGame.gameObject.AddComponent<EventUIOptionSelect>();
-        resume.storeInPlayerAttribute = false;
-        resume.event_option = new EventOption();
-        resume.event_option.option_destinations = new[] { new EventDestination("loadfromsave", "fade") };
-        loadGame.OnClick.AddPersistentCall(resume, "OnInvoke");
+        LeadsTo(loadGame, "loadfromsave");
 
         UI_Button gallery = Button("Gallery", root.transform, "Gallery", new Vector3(0f, -1f, 0f));
+        LeadsTo(gallery, "Gallery");
 
         UI_Button settings = Button("Settings", root.transform, "Settings", new Vector3(0f, -2f, 0f));
         OpenSettingsMenu openSettings = settings.gameObject.AddComponent<OpenSettingsMenu>();
@@ -157,7 +167,7 @@ public static class Scene
         loader.loadGameButton = loadGame.gameObject;
         loader.galleryButton = gallery.gameObject;
         loader.lockedSelectionColor = new Color(0.3f, 0.3f, 0.3f, 1f);
-        loader.hideGallery = true;
+        loader.hideGallery = false;
         return root;
     }
 
@@ -172,6 +182,11 @@ public static class Scene
         camera.AddComponent<RadialBlur>();
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
+
+        // The camera whose bloom the intro sigils adjust.
+        GameObject bloomCamera = Make("BloomCamera", null, "BloomCamera");
+        bloomCamera.AddComponent<Camera>();
+        bloomCamera.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = new UnityEngine.PostProcessing.PostProcessingProfile();
 
         GameObject transition = Make("TransitionScreen");
         transition.AddComponent<MeshRenderer>();
@@ -249,7 +264,7 @@ public static class Scene
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         ec.ignored_save_events = new[] { "SceneLoader" };
-        ec.prefab_events = new[] { "LairUI" };
+        ec.prefab_events = new[] { "LairUI", "heartbonevalley" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();

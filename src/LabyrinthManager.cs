@@ -507,7 +507,7 @@ public class LabyrinthManager : MonoBehaviour
         foreach (LabyrinthRoom r in rooms)
         {
             //if we find a room that matches our traversal destination
-            if (destination == r.name)
+            if (destination.ToLower() == r.name.ToLower())
             {
                 //check and see if we have an fmod name, if so, we need to load a traversal aparam
                 if (fName != string.Empty)
@@ -619,7 +619,7 @@ public class LabyrinthManager : MonoBehaviour
             }
 
             //Unload current labyrinth maze effect
-            if (current_room == r.name)
+            if (current_room.ToLower() == r.name.ToLower())
             {
                 // The room being left is torn down after a one-second delay.
                 StartCoroutine(r.UnloadRoom(1));

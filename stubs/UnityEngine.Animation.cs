@@ -32,6 +32,8 @@ namespace UnityEngine {
     public class Animator : Behaviour {
         List<AnimatorControllerParameter> parameterList = new List<AnimatorControllerParameter>();
         internal List<AnimationEvent> events = new List<AnimationEvent>();
+        // The controller's transitions: a bool parameter set true plays its state.
+        internal Dictionary<string, string> transitions = new Dictionary<string, string>();
         string state = "";
         float stateTime;
 
@@ -62,7 +64,11 @@ namespace UnityEngine {
 
         public void SetFloat(string name, float value) { Parameter(name, AnimatorControllerParameterType.Float).defaultFloat = value; }
         public void SetInteger(string name, int value) { Parameter(name, AnimatorControllerParameterType.Int).defaultInt = value; }
-        public void SetBool(string name, bool value) { Parameter(name, AnimatorControllerParameterType.Bool).defaultBool = value; }
+        public void SetBool(string name, bool value) {
+            Parameter(name, AnimatorControllerParameterType.Bool).defaultBool = value;
+            string next;
+            if (value && transitions.TryGetValue(name, out next) && state != next) Play(next);
+        }
 
         AnimatorControllerParameter Parameter(string name, AnimatorControllerParameterType type) {
             AnimatorControllerParameter p = parameterList.Find(x => x.name == name);
@@ -78,6 +84,11 @@ namespace UnityEngine {
         /// <summary>Registers an animation event on the Animator: the clip of the state calls the method at the time.</summary>
         public static void AddAnimationEvent(Animator animator, string functionName, float time, string stateName = "") {
             animator.events.Add(new AnimationEvent { stateName = stateName, time = time, functionName = functionName });
+        }
+
+        /// <summary>Registers a transition of the Animator's controller: setting the bool parameter true plays the state.</summary>
+        public static void AddAnimatorTransition(Animator animator, string boolParameter, string stateName) {
+            animator.transitions[boolParameter] = stateName;
         }
 
         /// <summary>Whether an active Animator's state still has an event to send.</summary>
