@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine's Animator, written for this project. There are no controllers or
 // clips: an Animator keeps the parameters it is given and the speed set on it, draws nothing, and
-// its current state has length 0. The animation events that the host's builder registers (what a
-// clip would hold) are sent as messages to the object's scripts when the state reaches their time.
+// its current state has length 0. The animation events and bool transitions that the host's
+// builder registers (what a clip and a controller would hold) are kept: a transition's bool set
+// true plays its state, and an event is sent as a message to the object's scripts when the state
+// reaches its time.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,11 +31,16 @@ namespace UnityEngine {
         public string functionName;
     }
 
+    // A transition of the controller: setting the bool parameter true plays the state.
+    public class AnimatorTransition {
+        public string boolParameter;
+        public string stateName;
+    }
+
     public class Animator : Behaviour {
         List<AnimatorControllerParameter> parameterList = new List<AnimatorControllerParameter>();
         internal List<AnimationEvent> events = new List<AnimationEvent>();
-        // The controller's transitions: a bool parameter set true plays its state.
-        internal Dictionary<string, string> transitions = new Dictionary<string, string>();
+        internal List<AnimatorTransition> transitions = new List<AnimatorTransition>();
         string state = "";
         float stateTime;
 
@@ -66,8 +73,8 @@ namespace UnityEngine {
         public void SetInteger(string name, int value) { Parameter(name, AnimatorControllerParameterType.Int).defaultInt = value; }
         public void SetBool(string name, bool value) {
             Parameter(name, AnimatorControllerParameterType.Bool).defaultBool = value;
-            string next;
-            if (value && transitions.TryGetValue(name, out next) && state != next) Play(next);
+            AnimatorTransition next = transitions.Find(t => t.boolParameter == name);
+            if (value && next != null && state != next.stateName) Play(next.stateName);
         }
 
         AnimatorControllerParameter Parameter(string name, AnimatorControllerParameterType type) {
@@ -88,7 +95,7 @@ namespace UnityEngine {
 
         /// <summary>Registers a transition of the Animator's controller: setting the bool parameter true plays the state.</summary>
         public static void AddAnimatorTransition(Animator animator, string boolParameter, string stateName) {
-            animator.transitions[boolParameter] = stateName;
+            animator.transitions.Add(new AnimatorTransition { boolParameter = boolParameter, stateName = stateName });
         }
 
         /// <summary>Whether an active Animator's state still has an event to send.</summary>

@@ -39,6 +39,16 @@ public abstract class HostTest : IDisposable
         return host;
     }
 
+    /// <summary>A new game's run into the valley, where the story's ways part.</summary>
+    protected static GameHost InTheValley()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        return host;
+    }
+
     /// <summary>Clicks the clickable whose line on the screen ends with the text.</summary>
     protected static void Click(GameHost host, string text)
     {

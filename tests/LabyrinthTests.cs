@@ -1,30 +1,99 @@
-using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.PostProcessing;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>The labyrinth that the valley leads into, and the intro sigils that the opening shows.</summary>
 public class LabyrinthTests : HostTest
 {
-    readonly ITestOutputHelper output;
-    public LabyrinthTests(ITestOutputHelper output) { this.output = output; }
+    internal static GameHost IntoTheLabyrinth()
+    {
+        GameHost host = InTheValley();
+        Click(host, "Follow the bones down into Heartbone Valley.");
+        return host;
+    }
 
     [Fact]
-    public void Explore()
+    public void TheValleyLeadsIntoTheLabyrinthWhoseMovesChangeTheRoom()
+    {
+        GameHost host = IntoTheLabyrinth();
+        Assert.Contains("The valley stretches out before you", host.Screen());
+        Click(host, "North, to the bone hollow");
+        string screen = host.Screen();
+        Assert.Contains("Old bones lie half sunk in the moss.", screen);
+        Assert.DoesNotContain("East, to the spring", screen);
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("LABYRINTH_ROOM"));
+
+        Click(host, "Old bones");
+        screen = host.Screen();
+        Assert.Contains("The bones are picked clean.", screen);
+        // The way back moves below the new message, once.
+        Assert.Single(screen.Split('\n'), l => l == "Step back from the bones and choose a path.");
+        Assert.True(screen.IndexOf("picked clean") < screen.IndexOf("Step back from the bones"));
+
+        // A later run's Load Game resumes in the room.
+        host = Run();
+        Click(host, "Load Game");
+        Assert.Contains("Old bones lie half sunk in the moss.", host.Screen());
+    }
+
+    [Fact]
+    public void TheLabyrinthsExitLeadsBackIntoTheStory()
+    {
+        GameHost host = IntoTheLabyrinth();
+        Click(host, "South, out of the valley");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+        Assert.Null(GameObject.Find("heartbonevalley(Clone)"));
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("LAB_MUTE_MUSIC"));
+    }
+
+    [Fact]
+    public void TheDaysStepsEndInTheNewDayAndThenAnEncounterLeadsIntoCombat()
+    {
+        GameHost host = IntoTheLabyrinth();
+        EngineHost.RegisterPrefab("HuntingBaseCombat", () => new GameObject("HuntingBaseCombat"));
+        Click(host, "North, to the bone hollow");
+        Click(host, "South, to the valley mouth");
+        Assert.Contains("The Sun rises over Heartbone Valley.", host.Screen());
+        Assert.Equal("backgrounds/labyrinths/heartbonevalley/heartbonevalley", EventChanger.Instance.event_prefab_name_cache);
+
+        Click(host, "East, to the spring");
+        Assert.Equal("huntingbasecombat", EventChanger.Instance.event_prefab_name_cache);
+        Assert.Equal("treetail", PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY"));
+        Assert.Equal("heartbone_flee", PlayerAttributes.Instance.GetAttributeString("HUNT_FAIL_LOCATION"));
+        Assert.Equal("Backgrounds/Labyrinths/HeartboneValley/heartbonevalley", PlayerAttributes.Instance.GetAttributeString("HUNT_SUCCESS_LOCATION"));
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("TEMP_CURRENT_ENCOUNTERLEVEL"));
+    }
+
+    [Fact]
+    public void TheOpeningsSigilsMoveAsTheStorysOptionsChooseTheEarth()
     {
         GameHost host = Run();
         Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
-        output.WriteLine(host.Screen());
-        Click(host, "Follow the bones down into Heartbone Valley.");
-        output.WriteLine(host.Screen());
-        Click(host, "North, to the bone hollow");
-        output.WriteLine(host.Screen());
-        Click(host, "Old bones");
-        output.WriteLine(host.Screen());
-        Click(host, "South, to the valley mouth");
-        output.WriteLine(host.Screen());
-        output.WriteLine(EventChanger.Instance.event_prefab_name_cache);
+        Transform sigils = GameObject.Find("IntroSigils(Clone)").transform;
+        Assert.True(sigils.Find("Ring").gameObject.activeSelf);
+
+        Click(host, "Look up at the two signs above the ridge.");
+        sigils = GameObject.Find("IntroSigils(Clone)").transform;
+        Assert.False(sigils.Find("Ring").gameObject.activeSelf);
+        Assert.True(Vector3.Distance(new Vector3(-3f, 2f, 0f), sigils.Find("Sun").position) < 0.1f);
+        Assert.True(Vector3.Distance(new Vector3(3f, 2f, 0f), sigils.Find("Earth").position) < 0.1f);
+
+        Click(host, "Reach for the earth.");
+        sigils = GameObject.Find("IntroSigils(Clone)").transform;
+        Assert.False(sigils.Find("Sun").gameObject.activeSelf);
+        Assert.True(Vector3.Distance(new Vector3(0f, 1.5f, 0f), sigils.Find("Earth").position) < 0.1f);
+        Assert.Equal(3f, PlayerAttributes.Instance.GetAttribute("SIGIL_CHOSEN"));
+        Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("EARTH"));
+        // The earth's clip bloomed the bloom camera up, and then off.
+        Assert.True(sigils.GetComponent<BloomAdjustment>().t > 0f);
+        Assert.Equal(0f, GameObject.FindWithTag("BloomCamera").GetComponent<PostProcessingBehaviour>().profile.bloom.settings.bloom.intensity);
+
+        Click(host, "Close your eyes and let the signs fade.");
+        sigils = GameObject.Find("IntroSigils(Clone)").transform;
+        Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
+        Assert.False(sigils.Find("Sun").GetComponent<Renderer>().enabled);
+        Assert.False(sigils.Find("Earth").GetComponent<Renderer>().enabled);
+        Assert.Equal(3f, PlayerAttributes.Instance.GetAttribute("SIGIL_CHOSEN"));
     }
 }

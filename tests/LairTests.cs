@@ -6,10 +6,7 @@ public class LairTests : HostTest
 {
     internal static GameHost EnterLair()
     {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
+        GameHost host = InTheValley();
         Click(host, "Make the dry den your lair.");
         return host;
     }
