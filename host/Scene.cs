@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "0935e35aa2f7c29ad1be06dff750f039";
+    public const string DataChecksum = "9f16eb19f9edc84f358d6f99494af079";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
