@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "8905de79d474fe36961c1ec7e89d24a6";
+    public const string DataChecksum = "9f16eb19f9edc84f358d6f99494af079";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -66,6 +66,8 @@ public static class Scene
         DevToolsScreens.Register();
         LairScreens.Register();
         MapScreens.Register();
+        LabyrinthScreens.Register();
+        GalleryScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -109,6 +111,17 @@ public static class Scene
         return root;
     }
 
+    /// <summary>A button whose click loads the event through its EventUIOptionSelect.</summary>
+    internal static EventUIOptionSelect LeadsTo(UI_Button button, string destination)
+    {
+        EventUIOptionSelect select = button.gameObject.AddComponent<EventUIOptionSelect>();
+        select.storeInPlayerAttribute = false;
+        select.event_option = new EventOption();
+        select.event_option.option_destinations = new[] { new EventDestination(destination, "fade") };
+        button.OnClick.AddPersistentCall(select, "OnInvoke");
+        return select;
+    }
+
     /// <summary>A new game's starting value of a stat.</summary>
     internal static EventOptionStatInfluence StartingStat(string stat)
     {
@@ -138,13 +151,10 @@ public static class Scene
         confirm.barrierText = "Starting a new game will overwrite your saved game. Are you sure?";
 
         UI_Button loadGame = Button("LoadGame", root.transform, "Load Game", new Vector3(0f, 0f, 0f));
-        EventUIOptionSelect resume = loadGame.gameObject.AddComponent<EventUIOptionSelect>();
-        resume.storeInPlayerAttribute = false;
-        resume.event_option = new EventOption();
-        resume.event_option.option_destinations = new[] { new EventDestination("loadfromsave", "fade") };
-        loadGame.OnClick.AddPersistentCall(resume, "OnInvoke");
+        LeadsTo(loadGame, "loadfromsave");
 
         UI_Button gallery = Button("Gallery", root.transform, "Gallery", new Vector3(0f, -1f, 0f));
+        LeadsTo(gallery, "Gallery");
 
         UI_Button settings = Button("Settings", root.transform, "Settings", new Vector3(0f, -2f, 0f));
         OpenSettingsMenu openSettings = settings.gameObject.AddComponent<OpenSettingsMenu>();
@@ -158,7 +168,7 @@ public static class Scene
         loader.loadGameButton = loadGame.gameObject;
         loader.galleryButton = gallery.gameObject;
         loader.lockedSelectionColor = new Color(0.3f, 0.3f, 0.3f, 1f);
-        loader.hideGallery = true;
+        loader.hideGallery = false;
         return root;
     }
 
@@ -173,6 +183,11 @@ public static class Scene
         camera.AddComponent<RadialBlur>();
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
+
+        // The camera whose bloom the intro sigils adjust.
+        GameObject bloomCamera = Make("BloomCamera", null, "BloomCamera");
+        bloomCamera.AddComponent<Camera>();
+        bloomCamera.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = new UnityEngine.PostProcessing.PostProcessingProfile();
 
         GameObject transition = Make("TransitionScreen");
         transition.AddComponent<MeshRenderer>();
@@ -252,7 +267,7 @@ public static class Scene
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
