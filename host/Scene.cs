@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "fecfdf32fbf76a1f14c6d72c5e78e9f8";
+    public const string DataChecksum = "407e3168a9dfdba78f22cc4e737b0bb1";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -66,6 +66,8 @@ public static class Scene
         DevToolsScreens.Register();
         LairScreens.Register();
         MapScreens.Register();
+        LabyrinthScreens.Register();
+        GalleryScreens.Register();
         AfterScreens.Register();
     }
 
@@ -110,6 +112,17 @@ public static class Scene
         return root;
     }
 
+    /// <summary>A button whose click loads the event through its EventUIOptionSelect.</summary>
+    internal static EventUIOptionSelect LeadsTo(UI_Button button, string destination)
+    {
+        EventUIOptionSelect select = button.gameObject.AddComponent<EventUIOptionSelect>();
+        select.storeInPlayerAttribute = false;
+        select.event_option = new EventOption();
+        select.event_option.option_destinations = new[] { new EventDestination(destination, "fade") };
+        button.OnClick.AddPersistentCall(select, "OnInvoke");
+        return select;
+    }
+
     /// <summary>A new game's starting value of a stat.</summary>
     internal static EventOptionStatInfluence StartingStat(string stat)
     {
@@ -141,13 +154,10 @@ public static class Scene
         confirm.barrierText = "Starting a new game will overwrite your saved game. Are you sure?";
 
         UI_Button loadGame = Button("LoadGame", root.transform, "Load Game", new Vector3(0f, 0f, 0f));
-        EventUIOptionSelect resume = loadGame.gameObject.AddComponent<EventUIOptionSelect>();
-        resume.storeInPlayerAttribute = false;
-        resume.event_option = new EventOption();
-        resume.event_option.option_destinations = new[] { new EventDestination("loadfromsave", "fade") };
-        loadGame.OnClick.AddPersistentCall(resume, "OnInvoke");
+        LeadsTo(loadGame, "loadfromsave");
 
         UI_Button gallery = Button("Gallery", root.transform, "Gallery", new Vector3(0f, -1f, 0f));
+        LeadsTo(gallery, "Gallery");
 
         UI_Button settings = Button("Settings", root.transform, "Settings", new Vector3(0f, -2f, 0f));
         OpenSettingsMenu openSettings = settings.gameObject.AddComponent<OpenSettingsMenu>();
@@ -161,7 +171,7 @@ public static class Scene
         loader.loadGameButton = loadGame.gameObject;
         loader.galleryButton = gallery.gameObject;
         loader.lockedSelectionColor = new Color(0.3f, 0.3f, 0.3f, 1f);
-        loader.hideGallery = true;
+        loader.hideGallery = false;
         return root;
     }
 
@@ -176,6 +186,11 @@ public static class Scene
         camera.AddComponent<RadialBlur>();
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
+
+        // The camera whose bloom the intro sigils adjust.
+        GameObject bloomCamera = Make("BloomCamera", null, "BloomCamera");
+        bloomCamera.AddComponent<Camera>();
+        bloomCamera.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = new UnityEngine.PostProcessing.PostProcessingProfile();
 
         GameObject transition = Make("TransitionScreen");
         transition.AddComponent<MeshRenderer>();
@@ -255,7 +270,7 @@ public static class Scene
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "Results", "MasteryDisplay" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
