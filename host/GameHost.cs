@@ -167,6 +167,16 @@ public class GameHost
             if (keySeconds.Length != 2 || !Enum.TryParse(keySeconds[0], true, out key) || !float.TryParse(keySeconds[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return false;
             EngineHost.Hold(key, seconds);
         }
+        else if (parts[0] == "drag")
+        {
+            string[] nxy = arg.Split(' ');
+            float x, y;
+            Screen();
+            if (nxy.Length != 3 || !int.TryParse(nxy[0], out number) || number < 1 || number > clickables.Count
+                || !float.TryParse(nxy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(nxy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return false;
+            EngineHost.Drag(clickables[number - 1], new Vector3(x, y, 0f));
+            Settle();
+        }
         else if (parts[0] == "hover")
         {
             Screen();

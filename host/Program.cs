@@ -13,7 +13,7 @@ public static class Program
         while (!host.Quit && (line = Console.ReadLine()) != null)
         {
             if (line.Trim() == "") { Console.Write("> "); continue; }
-            if (!host.Command(line)) Console.WriteLine("Commands: N, click NAME, key KEYCODE, type TEXT, press, mouse X Y, swipe left|right|up|down, hold KEYCODE SECONDS, hover N, wait SECONDS, menu OBJECT ITEM, look, quit");
+            if (!host.Command(line)) Console.WriteLine("Commands: N, click NAME, key KEYCODE, type TEXT, press, mouse X Y, swipe left|right|up|down, hold KEYCODE SECONDS, hover N, drag N X Y, wait SECONDS, menu OBJECT ITEM, look, quit");
             if (host.Quit) break;
             Console.Write(host.Screen());
             Console.Write("> ");

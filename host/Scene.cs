@@ -64,6 +64,7 @@ public static class Scene
             return go;
         });
         DevToolsScreens.Register();
+        MenusScreens.Register();
         LairScreens.Register();
         MapScreens.Register();
         LabyrinthScreens.Register();
@@ -147,7 +148,9 @@ public static class Scene
         EventDestination first = new EventDestination("intro", "fade");
         EventOptionStatInfluence lives = StartingStat("LIVES");
         lives.stat_influence = 3f;
-        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH"), lives };
+        EventOptionStatInfluence inGame = StartingStat("TEMP_MAIN_MENU");
+        inGame.stat_influence = 0f;
+        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH"), lives, inGame };
         start.event_option.option_destinations = new[] { first };
         newGame.OnClick.AddPersistentCall(start, "OnInvoke");
         RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
@@ -172,6 +175,11 @@ public static class Scene
         loader.galleryButton = gallery.gameObject;
         loader.lockedSelectionColor = new Color(0.3f, 0.3f, 0.3f, 1f);
         loader.hideGallery = false;
+        // The main menu says so, for the in-game menu's button.
+        SetPlayerAttributes onMainMenu = root.AddComponent<SetPlayerAttributes>();
+        onMainMenu.playerAttributesToSet = new[] { "TEMP_MAIN_MENU" };
+        onMainMenu.valueToSetTo = 1f;
+        onMainMenu.setOnLoad = true;
         return root;
     }
 
@@ -269,7 +277,7 @@ public static class Scene
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
-        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu" };
         ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
 
         GameObject registry = Make("HiddenObjectRegistry");
@@ -278,7 +286,9 @@ public static class Scene
         hidden.StatGainManager = registry.AddComponent<StatGainTextManager>();
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
-        hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
+        hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
+        MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
     }
@@ -336,7 +346,7 @@ public static class Scene
     }
 
     /// <summary>The settings menu: its toggles set the player's preferences through SettingsManager.</summary>
-    static UI_Manager BuildSettingsMenu(SettingsManager settings)
+    static UI_Manager BuildSettingsMenu(SettingsManager settings, AudioManager audio)
     {
         GameObject go = Make("SettingsMenu");
         UI_Manager menu = go.AddComponent<UI_Manager>();
@@ -351,13 +361,39 @@ public static class Scene
         confirm.barrierText = "Skipping pursuits makes every chase end as if you had won it. Are you sure?";
         settings.skipPursuitCheckbox = skip.gameObject;
         UI_Toggle white = SettingToggle("WHITE_TEXT", panel.transform, "White text", new Vector3(0f, 0f, 0f), settings);
-        settings.toggles = new[] { skip, white };
-        settings.sliders = new UI_Slider[0];
+        UI_Toggle mute = SettingToggle("MUTE", panel.transform, "Mute", new Vector3(0f, -1f, 0f), settings);
+        settings.toggles = new[] { skip, white, mute };
+        UI_Slider fontSize = SettingSlider("FONT_SIZE", panel.transform, "Font size", new Vector3(0f, 4f, 0f), settings, 0.5f);
+        UI_Slider parallax = SettingSlider("PARALLAX", panel.transform, "Parallax", new Vector3(0f, 3.2f, 0f), settings, 1f);
+        parallax.isBinary = true;
+        UI_Slider volume = SettingSlider("VOLUME", panel.transform, "Volume", new Vector3(0f, 2.4f, 0f), settings, 1f);
+        volume.OnSlide.AddPersistentCall(audio, "UpdateVolumeFromSlider", volume);
+        settings.sliders = new[] { fontSize, parallax, volume };
 
         UI_Button close = Button("CloseSettings", panel.transform, "Close", new Vector3(0f, -2f, 0f));
         close.OnClick.AddPersistentCall(menu, "AnimateClose");
         FadesWithPanel(close.gameObject);
         return menu;
+    }
+
+    /// <summary>A slider of the settings menu: its track takes the drag, its label says the preference's value.</summary>
+    internal static UI_Slider SettingSlider(string pref, Transform parent, string label, Vector3 position, SettingsManager settings, float initial)
+    {
+        GameObject go = Make(pref, parent);
+        go.transform.localPosition = position;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(4f, 0.6f);
+        UI_Slider slider = go.AddComponent<UI_Slider>();
+        slider.scrollContainer = go;
+        slider.scrollBounds = go;
+        slider.scrollHandle = Make("Handle", go.transform);
+        slider.scrollHandle.AddComponent<SpriteRenderer>();
+        slider.scrollHandle.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.6f);
+        slider.percent = initial;
+        TextParser text = Text("Label", go.transform).gameObject.AddComponent<TextParser>();
+        slider.OnSlide.AddPersistentCall(settings, "SetPrefFromSlider", slider);
+        slider.OnSlide.AddPersistentCall(text, "Parse", label + " {SETTING_" + pref + "}");
+        FadesWithPanel(go);
+        return slider;
     }
 
     internal static UI_Toggle SettingToggle(string pref, Transform parent, string label, Vector3 position, SettingsManager settings)

@@ -16,6 +16,14 @@ public class SettingsManager : MonoBehaviour
     public float fontSize;
     public float parallax = 1f;
 
+    // The messages' font size at either end of the FONT_SIZE slider.
+    public float smallestFontSize = 4f;
+    public float largestFontSize = 8f;
+
+    // Made while the MUTE preference is on: its MuteAudio mutes every sound until it is destroyed.
+    public GameObject muteAudio;
+    GameObject muting;
+
     public GameObject skipPursuitCheckbox;
 
     // The settings menu's toggles and sliders. At start they take the loaded values, so that their
@@ -52,6 +60,32 @@ public class SettingsManager : MonoBehaviour
                 slider.percent = GetUserPref(slider.name);
             }
         }
+        ApplyPrefs();
+    }
+
+    /// <summary>
+    /// The preferences that act through what other scripts read here: FONT_SIZE sets fontSize,
+    /// PARALLAX sets parallax (the background floats only at 1), MUTE keeps a MuteAudio object.
+    /// </summary>
+    void ApplyPrefs()
+    {
+        if (userprefs.ContainsKey("FONT_SIZE"))
+        {
+            fontSize = Mathf.Lerp(smallestFontSize, largestFontSize, GetUserPref("FONT_SIZE"));
+        }
+        if (userprefs.ContainsKey("PARALLAX"))
+        {
+            parallax = GetUserPref("PARALLAX");
+        }
+        bool mute = GetUserPref("MUTE") == 1f;
+        if (mute && !muting)
+        {
+            muting = Instantiate(muteAudio, transform);
+        }
+        else if (!mute && muting)
+        {
+            Destroy(muting);
+        }
     }
 
     /// <summary>
@@ -74,6 +108,7 @@ public class SettingsManager : MonoBehaviour
         }
         userprefs[pref] = value;
         SaveAndLoad.UserSettingsSave();
+        ApplyPrefs();
     }
 
     // Wired to a settings toggle's OnSetTrue and OnSetFalse, with the toggle as the argument.

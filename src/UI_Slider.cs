@@ -54,6 +54,7 @@ public class UI_Slider : MonoBehaviour
 		if (isBinary)
 		{
 			percent = Mathf.Round(percent);
+			OnSlide.Invoke();
 		}
 	}
 

@@ -108,7 +108,7 @@ namespace FMOD.Studio {
 namespace FMODUnity {
 
     public static class RuntimeManager {
-        private static bool allMuted;
+        public static bool allMuted;
 
         public static FMOD.System LowlevelSystem { get; } = new FMOD.System();
 

@@ -1292,6 +1292,30 @@ namespace UnityEngine
             Step();
         }
 
+        /// <summary>A drag: the left button goes down on the object, the mouse moves to a screen point over a few
+        /// frames (OnMouseDrag each frame), and the button comes up there.</summary>
+        public static void Drag(GameObject go, Vector3 to)
+        {
+            PointAt(go);
+            Input.mouseDown[0] = true;
+            Input.mouseHeld[0] = true;
+            SendMouse(go, "OnMouseDown");
+            Step();
+            Vector3 from = Input.mousePosition;
+            for (int i = 1; i <= 4 && go; i++)
+            {
+                Input.mousePosition = Vector3.Lerp(from, to, i / 4f);
+                SendMouse(go, "OnMouseDrag");
+                Step();
+            }
+            Input.mouseHeld[0] = false;
+            Input.mouseUp[0] = true;
+            if (go) SendMouse(go, "OnMouseUp");
+            Step();
+            if (go) SendMouse(go, "OnMouseExit");
+            pointed = null;
+        }
+
         /// <summary>A key held down while the loop runs for the given time, then let go.</summary>
         public static void Hold(KeyCode key, float seconds)
         {
