@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "746a6a71ff0b2e346ab0ef252eacc9d8";
+    public const string DataChecksum = "2eff9be042c75dca9a7047c18a35d249";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -186,7 +186,7 @@ public static class Scene
         screen.upperBounds = new Vector2(100f, 100f);
         screen.lowerBounds = new Vector2(-100f, -100f);
 
-        GameObject player = Make("PlayerAttributes");
+        GameObject player = Make("Player");
         player.AddComponent<StatusEffectsManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
@@ -210,7 +210,6 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
-        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -258,6 +257,7 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        LairScreens.Build(ec, hidden);
         DevToolsScreens.Build(hidden);
     }
 

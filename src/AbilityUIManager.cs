@@ -116,6 +116,7 @@ public class AbilityUIManager : MonoBehaviour
         {
             elements[i].SetActive(true);
             elements[i].GetComponent<UI_Object>().objectName = ability.abilityID;
+            elements[i].GetComponent<UI_Button>().SetEnabled(true);
             TextMeshPro component2 = elements[i].GetComponent<TextMeshPro>();
             component2.text = "<color " + textColor + ">" + ability.abilityName;
             if (elements[i].GetComponent<TextParser>())
@@ -129,7 +130,7 @@ public class AbilityUIManager : MonoBehaviour
         {
             elements[1].SetActive(true);
             elements[1].GetComponent<UI_Object>().objectName = "none";
-            Destroy(elements[1].GetComponent<UI_Button>());
+            elements[1].GetComponent<UI_Button>().SetEnabled(false);
             TextMeshPro component3 = elements[1].GetComponent<TextMeshPro>();
             component3.text = "<italic><size 85>None yet.";
             component3.ForceMeshUpdate();

@@ -76,18 +76,16 @@ public class AlphaPulse : MonoBehaviour
     {
         if (!useNoise)
         {
-            // Each half-cycle lerps from -> to, then swaps the ends so the next half runs back.
+            // Each half-cycle lerps from -> to, then the next half runs back; the ends stay put, so
+            // a colour written from outside keeps its end.
             if (time <= period)
             {
                 time += Time.deltaTime;
-                sp.color = Color.Lerp(fromColor, toColor, time / period);
+                sp.color = swapped ? Color.Lerp(toColor, fromColor, time / period) : Color.Lerp(fromColor, toColor, time / period);
             }
             else
             {
                 time -= period;
-                Color temp = fromColor;
-                fromColor = toColor;
-                toColor = temp;
                 swapped = !swapped;
             }
         } else
@@ -108,25 +106,13 @@ public class AlphaPulse : MonoBehaviour
     private void OnEnable()
     {
         time = 0;
-        // Restores the original end order so every enable starts at fromColor.
-        if (swapped)
-        {
-            Color temp = fromColor;
-            fromColor = toColor;
-            toColor = temp;
-            swapped = !swapped;
-        }
+        // Every enable starts at fromColor.
+        swapped = false;
     }
 
     private void OnDisable()
     {
         time = 0;
-        if (swapped)
-        {
-            Color temp = fromColor;
-            fromColor = toColor;
-            toColor = temp;
-            swapped = !swapped;
-        }
+        swapped = false;
     }
 }

@@ -6,8 +6,6 @@ public class KeyboardControls : MonoBehaviour
 {
     public List<string> settingsMenuInaccessible;
 
-    bool menuUp = false;
-
 	void Update()
 	{
         // Escape is ignored while the priority barrier is showing.
@@ -26,10 +24,9 @@ public class KeyboardControls : MonoBehaviour
 
         // Opening the menu gives the mouse back from the chase UI, and closing it returns control
         // to the chase.
-        if (menuUp)
+        if (HiddenObjectRegistry.Instance.SettingsMenu.currentTab == UI_Manager.MenuTab.BG)
         {
             HiddenObjectRegistry.Instance.SettingsMenu.Animate(UI_Manager.MenuTab.Null, true);
-            menuUp = false;
             var chase_ui = GameObject.FindGameObjectWithTag("PursuitUI");
             if (chase_ui != null)
                 chase_ui.GetComponent<ChaseManager>().ChangeMouse(true);
@@ -37,7 +34,6 @@ public class KeyboardControls : MonoBehaviour
         else
         {
             HiddenObjectRegistry.Instance.SettingsMenu.Animate(UI_Manager.MenuTab.BG, true);
-            menuUp = true;
             var chase_ui = GameObject.FindGameObjectWithTag("PursuitUI");
             if (chase_ui != null)
                 chase_ui.GetComponent<ChaseManager>().ChangeMouse(false);

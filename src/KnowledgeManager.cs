@@ -39,15 +39,10 @@ public class KnowledgeManager : MonoBehaviour {
 
 	void Awake() {
 		Instance = this;
-	}
-
-	// Use this for initialization
-	void Start() {
 		animal_table = new Hashtable();
 		foreach (AnimalInformation animal in animal_list) {
-			// The table is keyed by attribute_id as written. Lookups upper-case the key first, so
-			// ids must already be upper case to be found.
-			animal_table[animal.attribute_id] = animal;
+			// Keyed as lookups format it, and before OnEnable asks MiddleManager for a page.
+			animal_table[AssertAttributeFormatting(animal.attribute_id)] = animal;
 		}
 	}
 

@@ -22,9 +22,9 @@ public class MiddleManager : MonoBehaviour {
 
 	public FocusFiller fillerReference;
 
-	void Start () {
+	void Awake () {
 
-		// Cleared on start; it is passed on only when hasButton is set.
+		// Cleared on waking, before a manager's OnEnable asks for a page; it is passed on only when hasButton is set.
 		onActivate = null;
 
 		if(GetComponent<TreasureUIManager>()!=null) {
@@ -59,12 +59,13 @@ public class MiddleManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Includes inactive children; returns false and changes nothing when no name matches.
+	/// Includes inactive children; names match ignoring case. Returns false and changes nothing
+	/// when no name matches.
 	/// </summary>
 	public bool DisplayByID(string name) {
 
 		foreach(UI_Object child in GetComponentsInChildren<UI_Object>(true)) {
-			if(child.objectName==name) {
+			if(child.objectName.ToUpper()==name.ToUpper()) {
 				Display(child.gameObject);
 				return true;
 			}

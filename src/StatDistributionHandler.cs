@@ -267,9 +267,9 @@ public class StatDistributionHandler : MonoBehaviour {
             }
         }
 
-        // Bails out with the change still counted, so changesTakingPlace stays above zero and
-        // CheckFinished will no longer act.
+        // Bails out without the change counted, so CheckFinished can still act.
         if (elementIndex == -1) {
+            changesTakingPlace -= 1;
             yield break;
         }
 

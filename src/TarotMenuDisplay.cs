@@ -28,7 +28,7 @@ public class TarotMenuDisplay : MonoBehaviour
 	public void DisplayCard(bool cycleForward)
 	{ 
 	UpdateButtons();
-	if(activeCards.Count < 1)
+	if(activeCards.Count < 1 || !(CanShowTarot(tarotIndex) || HasNextTarot(tarotIndex) || HasPreviousTarot(tarotIndex)))
 		return;
 	
 			// These defaults are overwritten on both display branches below.

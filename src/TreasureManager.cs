@@ -28,7 +28,7 @@ public class TreasureManager : MonoBehaviour
 		// every copy.
 		foreach (TreasureManager.TreasureInformation treasureInformation in this.treasure_list)
 		{
-			this.treasure_table[treasureInformation.attribute_id] = treasureInformation;
+			this.treasure_table[this.AssertAttributeFormatting(treasureInformation.attribute_id)] = treasureInformation;
 		}
 	}
 
@@ -531,6 +531,7 @@ public class TreasureManager : MonoBehaviour
 			this.value = 0f;
 			this.stackable = false;
 			this.is_tail_treasure = false;
+			this.costs = new TreasureManager.TreasureInformation.Cost[0];
 		}
 
 		public TreasureInformation(string attribute_id, string name, string image, string description, float value, bool stackable, bool is_tail_treasure)
@@ -552,7 +553,6 @@ public class TreasureManager : MonoBehaviour
 		/// </summary>
 		public void ApplyCostsOn(TreasureManager.TreasureInformation.CostFrequency frequency)
 		{
-			// Throws when costs is null.
 			foreach (TreasureManager.TreasureInformation.Cost cost in this.costs)
 			{
 				bool flag = true;

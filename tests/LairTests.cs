@@ -49,4 +49,18 @@ public class LairTests : HostTest
         Assert.DoesNotContain("a long shadow", host.Screen());
         Assert.DoesNotContain("Morning light reaches into the den.", host.Screen());
     }
+
+    [Fact]
+    public void Explore()
+    {
+        GameHost host = EnterLair();
+        Click(host, "TREASURE");
+        Click(host, "Dig through the loose earth at the back.");
+        foreach (string c in new[] { "click TreasureGain", "click TreasureGain", "wait 2", "look", "click Menu", "wait 1", "look", "click TreasureHolder(Clone)", "look", "click KnowledgeTab", "look", "click AbilitiesTab", "look", "click StatusTab", "look", "click TarotTab", "look" })
+        {
+            System.Console.WriteLine("> " + c + " " + host.Command(c));
+            System.Console.WriteLine(host.Screen());
+        }
+        System.Console.WriteLine(PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN"));
+    }
 }
