@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "2eff9be042c75dca9a7047c18a35d249";
+    public const string DataChecksum = "eade8d5f19ed79051deb661f3fd2dbb7";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

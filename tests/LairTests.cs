@@ -1,7 +1,8 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The lair: entered from the story, its greeting and messages, its buttons and menus.</summary>
+/// <summary>The lair: entered from the story, its greeting and messages, its buttons, menus and the stat distribution.</summary>
 public class LairTests : HostTest
 {
     static GameHost EnterLair()
@@ -14,16 +15,38 @@ public class LairTests : HostTest
         return host;
     }
 
+    /// <summary>Digs up the den's treasures and collects their pop-ups.</summary>
+    static GameHost EnterLairWithTreasures()
+    {
+        GameHost host = EnterLair();
+        Click(host, "TREASURE");
+        Click(host, "Dig through the loose earth at the back.");
+        while (host.Screen().Contains("TreasureGain")) host.Command("click TreasureGain");
+        Click(host, "Turn back to the den.");
+        return host;
+    }
+
+    static void Do(GameHost host, params string[] commands)
+    {
+        foreach (string command in commands) Assert.True(host.Command(command), command);
+    }
+
     [Fact]
-    public void TheStoryLeadsToTheLairWhichSavesAndGreets()
+    public void TheStoryLeadsToTheLairWhichSavesGreetsAndWarns()
     {
         GameHost host = EnterLair();
         string screen = host.Screen();
         Assert.Contains("Morning light reaches into the den.", screen);
         Assert.Contains("Exit: EXIT", screen);
-        Assert.True(SaveAndLoad.HasSaveState("CURRENT_STATE"));
-        Assert.True(SaveAndLoad.HasSaveState("RESTORE_POINT"));
         Assert.Equal("LairUI", SaveAndLoad.currentSave.gameStates["CURRENT_STATE"].lastLocation);
+        Assert.Equal("LairUI", SaveAndLoad.currentSave.gameStates["RESTORE_POINT"].lastLocation);
+        Click(host, "Continue");
+        Assert.Contains("Your belly gnaws at you.", host.Screen());
+
+        host.Command("quit");
+        host = Run();
+        Click(host, "Load Game");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
     }
 
     [Fact]
@@ -51,16 +74,136 @@ public class LairTests : HostTest
     }
 
     [Fact]
-    public void Explore()
+    public void TreasuresAreEarnedListedWithTheirDetailsResearchedAndUsed()
+    {
+        GameHost host = EnterLairWithTreasures();
+        Assert.Equal(3f, PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN"));
+        Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("TREASURE_COLLECTED_BEZOAR"));
+
+        Do(host, "click Menu", "click TreasureHolder(Clone)");
+        Assert.Contains("A small bright thing", host.Screen());
+        Assert.Equal(3, host.Screen().Split('\n').Count(l => l.Contains("TreasureHolder(Clone)")));
+        host.Command("click CloseMenu");
+
+        Click(host, "TREASURE");
+        Click(host, "Spend a Sun studying the Bezoar.");
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("RAW_WATER"));
+
+        PlayerAttributes.Instance.SetAttribute("POISONED", 1f);
+        Do(host, "click Menu");
+        string bezoar = host.Screen().Split('\n').Where(l => l.Contains("TreasureHolder(Clone)")).ElementAt(1);
+        Do(host, bezoar.Substring(1, bezoar.IndexOf(']') - 1));
+        Assert.Contains("It draws poison out of the blood.", host.Screen());
+        Click(host, "Use");
+        Assert.Contains("You swallow the bitter stone.", host.Screen());
+        Assert.Equal(0f, TreasureManager.Instance.HasTreasure("BEZOAR"));
+    }
+
+    [Fact]
+    public void TheDailyCostOfAResearchedTreasureIsApplied()
+    {
+        GameHost host = EnterLairWithTreasures();
+        PlayerAttributes.Instance.SetAttribute("TREASURE_RESEARCHED_WARM_STONE", 1f);
+        float energy = PlayerAttributes.Instance.GetAttribute("ENERGY");
+        TreasureManager.Instance.ApplyEffectsOnDayTransition();
+        Assert.Equal(energy + 5f, PlayerAttributes.Instance.GetAttribute("ENERGY"));
+    }
+
+    [Fact]
+    public void TheKnowledgeTabShowsThePreyItsMasteryAllows()
     {
         GameHost host = EnterLair();
-        Click(host, "TREASURE");
-        Click(host, "Dig through the loose earth at the back.");
-        foreach (string c in new[] { "click TreasureGain", "click TreasureGain", "wait 2", "look", "click Menu", "wait 1", "look", "click TreasureHolder(Clone)", "look", "click KnowledgeTab", "look", "click AbilitiesTab", "look", "click StatusTab", "look", "click TarotTab", "look" })
-        {
-            System.Console.WriteLine("> " + c + " " + host.Command(c));
-            System.Console.WriteLine(host.Screen());
-        }
-        System.Console.WriteLine(PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN"));
+        Do(host, "click Menu", "click KnowledgeTab");
+        Assert.Contains("A nimble climber", host.Screen());
+        Assert.Contains("You know little of this creature yet.", host.Screen());
+
+        PlayerAttributes.Instance.SetAttribute("REEDHOPPER_MASTERY", 5f);
+        Assert.True(KnowledgeManager.Instance.GetComponent<MiddleManager>().DisplayByID("reedhopper"));
+        Do(host, "look");
+        Assert.Contains("It tires in deep water", host.Screen());
+    }
+
+    [Fact]
+    public void AnAbilityIsUsedFromItsRow()
+    {
+        GameHost host = EnterLair();
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 20f);
+        Do(host, "click Menu", "click AbilitiesTab");
+        Assert.Equal(2, host.Screen().Split('\n').Count(l => l.StartsWith("[") && l.EndsWith("None yet.")));
+        Click(host, "Kindle");
+        Assert.Contains("Stoke the fire of your Core.", host.Screen());
+        float health = PlayerAttributes.Instance.GetAttribute("HEALTH");
+        Click(host, "Use");
+        Assert.Equal(15f, PlayerAttributes.Instance.GetAttribute("ENERGY"));
+        Assert.True(PlayerAttributes.Instance.GetAttribute("HEALTH") > health);
+    }
+
+    [Fact]
+    public void AnAbilityGainedWhereNoneWasTakesClicks()
+    {
+        GameHost host = EnterLair();
+        Do(host, "click Menu", "click AbilitiesTab", "click TarotTab");
+        PlayerAttributes.Instance.SetAttribute("WATER", 20f);
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 20f);
+        Do(host, "click AbilitiesTab");
+        Click(host, "Flowing Strike");
+        Assert.Contains("Move like Water around your foe's guard", host.Screen());
+        Click(host, "Intuition");
+        Click(host, "Use");
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("TEMP_USED_INTUITION"));
+    }
+
+    [Fact]
+    public void TheStatusTabTellsEachElementsGrade()
+    {
+        GameHost host = EnterLair();
+        PlayerAttributes.Instance.SetAttribute("FIRE", 25f);
+        Do(host, "click Menu", "click StatusTab");
+        Assert.Contains("You have achieved the second grade of mastery in the fire element.", host.Screen());
+        Assert.Contains("You have not yet reached any grade of mastery in the air element.", host.Screen());
+    }
+
+    [Fact]
+    public void TheTarotTabCyclesThroughTheCardsAndOpensWithNone()
+    {
+        GameHost host = EnterLair();
+        TarotManager.Instance.cards[1].hint = "";
+        Do(host, "click Menu", "click TarotTab");
+        Assert.DoesNotContain("The Sun", host.Screen());
+
+        GlobalAttributes.Instance.SetAttribute("TAROT_SUN", 1f);
+        TarotManager.Instance.cards[1].hint = "Seen only by those who hunt at night.";
+        Do(host, "click StatusTab", "click TarotTab");
+        Assert.Contains("Warmth on your scales", host.Screen());
+        Click(host, "Next");
+        Assert.Contains("Seen only by those who hunt at night.", host.Screen());
+    }
+
+    [Fact]
+    public void TheStatDistributionSpendsItsPointsAndLeadsOn()
+    {
+        GameHost host = EnterLair();
+        Click(host, "REST");
+        Click(host, "Meditate on the Four Elements.");
+        Assert.Contains("Give your strength to the Four Elements.", host.Screen());
+        Click(host, "Finish");
+        Assert.Contains("You still have 3 points to give.", host.Screen());
+        Click(host, "No");
+        Do(host, "click FIREUp", "click FIREUp", "click WATERUp", "wait 1");
+        Assert.Equal(12f, PlayerAttributes.Instance.GetAttribute("FIRE"));
+        Assert.Equal(11f, PlayerAttributes.Instance.GetAttribute("WATER"));
+        Assert.DoesNotContain("FIREUp", host.Screen());
+        Click(host, "Finish");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+    }
+
+    [Fact]
+    public void EscapeClosesTheSettingsThatTheButtonOpened()
+    {
+        GameHost host = Run();
+        Click(host, "Settings");
+        Assert.Contains("White text", host.Screen());
+        Do(host, "key Escape");
+        Assert.DoesNotContain("White text", host.Screen());
     }
 }
