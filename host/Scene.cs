@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "eade8d5f19ed79051deb661f3fd2dbb7";
+    public const string DataChecksum = "c6b2861b6189adb1dfd587daca463549";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -65,6 +65,7 @@ public static class Scene
         });
         DevToolsScreens.Register();
         LairScreens.Register();
+        MapScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -210,6 +211,7 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
+        MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -241,14 +243,15 @@ public static class Scene
         mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
         mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
 
-        GameObject changer = Make("EventChanger");
+        GameObject changer = Make("EventChanger", null, "EventBase");
         TransitionManager tm = changer.AddComponent<TransitionManager>();
         EventChanger ec = changer.AddComponent<EventChanger>();
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
-        ec.ignored_save_events = new[] { "SceneLoader" };
-        ec.prefab_events = new[] { "LairUI" };
+        // A save at the day's end would pass the day again when loaded.
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();

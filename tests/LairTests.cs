@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>The lair: entered from the story, its greeting and messages, its buttons, menus and the stat distribution.</summary>
 public class LairTests : HostTest
 {
-    static GameHost EnterLair()
+    internal static GameHost EnterLair()
     {
         GameHost host = Run();
         Click(host, "New Game");
@@ -69,8 +69,7 @@ public class LairTests : HostTest
         Assert.Contains("Morning light reaches into the den.", host.Screen());
 
         Click(host, "EXIT");
-        Assert.DoesNotContain("a long shadow", host.Screen());
-        Assert.DoesNotContain("Morning light reaches into the den.", host.Screen());
+        Assert.Contains("The Cedar Vale lies below the ridge", host.Screen());
     }
 
     [Fact]
@@ -100,13 +99,17 @@ public class LairTests : HostTest
     }
 
     [Fact]
-    public void TheDailyCostOfAResearchedTreasureIsApplied()
+    public void TheDaysEndAppliesTheDailyCostAndMovesTheDial()
     {
         GameHost host = EnterLairWithTreasures();
         PlayerAttributes.Instance.SetAttribute("TREASURE_RESEARCHED_WARM_STONE", 1f);
         float energy = PlayerAttributes.Instance.GetAttribute("ENERGY");
-        TreasureManager.Instance.ApplyEffectsOnDayTransition();
+        Click(host, "REST");
+        Click(host, "Sleep until the next sun.");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
         Assert.Equal(energy + 5f, PlayerAttributes.Instance.GetAttribute("ENERGY"));
+        Material shadow = GameObject.Find("SunDial").GetComponent<SunDialBase>().shadowObject.GetComponent<SpriteRenderer>().material;
+        Assert.Equal(0.1f, shadow.GetFloat("_Value"), 3);
     }
 
     [Fact]
