@@ -35,10 +35,9 @@ public static class LairScreens
         hidden.LairMessages.priorityPopups = new[] { hunger };
 
         TarotManager tarot = managers.GetComponent<TarotManager>();
-        tarot.cards = new System.Collections.Generic.List<TarotManager.TarotCard> {
-            Card("SUN", "The Sun", "Warmth on your scales, and the strength to rise.", ""),
-            Card("MOON", "The Moon", "The hunter that waits in the dark.", "Seen only by those who hunt at night."),
-        };
+        tarot.cards.Add(Card("MOON", "The Moon", "The hunter that waits in the dark.", "Seen only by those who hunt at night."));
+        // The cards' art, blank here.
+        foreach (TarotManager.TarotCard card in tarot.cards) card.img = Resources.Load<Sprite>("Tarot/" + card.cardID.ToLower());
 
         SunDialState day = new SunDialState();
         day.currentDayAttribute = "TIME";
@@ -58,7 +57,6 @@ public static class LairScreens
         card.desc = desc;
         card.hint = hint;
         card.statEffects = new EventOptionStatInfluence[0];
-        card.img = Resources.Load<Sprite>("Tarot/" + id.ToLower());
         return card;
     }
 

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "1420a6ccdcf5113bb7ce69fc1467cf41";
+    public const string DataChecksum = "63b31aea6acd6c612bbc8e41c9bc7521";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -68,6 +68,7 @@ public static class Scene
         MapScreens.Register();
         LabyrinthScreens.Register();
         GalleryScreens.Register();
+        AfterScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -144,7 +145,9 @@ public static class Scene
         start.storeInPlayerAttribute = false;
         start.event_option = new EventOption();
         EventDestination first = new EventDestination("intro", "fade");
-        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH") };
+        EventOptionStatInfluence lives = StartingStat("LIVES");
+        lives.stat_influence = 3f;
+        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH"), lives };
         start.event_option.option_destinations = new[] { first };
         newGame.OnClick.AddPersistentCall(start, "OnInvoke");
         RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
@@ -266,7 +269,7 @@ public static class Scene
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -275,8 +278,9 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
-        LairScreens.Build(ec, hidden);
         DevToolsScreens.Build(hidden);
+        AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
+        LairScreens.Build(ec, hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

@@ -169,12 +169,12 @@ public class LairTests : HostTest
         GameHost host = EnterLair();
         TarotManager.Instance.cards[1].hint = "";
         Do(host, "click Menu", "click TarotTab");
-        Assert.DoesNotContain("The Sun", host.Screen());
+        Assert.DoesNotContain("painted card", host.Screen());
 
         GlobalAttributes.Instance.SetAttribute("TAROT_SUN", 1f);
         TarotManager.Instance.cards[1].hint = "Seen only by those who hunt at night.";
         Do(host, "click StatusTab", "click TarotTab");
-        Assert.Contains("Warmth on your scales", host.Screen());
+        Assert.Contains("A painted card, warm to the touch.", host.Screen());
         Click(host, "Next");
         Assert.Contains("Seen only by those who hunt at night.", host.Screen());
     }
