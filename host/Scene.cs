@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "407e3168a9dfdba78f22cc4e737b0bb1";
+    public const string DataChecksum = "63b31aea6acd6c612bbc8e41c9bc7521";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -213,7 +213,7 @@ public static class Scene
         screen.upperBounds = new Vector2(100f, 100f);
         screen.lowerBounds = new Vector2(-100f, -100f);
 
-        GameObject player = Make("PlayerAttributes");
+        GameObject player = Make("Player");
         player.AddComponent<StatusEffectsManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
@@ -237,7 +237,6 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
-        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
         MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
@@ -291,6 +290,7 @@ public static class Scene
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
+        LairScreens.Build(ec, hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
