@@ -1,4 +1,4 @@
-// The in-game menu, the keys, the pause and the parallax of the scene, and the effects that mute the
+// The system menu (the main menu or quit, the settings), the pause and the parallax of the scene, and the effects that mute the
 // sound or stop the parallax, built as the scene and prefab files would hold them.
 using System.Linq;
 using UnityEngine;
@@ -19,27 +19,26 @@ public static class MenusScreens
         });
     }
 
-    /// <summary>The in-game menu (its button leads back to the main menu, or quits there), Escape for the
-    /// settings, the settings menu as the pause that takes the in-game menu's input, and the parallax floater.</summary>
+    /// <summary>The system menu (its button leads back to the main menu, or quits there), the settings menu as
+    /// the pause that takes the system menu's input, and the parallax floater.</summary>
     public static void Build(UI_Manager settingsMenu, SettingsManager settings)
     {
         settings.fontSize = 6f;
         settings.muteAudio = EngineHost.prefabs["Effects/MuteAudio"];
 
-        GameObject root = Scene.Make("GameMenu");
+        GameObject root = Scene.Make("SystemMenu");
         root.transform.localPosition = new Vector3(7f, 4.5f, 0f);
         UI_Manager menu = root.AddComponent<UI_Manager>();
-        menu.id = "GAME";
+        menu.id = "SYSTEM";
         root.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.6f);
         MenuOpener opener = root.AddComponent<MenuOpener>();
-        opener.menuName = "GameMenu";
+        opener.menuName = "SystemMenu";
         opener.openMenu = UI_Manager.MenuTab.BG;
         opener.openOnClick = true;
         opener.removeOnActivate = false;
         Scene.Text("Label", root.transform, "Menu");
-        root.AddComponent<KeyboardControls>().settingsMenuInaccessible = new System.Collections.Generic.List<string> { "wronggamefiles" };
 
-        GameObject panel = Scene.Make("GameMenuPanel", root.transform);
+        GameObject panel = Scene.Make("SystemMenuPanel", root.transform);
         panel.AddComponent<UI_Element>();
         menu.bg_elements = new[] { panel };
 
@@ -61,11 +60,11 @@ public static class MenusScreens
 
         UI_Button openSettings = Scene.Button("GameSettings", panel.transform, "Settings", new Vector3(0f, -2f, 0f));
         openSettings.OnClick.AddPersistentCall(openSettings.gameObject.AddComponent<OpenSettingsMenu>(), "OpenSettings");
-        UI_Button close = Scene.Button("CloseGameMenu", panel.transform, "Close", new Vector3(0f, -3f, 0f));
+        UI_Button close = Scene.Button("CloseSystemMenu", panel.transform, "Close", new Vector3(0f, -3f, 0f));
         close.OnClick.AddPersistentCall(menu, "AnimateClose");
         foreach (UI_Button button in new[] { leave, openSettings, close }) Scene.FadesWithPanel(button.gameObject);
 
-        // While the settings are up the game is paused: the in-game menu takes no input, the settings' buttons do.
+        // While the settings are up the game is paused: the system menu takes no input, the settings' buttons do.
         PauseUI pause = settingsMenu.gameObject.AddComponent<PauseUI>();
         pause.uimanager_object = root;
         pause.pauseUI = settingsMenu.bg_elements[0];

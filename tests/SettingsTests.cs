@@ -88,17 +88,17 @@ public class SettingsTests : HostTest
     }
 
     [Fact]
-    public void EscapeOpensAndClosesTheSettingsWhichPauseTheInGameMenu()
+    public void EscapeOpensAndClosesTheSettingsWhichPauseTheSystemMenu()
     {
         GameHost host = Run();
-        Assert.Contains("GameMenu: Menu", host.Screen());
+        Assert.Contains("SystemMenu: Menu", host.Screen());
         host.Command("key Escape");
         Assert.Contains("CloseSettings: Close", host.Screen());
-        Assert.DoesNotContain("GameMenu: Menu", host.Screen());
-        Assert.False(GameObject.Find("GameMenu").GetComponent<UI_Manager>().ui_enabled);
+        Assert.DoesNotContain("SystemMenu: Menu", host.Screen());
+        Assert.False(GameObject.Find("SystemMenu").GetComponent<UI_Manager>().ui_enabled);
         host.Command("key Escape");
         Assert.DoesNotContain("CloseSettings: Close", host.Screen());
-        Assert.Contains("GameMenu: Menu", host.Screen());
+        Assert.Contains("SystemMenu: Menu", host.Screen());
     }
 
     [Fact]
@@ -106,13 +106,13 @@ public class SettingsTests : HostTest
     {
         GameHost host = Run();
         Click(host, "New Game");
-        Click(host, "Menu");
+        host.Command("click SystemMenu");
         Click(host, "Main Menu");
         Assert.Contains("The game was last saved less than a minute ago.", host.Screen());
         Click(host, "Yes");
         Assert.Contains("NewGame: New Game", host.Screen());
 
-        Click(host, "Menu");
+        host.Command("click SystemMenu");
         Assert.Contains("MainMenuButton: Quit", host.Screen());
         host.Command("click MainMenuButton");
         Assert.Contains("Are you sure you want to quit the game?", host.Screen());
