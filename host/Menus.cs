@@ -7,16 +7,8 @@ public static class MenusScreens
 {
     public static void Register()
     {
-        EngineHost.RegisterPrefab("Effects/MuteAudio", () => {
-            GameObject go = Scene.Make("MuteAudio");
-            go.AddComponent<MuteAudio>();
-            return go;
-        });
-        EngineHost.RegisterPrefab("Effects/StopParallax", () => {
-            GameObject go = Scene.Make("StopParallax");
-            go.AddComponent<StopParallax>();
-            return go;
-        });
+        EngineHost.RegisterPrefab("Effects/MuteAudio", () => Scene.WithScript<MuteAudio>("MuteAudio"));
+        EngineHost.RegisterPrefab("Effects/StopParallax", () => Scene.WithScript<StopParallax>("StopParallax"));
     }
 
     /// <summary>The system menu (its button leads back to the main menu, or quits there), the settings menu as

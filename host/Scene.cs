@@ -18,6 +18,14 @@ public static class Scene
         return go;
     }
 
+    /// <summary>An object holding one script, as most effect prefabs are.</summary>
+    internal static GameObject WithScript<T>(string name) where T : Component
+    {
+        GameObject go = Make(name);
+        go.AddComponent<T>();
+        return go;
+    }
+
     internal static TextMeshPro Text(string name, Transform parent, string text = "")
     {
         GameObject go = Make(name, parent);
