@@ -206,4 +206,35 @@ public class LairTests : HostTest
         Do(host, "key Escape");
         Assert.DoesNotContain("White text", host.Screen());
     }
+
+    static GameHost EnterStatDistribution()
+    {
+        GameHost host = EnterLair();
+        Click(host, "REST");
+        Click(host, "Meditate on the Four Elements.");
+        return host;
+    }
+
+    [Fact]
+    public void AStatWithoutAGemStillLetsTheDistributionFinish()
+    {
+        GameHost host = EnterStatDistribution();
+        GameObject.Find("AIR").GetComponent<StatDistributionGem>().element = "Air";
+        Do(host, "click AIRUp", "click AIRUp", "click AIRUp", "wait 1");
+        Click(host, "Finish");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+    }
+
+    [Fact]
+    public void TheDiamondStopsPulsingOnceThePointsAreSpent()
+    {
+        GameHost host = EnterStatDistribution();
+        Do(host, "click EARTHUp", "wait 0.5", "click EARTHUp", "click EARTHUp");
+        AlphaPulse[] glows = GameObject.Find("Diamond").GetComponentsInChildren<AlphaPulse>();
+        for (int i = 0; i < 30; i++)
+        {
+            Do(host, "wait 0.1");
+            Assert.All(glows, g => Assert.True(g.sp.color.a < 0.01f));
+        }
+    }
 }
