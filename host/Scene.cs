@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "407e3168a9dfdba78f22cc4e737b0bb1";
+    public const string DataChecksum = "fd2b148509efeb6da642ae9fcd5249cd";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

@@ -1041,7 +1041,16 @@ namespace UnityEngine
             coroutines.Remove(co);
         }
 
+        static int advancing;
+
         static void Advance(Coroutine co)
+        {
+            advancing++;
+            try { AdvanceRoutine(co); }
+            finally { advancing--; }
+        }
+
+        static void AdvanceRoutine(Coroutine co)
         {
             while (!co.done)
             {
@@ -1054,7 +1063,9 @@ namespace UnityEngine
                 co.resumeFrame = Time.frameCount + 1;
                 if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
                 // A WaitUntil, like a nested routine, is run at once when yielded: one already true goes on.
-                else if (current is WaitUntil)
+                // One yielded by a routine that another routine started waits for the next frame's check,
+                // so a routine that restarts itself behind a true WaitUntil runs once a frame.
+                else if (current is WaitUntil && advancing == 1)
                 {
                     bool ready;
                     try { ready = ((WaitUntil)current).predicate(); }
@@ -1077,7 +1088,7 @@ namespace UnityEngine
             if (w is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
             if (w is WaitForSeconds) return Time.time >= co.resumeAt;
-            if (w is WaitUntil) return ((WaitUntil)w).predicate();
+            if (w is WaitUntil) return Time.frameCount >= co.resumeFrame && ((WaitUntil)w).predicate();
             if (w is Coroutine) return ((Coroutine)w).done;
             return Time.frameCount >= co.resumeFrame;
         }

@@ -60,6 +60,7 @@ public class AfterTests : HostTest
     {
         GameHost host = ToTheTrail();
         Click(host, "Stand against the stonehide.");
+        Click(host, "Let the dark take you.");
         Click(host, "Look back on your life.");
         string screen = host.Screen();
         Assert.Contains("The Silence Reclaims You", screen);
@@ -79,6 +80,27 @@ public class AfterTests : HostTest
         Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("WATER"));
         Click(host, "Finish");
         Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
+    }
+
+    [Fact]
+    public void TheLairsReawakeningLosesALifeAndRestoresTheLairsSave()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        // What a story's narrow escape sets before the den.
+        PlayerAttributes.Instance.SetAttribute("REAWAKENING", 1f);
+        Click(host, "Make the dry den your lair.");
+        Assert.Contains("Your legs give way beneath you", host.Screen());
+        Click(host, "Look back on your life.");
+        Assert.True(File.Exists(saves + SaveAndLoad.DEFAULT_SAVE_PATH));
+        Click(host, "Continue");
+        Assert.Contains("draws you back to where you last slept", host.Screen());
+        host.Wait(10f);
+        Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("LIVES"));
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("REAWAKENING"));
+        Assert.Contains("REST", host.Screen());
     }
 
     [Fact]
