@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "fd2b148509efeb6da642ae9fcd5249cd";
+    public const string DataChecksum = "e92e8e5c8fc131c935327ddb25a58143";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -205,7 +205,7 @@ public static class Scene
         screen.upperBounds = new Vector2(100f, 100f);
         screen.lowerBounds = new Vector2(-100f, -100f);
 
-        GameObject player = Make("PlayerAttributes");
+        GameObject player = Make("Player");
         player.AddComponent<StatusEffectsManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
@@ -229,7 +229,6 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
-        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
         MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
@@ -281,6 +280,7 @@ public static class Scene
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
+        LairScreens.Build(ec, hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
