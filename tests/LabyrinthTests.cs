@@ -23,6 +23,7 @@ public class LabyrinthTests : HostTest
         Assert.Contains("Old bones lie half sunk in the moss.", screen);
         Assert.DoesNotContain("East, to the spring", screen);
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("LABYRINTH_ROOM"));
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("TEMP_STEPS_TAKEN"));
 
         Click(host, "Old bones");
         screen = host.Screen();
