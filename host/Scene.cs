@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "9f16eb19f9edc84f358d6f99494af079";
+    public const string DataChecksum = "e92e8e5c8fc131c935327ddb25a58143";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -68,6 +68,7 @@ public static class Scene
         MapScreens.Register();
         LabyrinthScreens.Register();
         GalleryScreens.Register();
+        AfterScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -144,7 +145,9 @@ public static class Scene
         start.storeInPlayerAttribute = false;
         start.event_option = new EventOption();
         EventDestination first = new EventDestination("intro", "fade");
-        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH") };
+        EventOptionStatInfluence lives = StartingStat("LIVES");
+        lives.stat_influence = 3f;
+        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH"), lives };
         start.event_option.option_destinations = new[] { first };
         newGame.OnClick.AddPersistentCall(start, "OnInvoke");
         RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
@@ -202,7 +205,7 @@ public static class Scene
         screen.upperBounds = new Vector2(100f, 100f);
         screen.lowerBounds = new Vector2(-100f, -100f);
 
-        GameObject player = Make("PlayerAttributes");
+        GameObject player = Make("Player");
         player.AddComponent<StatusEffectsManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
@@ -226,7 +229,6 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
-        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
         MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
@@ -267,7 +269,7 @@ public static class Scene
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -277,6 +279,8 @@ public static class Scene
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
         DevToolsScreens.Build(hidden);
+        AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
+        LairScreens.Build(ec, hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

@@ -1,0 +1,143 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>After the hunt and after death: results, mastery, the merit screen, the awakening, the new life, tarot cards.</summary>
+public class AfterTests : HostTest
+{
+    /// <summary>New Game, then the valley's trail to the treetail and the stonehide.</summary>
+    static GameHost ToTheTrail()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        Click(host, "Follow the deer's trail.");
+        return host;
+    }
+
+    /// <summary>A kill and its results, on to the way back.</summary>
+    static GameHost AKillAndItsResults()
+    {
+        GameHost host = ToTheTrail();
+        Click(host, "Run the treetail down.");
+        Click(host, "Continue");
+        Click(host, "Continue");
+        Click(host, "Look back on the hunt.");
+        host.Wait(6f);
+        Click(host, "Continue");
+        return host;
+    }
+
+    [Fact]
+    public void AWonHuntShowsItsStatGainsMasteryAndResultsWithAGradeUp()
+    {
+        GameHost host = ToTheTrail();
+        Click(host, "Run the treetail down.");
+        Click(host, "Continue");
+        // The Essence's +10 Fire, counted once as the event's gain and once as the stat's change.
+        Assert.Contains("Your Fire grows a great deal.", host.Screen());
+        Click(host, "Continue");
+        Assert.Contains("You understand the ways of the Treetail a little better.", host.Screen());
+
+        Click(host, "Look back on the hunt.");
+        string screen = host.Screen();
+        Assert.Contains("The hunt is over.", screen);
+        Assert.Contains("You have achieved the first grade of mastery in the Fire element.", screen);
+        Assert.Contains("Power Strike", screen);
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("GRADEUP_FIRE"));
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetPreyKills("TREETAIL"));
+
+        host.Wait(6f);
+        Assert.DoesNotContain("grade of mastery", host.Screen());
+        Click(host, "Continue");
+        Assert.Contains("You carry what is left of the kill back along the trail.", host.Screen());
+    }
+
+    [Fact]
+    public void ALostFightLeadsThroughTheMeritScreenAndTheAwakeningToANewLife()
+    {
+        GameHost host = ToTheTrail();
+        Click(host, "Stand against the stonehide.");
+        Click(host, "Let the dark take you.");
+        Click(host, "Look back on your life.");
+        string screen = host.Screen();
+        Assert.Contains("The Silence Reclaims You", screen);
+        Assert.Contains("You never tasted the Essence of a kill.", screen);
+        Assert.Contains("You have achieved no grade of Mastery in the Fire Element.", screen);
+        Assert.False(File.Exists(saves + SaveAndLoad.DEFAULT_SAVE_PATH));
+
+        Click(host, "Continue");
+        Assert.Equal(3, host.Screen().Split('\n').Count(l => l == "(life)"));
+        host.Wait(10f);
+        Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("LIVES"));
+        Assert.Contains("Another life waits for you. Where will you wake?", host.Screen());
+
+        Click(host, "Wake by the river, among the reeds.");
+        Click(host, "Yes");
+        Assert.Contains("Choose what to carry into your new life. You have 0 points to spend.", host.Screen());
+        Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("WATER"));
+        Click(host, "Finish");
+        Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
+    }
+
+    [Fact]
+    public void TheLairsReawakeningLosesALifeAndRestoresTheLairsSave()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        // What a story's narrow escape sets before the den.
+        PlayerAttributes.Instance.SetAttribute("REAWAKENING", 1f);
+        Click(host, "Make the dry den your lair.");
+        Assert.Contains("Your legs give way beneath you", host.Screen());
+        Click(host, "Look back on your life.");
+        Assert.True(File.Exists(saves + SaveAndLoad.DEFAULT_SAVE_PATH));
+        Click(host, "Continue");
+        Assert.Contains("draws you back to where you last slept", host.Screen());
+        host.Wait(10f);
+        Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("LIVES"));
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("REAWAKENING"));
+        Assert.Contains("REST", host.Screen());
+    }
+
+    [Fact]
+    public void ATarotCardFoundPopsUpOnceAndGivesItsBonusOnce()
+    {
+        GameHost host = AKillAndItsResults();
+        float fire = PlayerAttributes.Instance.GetAttribute("FIRE");
+        Click(host, "Continue");
+        Assert.Contains("A painted card, warm to the touch.", host.Screen());
+        Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("TAROT_SUN"));
+        Assert.Equal(fire + 1f, PlayerAttributes.Instance.GetAttribute("FIRE"));
+
+        Click(host, "The Sun");
+        host.Wait(1.5f);
+        Assert.DoesNotContain("A painted card", host.Screen());
+        Click(host, "Go back to the valley.");
+        Assert.Equal(fire + 1f, PlayerAttributes.Instance.GetAttribute("FIRE"));
+    }
+
+    [Fact]
+    public void ATarotCardSeenInAnEarlierLifeDoesNotPopUpNorHoldTheStory()
+    {
+        GameHost host = AKillAndItsResults();
+        GlobalAttributes.Instance.SetAttribute("TAROT_SUN", 2f);
+        Click(host, "Continue");
+        Assert.DoesNotContain("A painted card, warm to the touch.", host.Screen());
+        Assert.Equal(0, FXManager.Instance.effectHolders);
+        Click(host, "Go back to the valley.");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+    }
+
+    [Fact]
+    public void ASecondTarotManagerLeavesTheFirstInCharge()
+    {
+        Run();
+        TarotManager first = TarotManager.Instance;
+        new GameObject("Extra").AddComponent<TarotManager>();
+        Assert.Same(first, TarotManager.Instance);
+    }
+}
