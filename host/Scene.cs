@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "63b31aea6acd6c612bbc8e41c9bc7521";
+    public const string DataChecksum = "e92e8e5c8fc131c935327ddb25a58143";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
