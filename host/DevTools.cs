@@ -22,7 +22,7 @@ public static class DevToolsScreens
             return go;
         });
         // Effects that report: one writes the test report when it starts, one uploads it.
-        EngineHost.RegisterPrefab("Effects/GenerateLog", () => Scene.WithScript<GenerateLog>("GenerateLog"));
+        EngineHost.RegisterPrefab("Effects/GenerateLog", () => Scene.WithScript("GenerateLog", typeof(GenerateLog)));
         EngineHost.RegisterPrefab("Effects/PostLog", () => {
             GameObject go = Scene.Make("PostLog");
             go.AddComponent<PostLog>().uri = ReportUploadUri;

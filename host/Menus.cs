@@ -7,8 +7,8 @@ public static class MenusScreens
 {
     public static void Register()
     {
-        EngineHost.RegisterPrefab("Effects/MuteAudio", () => Scene.WithScript<MuteAudio>("MuteAudio"));
-        EngineHost.RegisterPrefab("Effects/StopParallax", () => Scene.WithScript<StopParallax>("StopParallax"));
+        EngineHost.RegisterPrefab("Effects/MuteAudio", () => Scene.WithScript("MuteAudio", typeof(MuteAudio)));
+        EngineHost.RegisterPrefab("Effects/StopParallax", () => Scene.WithScript("StopParallax", typeof(StopParallax)));
     }
 
     /// <summary>The system menu (its button leads back to the main menu, or quits there), the settings menu as

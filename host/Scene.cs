@@ -19,10 +19,10 @@ public static class Scene
     }
 
     /// <summary>An object holding one script, as most effect prefabs are.</summary>
-    internal static GameObject WithScript<T>(string name) where T : Component
+    internal static GameObject WithScript(string name, System.Type script)
     {
         GameObject go = Make(name);
-        go.AddComponent<T>();
+        go.AddComponent(script);
         return go;
     }
 
