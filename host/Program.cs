@@ -5,6 +5,8 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        // The player makes sure the save folder exists, as Unity does for persistentDataPath.
+        System.IO.Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
         GameHost host = new GameHost();
         host.Start();
         Console.Write(host.Screen());

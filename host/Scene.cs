@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "c2f867da25cbbd68dfea49e7fe418b91";
+    public const string DataChecksum = "3cf13dbda535b48125ce423f0c88d092";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,10 +63,11 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        StoryScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
-    static GameObject BuildMessage()
+    internal static GameObject BuildMessage()
     {
         GameObject root = Make("UI_Message");
         root.AddComponent<BoxCollider2D>();
@@ -184,7 +185,7 @@ public static class Scene
         screen.upperBounds = new Vector2(100f, 100f);
         screen.lowerBounds = new Vector2(-100f, -100f);
 
-        GameObject player = Make("PlayerAttributes");
+        GameObject player = Make("Player");
         player.AddComponent<StatusEffectsManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
@@ -237,7 +238,7 @@ public static class Scene
         mm.continue_button = ContinueButton("Continue", drawer.transform, new Vector3(0f, -4.5f, 0f), mm);
         mm.continue_button_2 = ContinueButton("Continue2", drawer.transform, new Vector3(3f, -4.5f, 0f), mm);
         mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
-        mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
+        mm.UI_input = EngineHost.prefabs["UI/UI_Input"];
 
         GameObject changer = Make("EventChanger");
         TransitionManager tm = changer.AddComponent<TransitionManager>();
@@ -253,6 +254,7 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        StoryScreens.AddToScene(player, eventUI, mm, hidden.StatGainManager, managers);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

@@ -36,7 +36,7 @@ public class EventChanger : MonoBehaviour {
 	{
         textMacros = new Dictionary<string, string>();
         textMacros.Add("/EndEvent", "<img : UI/continue_sigil : 1 : 1 : UI/continue_sigil_glow : ffffffff>");
-        textMacros.Add("/EndGame", "<img : UI/continue_sigil : 1.2 : 1.2 : UI/continue_sigil_glow : ffffffff");
+        textMacros.Add("/EndGame", "<img : UI/continue_sigil : 1.2 : 1.2 : UI/continue_sigil_glow : ffffffff>");
 
         hpDisplayer = GetComponentInChildren<HealthAndEnergy>();
 
@@ -522,9 +522,6 @@ public class EventChanger : MonoBehaviour {
 
 		int number_of_choices_actually_loaded = 0;
 
-		// first_time is cleared here, before the option delay check below reads it.
-		first_time = false;
-
 		List<string> special_hidden_options = new List<string>();
 
 		// reset our choices in the appropriate places
@@ -534,11 +531,11 @@ public class EventChanger : MonoBehaviour {
 		// EVENT CHOICES
 		float option_delay_amnt = 0.3f;
 
-        // first_time was set false just above, so this condition never holds here.
         if (first_time && body_text_should_break_drawer)
         {
             option_delay_amnt += initial_drawer_delay_time;
         }
+		first_time = false;
 		
 		for (int i = 0; i < the_event.options.Length; i++)
 		{
@@ -934,9 +931,8 @@ public class EventChanger : MonoBehaviour {
 
             bool messsage_text_after_is_nonempty = false;
 
-            // IndexOf returns -1 when there is no ']', so this holds for any text without one as
-            // well.
-            if (option_event.hidden_message_text.Count() > option_event.hidden_message_text.IndexOf(']'))
+            // True when text follows the first ']' (or there is no ']').
+            if (option_event.hidden_message_text.Count() > option_event.hidden_message_text.IndexOf(']') + 1)
             {
                 messsage_text_after_is_nonempty = true;
             }
@@ -1024,33 +1020,6 @@ public class EventChanger : MonoBehaviour {
                     StartCoroutine(StatCheckGemDisplay.Instance.CycleThroughStatDisplay(null));
 				}, null, null), false, false, false);
     
-            MessageManager.Instance.AddMessage(new MessageManager.MessageType(option_event.option_text, 0.2f, new Color(0.6f, 1f, 0.8f), true,
-                                                () =>
-                                                {
-                                                    MessageManager.Instance.RemoveMessages(true);
-                                                    if (option_event.option_text != "Continue")
-                                                    {
-                                                        MessageManager.Instance.AddMessage(new MessageManager.MessageType("<italic>" + option_event.option_text + "</italic>", 0f, new Color(0.4f, 0.6f, 0.6f), false, null, null, null, null, null), false, false, false);
-                                                    }
-
-                                                    GameObject menu = GameObject.FindGameObjectWithTag("MenuUI");
-                                                    if (menu != null)
-                                                    {
-                                                        menu.GetComponent<UI_Manager>().Animate(UI_Manager.MenuTab.Off, false);
-                                                    }
-                                                    option_event.LoadEvent(false);
-                                                },
-                                                () =>
-                                                {
-                                                    if (StatCheckGemDisplay.Instance == null || !StatCheckGemDisplay.Instance.gameObject.activeSelf) return;
-                                                    StartCoroutine(StatCheckGemDisplay.Instance.CycleThroughStatDisplay(option_event.option_destinations));
-                                                },
-                                                () =>
-                                                {
-                                                    if (StatCheckGemDisplay.Instance == null || !StatCheckGemDisplay.Instance.gameObject.activeSelf) return;
-                                                    StartCoroutine(StatCheckGemDisplay.Instance.CycleThroughStatDisplay(null));
-                                                }, null, null), false, false, false);
-
             if (hiddenOptionText.Count() > 0)
 			{
 				if (hiddenOptionText.Count() == 1)

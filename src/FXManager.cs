@@ -195,13 +195,12 @@ public class FXManager : MonoBehaviour
 	{
 		foreach (GameObject gameObject in GameObject.FindGameObjectsWithTag("TemporaryEffect"))
 		{
-			// The table is keyed by id strings, so these integer-key lookups and removals do not
-			// match those entries; the object is destroyed regardless.
-			for (int i = 0; i < this.effect_references.Count; i++)
+			// Removing ends the enumeration at once, so the table is not read again after it changes.
+			foreach (object key in this.effect_references.Keys)
 			{
-				if (this.effect_references[i] == gameObject)
+				if (this.effect_references[key] == gameObject)
 				{
-					this.effect_references.Remove(i);
+					this.effect_references.Remove(key);
 					break;
 				}
 			}

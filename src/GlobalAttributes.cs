@@ -29,9 +29,9 @@ public class GlobalAttributes : MonoBehaviour
     void Awake() {
         if(Instance != null)
         {
-            // Only the component is destroyed, and Instance is still reassigned to it, so the
-            // newest copy always wins.
+            // Only the component is destroyed; the first copy stays the Instance.
             Destroy(this);
+            return;
         }
         Instance = this;
 

@@ -16,9 +16,8 @@ public static class RachelFriendshipManager
     {
         if(friend_strength == 0)
         {
-            // A zero friend_strength returns -1 rather than dividing by zero, so callers get a
-            // nonzero count and GetDamageDealtToFriends carries on.
-            return -1;
+            // A zero friend_strength means no friends rather than dividing by zero.
+            return 0;
         }
         // Rounds up, so a partial friend counts as a whole one: total 25 at strength 10 gives 3
         // friends.

@@ -67,9 +67,7 @@ public class TestOfHistory : MonoBehaviour
 			GetComponent<UI_SlideBar>().AddButton(new List<Sprite> { wall.background, wall.foreground },
 				wall.shortDescription, delegate
 				{
-					// The option triggered uses index + 1, not the wall's optionTagToTrigger
-					// field.
-					EventChanger.Instance.ActivateOption("TEST_HISTORY" + (wall.index + 1), false);
+					EventChanger.Instance.ActivateOption(wall.optionTagToTrigger, false);
 					PlayerAttributes.Instance.SetAttribute("TEMP_HIDE_TEST", 1);
 					GetComponent<UI_SlideBar>().SetRunning(true);
 				}, false, glowSprite);

@@ -232,7 +232,7 @@ public class TextAnimator : MonoBehaviour
                         }
                     }
 
-                    StartCoroutine(Colorshift(start_index, end_index, one, three, four, five));
+                    StartCoroutine(Colorshift(start_index, end_index - start_index, one, three, four, five));
                 }
                 break;
             // Arguments are rate and strength. Rate sets how often a random letter jumps; strength
@@ -931,7 +931,7 @@ public class TextAnimator : MonoBehaviour
         for(int i = 0; i < colors.Length - 1; i++)
         {
             Color one = textToColor((colors[i].Substring(0, 1) == "#" ? string.Empty : "#") + colors[i]);
-            Color two = textToColor((colors[i].Substring(0, 1) == "#" ? string.Empty : "#") + colors[i + 1]);
+            Color two = textToColor((colors[i + 1].Substring(0, 1) == "#" ? string.Empty : "#") + colors[i + 1]);
 
             start_change = start + (i * length_per_color);
             // The +1 makes each segment reach the first letter of the next segment, so that letter

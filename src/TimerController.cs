@@ -33,8 +33,9 @@ public class TimerController : MonoBehaviour
 			timerVal = 0;
 			maxTimerVal = 0;
 			
-			// timerActive makes TIMEOUT fire once per run, not every frame at zero.
-			if (timerActive)
+			// timerActive makes TIMEOUT fire once per run, not every frame at zero; it waits while a
+			// continue is pending, as ActivateOption refuses it then.
+			if (timerActive && !MessageManager.Instance.HasContinue())
 			{
 				timerActive = false;
 				if (EventChanger.Instance)

@@ -1197,7 +1197,7 @@ namespace UnityEngine
 
         public static void TypeText(string text)
         {
-            Input.inputString = text + "\n";
+            Input.inputString = text + "\r";
             Input.down.Add(KeyCode.Return);
             Step();
         }
