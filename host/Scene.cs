@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "3cf13dbda535b48125ce423f0c88d092";
+    public const string DataChecksum = "2dff4e50eb1046f4b99f921aae654d94";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

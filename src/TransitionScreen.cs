@@ -378,6 +378,9 @@ public class TransitionScreen : MonoBehaviour {
 			t += Time.deltaTime;
 			yield return new WaitForEndOfFrame();
 		}
+		// The loop ends before the curve reaches 1, so the covered state is held for one frame.
+		currentState = TransitionState.DuringFullFade;
+		yield return new WaitForEndOfFrame();
 		clickBlocker.SetActive(false);
 		currentState = TransitionState.NoTransition;
 	}
