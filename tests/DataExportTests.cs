@@ -40,7 +40,7 @@ public class DataExportTests : HostTest
         ExportAndReload(host, "Managers Save Mastery Data", () => PreyMasteryManager.Instance.masteries, () => XMLParser.GetMasteryData());
         ExportAndReload(host, "Managers Save Hunting Ground Data to XML", () => HuntingGroundDataHolder.Instance.huntingGroundData, () => XMLParser.GetHuntingGroundData());
         ExportAndReload(host, "Managers Save all Prey Data", () => PreyDataHolder.Instance.prey_data, () => XMLParser.GetPreyDataList());
-        ExportAndReload(host, "PlayerAttributes Save Status Effects as XML", () => PlayerAttributes.Instance.statusEffects.allPossibleEffects, () => XMLParser.GetStatusEffectsList());
+        ExportAndReload(host, "Player Save Status Effects as XML", () => PlayerAttributes.Instance.statusEffects.allPossibleEffects, () => XMLParser.GetStatusEffectsList());
         string labyrinths = Dump(LabyrinthDataHolder.Instance.labyrinths);
         ExportAndReload(host, "Managers ExportData", () => labyrinths, () => { host.Command("menu Managers ImportData"); return Dump(LabyrinthDataHolder.Instance.labyrinths); });
 
@@ -61,7 +61,7 @@ public class DataExportTests : HostTest
         EventOptionStatDependence fireAtLeastEarth = new EventOptionStatDependence("FIRE", 1f, 5f, "EARTH", 0.5f);
         StatusEffectsManager.StatusEffect effect = PlayerAttributes.Instance.statusEffects.allPossibleEffects[0];
         effect.onApplyDest = new[] { new EventDestination("lair_base", "fadewhite", 2, new[] { fireAtLeastEarth }, new EventOptionStatInfluence[0], new FXEffect[0]) };
-        ExportAndReload(host, "PlayerAttributes Save Status Effects as XML", () => PlayerAttributes.Instance.statusEffects.allPossibleEffects, () => XMLParser.GetStatusEffectsList());
+        ExportAndReload(host, "Player Save Status Effects as XML", () => PlayerAttributes.Instance.statusEffects.allPossibleEffects, () => XMLParser.GetStatusEffectsList());
         Assert.Equal("lair_base", XMLParser.GetStatusEffectsList()[0].onApplyDest[0].destination_ID);
 
         PreyDataHolder.PreyData prey = PreyDataHolder.Instance.prey_data[0];
