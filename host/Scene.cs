@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "9608b89f2742d40e98c2a121760a5320";
+    public const string DataChecksum = "884f5a3b79af442a7898edea5fcea9de";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

@@ -187,6 +187,10 @@ public static class StoryScreens
         root.gameObject.AddComponent<BoxCollider>().size = new Vector3(12f, 3f, 0.1f);
         UI_SlideBar bar = root.gameObject.AddComponent<UI_SlideBar>();
         TestOfHistory test = root.gameObject.AddComponent<TestOfHistory>();
+        // The walls open for choosing each time the test starts.
+        EventOptionStatInfluence selecting = new EventOptionStatInfluence();
+        selecting.stat = "TEMP_HIDE_TEST";
+        root.gameObject.AddComponent<SetAttribute>().Influence = new[] { selecting };
         bar.uiContainer = root;
         bar.buttonsContainer = Scene.Make("Walls", root).transform;
         TextMeshPro tooltip = Scene.Text("Tooltip", root);
