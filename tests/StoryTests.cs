@@ -1,0 +1,289 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The cedar's tale: what an event can do, met as the story reaches it.</summary>
+public class StoryTests : HostTest
+{
+    /// <summary>A new game into the tale, then straight on to the named event.</summary>
+    static GameHost Reach(string eventName)
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        if (host.Screen().Contains("overwrite your saved game")) Click(host, "Yes");
+        Click(host, "Listen to the old cedar.");
+        EventChanger.Instance.LoadNewEvent(eventName, "fade");
+        host.Settle();
+        return host;
+    }
+
+    static Message[] Messages()
+    {
+        return Object.FindObjectsOfType(typeof(Message)).Cast<Message>().ToArray();
+    }
+
+    static string Tagged(string shown)
+    {
+        return Messages().Select(m => m.text_object.GetComponent<TextMeshPro>().text).First(t => System.Text.RegularExpressions.Regex.Replace(t, "<[^>]*>", "").Contains(shown));
+    }
+
+    static int Lines(GameHost host, string text)
+    {
+        return host.Screen().Split('\n').Count(l => l.Trim() == text);
+    }
+
+    [Fact]
+    public void TheTaleShowsValuesConditionsTagsAndItsEffectsInTurn()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Listen to the old cedar.");
+        string screen = host.Screen();
+        Assert.Contains("\"Your Core burns at 1, little one.\" \"You are still young, so listen closely.\"", screen);
+        Assert.DoesNotContain("strong enough", screen);
+        Assert.Contains("<#B87333FF>creaking wood</color>", Tagged("creaking wood"));
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("HEARD_CEDAR"));
+        Assert.Equal("cedar", EventChanger.Instance.GetCurrentBackground());
+        Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("BG_CEDAR"));
+        Assert.NotNull(GameObject.Find("Embers"));
+
+        Click(host, "Continue");
+        Assert.Contains("Your Core burns a little brighter.", host.Screen());
+        Assert.Contains("hisses a salamander", host.Screen());
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("CEDAR_VISITS"));
+        // The gradient runs from red to yellow, and the colour shift stays on its own word.
+        string embers = Tagged("Embers rise");
+        Assert.StartsWith("<#FF3000FF>E", embers.Substring(embers.IndexOf("<#FF3000FF>")));
+        Assert.Contains("<#FFC100FF>e</color>", embers);
+        TextMeshPro line = Messages().Select(m => m.text_object.GetComponent<TextMeshPro>()).First(t => t.text.Contains("shudders"));
+        int shudders = System.Text.RegularExpressions.Regex.Replace(line.text, "<[^>]*>", "").IndexOf("shudders");
+        host.Wait(0.5f);
+        Color32[] colors = line.textInfo.meshInfo[0].colors32;
+        Assert.NotEqual(255, colors[(shudders + 2) * 4].b);
+        Assert.Equal(255, colors[(shudders + 9) * 4].b);
+
+        Click(host, "Continue");
+        Assert.Contains(Messages(), m => m.messageType.is_image && m.messageType.image_path == "UI/mark_of_the_cedar");
+        Click(host, "Continue");
+        Assert.Null(GameObject.Find("Embers"));
+        Assert.Contains("The embers die down.", host.Screen());
+
+        Click(host, "CedarTrunk");
+        Click(host, "Close your eyes.");
+        Assert.Contains("A fox of fire runs along the ridge.", host.Screen());
+        host.Command("wait 4");
+        Assert.Contains("\"What do foxes fear most?\"", host.Screen());
+    }
+
+    [Fact]
+    public void AStrongCoreHearsTheWholeTaleAndWhiteTextWhitensItsColours()
+    {
+        GameHost host = Run();
+        Click(host, "Settings");
+        Click(host, "White text");
+        Click(host, "Close");
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        Click(host, "Rest on the sun-warmed stones, then climb back up.");
+        Click(host, "Listen to the old cedar.");
+        Assert.Contains("\"Your Core burns at 3, little one.\" \"You are strong enough to hear the whole tale.\"", host.Screen());
+        Assert.DoesNotContain("still young", host.Screen());
+        Assert.Contains("<#FFFFFFFF>creaking wood</color>", Tagged("creaking wood"));
+    }
+
+    [Fact]
+    public void AQuestionTakesTheTypedAnswer()
+    {
+        GameHost host = Reach("story_question");
+        Assert.Contains("UI_Input(Clone): |", host.Screen());
+        host.Command("type Flame!");
+        Assert.Contains("\"flame. Yes,\" the cedar rumbles.", host.Screen());
+
+        host = Reach("story_question");
+        host.Command("type water");
+        Assert.Contains("\"water?\" The cedar sighs. \"No.\"", host.Screen());
+        Click(host, "Answer again.");
+        host.Command("type fire");
+        Assert.Contains("\"fire. Yes,\"", host.Screen());
+    }
+
+    [Fact]
+    public void TheRiddleStoneOpensOnlyForItsAnswer()
+    {
+        GameHost host = Reach("story_riddle");
+        Assert.Contains("What is the result?", host.Screen());
+        float answer = PlayerAttributes.Instance.GetAttribute("TEMP_MATH_ANSWER");
+        host.Command("type " + (answer + 1));
+        Assert.Contains("The riddle stone stays shut. The answer was " + answer + ".", host.Screen());
+
+        Click(host, "Try another riddle.");
+        host.Command("type " + PlayerAttributes.Instance.GetAttribute("TEMP_MATH_ANSWER"));
+        Assert.Contains("The riddle stone grinds aside", host.Screen());
+    }
+
+    [Fact]
+    public void TheOwlStrikesWhenTheTimerRunsOut()
+    {
+        GameHost host = Reach("story_owl");
+        Click(host, "Continue");
+        Assert.Contains("Leap aside.", host.Screen());
+        host.Command("wait 7");
+        Assert.Contains("Too slow.", host.Screen());
+        Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+    }
+
+    [Fact]
+    public void TheTimeoutWaitsForAPendingContinue()
+    {
+        GameHost host = Reach("story_owl");
+        host.Command("wait 8");
+        Assert.DoesNotContain("Too slow.", host.Screen());
+        Click(host, "Continue");
+        Assert.Contains("Too slow.", host.Screen());
+    }
+
+    [Fact]
+    public void AnEffectLeftBehindLeavesTheManagersTableWithIt()
+    {
+        GameHost host = Reach("story_owl");
+        Click(host, "Continue");
+        Assert.NotNull(GameObject.Find("Timer"));
+        Click(host, "Leap aside.");
+        Assert.Null(GameObject.Find("Timer"));
+        Assert.DoesNotContain(FXManager.Instance.effect_references.Values.Cast<Object>(), e => e.name == "Timer");
+        // Rage multiplies the Core (with a friend's strength of 10 on top).
+        Assert.Contains("Rage lights your Core, which burns at 11.25 now.", host.Screen());
+    }
+
+    [Fact]
+    public void PoisonTicksEachNightAndWearsOffWithItsFX()
+    {
+        GameHost host = Reach("story_owl");
+        Click(host, "Continue");
+        host.Command("wait 7");
+        Assert.NotNull(GameObject.Find("Drip"));
+        Assert.Equal(Camera.main.transform, GameObject.Find("Drip").transform.parent);
+        Click(host, "Limp home to the den.");
+        Assert.Contains("It is day 1", host.Screen());
+        Assert.Contains("Poison burns in your blood.", host.Screen());
+
+        Click(host, "Sleep until morning.");
+        Assert.Contains("It is day 2", host.Screen());
+        Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+        Click(host, "Sleep until morning.");
+        Assert.Contains("It is day 3", host.Screen());
+        Assert.Contains("Your blood runs clean.", host.Screen());
+        Assert.False(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+        Assert.Null(GameObject.Find("Drip"));
+    }
+
+    [Fact]
+    public void TheChosenWallOfHistoryTellsItsOwnTale()
+    {
+        GameHost host = Reach("story_history");
+        Assert.True(SaveAndLoad.HasSaveState("STONE_WALLS"));
+        UI_SlideBarButton water = Object.FindObjectsOfType(typeof(UI_SlideBarButton)).Cast<UI_SlideBarButton>().First(b => b.text.StartsWith("The wall of water"));
+        // A wall not yet selected takes a first click to be read; the selected one is chosen.
+        EngineHost.Click(water.gameObject);
+        host.Settle();
+        if (!host.Screen().Contains("You read"))
+        {
+            Assert.Contains("The wall of water: foxes who wandered and returned.", host.Screen());
+            host.Command("wait 2");
+            EngineHost.Click(water.gameObject);
+            host.Settle();
+        }
+        Assert.Contains("You read the wall of water", host.Screen());
+    }
+
+    [Fact]
+    public void HoveringAnOptionShowsItsChecksOnTheGems()
+    {
+        GameHost host = Reach("story_crossing");
+        GemUI earth = GameObject.Find("EARTHGem").GetComponent<GemUI>();
+        GemUI fire = GameObject.Find("FIREGem").GetComponent<GemUI>();
+        float shown = 0f;
+        for (int i = 0; i < 40 && shown == 0f; i++, host.Wait(0.1f)) shown = earth.requirementDisplaySigil.GetComponent<Renderer>().material.color.a;
+        Assert.True(shown > 0f);
+        Click(host, "Continue");
+        Assert.Equal(1, Lines(host, "Follow the glint."));
+
+        string ridge = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.EndsWith("Climb the burning ridge."));
+        host.Command("hover " + ridge.Substring(1, ridge.IndexOf(']') - 1));
+        host.Command("wait 0.5");
+        Color sigil = fire.requirementDisplaySigil.GetComponent<Renderer>().material.color;
+        Assert.Equal(Color.red.r, sigil.r);
+        Assert.True(sigil.a > 0f);
+        Assert.Equal(0.7f, fire.requirementDisplaySigil.GetComponent<Renderer>().material.GetFloat("_Level"), 3);
+    }
+
+    [Fact]
+    public void TheEndSigilEndsTheTaleAndTheForestRemembersItInANewGame()
+    {
+        GameHost host = Reach("story_end");
+        Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("ACT_1_COMPLETE"));
+        Message sigil = Messages().Single(m => m.messageType.image_path == "UI/continue_sigil");
+        EngineHost.Click(sigil.gameObject);
+        host.Settle();
+        Assert.Contains("[1] NewGame: New Game", host.Screen());
+
+        host = Run();
+        Click(host, "New Game");
+        Click(host, "Yes");
+        Click(host, "Listen to the old cedar.");
+        Assert.Contains("\"I have told you this tale before, in another life.\"", host.Screen());
+    }
+
+    [Fact]
+    public void TheEndCanGoBackToTheSavedWalls()
+    {
+        GameHost host = Reach("story_history");
+        EventChanger.Instance.LoadNewEvent("story_end", "fade");
+        host.Settle();
+        Click(host, "Return to the stone walls.");
+        Assert.Contains("Three walls of carved stone rise before you.", host.Screen());
+        Assert.Contains("Wall(Clone)", host.Screen());
+    }
+
+    [Fact]
+    public void ABareKeyRevealsItsOptionWithoutTakingAnotherMessage()
+    {
+        GameHost host = Reach("story_answer_wrong");
+        EventActor actor = new EventActor();
+        actor.event_body = "The grass is tall.";
+        EventOption seen = new EventOption("Walk on.", new[] { new EventDestination("story_den", "fade", 0, new EventOptionStatDependence[0], new EventOptionStatInfluence[0], new FXEffect[0]) }, new EventOptionAppearanceGroup[0]);
+        EventOption bare = new EventOption("Dig.", seen.option_destinations, new[] { new EventOptionAppearanceGroup(new[] { new EventOptionStatDependence("NEVER", 1f) }) }, "[dig]");
+        EventOption teased = new EventOption("Sniff.", seen.option_destinations, bare.option_appear_dependence, "Something smells.");
+        actor.options = new[] { seen, bare, teased };
+        EventChanger.Instance.LoadEventIntoUI(actor, "fade");
+        host.Settle();
+        Click(host, "There is a hidden option.");
+        Assert.Contains("Something smells.", host.Screen());
+
+        EventChanger.Instance.ActivateOption("dig");
+        host.Settle();
+        Assert.Contains("Something smells.", host.Screen());
+        Assert.Equal(1, Lines(host, "Dig."));
+    }
+
+    [Fact]
+    public void NoFriendshipStrengthMeansNoFriends()
+    {
+        Run();
+        PlayerAttributes.Instance.SetAttribute("FRIENDSHIP_TOTAL", 10f);
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("FRIENDSHIP_DERIVED_FRIENDS"));
+    }
+
+    [Fact]
+    public void ASecondGlobalAttributesLeavesTheFirstInPlace()
+    {
+        Run();
+        GlobalAttributes first = GlobalAttributes.Instance;
+        first.SetAttribute("TALE_TOLD", 1f);
+        new GameObject("Copy").AddComponent<GlobalAttributes>();
+        Assert.Same(first, GlobalAttributes.Instance);
+        Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("TALE_TOLD"));
+    }
+}
