@@ -148,11 +148,12 @@ public class StoryTests : HostTest
     public void AnEffectLeftBehindLeavesTheManagersTableWithIt()
     {
         GameHost host = Reach("story_owl");
+        // The cedar's embers, cleared when the tale moved on, left the manager's table with them.
+        Assert.False(FXManager.Instance.effect_references.ContainsKey("embers"));
         Click(host, "Continue");
         Assert.NotNull(GameObject.Find("Timer"));
         Click(host, "Leap aside.");
         Assert.Null(GameObject.Find("Timer"));
-        Assert.DoesNotContain(FXManager.Instance.effect_references.Values.Cast<Object>(), e => e.name == "Timer");
         // Rage multiplies the Core (with a friend's strength of 10 on top).
         Assert.Contains("Rage lights your Core, which burns at 11.25 now.", host.Screen());
     }
