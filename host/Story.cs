@@ -1,8 +1,7 @@
 // The story's prefabs, built in code as their prefab files would hold them: the typed-answer
 // message, the effects that the story's events start (the timer, the vision, the Test of History,
-// the screen shake, saves, the status effect tick), the event prefabs that load saves, and the
-// scene's element gems. Only the objects, components and inspector fields their code reads.
-using System.Collections.Generic;
+// the screen shake, saves, the status effect tick) and the event prefabs that load saves. Only the
+// objects, components and inspector fields their code reads.
 using TMPro;
 using UnityEngine;
 
@@ -14,7 +13,6 @@ public static class StoryScreens
         EngineHost.RegisterPrefab("Backgrounds/cedar", BuildCedar);
         EngineHost.RegisterPrefab("Effects/Embers", () => Effect("Embers").gameObject.AddComponent<ParticleSystem>().gameObject);
         EngineHost.RegisterPrefab("Effects/ScreenShake", () => Effect("ScreenShake").gameObject.AddComponent<ScreenShake>().gameObject);
-        EngineHost.RegisterPrefab("Effects/ShortStatGainWaiter", () => Waiter("ShortStatGainWaiter", 1.5f));
         EngineHost.RegisterPrefab("Effects/CedarVision", BuildVision);
         EngineHost.RegisterPrefab("Effects/Timer", BuildTimer);
         EngineHost.RegisterPrefab("Effects/TestOfHistory", BuildTestOfHistory);
@@ -58,65 +56,22 @@ public static class StoryScreens
         EngineHost.RegisterPrefab("LoadLastEvent", () => Scene.Make("LoadLastEvent").AddComponent<LoadLastEvent>().gameObject);
     }
 
-    /// <summary>The scene's part of the story: the element gems, the stats whose gains are told, the
-    /// status effects' FX, the scroll bar's handle and the list that screen shakes reach.</summary>
-    internal static void AddToScene(GameObject player, GameObject eventUI, MessageManager mm, StatGainTextManager gains, GameObject managers)
+    /// <summary>The scene's part of the story: the status effects' FX, the scroll bar's handle and the
+    /// list that screen shakes reach.</summary>
+    internal static void AddToScene(GameObject player, MessageManager mm, GameObject managers)
     {
         managers.AddComponent<BackgroundParallaxObjectList>();
         mm.scrollbar_bubble_instance.AddComponent<UI_ScrollBar>().rigid_edges = true;
-        gains.statsToWatch = new List<StatGainTextManager.WatchStat> {
-            Gain("FIRE", "Your Core burns [DESCRIPTOR]."),
-            Gain("EARTH", "Your paws grip the earth [DESCRIPTOR].")
-        };
         StatusEffectsManager.ActiveEffectFX poison = new StatusEffectsManager.ActiveEffectFX();
         poison.effectId = "POISONED";
         poison.effect = EngineHost.prefabs["Effects/PoisonDrip"];
         player.GetComponent<StatusEffectsManager>().effectFX = new[] { poison };
-
-        StatCheckGemDisplay display = Scene.Make("Gems", eventUI.transform).AddComponent<StatCheckGemDisplay>();
-        display.transform.localPosition = new Vector3(-6f, 0f, 0f);
-        string[] elements = { "FIRE", "WATER", "EARTH", "AIR" };
-        display.gems = new GemUI[elements.Length];
-        for (int i = 0; i < elements.Length; i++)
-        {
-            GameObject go = Scene.Make(elements[i] + "Gem", display.transform);
-            go.transform.localPosition = new Vector3(0f, 1.5f - i, 0f);
-            go.AddComponent<MeshRenderer>();
-            GemUI gem = go.AddComponent<GemUI>();
-            gem.gemAttribute = elements[i];
-            gem.requirementDisplaySigil = Scene.Make("Sigil", go.transform);
-            gem.requirementDisplaySigil.AddComponent<MeshRenderer>();
-            gem.glowEffect = Scene.Make("Glow", go.transform);
-            gem.glowEffect.AddComponent<SpriteRenderer>();
-            gem.successColor = Color.green;
-            gem.failColor = Color.red;
-            gem.midColor = Color.yellow;
-            display.gems[i] = gem;
-        }
-    }
-
-    static StatGainTextManager.WatchStat Gain(string stat, string message)
-    {
-        StatGainTextManager.WatchStat watch = new StatGainTextManager.WatchStat(stat, message);
-        watch.levels = new[] { 1, 3 };
-        watch.descriptors = new[] { "a little brighter", "much brighter" };
-        if (stat == "EARTH") watch.descriptors = new[] { "a little firmer", "much firmer" };
-        return watch;
     }
 
     /// <summary>An effect that the next event's start clears away.</summary>
     static Transform Effect(string name)
     {
         return Scene.Make(name, null, "TemporaryEffect").transform;
-    }
-
-    static GameObject Waiter(string name, float seconds)
-    {
-        DestroyAfterSeconds waiter = Scene.Make(name).AddComponent<DestroyAfterSeconds>();
-        waiter.destroy_after_seconds = true;
-        waiter.prevent_transition = true;
-        waiter.seconds = seconds;
-        return waiter.gameObject;
     }
 
     /// <summary>UI/UI_Input: a story message whose text takes what is typed into TEMP_INPUT_ENTERED; Return answers the option.</summary>

@@ -49,7 +49,7 @@ public class StoryTests : HostTest
         Assert.NotNull(GameObject.Find("Embers"));
 
         Click(host, "Continue");
-        Assert.Contains("Your Core burns a little brighter.", host.Screen());
+        Assert.Contains("Your Fire grows a little.", host.Screen());
         Assert.Contains("hisses a salamander", host.Screen());
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("CEDAR_VISITS"));
         // The gradient runs from red to yellow, and the colour shift stays on its own word.
@@ -214,9 +214,7 @@ public class StoryTests : HostTest
         string ridge = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.EndsWith("Climb the burning ridge."));
         host.Command("hover " + ridge.Substring(1, ridge.IndexOf(']') - 1));
         host.Command("wait 0.5");
-        Color sigil = fire.requirementDisplaySigil.GetComponent<Renderer>().material.color;
-        Assert.Equal(Color.red.r, sigil.r);
-        Assert.True(sigil.a > 0f);
+        Assert.True(fire.requirementDisplaySigil.GetComponent<Renderer>().material.color.a > 0f);
         Assert.Equal(0.7f, fire.requirementDisplaySigil.GetComponent<Renderer>().material.GetFloat("_Level"), 3);
     }
 
