@@ -71,6 +71,10 @@ public static class DevToolsScreens
         room.AddComponent<LoadEffectDevRoom>();
         room.AddComponent<RaycastFromMouse>();
         room.AddComponent<OnEnableWatcher>();
+        Scene.Text("SelfInformation", room.transform).gameObject.AddComponent<SelfInformation>();
+        GameObject circle = Scene.Make("TestCircle", room.transform);
+        circle.AddComponent<SpriteRenderer>();
+        circle.AddComponent<TestCircles>();
         room.SetActive(false);
 
         // The console: a line of typed text that goes to TEMP_DEV_COMMAND_ATTRIBUTE; Return runs it.

@@ -73,6 +73,7 @@ public static class Scene
         });
         DevToolsScreens.Register();
         MenusScreens.Register();
+        EffectsScreens.Register();
         LairScreens.Register();
         MapScreens.Register();
         LabyrinthScreens.Register();
@@ -189,6 +190,8 @@ public static class Scene
         onMainMenu.playerAttributesToSet = new[] { "TEMP_MAIN_MENU" };
         onMainMenu.valueToSetTo = 1f;
         onMainMenu.setOnLoad = true;
+        root.AddComponent<MainMenuMusicHandler>();
+        Text("Version", root.transform).gameObject.AddComponent<VersionToText>();
         return root;
     }
 
@@ -297,6 +300,7 @@ public static class Scene
         AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
+        EffectsScreens.Build(hidden, camera);
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);

@@ -1,0 +1,392 @@
+// The sound and the effects that only draw, sound or animate: effect prefabs (Effects/..., started by
+// FXManager from events and the console's `effect NAME`) and the scene objects they look for. Art and
+// sounds stay blank; each script gets the components and fields its code reads.
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+public static class EffectsScreens
+{
+    /// <summary>The effect prefabs registered here, by the name FXManager.StartEffect takes.</summary>
+    public static readonly List<string> Names = new List<string>();
+
+    /// <summary>An effect prefab: an object (with a sprite to draw on, where it draws) that the builder fills.</summary>
+    static void Effect(string name, bool sprite, Action<GameObject> build)
+    {
+        Names.Add(name);
+        EngineHost.RegisterPrefab("Effects/" + name, () => {
+            GameObject go = Scene.Make(name.Substring(name.LastIndexOf('/') + 1));
+            if (sprite) go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Effects/" + name);
+            build(go);
+            return go;
+        });
+    }
+
+    static AudioClip Clip(string name) { return Resources.Load<AudioClip>("Audio/" + name); }
+
+    static FMODUnity.StudioEventEmitter Emitter(GameObject go) { return go.AddComponent<FMODUnity.StudioEventEmitter>(); }
+
+    public static void Register()
+    {
+        RegisterAudio();
+        RegisterLightAndShine();
+        RegisterMotion();
+        RegisterSprites();
+        RegisterTriggers();
+    }
+
+    /// <summary>Effects that act on a schedule or on the player's attributes.</summary>
+    static void RegisterTriggers()
+    {
+        // Now and then the screen shakes: a random delay spawns the shake through FXManager.
+        Effect("RandomScreenShakes", false, go => {
+            InstantiatePrefab spawn = go.AddComponent<InstantiatePrefab>();
+            spawn.prefab = EngineHost.prefabs["Effects/ScreenShake"];
+            spawn.useFXManager = true;
+            DelayRandomizer delay = go.AddComponent<DelayRandomizer>();
+            delay.minDelayTime = 0.5f;
+            delay.maxDelayTime = 1f;
+            delay.onDelay.AddPersistentCall(spawn, "BeginInstantiate", 0f);
+        });
+        // A shake when TEMP_SHAKE reaches 1, checked once a second.
+        Effect("ShakeOnAttribute", true, go => {
+            ObjectShake shake = go.AddComponent<ObjectShake>();
+            shake.positionDeltas = new[] { new Vector3(0.1f, 0f, 0f) };
+            shake.scaleDeltas = new[] { Vector3.zero };
+            shake.effectTime = 0.5f;
+            shake.delay = -1f;
+            FunctionTrigger trigger = go.AddComponent<FunctionTrigger>();
+            trigger.period = 1f;
+            FunctionTrigger.FunctionTriggerPair pair = new FunctionTrigger.FunctionTriggerPair();
+            pair.key = "shake";
+            pair.trigger = "TEMP_SHAKE";
+            pair.triggerValue = 1f;
+            pair.repeatable = true;
+            pair.function = new UnityEngine.Events.UnityEvent();
+            pair.function.AddPersistentCall(shake, "BeginShake", 0f);
+            trigger.functionList = new[] { pair };
+        });
+        Effect("Audio/SilenceAmbience", false, go => {
+            DisableContainer silence = go.AddComponent<DisableContainer>();
+            silence.targetTag = "AmbientSound";
+            silence.resumeSound = true;
+        });
+        // Something that stays with the camera.
+        Effect("AttachToCamera", true, go => {
+            ParentToObject attach = go.AddComponent<ParentToObject>();
+            attach.gameObjectPathName = "Main Camera";
+            attach.setLocation = true;
+            attach.localLocation = new Vector3(0f, 0f, 10f);
+        });
+        // A banner that slides, turns, grows and fades in while TEMP_BANNER is set, and out when it is
+        // cleared: its queue's progress drives the Animate* scripts.
+        Effect("UI/Banner", true, go => {
+            GameObject background = Scene.Make("Background", go.transform);
+            background.AddComponent<SpriteRenderer>();
+            AnimateColor backgroundColor = background.AddComponent<AnimateColor>();
+            backgroundColor.color_original = new Color(1f, 1f, 1f, 0f);
+            backgroundColor.color_destination = Color.white;
+            AnimateSize size = background.AddComponent<AnimateSize>();
+            size.width_original = 2f;
+            size.height_original = 0.5f;
+            size.width_destination = 8f;
+            size.height_destination = 1.5f;
+            TextMeshPro text = Scene.Text("Text", go.transform, "Heartbone Valley");
+            AnimateColor textColor = text.gameObject.AddComponent<AnimateColor>();
+            textColor.color_original = new Color(1f, 1f, 1f, 0f);
+            textColor.color_destination = Color.white;
+            text.gameObject.AddComponent<BoldText>();
+            AnimateScale scale = go.AddComponent<AnimateScale>();
+            scale.x_original = scale.y_original = 0.5f;
+            scale.z_original = scale.x_destination = scale.y_destination = scale.z_destination = 1f;
+            AnimatePosition position = go.AddComponent<AnimatePosition>();
+            position.y_original = 6f;
+            position.y_destination = 3f;
+            AnimateRotation rotation = go.AddComponent<AnimateRotation>();
+            rotation.z_original = -10f;
+            AnimationQueue queue = go.AddComponent<AnimationQueue>();
+            foreach (Component animate in new Component[] { position, scale, rotation, backgroundColor, size, textColor })
+                queue.on_update.AddPersistentCall(animate, "Animate");
+            go.AddComponent<UI_Element>().attributeTrigger = "TEMP_BANNER";
+        });
+    }
+
+    static void RegisterAudio()
+    {
+        Effect("Audio/ForestAmbience", false, go => {
+            go.tag = "Audio";
+            AmbientAudioPlayer player = go.AddComponent<AmbientAudioPlayer>();
+            player.waitMin = 3f;
+            player.waitMax = 8f;
+            player.ambbase.soundname = Clip("Ambience/Forest");
+            player.ambbase.volume = 0.6f;
+            player.ambbase.fade_in_time = 2f;
+            player.ambbase.fade_out_time = 2f;
+            AmbientAudioPlayer.AmbientOneShot bird = new AmbientAudioPlayer.AmbientOneShot();
+            bird.soundname = Clip("Ambience/Birdcall");
+            bird.volume_min = 0.3f;
+            bird.volume_max = 0.6f;
+            bird.pan_min = -0.5f;
+            bird.pan_max = 0.5f;
+            bird.pitch_min = 0.9f;
+            bird.pitch_max = 1.1f;
+            player.oneShots = new[] { bird };
+        });
+        Effect("Audio/ValleyAmbience", false, go => {
+            go.tag = "Audio";
+            Audio_Ambience ambience = go.AddComponent<Audio_Ambience>();
+            ambience.Wait_min = 3f;
+            ambience.Wait_max = 8f;
+            ambience.ambBase.name = Clip("Ambience/Valley");
+            ambience.ambBase.vol = 0.6f;
+            ambience.ambBase.fadeIn = 2f;
+            ambience.ambBase.fadeOut = 2f;
+            Audio_Ambience.AmbOneShot wind = new Audio_Ambience.AmbOneShot();
+            wind.name = Clip("Ambience/Wind");
+            wind.vol_Min = 0.3f;
+            wind.vol_Max = 0.6f;
+            wind.pitch_min = 0.9f;
+            wind.pitch_max = 1.1f;
+            ambience.oneShots = new[] { wind };
+        });
+        // Rain whose sound plays while its particles fall.
+        Effect("Rain", false, go => {
+            go.tag = "Audio";
+            AudioParticleIntegration rain = go.AddComponent<AudioParticleIntegration>();
+            rain.part = go.AddComponent<ParticleSystem>();
+            rain.em = Emitter(go);
+        });
+        Effect("Audio/Storm", false, go => {
+            go.tag = "Audio";
+            AudioTriggerOnAttribute storm = go.AddComponent<AudioTriggerOnAttribute>();
+            storm.attributeTrigger = "TEMP_STORM";
+            storm.attributeAmount = 1f;
+            storm.em = Emitter(go);
+        });
+        Effect("Audio/ClearAllAudioEffects", false, go => go.AddComponent<ClearAllAudioEffects>());
+        Effect("Audio/MandalaSpin", false, go => {
+            go.tag = "Audio";
+            MandalaAudioSpinner spinner = go.AddComponent<MandalaAudioSpinner>();
+            spinner.paramName = "Spin";
+            spinner.em = Emitter(go);
+        });
+        // The flash of the Spirit Wood's storm, following the loudness of its thunder.
+        Effect("SpiritWoodThunder", true, go => {
+            SpiritWoodThunderController thunder = go.AddComponent<SpiritWoodThunderController>();
+            thunder.thunder = Emitter(go);
+            thunder.cutoffThreshold = 0.3f;
+        });
+        // A creature whose animator follows its attributes, plays a state on a trigger and sounds from its clips.
+        Effect("AttributeAnimation", true, go => {
+            Animator animator = go.AddComponent<Animator>();
+            animator.SetFloat("Health", 0f);
+            animator.SetBool("InGame", false);
+            AnimatorParameterAttributes parameters = go.AddComponent<AnimatorParameterAttributes>();
+            parameters.parameters = new[] { Parameter("Health", "HEALTH"), Parameter("InGame", "IN_GAME") };
+            AnimationTrigger trigger = go.AddComponent<AnimationTrigger>();
+            trigger.attributeTrigger = "TEMP_CREATURE_ANIMATION";
+            trigger.animationToPlay = new[] { "Idle", "Rear" };
+            go.AddComponent<AnimationSound>();
+        });
+    }
+
+    static AnimatorParameterAttributes.ParameterAttribute Parameter(string parameter, string attribute)
+    {
+        AnimatorParameterAttributes.ParameterAttribute pair = new AnimatorParameterAttributes.ParameterAttribute();
+        pair.parameterName = parameter;
+        pair.attributeName = attribute;
+        return pair;
+    }
+
+    static void RegisterLightAndShine()
+    {
+        Effect("Shine/Grow", true, go => {
+            ShineGrow shine = go.AddComponent<ShineGrow>();
+            shine.rate = 1f;
+            shine.fadeoutRate = 1f;
+            shine.time_between = 2f;
+        });
+        Effect("Shine/Linear", true, go => {
+            ShineLinear shine = go.AddComponent<ShineLinear>();
+            shine.rate = 1f;
+            shine.time_between = 2f;
+        });
+        Effect("Shine/Pulse", true, go => go.AddComponent<ShinePulse>().rate = 1f);
+        Effect("Shine/Strobe", true, go => {
+            ShineStrobe shine = go.AddComponent<ShineStrobe>();
+            shine.rate = 1f;
+            shine.time_between = 1f;
+            shine.time_burst = 0.5f;
+        });
+        Effect("LightFlicker", true, go => go.AddComponent<LightFlickerCurve>().fade_curve = Scene.Curve(1f));
+        Effect("LightPulse", true, go => go.AddComponent<LightPulse>().rate = 1f);
+        Effect("LightPulseScale", true, go => go.AddComponent<LightPulseScale>().rate = 1f);
+        Effect("LightShafts", false, go => go.AddComponent<EnableLightShafts>());
+        Effect("Dissolve", true, go => {
+            DissolveEffectController dissolve = go.AddComponent<DissolveEffectController>();
+            dissolve.animated = true;
+            dissolve.dissolveTexture = Resources.Load<Texture2D>("Textures/Noise");
+        });
+        Effect("DissolveFade", true, go => {
+            go.AddComponent<DissolveFadeController>();
+            go.AddComponent<DissolveFadeTransition>().on = true;
+        });
+        Effect("Ripple", true, go => {
+            go.AddComponent<RippleController>().speed = 1f;
+            go.AddComponent<RippleTransition>().on = true;
+        });
+        Effect("RecolorMask", true, go => {
+            RecolorMaskController recolor = go.AddComponent<RecolorMaskController>();
+            recolor.tex = Resources.Load<Texture2D>("Textures/RecolorMask");
+            recolor.baseDuration = 1f;
+        });
+        Effect("TextureScroll", true, go => go.AddComponent<TextureLoopScroll>().horRate = 0.1f);
+        // An image effect on the main camera, and the hue shift of the camera above the story's scroll.
+        Effect("RenderedImageEffect", false, go => go.AddComponent<RenderedImageEffect>().EffectMaterial = new Material { name = "ImageEffect" });
+        Effect("HueShift", false, go => go.AddComponent<HueShiftController>().rate = 0.5f);
+    }
+
+    static void RegisterMotion()
+    {
+        Effect("FloatingMote", true, go => {
+            FloatMovement mote = go.AddComponent<FloatMovement>();
+            mote.amplitude1 = new Vector2(0.3f, 0.2f);
+            mote.speed1 = new Vector2(0.5f, 0.7f);
+        });
+        Effect("LerpToPoint", true, go => {
+            LerpToPoint lerp = go.AddComponent<LerpToPoint>();
+            lerp.position = new Vector3(0f, 2f, 0f);
+            lerp.duration = 1f;
+        });
+        Effect("LerpTransform", true, go => {
+            LerpTransform lerp = go.AddComponent<LerpTransform>();
+            lerp.localPosition = new Vector3(0f, 1f, 0f);
+            lerp.deltaPosition = 1f;
+            lerp.localScale = Vector3.one;
+            lerp.deltaScale = 1f;
+            lerp.deltaRotation = 1f;
+        });
+        Effect("ObjectRotate", true, go => go.AddComponent<ObjectRotate>().rotationSpeed = 30f);
+        Effect("ObjectShake", true, go => {
+            ObjectShake shake = go.AddComponent<ObjectShake>();
+            shake.positionDeltas = new[] { new Vector3(0.1f, 0f, 0f), new Vector3(-0.1f, 0.05f, 0f) };
+            shake.scaleDeltas = new[] { Vector3.zero };
+            shake.effectTime = 0.5f;
+            shake.removewhendone = true;
+        });
+        Effect("WeightedVectorMap", true, go => {
+            WeightedVectorMap map = go.AddComponent<WeightedVectorMap>();
+            map.speed = 1f;
+            map.scaleSpeed = 1f;
+            map.posMap = new[] { new WeightedVectorMap.WeightedVector(Vector3.zero, 1f), new WeightedVectorMap.WeightedVector(Vector3.up, 1f) };
+            map.scaleMap = new[] { new WeightedVectorMap.WeightedVector(Vector3.one, 1f) };
+        });
+        // The backgrounds' layers follow the parallax floater; a screen shake shakes every layer.
+        Effect("ParallaxLayers", true, go => {
+            go.AddComponent<BackgroundLayerParallax>().moveSpeed = 0.1f;
+            GameObject layer = Scene.Make("Layer", go.transform);
+            layer.AddComponent<SpriteRenderer>();
+        });
+        Effect("ScreenShake", false, go => go.AddComponent<ScreenShake>());
+        Effect("ParticleOutline", false, go => {
+            go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
+            ParticleOutline outline = go.AddComponent<ParticleOutline>();
+            outline.lr = go.AddComponent<LineRenderer>();
+            outline.particles = Scene.Make("Particles", go.transform);
+            outline.particles.AddComponent<ParticleSystem>();
+            outline.particle_speed = 1f;
+        });
+        Effect("ParticleSpawner", false, go => go.AddComponent<ParticleRandomSpawner>());
+        Effect("ParticleTrigger", false, go => {
+            ParticleTrigger trigger = go.AddComponent<ParticleTrigger>();
+            trigger.playerAttribute = "TEMP_PARTICLES";
+            trigger.maxRateOverTime = 10f;
+            trigger.changeTime = 1f;
+            trigger.lerpCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            Scene.Make("Particles", go.transform).AddComponent<ParticleSystem>();
+        });
+    }
+
+    static void RegisterSprites()
+    {
+        Effect("FrameAnimation", true, go => {
+            FrameAnimator frames = go.AddComponent<FrameAnimator>();
+            frames.animations = new List<FrameAnimator.AnimationFrames> {
+                new FrameAnimator.AnimationFrames("Idle", new List<Sprite> { Resources.Load<Sprite>("Frames/Idle1"), Resources.Load<Sprite>("Frames/Idle2") }) };
+        });
+        Effect("SpriteCrossfade", false, go => {
+            SpriteCrossfade crossfade = go.AddComponent<SpriteCrossfade>();
+            crossfade.fadeTime = 1f;
+            crossfade.allSprites = new[] { Keyed(go, "Day", 1f), Keyed(go, "Night", 0f) };
+        });
+        Effect("SpriteFade", true, go => {
+            SpriteFade fade = go.AddComponent<SpriteFade>();
+            fade.canfade = true;
+            fade.fadespeed = 1f;
+        });
+        Effect("SpriteMask", true, go => {
+            go.AddComponent<SpriteMask>();
+            go.AddComponent<SpriteMaskController>();
+        });
+        Effect("TextReveal", false, go => {
+            TextReveal reveal = go.AddComponent<TextReveal>();
+            reveal.delay = 0.5f;
+            foreach (string line in new[] { "The forest is old.", "It remembers you." })
+            {
+                TextFade fade = Scene.Text("Line", go.transform, line).gameObject.AddComponent<TextFade>();
+                fade.fade_speed = 1f;
+                fade.useTextMeshInsteadOfMaterial = true;
+            }
+        });
+        Effect("Tooltip", false, go => {
+            Scene.Text("Text", go.transform);
+            TooltipFader tooltip = go.transform.GetChild(0).gameObject.AddComponent<TooltipFader>();
+            tooltip.text = "A tooltip.";
+        });
+        // A shine that follows a sprite's alpha: UI_Link ties one value of the object to another.
+        Effect("UILink", true, go => {
+            UI_Link link = go.AddComponent<UI_Link>();
+            UI_Link.LinkPair pair = new UI_Link.LinkPair();
+            pair.from = UI_Link.LinkOption.Alpha;
+            pair.to = UI_Link.LinkOption.XScale;
+            pair.controlCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            link.links = new List<UI_Link.LinkPair> { pair };
+        });
+    }
+
+    static SpriteCrossfade.KeyedSprite Keyed(GameObject parent, string key, float alpha)
+    {
+        SpriteCrossfade.KeyedSprite keyed = new SpriteCrossfade.KeyedSprite();
+        keyed.key = key;
+        keyed.spriteObject = Scene.Make(key, parent.transform);
+        keyed.spriteObject.AddComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, alpha);
+        return keyed;
+    }
+
+    /// <summary>The scene's part: the cursor, the game's version, the ambient sound, the menu music, the
+    /// parallax list, the camera above the story's scroll with its hue effect.</summary>
+    public static void Build(HiddenObjectRegistry hidden, GameObject mainCamera)
+    {
+        mainCamera.AddComponent<UnityStandardAssets.ImageEffects.SunShafts>().enabled = false;
+
+        GameObject cursor = Scene.Make("Cursor");
+        cursor.AddComponent<SpriteRenderer>();
+        cursor.AddComponent<CursorChanger>().growAndShrinkCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        cursor.AddComponent<CursorSprite>().cursor = Resources.Load<Texture2D>("UI/cursor");
+
+        Scene.Make("GameVersion").AddComponent<GameVersion>();
+        Scene.Make("BackgroundParallax").AddComponent<BackgroundParallaxObjectList>();
+
+        GameObject above = Scene.Make("AboveScrollCamera");
+        above.AddComponent<Camera>();
+        above.AddComponent<CameraEffect>().EffectMaterial = new Material { name = "HSBMaterial" };
+
+        // The bed of ambient sound that an event can silence for a while.
+        Emitter(Scene.Make("AmbientSound", null, "AmbientSound"));
+
+        hidden.MenuMusic = Scene.Make("MenuMusic", hidden.transform);
+        Emitter(hidden.MenuMusic);
+        hidden.MenuMusic.SetActive(false);
+    }
+}
