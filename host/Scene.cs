@@ -63,6 +63,7 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        CombatScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -186,6 +187,7 @@ public static class Scene
 
         GameObject player = Make("PlayerAttributes");
         player.AddComponent<StatusEffectsManager>();
+        player.AddComponent<HealthManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
         player.AddComponent<PlayerTemporaryEffectsManager>();
@@ -243,6 +245,8 @@ public static class Scene
         TransitionManager tm = changer.AddComponent<TransitionManager>();
         EventChanger ec = changer.AddComponent<EventChanger>();
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
+        // The prefab events that show the story drawer.
+        ec.prefab_events = new[] { "HuntingBaseCombat" };
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
 

@@ -950,7 +950,9 @@ namespace UnityEngine
                 foreach (object item in src) dst.Add(CopyValue(item, t.GetGenericArguments()[0], map, depth + 1));
                 return dst;
             }
-            if (IsSerializableClass(t) || (IsStub(t) && t.IsClass && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null))
+            // A [Serializable] struct of the game's is copied field by field too, its references pointed at the copy.
+            bool gameStruct = t.IsValueType && !IsStub(t) && t.IsDefined(typeof(SerializableAttribute), false);
+            if (gameStruct || IsSerializableClass(t) || (IsStub(t) && t.IsClass && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null))
             {
                 object copy = Activator.CreateInstance(t, true);
                 CopyFields(value, copy, map, depth + 1);
