@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "746a6a71ff0b2e346ab0ef252eacc9d8";
+    public const string DataChecksum = "d3595d9f93270816042db3d3cd466487";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
