@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "d3595d9f93270816042db3d3cd466487";
+    public const string DataChecksum = "8e6b1c28c75a658ced8c0b8874524f5b";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

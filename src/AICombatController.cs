@@ -562,23 +562,23 @@ public class AICombatController : MonoBehaviour
         // including stun and ALL.
         if (selfInfo.HasAbility("SUMMON_CREATOR") && turnsTaken > 3)
         {
-            ActionManager.Instance.BidAction("SUMMON");
+            ActionManager.Instance.BidAction("SUMMON", false);
             return;
         }
         if (selfInfo.HasAbility("SCATTER") && selfInfo.health <= selfInfo.earth * .5f)
         {
-            ActionManager.Instance.BidAction("SCATTER");
+            ActionManager.Instance.BidAction("SCATTER", false);
             return;
         }
         if (!attemptedRetreat && selfInfo.HasAbility("COWARD") && selfInfo.health <= selfInfo.earth * .6f)
         {
-            ActionManager.Instance.BidAction("RETREAT");
+            ActionManager.Instance.BidAction("RETREAT", false);
             attemptedRetreat = true;
             return;
         }
         if (selfInfo.HasAbility("BALL_DEFENSE") && selfInfo.HasAbility("ARMOR"))
         {
-            ActionManager.Instance.BidAction("BALL");
+            ActionManager.Instance.BidAction("BALL", false);
             return;
         }
 
@@ -587,14 +587,14 @@ public class AICombatController : MonoBehaviour
         if(actions.Length == 0)
         {
             Debug.LogWarning("No attack pattern, using basic attack instead");
-            ActionManager.Instance.BidAction("STANDARD_ATK");
+            ActionManager.Instance.BidAction("STANDARD_ATK", false);
             return;
         }
 
         if (!ActionManager.Instance.IsAction(actions[seqeuenceIndex]))
         {
             Debug.LogError("Invalid attack name: " + actions[seqeuenceIndex] + ". Please change this value on the " + selfInfo.gameObject.name + " object");
-            ActionManager.Instance.BidAction("STANDARD_ATK");
+            ActionManager.Instance.BidAction("STANDARD_ATK", false);
             return;
         }
 
@@ -602,7 +602,7 @@ public class AICombatController : MonoBehaviour
 
         if (statusEffects.HasEffect("STUNNED"))
         {
-            ActionManager.Instance.BidAction("BRACE");
+            ActionManager.Instance.BidAction("BRACE", false);
             // Stepping back cancels the increment after this round, so a stunned foe resumes the
             // same pattern slot once the stun ends.
             seqeuenceIndex--;
@@ -611,7 +611,7 @@ public class AICombatController : MonoBehaviour
 
         if (disallowedActions.Contains("ALL"))
         {
-            ActionManager.Instance.BidAction("NULL");
+            ActionManager.Instance.BidAction("NULL", false);
             return;
         }
 
@@ -634,13 +634,13 @@ public class AICombatController : MonoBehaviour
         if (seqeuenceIndex == startingIndex && changedIndex) //Gone through every possible option and nothing left
         {
             //Nothing to do here, standard attack
-            ActionManager.Instance.BidAction("STANDARD_ATK");
+            ActionManager.Instance.BidAction("STANDARD_ATK", false);
 
             return;
         }
 
 
-        ActionManager.Instance.BidAction(actions[seqeuenceIndex]);
+        ActionManager.Instance.BidAction(actions[seqeuenceIndex], false);
         if (actions[seqeuenceIndex] == "MIMICRY")
         {
             // After MIMICRY the target is the first own move matching the element of the player's

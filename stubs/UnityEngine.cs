@@ -1042,7 +1042,16 @@ namespace UnityEngine
             coroutines.Remove(co);
         }
 
+        static int advancing;
+
         static void Advance(Coroutine co)
+        {
+            advancing++;
+            try { AdvanceRoutine(co); }
+            finally { advancing--; }
+        }
+
+        static void AdvanceRoutine(Coroutine co)
         {
             while (!co.done)
             {
@@ -1055,7 +1064,9 @@ namespace UnityEngine
                 co.resumeFrame = Time.frameCount + 1;
                 if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
                 // A WaitUntil, like a nested routine, is run at once when yielded: one already true goes on.
-                else if (current is WaitUntil)
+                // One yielded by a routine that another routine started waits for the next frame's check,
+                // so a routine that restarts itself behind a true WaitUntil runs once a frame.
+                else if (current is WaitUntil && advancing == 1)
                 {
                     bool ready;
                     try { ready = ((WaitUntil)current).predicate(); }
@@ -1078,7 +1089,7 @@ namespace UnityEngine
             if (w is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
             if (w is WaitForSeconds) return Time.time >= co.resumeAt;
-            if (w is WaitUntil) return ((WaitUntil)w).predicate();
+            if (w is WaitUntil) return Time.frameCount >= co.resumeFrame && ((WaitUntil)w).predicate();
             if (w is Coroutine) return ((Coroutine)w).done;
             return Time.frameCount >= co.resumeFrame;
         }
