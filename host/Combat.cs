@@ -9,7 +9,7 @@ public static class CombatScreens
 {
     /// <summary>The effect keys that actions.xml names, each wired to the ActionManager method of that name.</summary>
     static readonly string[] effects = {
-        "Brace", "GivePriority", "PreRetreat", "RetreatFromCombat", "SummonCreature", "Negate", "Hypnosis",
+        "Brace", "GivePriority", "RemovePriority", "PreRetreat", "RetreatFromCombat", "SummonCreature", "Negate", "Hypnosis",
         "ThoughtspeedSetup", "BlinkSetup", "TrueSongOfHealing", "DisableDamage", "SpawnFire", "ExplosionSFX", "Intuition"
     };
 

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "8e6b1c28c75a658ced8c0b8874524f5b";
+    public const string DataChecksum = "6bbc148fad7fb8471fe83336e09edaa1";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

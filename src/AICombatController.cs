@@ -419,9 +419,9 @@ public class AICombatController : MonoBehaviour
         
         CheckStatus();
         seqeuenceIndex++;
-        // Restrictions from status effects are rebuilt each round in ChooseAction; disallowedTags
-        // is not reset here, so tags added there persist.
+        // Restrictions from status effects are rebuilt each round in ChooseAction.
         disallowedActions = new List<string>();
+        disallowedTags = new List<string>();
 
         if (tellsManager != null)
         {

@@ -688,10 +688,10 @@ public class ActionManager : MonoBehaviour
         damageModEnemy = 1;
         damageModPlayer = 1;
 
-        int id = actionDict[actionName];
-
         if (!IsAction(actionName))
             return;
+
+        int id = actionDict[actionName];
 
         EventChanger.Instance.ActivateOption("COMBAT_PLAYER_ACTION_ANY", true);
         EventChanger.Instance.ActivateOption("COMBAT_PLAYER_ACTION_" + actions[id].actionID, true);
@@ -1009,11 +1009,9 @@ public class ActionManager : MonoBehaviour
                     AddMessage(new MessageManager.MessageType(mainMessage));
                 }
 
-                if (playerImmune)
-                    continue;
-
-                ResolveAction(actions[playerBid], playerSnapshot, true, playerFreeAction);
-                if (pc.lastActionsQualifierID == "THOUGHTSPEED")
+                if (!playerImmune)
+                    ResolveAction(actions[playerBid], playerSnapshot, true, playerFreeAction);
+                if (!playerImmune && pc.lastActionsQualifierID == "THOUGHTSPEED")
                 {
                     ResolveAction(actions[playerBid], playerSnapshot, true, playerFreeAction);
                 }
@@ -1285,21 +1283,21 @@ public class ActionManager : MonoBehaviour
     //IMPORTANT
     public void EnemyDeath()
     {
+        // The guard ensures the end-of-combat message and the disease appear once, even though
+        // death is checked several times in one round.
+        if (endedCombat)
+            return;
+        endedCombat = true;
+
         if (ai.HasAbility("DISEASE_RIDDEN")
            && !AbilityManager.Instance.HasAbility("HYPERIMMUNE"))
         {
             // Disease is one point per ten damage taken, rounded down. For example, 25 damage
-            // gives 2 points. This runs before the endedCombat guard, so it applies on every call.
+            // gives 2 points.
             int disease = (int)(damageDealtToPlayer / 10f);
 
             PlayerAttributes.Instance.SetAttribute("DISEASE", PlayerAttributes.Instance.GetAttribute("DISEASE") + disease);
         }
-
-        // The guard ensures the end-of-combat message appears once, even though death is checked
-        // several times in one round.
-        if (endedCombat)
-            return;
-        endedCombat = true;
 
         // An enemy with health above 0 that still counts as dead is narrated as fleeing.
         if (ai.selfInfo.health <= 0)
@@ -1456,7 +1454,7 @@ public class ActionManager : MonoBehaviour
                     fullAppliedDamage = Mathf.Ceil(fullAppliedDamage);
                     if (ai.selfInfo.HasAbility("IGNORE_ARMOR"))
                     {
-                        PlayerAttributes.Instance.SetAttribute("DAMAGE_FORCED", PlayerAttributes.Instance.GetAttribute("DAMAGE") + fullAppliedDamage);
+                        PlayerAttributes.Instance.SetAttribute("DAMAGE_FORCED", PlayerAttributes.Instance.GetAttribute("DAMAGE_FORCED") + fullAppliedDamage);
                     }
                     else
                     {

@@ -99,7 +99,7 @@ public class CombatAnimationElement : MonoBehaviour
             stances = new Stance[1];
             stances[0] = baseStance;
         }
-        else if(this.stances[this.stances.Length - 1].name != "Base")
+        else if(this.stances[this.stances.Length - 1].name != "base")
         {
             Stance[] newStances = new Stance[this.stances.Length + 1];
             this.stances.CopyTo(newStances, 0);

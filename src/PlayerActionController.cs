@@ -182,8 +182,7 @@ public class PlayerActionController : MonoBehaviour
 
         if(statusEffects.HasEffect("STUNNED"))
         {
-            // "ALL" is only added to the list here; the shown checks test individual category
-            // names.
+            // "ALL" greys out every element category.
             disallowedCategories.Add("ALL");
         }
 
@@ -508,7 +507,7 @@ public class PlayerActionController : MonoBehaviour
             button.collider.enabled = true;
             // Check removed categories
             // Warning: Might break if you select a category with unusable actions, make sure category and actions are removed/not-present together.
-            state = !(removedCategories.Contains(button.type) || disallowedCategories.Contains(button.type));
+            state = !(removedCategories.Contains(button.type) || disallowedCategories.Contains(button.type) || disallowedCategories.Contains("ALL"));
 
             if(GetActionsByCategory(button.type).Count == 0)
             {

@@ -1,0 +1,215 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The fight with the prey in HuntingBaseCombat, reached from the story's trail as a player reaches it.</summary>
+public class CombatTests : HostTest
+{
+    static float Stat(string name) { return PlayerAttributes.Instance.GetAttribute(name); }
+
+    /// <summary>From New Game along the valley's trail to the fight with the prey of the option, at its categories.</summary>
+    static GameHost Fight(string option, Action beforeFight = null)
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        Click(host, "Follow the trail to its end.");
+        if (beforeFight != null) beforeFight();
+        Click(host, option);
+        Click(host, "Continue");
+        return host;
+    }
+
+    /// <summary>Picks the category, selects the action on the slide bar and chooses it; the round plays out.</summary>
+    static void Use(GameHost host, string category, string action)
+    {
+        Assert.True(host.Screen().Contains("] " + category), host.Screen());
+        Click(host, category);
+        for (int i = 1; !host.Screen().Contains("ActionSlideBar: " + action); i++)
+        {
+            string line = host.Screen().Split('\n').Where(l => l.Contains("ActionButton(Clone)")).ElementAt(i);
+            Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
+        }
+        Click(host, "Choose");
+    }
+
+    /// <summary>Uses the action, then continues to the next round's categories.</summary>
+    static void Round(GameHost host, string category, string action)
+    {
+        Use(host, category, action);
+        Click(host, "Continue");
+    }
+
+    [Fact]
+    public void AFightEndsWithThePreysDeathAtTheSuccessLocationAndTheWinningElementAddsItsBonus()
+    {
+        GameHost host = Fight("Drop on the treetail.");
+        string screen = host.Screen();
+        Assert.Contains("The Dance begins", screen);
+        Assert.Contains("Your health: Healthy", screen);
+        Assert.Contains("] FIRE: FIRE", screen);
+        Assert.Contains("] Retreat: Retreat", screen);
+        Assert.DoesNotContain("] Treasure", screen);
+
+        Use(host, "FIRE", "Power Strike");
+        // Fire 12 outdoes the treetail's Earth 8: 12 x 0.6 x 1.3 rounds up to 10.
+        Assert.Equal(10f, Stat("TEMP_ENEMY_DAMAGE_TAKEN"));
+        Assert.Contains("Your prey lies still.", host.Screen());
+        Assert.Equal(0f, Stat("DEATH_LOCK"));
+    }
+
+    [Fact]
+    public void ArmourTurnsAsideABlowWhoseFireIsBelowItsEarth()
+    {
+        GameHost host = Fight("Charge the stonehide.");
+        Use(host, "FIRE", "Power Strike");
+        Assert.Contains("You bounce off of its armor with a thud!", host.Screen());
+        Assert.Contains("Your prey hunkers down and waits.", host.Screen());
+        // A blow of the Body always leaves a mark of 1.
+        Assert.Equal(23f, Stat("TEMP_ENEMY_HEALTH"));
+        Assert.Equal(30f, Stat("HEALTH"));
+    }
+
+    [Fact]
+    public void ThePlayersDeathLeadsToDeath()
+    {
+        GameHost host = Fight("Charge the stonehide.");
+        PlayerAttributes.Instance.SetAttribute("HEALTH", 3);
+        Round(host, "EARTH", "Brace");
+        Use(host, "EARTH", "Rend");
+        Assert.Contains("Darkness takes you.", host.Screen());
+        Assert.Equal(2f, Stat("DEATH"));
+    }
+
+    [Fact]
+    public void RetreatLeadsToTheRetreatLocation()
+    {
+        GameHost host = Fight("Charge the stonehide.");
+        Click(host, "Retreat");
+        Assert.Contains("You end the Dance and flee away.", host.Screen());
+        Click(host, "UI_Message(Clone)");
+        Assert.Contains("You slink away from the fight", host.Screen());
+    }
+
+    [Fact]
+    public void TheRoundLimitLeadsToTheFailLocation()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("COMBAT_ROUND_LIMIT", 2));
+        Round(host, "EARTH", "Brace");
+        Assert.DoesNotContain("Your prey slips away", host.Screen());
+        Use(host, "EARTH", "Brace");
+        Assert.Contains("Your prey slips away into the brush", host.Screen());
+    }
+
+    [Fact]
+    public void PoisonTicksEachRoundUntilItEnds()
+    {
+        GameHost host = Fight("Wade after the reedhopper.");
+        StatusEffectsManager effects = PlayerAttributes.Instance.statusEffects;
+        Round(host, "EARTH", "Brace");
+        Assert.True(effects.HasEffect("POISONED"));
+        float health = Stat("HEALTH");
+        Round(host, "EARTH", "Brace");
+        Assert.True(effects.HasEffect("POISONED"));
+        Assert.True(Stat("HEALTH") < health);
+        Round(host, "EARTH", "Brace");
+        Assert.False(effects.HasEffect("POISONED"));
+    }
+
+    [Fact]
+    public void AStunnedPlayerCannotPickAnElement()
+    {
+        GameHost host = Fight("Wade after the reedhopper.");
+        Round(host, "EARTH", "Brace");
+        Round(host, "EARTH", "Brace");
+        Assert.Contains("] EARTH: EARTH", host.Screen());
+        Round(host, "EARTH", "Brace");
+        Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("STUNNED"));
+        Assert.DoesNotContain("] EARTH: EARTH", host.Screen());
+        Assert.Contains("] Retreat: Retreat", host.Screen());
+    }
+
+    [Fact]
+    public void ThoughtspeedStrikesTwiceThroughTheElementChoice()
+    {
+        GameHost host = Fight("Wade after the reedhopper.", () => PlayerAttributes.Instance.SetAttribute("AIR", 20));
+        Use(host, "AIR", "Thoughtspeed");
+        Assert.Contains("Which action will you use with Thoughtspeed?", host.Screen());
+        Use(host, "FIRE", "Power Strike");
+        // Water beats Fire: each strike is 12 x 0.6 x 0.75, rounded up to 6, and lands twice.
+        Assert.Equal(12f, Stat("TEMP_ENEMY_DAMAGE_TAKEN"));
+    }
+
+    [Fact]
+    public void AUsableTreasureIsAnActionOfTheFight()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => {
+            PlayerAttributes.Instance.SetAttribute("TEMP_HIDETREASURES", 1);
+            PlayerAttributes.Instance.SetAttribute("TREASURE_FIRESTONE", 1);
+            PlayerAttributes.Instance.SetAttribute("TREASURE_USES_FIRESTONE", 2);
+        });
+        Use(host, "Treasure", "Firestone");
+        Assert.Equal(18f, Stat("TEMP_ENEMY_HEALTH"));
+        Assert.Equal(1f, Stat("TREASURE_USES_FIRESTONE"));
+    }
+
+    // The slips mended on this path.
+
+    [Fact]
+    public void ArmourIgnoringDamageDoesNotCountPendingDamageAgain()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "IGNORE_ARMOR;SPIKES"));
+        Round(host, "EARTH", "Brace");
+        Use(host, "EARTH", "Rend");
+        // The spikes' 15 less the hide's 1, and the stonehide's 5 through the armour.
+        Assert.Equal(11f, Stat("HEALTH"));
+    }
+
+    [Fact]
+    public void AnUnknownFreeActionDoesNothing()
+    {
+        Fight("Charge the stonehide.");
+        ActionManager.Instance.PerformFreeAction("NO_SUCH_ACTION", true);
+        Assert.Equal(-1, ActionManager.Instance.playerBid);
+    }
+
+    [Fact]
+    public void StartingCombatAgainKeepsOneBaseStance()
+    {
+        Fight("Charge the stonehide.");
+        CombatAnimationElement element = ActionManager.Instance.ai.animationElement;
+        element.StartCombat();
+        Assert.Single(element.stances);
+    }
+
+    [Fact]
+    public void ATagRestrictionEndsWithItsEffect()
+    {
+        GameHost host = Fight("Charge the stonehide.");
+        ActionManager.Instance.ai.statusEffects.AddEffect("STRANGLED", "ROUND", 2);
+        Round(host, "EARTH", "Brace");
+        Round(host, "EARTH", "Brace");
+        Assert.False(ActionManager.Instance.ai.statusEffects.HasEffect("STRANGLED"));
+        Assert.Empty(ActionManager.Instance.ai.disallowedTags);
+    }
+
+    [Fact]
+    public void AMoveThePreyIsImmuneToLeavesItsOwnMove()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "IMMUNE_TO_FIRE"));
+        Use(host, "FIRE", "Power Strike");
+        Assert.Contains("did not seem to be affected.", host.Screen());
+        Assert.Contains("Your prey hunkers down and waits.", host.Screen());
+    }
+
+    [Fact]
+    public void ADiseasedPreyChargesItsDiseaseOnceAKill()
+    {
+        GameHost host = Fight("Drop on the treetail.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "DISEASE_RIDDEN"));
+        ActionManager.Instance.damageDealtToPlayer = 25f;
+        Use(host, "FIRE", "Power Strike");
+        Assert.Equal(2f, Stat("DISEASE"));
+    }
+}
