@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "6bbc148fad7fb8471fe83336e09edaa1";
+    public const string DataChecksum = "de8821ecf071549e53d3ad18af56be75";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -187,7 +187,8 @@ public static class Scene
         screen.lowerBounds = new Vector2(-100f, -100f);
 
         GameObject player = Make("PlayerAttributes");
-        player.AddComponent<StatusEffectsManager>();
+        // The poison's effect plays while the player is poisoned.
+        player.AddComponent<StatusEffectsManager>().effectFX = new[] { new StatusEffectsManager.ActiveEffectFX { effectId = "POISONED", effect = (GameObject)Resources.Load("Effects/StatusEffects/Poisoned") } };
         player.AddComponent<HealthManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();

@@ -888,7 +888,7 @@ public class AICombatController : MonoBehaviour
         animationElement = status_Enemy.GetComponent<CombatAnimationElement>();
         animationElement.StartCombat(true);
         hp.UpdatePrey(selfInfo);
-        statusEffects.UpdatePrey();
+        statusEffects.UpdatePrey(selfInfo);
         ac.ForceResize();
 
         if (dismissedPrey.HasAbility("SUMMON_CREATOR"))

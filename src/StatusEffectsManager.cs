@@ -130,9 +130,9 @@ public class StatusEffectsManager : MonoBehaviour
         prey = GetComponentInChildren<PreyInformation>();
 	}
 
-    public void UpdatePrey()
+    public void UpdatePrey(PreyInformation p)
     {
-        prey = GetComponentInChildren<PreyInformation>();
+        prey = p;
     }
 
 	///<summary>

@@ -143,7 +143,7 @@ public class CombatTests : HostTest
     }
 
     [Fact]
-    public void AUsableTreasureIsAnActionOfTheFight()
+    public void AUsableTreasureIsAnActionOfTheFightAndItsFireSetsOffAnExplodingPrey()
     {
         GameHost host = Fight("Charge the stonehide.", () => {
             PlayerAttributes.Instance.SetAttribute("TEMP_HIDETREASURES", 1);
@@ -153,6 +153,10 @@ public class CombatTests : HostTest
         Use(host, "Treasure", "Firestone");
         Assert.Equal(18f, Stat("TEMP_ENEMY_HEALTH"));
         Assert.Equal(1f, Stat("TREASURE_USES_FIRESTONE"));
+        // The fire sets off the stonehide, once.
+        Assert.Contains("Your fire sets it off, and it bursts in a blast of flame", host.Screen());
+        Assert.Equal(1f, Stat("TEMP_EXPLODED"));
+        Assert.True(Stat("HEALTH") < 30f);
     }
 
     // The slips mended on this path.
@@ -211,5 +215,48 @@ public class CombatTests : HostTest
         ActionManager.Instance.damageDealtToPlayer = 25f;
         Use(host, "FIRE", "Power Strike");
         Assert.Equal(2f, Stat("DISEASE"));
+    }
+
+    [Fact]
+    public void ASummonerCallsItsCreatureInTheFourthRound()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "SUMMON_CREATOR"));
+        Round(host, "EARTH", "Brace");
+        Round(host, "EARTH", "Brace");
+        Round(host, "EARTH", "Brace");
+        Use(host, "EARTH", "Brace");
+        Assert.Contains("Your prey calls out, and something answers.", host.Screen());
+        AICombatController ai = ActionManager.Instance.ai;
+        Assert.Equal("Treetail", ai.selfInfo.prey_name);
+        Assert.True(ai.statusEffects.HasEffect("PROTEC"));
+        Assert.Null(ai.dismissedPrey);
+        // Poison on the summoned creature wears at it.
+        ai.statusEffects.AddEffect("POISONED", "ROUND", 2);
+        Click(host, "Continue");
+        Use(host, "EARTH", "Brace");
+        Assert.Equal(6f, ai.selfInfo.health);
+    }
+
+    [Fact]
+    public void TheMimicStrikesWithTheElementOfThePlayersLastMove()
+    {
+        GameHost host = Fight("Drop on the treetail.");
+        Round(host, "WATER", "Flowing Strike");
+        Use(host, "EARTH", "Brace");
+        Assert.Contains("Your prey slips aside and strikes at your flank", host.Screen());
+    }
+
+    [Fact]
+    public void ACowardlyPreyFleesToTheFailLocation()
+    {
+        GameHost host = Fight("Wade after the reedhopper.", () => PlayerAttributes.Instance.SetAttribute("AIR", 4));
+        Round(host, "WATER", "Flowing Strike");
+        Use(host, "EARTH", "Brace");
+        Assert.Contains("smelling its own Destruction, flees", host.Screen());
+        // The actions stay up: back to the categories, and back to the story drawer.
+        Click(host, "Back");
+        Click(host, "Back");
+        Click(host, "UI_Message(Clone)");
+        Assert.Contains("Your prey slips away into the brush", host.Screen());
     }
 }
