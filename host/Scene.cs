@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "de8821ecf071549e53d3ad18af56be75";
+    public const string DataChecksum = "79800b74d90a88d0f898c13bca6b9736";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,7 +63,12 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        DevToolsScreens.Register();
         LairScreens.Register();
+        MapScreens.Register();
+        LabyrinthScreens.Register();
+        GalleryScreens.Register();
+        AfterScreens.Register();
         CombatScreens.Register();
     }
 
@@ -108,6 +113,17 @@ public static class Scene
         return root;
     }
 
+    /// <summary>A button whose click loads the event through its EventUIOptionSelect.</summary>
+    internal static EventUIOptionSelect LeadsTo(UI_Button button, string destination)
+    {
+        EventUIOptionSelect select = button.gameObject.AddComponent<EventUIOptionSelect>();
+        select.storeInPlayerAttribute = false;
+        select.event_option = new EventOption();
+        select.event_option.option_destinations = new[] { new EventDestination(destination, "fade") };
+        button.OnClick.AddPersistentCall(select, "OnInvoke");
+        return select;
+    }
+
     /// <summary>A new game's starting value of a stat.</summary>
     internal static EventOptionStatInfluence StartingStat(string stat)
     {
@@ -130,20 +146,19 @@ public static class Scene
         start.storeInPlayerAttribute = false;
         start.event_option = new EventOption();
         EventDestination first = new EventDestination("intro", "fade");
-        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH") };
+        EventOptionStatInfluence lives = StartingStat("LIVES");
+        lives.stat_influence = 3f;
+        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH"), lives };
         start.event_option.option_destinations = new[] { first };
         newGame.OnClick.AddPersistentCall(start, "OnInvoke");
         RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
         confirm.barrierText = "Starting a new game will overwrite your saved game. Are you sure?";
 
         UI_Button loadGame = Button("LoadGame", root.transform, "Load Game", new Vector3(0f, 0f, 0f));
-        EventUIOptionSelect resume = loadGame.gameObject.AddComponent<EventUIOptionSelect>();
-        resume.storeInPlayerAttribute = false;
-        resume.event_option = new EventOption();
-        resume.event_option.option_destinations = new[] { new EventDestination("loadfromsave", "fade") };
-        loadGame.OnClick.AddPersistentCall(resume, "OnInvoke");
+        LeadsTo(loadGame, "loadfromsave");
 
         UI_Button gallery = Button("Gallery", root.transform, "Gallery", new Vector3(0f, -1f, 0f));
+        LeadsTo(gallery, "Gallery");
 
         UI_Button settings = Button("Settings", root.transform, "Settings", new Vector3(0f, -2f, 0f));
         OpenSettingsMenu openSettings = settings.gameObject.AddComponent<OpenSettingsMenu>();
@@ -157,7 +172,7 @@ public static class Scene
         loader.loadGameButton = loadGame.gameObject;
         loader.galleryButton = gallery.gameObject;
         loader.lockedSelectionColor = new Color(0.3f, 0.3f, 0.3f, 1f);
-        loader.hideGallery = true;
+        loader.hideGallery = false;
         return root;
     }
 
@@ -173,6 +188,11 @@ public static class Scene
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
 
+        // The camera whose bloom the intro sigils adjust.
+        GameObject bloomCamera = Make("BloomCamera", null, "BloomCamera");
+        bloomCamera.AddComponent<Camera>();
+        bloomCamera.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = new UnityEngine.PostProcessing.PostProcessingProfile();
+
         GameObject transition = Make("TransitionScreen");
         transition.AddComponent<MeshRenderer>();
         TransitionScreen screen = transition.AddComponent<TransitionScreen>();
@@ -186,7 +206,7 @@ public static class Scene
         screen.upperBounds = new Vector2(100f, 100f);
         screen.lowerBounds = new Vector2(-100f, -100f);
 
-        GameObject player = Make("PlayerAttributes");
+        GameObject player = Make("Player");
         // The poison's effect plays while the player is poisoned.
         player.AddComponent<StatusEffectsManager>().effectFX = new[] { new StatusEffectsManager.ActiveEffectFX { effectId = "POISONED", effect = (GameObject)Resources.Load("Effects/StatusEffects/Poisoned") } };
         player.AddComponent<HealthManager>();
@@ -212,7 +232,7 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
-        LairScreens.Build(managers.GetComponent<TimedEventHolder>());
+        MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -244,13 +264,15 @@ public static class Scene
         mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
         mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
 
-        GameObject changer = Make("EventChanger");
+        GameObject changer = Make("EventChanger", null, "EventBase");
         TransitionManager tm = changer.AddComponent<TransitionManager>();
         EventChanger ec = changer.AddComponent<EventChanger>();
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
-        ec.prefab_events = new[] { "LairUI", "HuntingBaseCombat" };
+        // A save at the day's end would pass the day again when loaded.
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBaseCombat" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -259,6 +281,9 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+        DevToolsScreens.Build(hidden);
+        AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
+        LairScreens.Build(ec, hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

@@ -15,7 +15,7 @@ public class CombatTests : HostTest
         Click(host, "New Game");
         Click(host, "Follow the scent into the valley.");
         Click(host, "Continue");
-        Click(host, "Follow the trail to its end.");
+        Click(host, "Follow the musk to the clearing.");
         if (beforeFight != null) beforeFight();
         Click(host, option);
         Click(host, "Continue");
@@ -79,7 +79,7 @@ public class CombatTests : HostTest
         PlayerAttributes.Instance.SetAttribute("HEALTH", 3);
         Round(host, "EARTH", "Brace");
         Use(host, "EARTH", "Rend");
-        Assert.Contains("Darkness takes you.", host.Screen());
+        Assert.Contains("Your legs give way beneath you, and the forest goes dark.", host.Screen());
         Assert.Equal(2f, Stat("DEATH"));
     }
 
