@@ -132,6 +132,8 @@ public class LairTests : HostTest
         Assert.Equal(2, host.Screen().Split('\n').Count(l => l.StartsWith("[") && l.EndsWith("None yet.")));
         Click(host, "Kindle");
         Assert.Contains("Stoke the fire of your Core.", host.Screen());
+        // Below the Body's full health, which HealthManager keeps as the cap.
+        PlayerAttributes.Instance.SetAttribute("HEALTH", 1f);
         float health = PlayerAttributes.Instance.GetAttribute("HEALTH");
         Click(host, "Use");
         Assert.Equal(15f, PlayerAttributes.Instance.GetAttribute("ENERGY"));

@@ -72,12 +72,15 @@ public class MapTests : HostTest
         Click(host, "Your Den");
         Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
 
+        PlayerAttributes.Instance.SetAttribute("EARTH", 10f);
+        float health = Attribute("HEALTH");
         Sleep(host);
         Assert.Contains("Morning light reaches into the den.", host.Screen());
-        Assert.Equal(2f, Attribute("DAMAGE"));
+        // The poison's 2 a day, less the hide's 1, as HealthManager takes it.
+        Assert.Equal(health - 1f, Attribute("HEALTH"));
         Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
         Sleep(host);
-        Assert.Equal(4f, Attribute("DAMAGE"));
+        Assert.Equal(health - 2f, Attribute("HEALTH"));
         Assert.False(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
         Assert.Equal(2f, Attribute("TIME"));
     }
