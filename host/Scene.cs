@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "79800b74d90a88d0f898c13bca6b9736";
+    public const string DataChecksum = "a0f3636cfb22410cb72b1e7ef3031a40";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
