@@ -33,6 +33,36 @@ public static class CombatScreens
         return root;
     }
 
+    /// <summary>What the stonehide's prefab holds for its TELLS: a stance for its fiery blows, the tells of its
+    /// moves and of its second phase, and the young stonehide that TEMP_ENEMYSTATE may ask for.</summary>
+    internal static void StonehideCombat(GameObject prey)
+    {
+        CombatAnimationElement.Stance fire = new CombatAnimationElement.Stance();
+        fire.name = "fire";
+        fire.stanceIdleObject = Sprite("FireIdle", prey.transform);
+        fire.stanceAttackObject = Sprite("FireAttack", prey.transform);
+        fire.stanceIdleCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        fire.stanceAttackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        prey.GetComponent<CombatAnimationElement>().stances = new[] { fire };
+
+        EnemyTells tells = prey.AddComponent<EnemyTells>();
+        tells.actionTell = new[] {
+            new EnemyTells.TellState("fire", "Heat shimmers over the stonehide's hide."),
+            new EnemyTells.TellState("BRACE", "The stonehide lowers its head and digs its feet into the mud."),
+            new EnemyTells.TellState("STANDARD_ATK", "The stonehide paws the ground, its eyes on your throat."),
+            new EnemyTells.TellState("PHASE2", "Cracks of fire split the stonehide's hide.")
+        };
+
+        EnemyStateInitializer.EnemyStartingState young = new EnemyStateInitializer.EnemyStartingState();
+        young.name = "young";
+        young.air = 8;
+        young.fire = 6;
+        young.water = 6;
+        young.earth = 12;
+        young.removeAbilities = new[] { "ARMOR" };
+        prey.AddComponent<EnemyStateInitializer>().states = new[] { young };
+    }
+
     static GameObject BuildCombat()
     {
         GameObject root = Scene.Make("HuntingBaseCombat", null, "CombatUI");

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "a0f3636cfb22410cb72b1e7ef3031a40";
+    public const string DataChecksum = "577fba8780189bad0b4e11f281f141a3";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

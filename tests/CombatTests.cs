@@ -184,8 +184,9 @@ public class CombatTests : HostTest
     {
         Fight("Charge the stonehide.");
         CombatAnimationElement element = ActionManager.Instance.ai.animationElement;
+        int stances = element.stances.Length;
         element.StartCombat();
-        Assert.Single(element.stances);
+        Assert.Equal(stances, element.stances.Length);
     }
 
     [Fact]
@@ -258,5 +259,26 @@ public class CombatTests : HostTest
         Click(host, "Back");
         Click(host, "UI_Message(Clone)");
         Assert.Contains("Your prey slips away into the brush", host.Screen());
+    }
+
+    [Fact]
+    public void TheStonehidesTellsForeshadowItsMoves()
+    {
+        GameHost host = Fight("Charge the stonehide.");
+        Assert.Contains("The stonehide lowers its head and digs its feet into the mud.", host.Screen());
+        Assert.DoesNotContain("Heat shimmers", host.Screen());
+        Use(host, "EARTH", "Brace");
+        Assert.Contains("Heat shimmers over the stonehide's hide.", host.Screen());
+    }
+
+    [Fact]
+    public void TheEnemyStateTheStoryAsksForShapesThePrey()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ENEMYSTATE", "young"));
+        Assert.Equal(12f, ActionManager.Instance.ai.selfInfo.earth);
+        Use(host, "FIRE", "Power Strike");
+        // No armour: 12 x 0.6 against its brace, halved and rounded up.
+        Assert.Equal(20f, Stat("TEMP_ENEMY_HEALTH"));
+        Assert.Equal("", PlayerAttributes.Instance.GetAttributeString("TEMP_ENEMYSTATE"));
     }
 }
