@@ -59,8 +59,8 @@ public class AfterTests : HostTest
     public void ALostFightLeadsThroughTheMeritScreenAndTheAwakeningToANewLife()
     {
         GameHost host = ToTheTrail();
+        // With the health gone, HealthManager takes the charge's Death option itself.
         Click(host, "Stand against the stonehide.");
-        Click(host, "Let the dark take you.");
         Click(host, "Look back on your life.");
         string screen = host.Screen();
         Assert.Contains("The Silence Reclaims You", screen);
