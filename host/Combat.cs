@@ -216,6 +216,7 @@ public static class CombatScreens
 
         pc.categoryTooltip = Fader("CategoryTooltip", ui.transform, new Vector3(0f, 3f, 0f)).gameObject;
         pc.categoryPrompt = Fader("CategoryPrompt", ui.transform, new Vector3(0f, 3.5f, 0f)).gameObject;
+        pc.categoryTooltip.AddComponent<ToggleTransformation>().lerpTime = 0.3f;
         pc.categoryPrompt.AddComponent<ToggleTransformation>().lerpTime = 0.3f;
         pc.tooltipPanel = Scene.Make("DescriptionPanel", ui.transform);
         TooltipFader description = Fader("Description", pc.tooltipPanel.transform, new Vector3(0f, -1.4f, 0f));
