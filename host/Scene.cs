@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "c2f867da25cbbd68dfea49e7fe418b91";
+    public const string DataChecksum = "4872174e08eca57e0cf31da0aef0cca7";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,6 +63,8 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        PreyScreens.Register();
+        HuntScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -245,6 +247,7 @@ public static class Scene
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
+        ec.prefab_events = new[] { "HuntingBase" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -253,6 +256,18 @@ public static class Scene
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>());
+
+        // The button that hides and shows the event UI; the ambush hides it while the ring runs.
+        Make("HideShowButton", eventUI.transform, "Hide/ShowButton");
+
+        // The knowledge of the prey: the stalking shows the hunted prey's entry.
+        GameObject knowledgeMenu = Make("KnowledgeMenu");
+        GameObject knowledge = Make("Knowledge", knowledgeMenu.transform);
+        knowledge.AddComponent<KnowledgeManager>();
+        knowledge.AddComponent<UI_Object>();
+        MiddleManager middle = knowledge.AddComponent<MiddleManager>();
+        middle.selection = Make("Selection", knowledge.transform);
+        Make("Entries", knowledge.transform);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
