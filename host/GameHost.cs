@@ -26,7 +26,7 @@ public class GameHost
 
     public bool Quit { get { return EngineHost.quitRequested; } }
 
-    /// <summary>Runs the loop until the screen stays the same for a second with no transition, or 10 s of game time.</summary>
+    /// <summary>Runs the loop until the screen stays the same for a second with no transition or animation, or 10 s of game time.</summary>
     public void Settle()
     {
         string last = Screen();
@@ -35,8 +35,8 @@ public class GameHost
         {
             EngineHost.Step();
             string now = Screen();
-            // A transition holds the click blocker up until it is done.
-            if (now != last || Scene.clickBlocker.activeSelf) { last = now; stableSince = Time.time; }
+            // A transition holds the click blocker up until it is done; an animation plays until its last event.
+            if (now != last || Scene.clickBlocker.activeSelf || EngineHost.AnimationsPlaying()) { last = now; stableSince = Time.time; }
             else if (Time.time - stableSince >= 1f) break;
         }
     }
@@ -86,6 +86,25 @@ public class GameHost
         for (int i = 0; i < clickables.Count; i++)
             sb.AppendLine("[" + (i + 1) + "] " + clickables[i].name + (TextOf(clickables[i]) != "" ? ": " + TextOf(clickables[i]) : ""));
         return sb.ToString();
+    }
+
+    /// <summary>The editor's context menu: "OBJECT ITEM" runs the [ContextMenu("ITEM")] method of a component on the object named OBJECT.</summary>
+    static bool RunMenuItem(string arg)
+    {
+        for (int split = arg.IndexOf(' '); split > 0; split = arg.IndexOf(' ', split + 1))
+        {
+            string name = arg.Substring(0, split), item = arg.Substring(split + 1).Trim();
+            foreach (GameObject go in EngineHost.SceneObjects().Where(o => o.name == name).ToList())
+                foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+                    foreach (System.Reflection.MethodInfo method in script.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                        if (method.GetCustomAttributes(typeof(ContextMenu), true).Cast<ContextMenu>().Any(m => m.menuItem == item))
+                        {
+                            try { method.Invoke(script, null); }
+                            catch (System.Reflection.TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); }
+                            return true;
+                        }
+        }
+        return false;
     }
 
     /// <summary>Carries out one typed command; false when it is not understood.</summary>
@@ -160,7 +179,12 @@ public class GameHost
             if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return false;
             Wait(seconds);
         }
-        else if (parts[0] == "quit") EngineHost.quitRequested = true;
+        else if (parts[0] == "menu")
+        {
+            if (!RunMenuItem(arg)) return false;
+            Settle();
+        }
+        else if (parts[0] == "quit") EngineHost.Quit();
         else if (parts[0] != "look") return false;
         return true;
     }

@@ -8,35 +8,11 @@ public static class HuntScreens
     public static void Register()
     {
         EngineHost.RegisterPrefab("HuntingBase", BuildHuntingBase);
-        EngineHost.RegisterPrefab("Effects/OpenTray", () => {
-            GameObject go = Scene.Make("OpenTray");
-            go.AddComponent<OpenTray>().behaviour = OpenTray.DrawBehaviour.Open;
-            return go;
-        });
         EngineHost.RegisterPrefab("Effects/PreyDeleter", () => {
             GameObject go = Scene.Make("PreyDeleter");
             go.AddComponent<PreyDelete>().onStart = true;
             return go;
         });
-        EngineHost.RegisterPrefab("Effects/PreyMasteryGain", BuildMasteryGain);
-    }
-
-    /// <summary>The prey's mastery sigil flying from the prey to the drawer when its mastery grows.</summary>
-    static GameObject BuildMasteryGain()
-    {
-        GameObject root = Scene.Make("PreyMasteryGain");
-        MasteryGainAnimator gain = root.AddComponent<MasteryGainAnimator>();
-        gain.target = Scene.Make("Target", root.transform);
-        gain.target.transform.localPosition = new Vector3(0f, -4f, 0f);
-        gain.sprite = Scene.Make("Sigil", root.transform).AddComponent<SpriteRenderer>();
-        gain.particles = Scene.Make("Particles", root.transform);
-        gain.particles.AddComponent<ParticleSystem>();
-        gain.scale = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        gain.movementX = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        gain.movementY = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        gain.color = new Gradient();
-        gain.maxSideSize = 1f;
-        return root;
     }
 
     static EventDestination Destination(string id, string transition, params EventOptionStatInfluence[] influences)
@@ -133,7 +109,7 @@ public static class HuntScreens
 
         StalkingTimerElement timer = root.AddComponent<StalkingTimerElement>();
         timer.time_per_turn = 10f;
-        timer.base_time = 30f;
+        timer.base_time = 60f;
         timer.timer = Scene.Text("Timer", root.transform);
         timer.timer.transform.localPosition = new Vector3(7f, 4f, 0f);
         timer.timer.fontSize = 5f;

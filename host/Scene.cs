@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "4872174e08eca57e0cf31da0aef0cca7";
+    public const string DataChecksum = "8c230eceabbfe0ab778f00e1316f90e5";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -63,6 +63,12 @@ public static class Scene
             destroy.seconds = 1f;
             return go;
         });
+        DevToolsScreens.Register();
+        LairScreens.Register();
+        MapScreens.Register();
+        LabyrinthScreens.Register();
+        GalleryScreens.Register();
+        AfterScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
     }
@@ -108,6 +114,17 @@ public static class Scene
         return root;
     }
 
+    /// <summary>A button whose click loads the event through its EventUIOptionSelect.</summary>
+    internal static EventUIOptionSelect LeadsTo(UI_Button button, string destination)
+    {
+        EventUIOptionSelect select = button.gameObject.AddComponent<EventUIOptionSelect>();
+        select.storeInPlayerAttribute = false;
+        select.event_option = new EventOption();
+        select.event_option.option_destinations = new[] { new EventDestination(destination, "fade") };
+        button.OnClick.AddPersistentCall(select, "OnInvoke");
+        return select;
+    }
+
     /// <summary>A new game's starting value of a stat.</summary>
     internal static EventOptionStatInfluence StartingStat(string stat)
     {
@@ -130,20 +147,19 @@ public static class Scene
         start.storeInPlayerAttribute = false;
         start.event_option = new EventOption();
         EventDestination first = new EventDestination("intro", "fade");
-        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH") };
+        EventOptionStatInfluence lives = StartingStat("LIVES");
+        lives.stat_influence = 3f;
+        first.influences = new[] { StartingStat("FIRE"), StartingStat("EARTH"), lives };
         start.event_option.option_destinations = new[] { first };
         newGame.OnClick.AddPersistentCall(start, "OnInvoke");
         RequiresConfirmation confirm = newGame.gameObject.AddComponent<RequiresConfirmation>();
         confirm.barrierText = "Starting a new game will overwrite your saved game. Are you sure?";
 
         UI_Button loadGame = Button("LoadGame", root.transform, "Load Game", new Vector3(0f, 0f, 0f));
-        EventUIOptionSelect resume = loadGame.gameObject.AddComponent<EventUIOptionSelect>();
-        resume.storeInPlayerAttribute = false;
-        resume.event_option = new EventOption();
-        resume.event_option.option_destinations = new[] { new EventDestination("loadfromsave", "fade") };
-        loadGame.OnClick.AddPersistentCall(resume, "OnInvoke");
+        LeadsTo(loadGame, "loadfromsave");
 
         UI_Button gallery = Button("Gallery", root.transform, "Gallery", new Vector3(0f, -1f, 0f));
+        LeadsTo(gallery, "Gallery");
 
         UI_Button settings = Button("Settings", root.transform, "Settings", new Vector3(0f, -2f, 0f));
         OpenSettingsMenu openSettings = settings.gameObject.AddComponent<OpenSettingsMenu>();
@@ -157,7 +173,7 @@ public static class Scene
         loader.loadGameButton = loadGame.gameObject;
         loader.galleryButton = gallery.gameObject;
         loader.lockedSelectionColor = new Color(0.3f, 0.3f, 0.3f, 1f);
-        loader.hideGallery = true;
+        loader.hideGallery = false;
         return root;
     }
 
@@ -173,6 +189,11 @@ public static class Scene
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
 
+        // The camera whose bloom the intro sigils adjust.
+        GameObject bloomCamera = Make("BloomCamera", null, "BloomCamera");
+        bloomCamera.AddComponent<Camera>();
+        bloomCamera.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = new UnityEngine.PostProcessing.PostProcessingProfile();
+
         GameObject transition = Make("TransitionScreen");
         transition.AddComponent<MeshRenderer>();
         TransitionScreen screen = transition.AddComponent<TransitionScreen>();
@@ -186,7 +207,7 @@ public static class Scene
         screen.upperBounds = new Vector2(100f, 100f);
         screen.lowerBounds = new Vector2(-100f, -100f);
 
-        GameObject player = Make("PlayerAttributes");
+        GameObject player = Make("Player");
         player.AddComponent<StatusEffectsManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
@@ -210,6 +231,7 @@ public static class Scene
         managers.AddComponent<CombatActionHolder>();
         managers.AddComponent<TimedEventHolder>();
         managers.AddComponent<SunDialData>();
+        MapScreens.Build(managers.GetComponent<TimedEventHolder>());
 
         // The event UI: the drawer with the story's messages.
         GameObject eventUI = Make("EventUI", null, "EventUI");
@@ -241,13 +263,15 @@ public static class Scene
         mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
         mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
 
-        GameObject changer = Make("EventChanger");
+        GameObject changer = Make("EventChanger", null, "EventBase");
         TransitionManager tm = changer.AddComponent<TransitionManager>();
         EventChanger ec = changer.AddComponent<EventChanger>();
         ec.prefab_to_load = EngineHost.prefabs["MainMenu"];
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
-        ec.prefab_events = new[] { "HuntingBase" };
+        // A save at the day's end would pass the day again when loaded.
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -260,14 +284,9 @@ public static class Scene
         // The button that hides and shows the event UI; the ambush hides it while the ring runs.
         Make("HideShowButton", eventUI.transform, "Hide/ShowButton");
 
-        // The knowledge of the prey: the stalking shows the hunted prey's entry.
-        GameObject knowledgeMenu = Make("KnowledgeMenu");
-        GameObject knowledge = Make("Knowledge", knowledgeMenu.transform);
-        knowledge.AddComponent<KnowledgeManager>();
-        knowledge.AddComponent<UI_Object>();
-        MiddleManager middle = knowledge.AddComponent<MiddleManager>();
-        middle.selection = Make("Selection", knowledge.transform);
-        Make("Entries", knowledge.transform);
+        DevToolsScreens.Build(hidden);
+        AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
+        LairScreens.Build(ec, hidden);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

@@ -5,15 +5,14 @@ using Xunit;
 /// <summary>The hunt as the host runs it: stalking, the ambush and the chase.</summary>
 public class HuntTests : HostTest
 {
-    /// <summary>From New Game along the deer's trail to the stalking of the chosen scent.</summary>
-    static GameHost Stalk(string scent)
+    /// <summary>From the lair out over the map to a hunting ground, and on to the stalking of its first scent.</summary>
+    static GameHost Stalk(string zone, string ground)
     {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
-        Click(host, "Follow the deer's trail.");
-        Click(host, scent);
+        GameHost host = LairTests.EnterLair();
+        Click(host, "EXIT");
+        Click(host, zone);
+        Click(host, ground);
+        Click(host, "The familiar scent of " + PlayerAttributes.Instance.GetAttributeString("TEMP_BASE_PREY") + ".");
         return host;
     }
 
@@ -21,7 +20,9 @@ public class HuntTests : HostTest
     static void Choose(GameHost host, string option)
     {
         while (PlayerAttributes.Instance.GetAttribute("TEMP_PREY_ATTENTIVE") == 1) host.Command("wait 0.2");
-        Click(host, option);
+        // The newest of the lines: the options chosen before stay in the drawer above.
+        string line = host.Screen().Split('\n').Last(l => l.StartsWith("[") && l.TrimEnd().EndsWith(option));
+        Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
         while (host.Screen().Contains("] Button: Continue")) Click(host, "Continue");
     }
 
@@ -37,7 +38,7 @@ public class HuntTests : HostTest
     [Fact]
     public void AScentLeadsIntoStalkingAndCreepingCloserReachesTheAmbush()
     {
-        GameHost host = Stalk("A sweet, sappy scent, toward the forest.");
+        GameHost host = Stalk("The Valley Floor", "The Cedar Forest");
         string screen = host.Screen();
         Assert.Contains("Treetail", screen);
         Assert.Contains("treetail(Clone)", screen);
