@@ -131,7 +131,7 @@ public static class AfterScreens
         controller.fromColor = new Color(0f, 0f, 0f, 0f);
         controller.toColor = new Color(0f, 0f, 0f, 0.8f);
         controller.fadeTime = 0.5f;
-        controller.sitTime = 3f;
+        controller.sitTime = 1.5f;
         controller.endFadeSpeed = 2f;
         controller.betweenDelay = 0.3f;
         controller.skipCooldown = 0.5f;

@@ -6,7 +6,7 @@ public class GenerateMasteryDisplay : MonoBehaviour {
 	private void Start(){
 		// Hides the event UI while the mastery display is shown.
 		PlayerAttributes.Instance.SetAttribute("HIDE_ALL_EVENT_UI", 1f);
-		string masteryName = PlayerAttributes.Instance.GetAttributeString("TEMP_MASTERY_NAME");
+		PlayerAttributes.Instance.SetAttribute("TEMP_MASTERY_NAME", PreyMasteryManager.Instance.CheckMasteriesCompleted());
 
 		spawnedEffect = Instantiate(masteryDisplayEffect);
 		spawnedEffect.transform.parent = transform;

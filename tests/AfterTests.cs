@@ -56,6 +56,32 @@ public class AfterTests : HostTest
     }
 
     [Fact]
+    public void ACompletedMasteryPlaysItsPoemAndGivesItsRewardOnce()
+    {
+        GameHost host = ToTheTrail();
+        // Three hunts of the treetail before this one, as the hunt counts them.
+        PlayerAttributes.Instance.SetAttribute("TREETAIL_MASTERY", 15f);
+        float air = PlayerAttributes.Instance.GetAttribute("AIR");
+        Click(host, "Run the treetail down.");
+        Click(host, "Continue");
+        Click(host, "Continue");
+        Assert.Contains("You understand the ways of the Treetail a little better.", host.Screen());
+        Click(host, "Look back on the hunt.");
+        host.Wait(6f);
+        Click(host, "Continue");
+        Assert.Contains("Now you run faster.", host.Screen());
+        Assert.Equal(air + 1f, PlayerAttributes.Instance.GetAttribute("AIR"));
+        Assert.Equal(100f, PlayerAttributes.Instance.GetAttribute("TREETAIL_MASTERY"));
+
+        host.Command("press");
+        host.Wait(2f);
+        host.Command("press");
+        host.Wait(3f);
+        Assert.Contains("You carry what is left of the kill back along the trail.", host.Screen());
+        Assert.Equal(air + 1f, PlayerAttributes.Instance.GetAttribute("AIR"));
+    }
+
+    [Fact]
     public void ALostFightLeadsThroughTheMeritScreenAndTheAwakeningToANewLife()
     {
         GameHost host = ToTheTrail();
@@ -103,6 +129,44 @@ public class AfterTests : HostTest
         Assert.Contains("REST", host.Screen());
     }
 
+    /// <summary>A death on the trail, through the merit screen and the awakening to the new life select.</summary>
+    static GameHost ToANewLife()
+    {
+        GameHost host = ToTheTrail();
+        Click(host, "Stand against the stonehide.");
+        Click(host, "Let the dark take you.");
+        Click(host, "Look back on your life.");
+        Click(host, "Continue");
+        host.Wait(10f);
+        return host;
+    }
+
+    [Fact]
+    public void ANewLifeKeepsTheTreasurePickedAndFinishesAtASpentPool()
+    {
+        // Treasures collected in earlier lives.
+        GameHost host = Run();
+        foreach (string id in new[] { "SHIN", "BEZOAR", "WARM_STONE" }) GlobalAttributes.Instance.SetAttribute("TREASURE_COLLECTED_" + id, 2f);
+        host = ToANewLife();
+        Click(host, "Wake in the hollow of the old cedar.");
+        Click(host, "Yes");
+        Assert.Contains("You have 3 points to spend.", host.Screen());
+        Click(host, "Finish");
+        Assert.Contains("You still have 3 points to spend. Leave the rest behind?", host.Screen());
+        Click(host, "No");
+
+        Click(host, "Warm Stone");
+        Click(host, "Finish");
+        Assert.DoesNotContain("Leave the rest behind?", host.Screen());
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("TREASURE_WARM_STONE"));
+        Assert.Contains("Warm Stone", host.Screen());
+        Assert.DoesNotContain("You wake in the hollow", host.Screen());
+        host.Command("press");
+        host.Wait(4f);
+        Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("TREASURE_BEZOAR"));
+    }
+
     [Fact]
     public void ATarotCardFoundPopsUpOnceAndGivesItsBonusOnce()
     {
@@ -130,6 +194,19 @@ public class AfterTests : HostTest
         Assert.Equal(0, FXManager.Instance.effectHolders);
         Click(host, "Go back to the valley.");
         Assert.Contains("The valley floor is soft with moss.", host.Screen());
+    }
+
+    [Fact]
+    public void BrightThingsEndingReleaseOnlyTheirOwnHoldOnTheStory()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        PlayerAttributes.Instance.SetAttribute("TREASURE_WARM_STONE", 1f);
+        PlayerAttributes.Instance.SetAttribute("TREASURE_SHIN", 1f);
+        host.Wait(4f);
+        Assert.Null(GameObject.Find("ShinyGain"));
+        Assert.Contains("A stone that stays warm long after the Sun has set.", host.Screen());
+        Assert.Equal(1, FXManager.Instance.effectHolders);
     }
 
     [Fact]
