@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "e92e8e5c8fc131c935327ddb25a58143";
+    public const string DataChecksum = "42959fba199850e976863eabd858d301";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -78,10 +78,11 @@ public static class Scene
         LabyrinthScreens.Register();
         GalleryScreens.Register();
         AfterScreens.Register();
+        StoryScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
-    static GameObject BuildMessage()
+    internal static GameObject BuildMessage()
     {
         GameObject root = Make("UI_Message");
         root.AddComponent<BoxCollider2D>();
@@ -275,7 +276,7 @@ public static class Scene
         mm.continue_button = ContinueButton("Continue", drawer.transform, new Vector3(0f, -4.5f, 0f), mm);
         mm.continue_button_2 = ContinueButton("Continue2", drawer.transform, new Vector3(3f, -4.5f, 0f), mm);
         mm.UI_message = EngineHost.prefabs["UI/UI_Message"];
-        mm.UI_input = EngineHost.prefabs["UI/UI_Message"];
+        mm.UI_input = EngineHost.prefabs["UI/UI_Input"];
 
         GameObject changer = Make("EventChanger", null, "EventBase");
         TransitionManager tm = changer.AddComponent<TransitionManager>();
@@ -299,6 +300,7 @@ public static class Scene
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);
+        StoryScreens.AddToScene(player, mm, managers);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
