@@ -1041,7 +1041,16 @@ namespace UnityEngine
             coroutines.Remove(co);
         }
 
+        static int advancing;
+
         static void Advance(Coroutine co)
+        {
+            advancing++;
+            try { AdvanceRoutine(co); }
+            finally { advancing--; }
+        }
+
+        static void AdvanceRoutine(Coroutine co)
         {
             while (!co.done)
             {
@@ -1054,7 +1063,9 @@ namespace UnityEngine
                 co.resumeFrame = Time.frameCount + 1;
                 if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
                 // A WaitUntil, like a nested routine, is run at once when yielded: one already true goes on.
-                else if (current is WaitUntil)
+                // One yielded by a routine that another routine started waits for the next frame's check,
+                // so a routine that restarts itself behind a true WaitUntil runs once a frame.
+                else if (current is WaitUntil && advancing == 1)
                 {
                     bool ready;
                     try { ready = ((WaitUntil)current).predicate(); }
@@ -1077,7 +1088,7 @@ namespace UnityEngine
             if (w is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
             if (w is WaitForSeconds) return Time.time >= co.resumeAt;
-            if (w is WaitUntil) return ((WaitUntil)w).predicate();
+            if (w is WaitUntil) return Time.frameCount >= co.resumeFrame && ((WaitUntil)w).predicate();
             if (w is Coroutine) return ((Coroutine)w).done;
             return Time.frameCount >= co.resumeFrame;
         }
@@ -1290,6 +1301,30 @@ namespace UnityEngine
             Input.mouseHeld[0] = false;
             Input.mouseUp[0] = true;
             Step();
+        }
+
+        /// <summary>A drag: the left button goes down on the object, the mouse moves to a screen point over a few
+        /// frames (OnMouseDrag each frame), and the button comes up there.</summary>
+        public static void Drag(GameObject go, Vector3 to)
+        {
+            PointAt(go);
+            Input.mouseDown[0] = true;
+            Input.mouseHeld[0] = true;
+            SendMouse(go, "OnMouseDown");
+            Step();
+            Vector3 from = Input.mousePosition;
+            for (int i = 1; i <= 4 && go; i++)
+            {
+                Input.mousePosition = Vector3.Lerp(from, to, i / 4f);
+                SendMouse(go, "OnMouseDrag");
+                Step();
+            }
+            Input.mouseHeld[0] = false;
+            Input.mouseUp[0] = true;
+            if (go) SendMouse(go, "OnMouseUp");
+            Step();
+            if (go) SendMouse(go, "OnMouseExit");
+            pointed = null;
         }
 
         /// <summary>A key held down while the loop runs for the given time, then let go.</summary>
