@@ -16,16 +16,8 @@ public static class MapScreens
         EngineHost.RegisterPrefab("DayTransition", BuildDayTransition);
         EngineHost.RegisterPrefab("Effects/OpenTray", () => Tray("OpenTray", OpenTray.DrawBehaviour.Open));
         EngineHost.RegisterPrefab("Effects/CloseTray", () => Tray("CloseTray", OpenTray.DrawBehaviour.RemainClosed));
-        EngineHost.RegisterPrefab("Effects/CheckHGDepletions", () => {
-            GameObject go = Scene.Make("CheckHGDepletions");
-            go.AddComponent<CheckHGDepletions>();
-            return go;
-        });
-        EngineHost.RegisterPrefab("Effects/TriggerDailyTreasureEffects", () => {
-            GameObject go = Scene.Make("TriggerDailyTreasureEffects");
-            go.AddComponent<TriggerDailyTreasureEffects>();
-            return go;
-        });
+        EngineHost.RegisterPrefab("Effects/CheckHGDepletions", () => Scene.WithScript("CheckHGDepletions", typeof(CheckHGDepletions)));
+        EngineHost.RegisterPrefab("Effects/TriggerDailyTreasureEffects", () => Scene.WithScript("TriggerDailyTreasureEffects", typeof(TriggerDailyTreasureEffects)));
         EngineHost.RegisterPrefab("UI/MapOverlook", BuildOverlook);
     }
 
