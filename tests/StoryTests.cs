@@ -227,6 +227,7 @@ public class StoryTests : HostTest
         EngineHost.Click(sigil.gameObject);
         host.Settle();
         Assert.Contains("[1] NewGame: New Game", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("IN_GAME"));
 
         host = Run();
         Click(host, "New Game");
