@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "3eb8189da820fc708c3ad91223997ed5";
+    public const string DataChecksum = "9f13721e520808d6527bb042956d2cff";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

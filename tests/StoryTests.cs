@@ -48,7 +48,8 @@ public class StoryTests : HostTest
         Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("BG_CEDAR"));
         Assert.NotNull(GameObject.Find("Embers"));
 
-        Click(host, "Continue");
+        // The cedar's trunk takes one click as a continue.
+        Click(host, "CedarTrunk");
         Assert.Contains("Your Fire grows a little.", host.Screen());
         Assert.Contains("hisses a salamander", host.Screen());
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("CEDAR_VISITS"));
@@ -66,10 +67,9 @@ public class StoryTests : HostTest
         Click(host, "Continue");
         Assert.Contains(Messages(), m => m.messageType.is_image && m.messageType.image_path == "UI/mark_of_the_cedar");
         Click(host, "Continue");
-        Assert.Null(GameObject.Find("Embers"));
         Assert.Contains("The embers die down.", host.Screen());
+        Assert.Null(GameObject.Find("Embers"));
 
-        Click(host, "CedarTrunk");
         Click(host, "Close your eyes.");
         Assert.Contains("A fox of fire runs along the ridge.", host.Screen());
         host.Command("wait 4");
@@ -121,6 +121,9 @@ public class StoryTests : HostTest
         Click(host, "Try another riddle.");
         host.Command("type " + PlayerAttributes.Instance.GetAttribute("TEMP_MATH_ANSWER"));
         Assert.Contains("The riddle stone grinds aside", host.Screen());
+        EngineHost.Click(Messages().Single(m => m.messageType.image_path == "UI/continue_sigil").gameObject);
+        host.Settle();
+        Assert.Contains("A shadow drops from the branches!", host.Screen());
     }
 
     [Fact]
