@@ -285,7 +285,7 @@ public static class Scene
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
-        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu" };
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
         ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
 
         GameObject registry = Make("HiddenObjectRegistry");

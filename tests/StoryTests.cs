@@ -248,6 +248,12 @@ public class StoryTests : HostTest
         Click(host, "Return to the stone walls.");
         Assert.Contains("Three walls of carved stone rise before you.", host.Screen());
         Assert.Contains("Wall(Clone)", host.Screen());
+
+        EventChanger.Instance.LoadNewEvent("story_end", "fade");
+        host.Settle();
+        Click(host, "Listen once more.");
+        Assert.Contains("The cedar falls silent.", host.Screen());
+        Assert.Equal("story_end", SaveAndLoad.currentSave.gameStates["CURRENT_STATE"].lastLocation);
     }
 
     [Fact]
