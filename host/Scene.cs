@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "3ed448c3666c125eb7122309886c5b75";
+    public const string DataChecksum = "3243ed5f42f7da74e0dd4da33407b5da";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -287,7 +287,7 @@ public static class Scene
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
-        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu" };
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
         ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase" };
 
         GameObject registry = Make("HiddenObjectRegistry");
