@@ -237,4 +237,24 @@ public class LairTests : HostTest
             Assert.All(glows, g => Assert.True(g.sp.color.a < 0.01f));
         }
     }
+
+    [Fact]
+    public void TheLairWarnsOfAnEmptyCoreOnceAndWakesTheReawakened()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        PlayerAttributes.Instance.SetAttribute("ENERGY_DEATH_LOCK", 1f);
+        Click(host, "Make the dry den your lair.");
+        Assert.Contains("Your Core is empty, and the Void calls.", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("ENERGY_DEATH_LOCK"));
+
+        PlayerAttributes.Instance.SetAttribute("REAWAKENING", 1f);
+        Click(host, "TREASURE");
+        Click(host, "Turn back to the den.");
+        Assert.Contains("Your legs give way beneath you", host.Screen());
+        Assert.DoesNotContain("Your Core is empty", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("REAWAKENING"));
+    }
 }
