@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "cdb732f8e365c5dc2314a5c94ce9d694";
+    public const string DataChecksum = "f9ea9057879f7a489237a88ed0748509";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -285,7 +285,7 @@ public static class Scene
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
-        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu" };
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
         ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
 
         GameObject registry = Make("HiddenObjectRegistry");
