@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "3243ed5f42f7da74e0dd4da33407b5da";
+    public const string DataChecksum = "e939343cae590f144beb5f9434214311";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
