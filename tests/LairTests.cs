@@ -208,4 +208,55 @@ public class LairTests : HostTest
         Do(host, "key Escape");
         Assert.DoesNotContain("White text", host.Screen());
     }
+
+    static GameHost EnterStatDistribution()
+    {
+        GameHost host = EnterLair();
+        Click(host, "REST");
+        Click(host, "Meditate on the Four Elements.");
+        return host;
+    }
+
+    [Fact]
+    public void AStatWithoutAGemStillLetsTheDistributionFinish()
+    {
+        GameHost host = EnterStatDistribution();
+        GameObject.Find("AIR").GetComponent<StatDistributionGem>().element = "Air";
+        Do(host, "click AIRUp", "click AIRUp", "click AIRUp", "wait 1");
+        Click(host, "Finish");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+    }
+
+    [Fact]
+    public void TheDiamondStopsPulsingOnceThePointsAreSpent()
+    {
+        GameHost host = EnterStatDistribution();
+        Do(host, "click EARTHUp", "wait 0.5", "click EARTHUp", "click EARTHUp");
+        AlphaPulse[] glows = GameObject.Find("Diamond").GetComponentsInChildren<AlphaPulse>();
+        for (int i = 0; i < 30; i++)
+        {
+            Do(host, "wait 0.1");
+            Assert.All(glows, g => Assert.True(g.sp.color.a < 0.01f));
+        }
+    }
+
+    [Fact]
+    public void TheLairWarnsOfAnEmptyCoreOnceAndWakesTheReawakened()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        PlayerAttributes.Instance.SetAttribute("ENERGY_DEATH_LOCK", 1f);
+        Click(host, "Make the dry den your lair.");
+        Assert.Contains("Your Core is empty, and the Void calls.", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("ENERGY_DEATH_LOCK"));
+
+        PlayerAttributes.Instance.SetAttribute("REAWAKENING", 1f);
+        Click(host, "TREASURE");
+        Click(host, "Turn back to the den.");
+        Assert.Contains("Your legs give way beneath you", host.Screen());
+        Assert.DoesNotContain("Your Core is empty", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("REAWAKENING"));
+    }
 }
