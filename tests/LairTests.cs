@@ -154,13 +154,21 @@ public class LairTests : HostTest
     }
 
     [Fact]
-    public void TheStatusTabTellsEachElementsGrade()
+    public void TheStatusTabTellsEachElementsGradeAndClosingPopsUpTheLairMessages()
     {
         GameHost host = EnterLair();
         PlayerAttributes.Instance.SetAttribute("FIRE", 25f);
         Do(host, "click Menu", "click StatusTab");
         Assert.Contains("You have achieved the second grade of mastery in the fire element.", host.Screen());
         Assert.Contains("You have not yet reached any grade of mastery in the air element.", host.Screen());
+
+
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 20f);
+        Do(host, "click CloseMenu");
+        Assert.DoesNotContain("Your belly gnaws at you.", host.Screen());
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 5f);
+        Do(host, "click Menu", "click CloseMenu");
+        Assert.Contains("Your belly gnaws at you.", host.Screen());
     }
 
     [Fact]
