@@ -285,6 +285,7 @@ public static class LairScreens
             GameObject entry = Clickable(animal.name, middle.transform, new Vector3(0f, -0.8f * middle.transform.childCount, 0f));
             entry.AddComponent<UI_Object>().objectName = animal.attribute_id;
             entry.AddComponent<SpriteRenderer>();
+            entry.AddComponent<MasteryGoldifier>();
             UI_Button button = entry.AddComponent<UI_Button>();
             button.OnClick.AddPersistentCall(middle, "Display", entry);
             button.OnClick.AddPersistentCall(mastery, "OnUpdate");
