@@ -11,6 +11,8 @@ public static class AfterScreens
     public static void Register()
     {
         EngineHost.RegisterPrefab("Results", BuildResults);
+        // Closes the menus before a grade-up panel, as HideMenus does between events.
+        EngineHost.RegisterPrefab("Effects/FunctionCalls/MainMenuCloser", () => Scene.WithScript("MainMenuCloser", typeof(HideMenu)));
         EngineHost.RegisterPrefab("Effects/GainStat_Waiter", () => Waiter("GainStat_Waiter", 1f));
         EngineHost.RegisterPrefab("Effects/ShortStatGainWaiter", () => Waiter("ShortStatGainWaiter", 0.5f));
         EngineHost.RegisterPrefab("Effects/PreyMasteryGain", BuildMasteryGain);
