@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "9f13721e520808d6527bb042956d2cff";
+    public const string DataChecksum = "f9ea9057879f7a489237a88ed0748509";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
