@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "f9ea9057879f7a489237a88ed0748509";
+    public const string DataChecksum = "e939343cae590f144beb5f9434214311";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -79,6 +79,8 @@ public static class Scene
         GalleryScreens.Register();
         AfterScreens.Register();
         StoryScreens.Register();
+        PreyScreens.Register();
+        HuntScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -286,7 +288,7 @@ public static class Scene
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -297,6 +299,10 @@ public static class Scene
         AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
+
+        // The button that hides and shows the event UI; the ambush hides it while the ring runs.
+        Make("HideShowButton", eventUI.transform, "Hide/ShowButton");
+
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);
