@@ -93,4 +93,14 @@ public class DataExportTests : HostTest
         Assert.Equal(new[] { "You limp.", "You bleed." }, group.entries.Select(e => e.message));
         Assert.Equal("BLEEDING", group.entries[1].requirements.Single().stat);
     }
+
+    [Fact]
+    public void PlugIntoHolderKeepsTheLabyrinthsMuteNames()
+    {
+        GameHost host = LabyrinthTests.IntoTheLabyrinth();
+        LabyrinthDataHolder.Instance.labyrinths[0].muteAmbName = LabyrinthDataHolder.Instance.labyrinths[0].muteMusName = null;
+        Assert.True(host.Command("menu heartbonevalley(Clone) PlugIntoHolder"));
+        Assert.Equal("LAB_MUTE_AMB", LabyrinthDataHolder.Instance.labyrinths[0].muteAmbName);
+        Assert.Equal("LAB_MUTE_MUSIC", LabyrinthDataHolder.Instance.labyrinths[0].muteMusName);
+    }
 }

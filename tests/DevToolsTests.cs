@@ -86,10 +86,12 @@ public class DevToolsTests : HostTest
     public void TheReportKeyAndQuittingWriteAReportAndAScreenshotInTheDocumentsFolder()
     {
         GameHost host = Run();
+        Click(host, "New Game");
         Assert.True(host.Command("key F9"));
         string folder = Path.Combine(saves, "Documents", "Golden Treasure");
         string report = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "Logs"), "log-*.log").Single());
-        Assert.Contains("Current event: mainmenu", report);
+        Assert.Contains("Current event: xml/intro", report);
+        Assert.Contains("Event path:\r\nmainmenu  ->  intro  ->  xml/intro", report);
         Assert.Single(Directory.GetFiles(Path.Combine(folder, "Screenshots"), "screenshot-*.png"));
 
         host.Command("quit");
