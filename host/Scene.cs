@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "42959fba199850e976863eabd858d301";
+    public const string DataChecksum = "fbbb6c4a600a511d3ce7b86402704892";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -80,6 +80,9 @@ public static class Scene
         GalleryScreens.Register();
         AfterScreens.Register();
         StoryScreens.Register();
+        PreyScreens.Register();
+        HuntScreens.Register();
+        CombatScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -226,7 +229,9 @@ public static class Scene
         screen.lowerBounds = new Vector2(-100f, -100f);
 
         GameObject player = Make("Player");
-        player.AddComponent<StatusEffectsManager>();
+        // The poison's effect plays while the player is poisoned.
+        player.AddComponent<StatusEffectsManager>().effectFX = new[] { new StatusEffectsManager.ActiveEffectFX { effectId = "POISONED", effect = (GameObject)Resources.Load("Effects/StatusEffects/Poisoned") } };
+        player.AddComponent<HealthManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
         player.AddComponent<PlayerTemporaryEffectsManager>();
@@ -288,8 +293,8 @@ public static class Scene
         ec.top_line = "<img : UI/line : 6 : 0.2>";
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
-        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay" };
+        ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase", "HuntingBaseCombat" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
@@ -301,6 +306,10 @@ public static class Scene
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
         EffectsScreens.Build(hidden, camera);
+
+        // The button that hides and shows the event UI; the ambush hides it while the ring runs.
+        Make("HideShowButton", eventUI.transform, "Hide/ShowButton");
+
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);

@@ -132,6 +132,8 @@ public class LairTests : HostTest
         Assert.Equal(2, host.Screen().Split('\n').Count(l => l.StartsWith("[") && l.EndsWith("None yet.")));
         Click(host, "Kindle");
         Assert.Contains("Stoke the fire of your Core.", host.Screen());
+        // Below the Body's full health, which HealthManager keeps as the cap.
+        PlayerAttributes.Instance.SetAttribute("HEALTH", 1f);
         float health = PlayerAttributes.Instance.GetAttribute("HEALTH");
         Click(host, "Use");
         Assert.Equal(15f, PlayerAttributes.Instance.GetAttribute("ENERGY"));
@@ -154,13 +156,21 @@ public class LairTests : HostTest
     }
 
     [Fact]
-    public void TheStatusTabTellsEachElementsGrade()
+    public void TheStatusTabTellsEachElementsGradeAndClosingPopsUpTheLairMessages()
     {
         GameHost host = EnterLair();
         PlayerAttributes.Instance.SetAttribute("FIRE", 25f);
         Do(host, "click Menu", "click StatusTab");
         Assert.Contains("You have achieved the second grade of mastery in the fire element.", host.Screen());
         Assert.Contains("You have not yet reached any grade of mastery in the air element.", host.Screen());
+
+
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 20f);
+        Do(host, "click CloseMenu");
+        Assert.DoesNotContain("Your belly gnaws at you.", host.Screen());
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 5f);
+        Do(host, "click Menu", "click CloseMenu");
+        Assert.Contains("Your belly gnaws at you.", host.Screen());
     }
 
     [Fact]
@@ -236,5 +246,25 @@ public class LairTests : HostTest
             Do(host, "wait 0.1");
             Assert.All(glows, g => Assert.True(g.sp.color.a < 0.01f));
         }
+    }
+
+    [Fact]
+    public void TheLairWarnsOfAnEmptyCoreOnceAndWakesTheReawakened()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        PlayerAttributes.Instance.SetAttribute("ENERGY_DEATH_LOCK", 1f);
+        Click(host, "Make the dry den your lair.");
+        Assert.Contains("Your Core is empty, and the Void calls.", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("ENERGY_DEATH_LOCK"));
+
+        PlayerAttributes.Instance.SetAttribute("REAWAKENING", 1f);
+        Click(host, "TREASURE");
+        Click(host, "Turn back to the den.");
+        Assert.Contains("Your legs give way beneath you", host.Screen());
+        Assert.DoesNotContain("Your Core is empty", host.Screen());
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("REAWAKENING"));
     }
 }
