@@ -121,16 +121,10 @@ public static class EffectsScreens
             player.waitMax = 8f;
             player.ambbase.soundname = Clip("Ambience/Forest");
             player.ambbase.volume = 0.6f;
-            player.ambbase.fade_in_time = 2f;
-            player.ambbase.fade_out_time = 2f;
             AmbientAudioPlayer.AmbientOneShot bird = new AmbientAudioPlayer.AmbientOneShot();
             bird.soundname = Clip("Ambience/Birdcall");
-            bird.volume_min = 0.3f;
             bird.volume_max = 0.6f;
-            bird.pan_min = -0.5f;
-            bird.pan_max = 0.5f;
-            bird.pitch_min = 0.9f;
-            bird.pitch_max = 1.1f;
+            bird.pitch_min = bird.pitch_max = 1f;
             player.oneShots = new[] { bird };
         });
         Effect("Audio/ValleyAmbience", false, go => {
@@ -140,14 +134,10 @@ public static class EffectsScreens
             ambience.Wait_max = 8f;
             ambience.ambBase.name = Clip("Ambience/Valley");
             ambience.ambBase.vol = 0.6f;
-            ambience.ambBase.fadeIn = 2f;
-            ambience.ambBase.fadeOut = 2f;
             Audio_Ambience.AmbOneShot wind = new Audio_Ambience.AmbOneShot();
             wind.name = Clip("Ambience/Wind");
-            wind.vol_Min = 0.3f;
             wind.vol_Max = 0.6f;
-            wind.pitch_min = 0.9f;
-            wind.pitch_max = 1.1f;
+            wind.pitch_min = wind.pitch_max = 1f;
             ambience.oneShots = new[] { wind };
         });
         // Rain whose sound plays while its particles fall.
