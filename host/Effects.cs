@@ -49,7 +49,7 @@ public static class EffectsScreens
             delay.maxDelayTime = 1f;
             delay.onDelay.AddPersistentCall(spawn, "BeginInstantiate", 0f);
         });
-        // A shake when TEMP_SHAKE reaches 1, checked once a second.
+        // A shake when SHAKE reaches 1, checked once a second.
         Effect("ShakeOnAttribute", true, go => {
             ObjectShake shake = go.AddComponent<ObjectShake>();
             shake.positionDeltas = new[] { new Vector3(0.1f, 0f, 0f) };
@@ -60,14 +60,14 @@ public static class EffectsScreens
             trigger.period = 1f;
             FunctionTrigger.FunctionTriggerPair pair = new FunctionTrigger.FunctionTriggerPair();
             pair.key = "shake";
-            pair.trigger = "TEMP_SHAKE";
+            pair.trigger = "SHAKE";
             pair.triggerValue = 1f;
             pair.repeatable = true;
             pair.function = new UnityEngine.Events.UnityEvent();
             pair.function.AddPersistentCall(shake, "BeginShake", 0f);
             trigger.functionList = new[] { pair };
         });
-        Effect("Audio/SilenceAmbience", false, go => {
+        Effect("SilenceAmbience", false, go => {
             DisableContainer silence = go.AddComponent<DisableContainer>();
             silence.targetTag = "AmbientSound";
             silence.resumeSound = true;
@@ -79,9 +79,9 @@ public static class EffectsScreens
             attach.setLocation = true;
             attach.localLocation = new Vector3(0f, 0f, 10f);
         });
-        // A banner that slides, turns, grows and fades in while TEMP_BANNER is set, and out when it is
+        // A banner that slides, turns, grows and fades in while BANNER is set, and out when it is
         // cleared: its queue's progress drives the Animate* scripts.
-        Effect("UI/Banner", true, go => {
+        Effect("Banner", true, go => {
             GameObject background = Scene.Make("Background", go.transform);
             background.AddComponent<SpriteRenderer>();
             AnimateColor backgroundColor = background.AddComponent<AnimateColor>();
@@ -108,13 +108,13 @@ public static class EffectsScreens
             AnimationQueue queue = go.AddComponent<AnimationQueue>();
             foreach (Component animate in new Component[] { position, scale, rotation, backgroundColor, size, textColor })
                 queue.on_update.AddPersistentCall(animate, "Animate");
-            go.AddComponent<UI_Element>().attributeTrigger = "TEMP_BANNER";
+            go.AddComponent<UI_Element>().attributeTrigger = "BANNER";
         });
     }
 
     static void RegisterAudio()
     {
-        Effect("Audio/ForestAmbience", false, go => {
+        Effect("ForestAmbience", false, go => {
             go.tag = "Audio";
             AmbientAudioPlayer player = go.AddComponent<AmbientAudioPlayer>();
             player.waitMin = 3f;
@@ -127,7 +127,7 @@ public static class EffectsScreens
             bird.pitch_min = bird.pitch_max = 1f;
             player.oneShots = new[] { bird };
         });
-        Effect("Audio/ValleyAmbience", false, go => {
+        Effect("ValleyAmbience", false, go => {
             go.tag = "Audio";
             Audio_Ambience ambience = go.AddComponent<Audio_Ambience>();
             ambience.Wait_min = 3f;
@@ -147,15 +147,15 @@ public static class EffectsScreens
             rain.part = go.AddComponent<ParticleSystem>();
             rain.em = Emitter(go);
         });
-        Effect("Audio/Storm", false, go => {
+        Effect("Storm", false, go => {
             go.tag = "Audio";
             AudioTriggerOnAttribute storm = go.AddComponent<AudioTriggerOnAttribute>();
-            storm.attributeTrigger = "TEMP_STORM";
+            storm.attributeTrigger = "STORM";
             storm.attributeAmount = 1f;
             storm.em = Emitter(go);
         });
-        Effect("Audio/ClearAllAudioEffects", false, go => go.AddComponent<ClearAllAudioEffects>());
-        Effect("Audio/MandalaSpin", false, go => {
+        Effect("ClearAllAudioEffects", false, go => go.AddComponent<ClearAllAudioEffects>());
+        Effect("MandalaSpin", false, go => {
             go.tag = "Audio";
             MandalaAudioSpinner spinner = go.AddComponent<MandalaAudioSpinner>();
             spinner.paramName = "Spin";
@@ -175,7 +175,7 @@ public static class EffectsScreens
             AnimatorParameterAttributes parameters = go.AddComponent<AnimatorParameterAttributes>();
             parameters.parameters = new[] { Parameter("Health", "HEALTH"), Parameter("InGame", "IN_GAME") };
             AnimationTrigger trigger = go.AddComponent<AnimationTrigger>();
-            trigger.attributeTrigger = "TEMP_CREATURE_ANIMATION";
+            trigger.attributeTrigger = "CREATURE";
             trigger.animationToPlay = new[] { "Idle", "Rear" };
             go.AddComponent<AnimationSound>();
         });
@@ -191,19 +191,19 @@ public static class EffectsScreens
 
     static void RegisterLightAndShine()
     {
-        Effect("Shine/Grow", true, go => {
+        Effect("ShineGrow", true, go => {
             ShineGrow shine = go.AddComponent<ShineGrow>();
             shine.rate = 1f;
             shine.fadeoutRate = 1f;
             shine.time_between = 2f;
         });
-        Effect("Shine/Linear", true, go => {
+        Effect("ShineLinear", true, go => {
             ShineLinear shine = go.AddComponent<ShineLinear>();
             shine.rate = 1f;
             shine.time_between = 2f;
         });
-        Effect("Shine/Pulse", true, go => go.AddComponent<ShinePulse>().rate = 1f);
-        Effect("Shine/Strobe", true, go => {
+        Effect("ShinePulse", true, go => go.AddComponent<ShinePulse>().rate = 1f);
+        Effect("ShineStrobe", true, go => {
             ShineStrobe shine = go.AddComponent<ShineStrobe>();
             shine.rate = 1f;
             shine.time_between = 1f;
@@ -290,7 +290,7 @@ public static class EffectsScreens
         Effect("ParticleSpawner", false, go => go.AddComponent<ParticleRandomSpawner>());
         Effect("ParticleTrigger", false, go => {
             ParticleTrigger trigger = go.AddComponent<ParticleTrigger>();
-            trigger.playerAttribute = "TEMP_PARTICLES";
+            trigger.playerAttribute = "PARTICLES";
             trigger.maxRateOverTime = 10f;
             trigger.changeTime = 1f;
             trigger.lerpCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);

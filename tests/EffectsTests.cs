@@ -10,7 +10,7 @@ public class EffectsTests : HostTest
     public void EveryEffectStartsRunsAndEndsWithoutAnError()
     {
         GameHost host = Run();
-        PlayerAttributes.Instance.SetAttribute("TEMP_BANNER", 1f);
+        PlayerAttributes.Instance.SetAttribute("BANNER", 1f);
         List<string> errors = new List<string>();
         Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack); };
         Application.logMessageReceived += log;
@@ -29,14 +29,14 @@ public class EffectsTests : HostTest
     public void TheBannerAnimatesInWhileItsAttributeIsSetAndOutWhenCleared()
     {
         GameHost host = Run();
-        GameObject banner = FXManager.Instance.StartEffect("UI/Banner");
+        GameObject banner = FXManager.Instance.StartEffect("Banner");
         host.Command("wait 0.5");
-        PlayerAttributes.Instance.SetAttribute("TEMP_BANNER", 1f);
+        PlayerAttributes.Instance.SetAttribute("BANNER", 1f);
         host.Command("wait 3");
         Assert.Equal(3f, banner.transform.localPosition.y, 3);
         Assert.Equal(1f, banner.GetComponentInChildren<TMPro.TextMeshPro>().color.a, 3);
         Assert.Contains("Heartbone Valley", host.Screen());
-        PlayerAttributes.Instance.SetAttribute("TEMP_BANNER", 0f);
+        PlayerAttributes.Instance.SetAttribute("BANNER", 0f);
         host.Command("wait 3");
         Assert.DoesNotContain("Heartbone Valley", host.Screen());
     }
