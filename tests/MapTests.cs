@@ -156,4 +156,103 @@ public class MapTests : HostTest
         PreyEnvironmentManager.Instance.AddPreyKills(1, "Treetail");
         Assert.Equal(1, PreyEnvironmentManager.Instance.GetPreyKills("Treetail"));
     }
+
+    /// <summary>Into the forest from the map; a scent picked, and back from the hunt to the ground, as the hunt's end leads.</summary>
+    static void Hunt(GameHost host)
+    {
+        Click(host, "The Valley Floor");
+        Click(host, "The Cedar Forest");
+        Click(host, "The familiar scent of Treetail.");
+        EventChanger.Instance.LoadNewEvent(PlayerAttributes.Instance.GetAttributeString("HUNT_SUCCESS_LOCATION"), "fade");
+        host.Settle();
+    }
+
+    /// <summary>Out of the lair, past its timed event.</summary>
+    static void Exit(GameHost host)
+    {
+        Click(host, "EXIT");
+        if (host.Screen().Contains("Back away into the den.")) { Click(host, "Back away into the den."); Click(host, "EXIT"); }
+    }
+
+    static readonly System.Collections.Generic.Dictionary<string, string> scents = new System.Collections.Generic.Dictionary<string, string> {
+        { "Treetail", "A sweet, sappy scent drifts down from the branches." }, { "Stonehide", "A heavy, musky scent clings to the rocks." } };
+
+    static Color ForestColor() { return GameObject.Find("forest").GetComponent<SpriteRenderer>().color; }
+
+    [Fact]
+    public void AHuntingGroundOffersTheScentsOfItsTableAndRetiringEndsTheDay()
+    {
+        GameHost host = ToTheMap();
+        Click(host, "The Valley Floor");
+        Click(host, "The Cedar Forest");
+        string screen = host.Screen();
+        Assert.Contains("The forest is quiet under the Sun.", screen);
+        Assert.Contains("The familiar scent of Treetail.", screen);
+        foreach (string scent in new[] { "TEMP_SCENT_1", "TEMP_SCENT_2" })
+            Assert.Contains(scents[PlayerAttributes.Instance.GetAttributeString(scent)], screen);
+        Click(host, "Retire for this Sun.");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+        Assert.Equal(1f, Attribute("TIME"));
+    }
+
+    [Fact]
+    public void EachHuntDepletesTheGroundUntilItIsClosed()
+    {
+        GameHost host = ToTheMap();
+        Click(host, "The Valley Floor");
+        Assert.Equal(Color.green, ForestColor());
+        Click(host, "Interactables");
+        foreach (Color color in new[] { Color.yellow, Color.red })
+        {
+            Hunt(host);
+            Click(host, "Retire for this Sun.");
+            Exit(host);
+            Assert.Equal(color, ForestColor());
+        }
+        // The last hunt that the ground allows sends the hunter home.
+        Hunt(host);
+        Assert.Contains("The forest has given all it will give for this Sun.", host.Screen());
+        Click(host, "UI_Message(Clone)");
+        Click(host, "Wake when the Sun returns.");
+        Exit(host);
+        Assert.Equal(Color.gray, ForestColor());
+        Click(host, "The Valley Floor");
+        Click(host, "The Cedar Forest");
+        Assert.Equal("map", EventChanger.Instance.event_prefab_name_cache);
+    }
+
+    [Fact]
+    public void TheDaysRecoverAGroundsDepletion()
+    {
+        GameHost host = ToTheMap();
+        Hunt(host);
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetDepletionLevel("1_Treetail"));
+        Click(host, "Retire for this Sun.");
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetDepletionLevel("1_Treetail"));
+        PlayerAttributes.Instance.SetAttribute("TIME", 5f);
+        Sleep(host);
+        Assert.Equal(0, PreyEnvironmentManager.Instance.GetDepletionLevel("1_Treetail"));
+    }
+
+    [Fact]
+    public void LoadingAHuntingGroundDoesNotDepleteItAgain()
+    {
+        GameHost host = ToTheMap();
+        Hunt(host);
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetDepletionLevel("1_Treetail"));
+        host.Command("quit");
+        host = Run();
+        Click(host, "Load Game");
+        Assert.Contains("Retire for this Sun.", host.Screen());
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetDepletionLevel("1_Treetail"));
+    }
+
+    [Fact]
+    public void KillsAreFiledUnderTheirGround()
+    {
+        GameHost host = ToTheMap();
+        Hunt(host);
+        PreyEnvironmentManager.Instance.AddPreyKills();
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetPreyKills("Treetail", "Cedar Vale", "1_Treetail"));
+    }
 }
