@@ -55,6 +55,7 @@ public static class PreyScreens
         anim.recolorRenderers = new[] { idle, attack };
         anim.idleCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         anim.attackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        if (id == "STONEHIDE") CombatScreens.StonehideCombat(root);
         return root;
     }
 
@@ -160,6 +161,12 @@ public static class PreyScreens
         bkg.combat_scale_max = bkg.combat_scale_min = Vector3.one;
         bkg.sizeThreshold = 3;
         bkg.maxAllowedSize = 6;
+        // Where the fighters stand in combat, and the ground's combat view.
+        bkg.playerIdleLocation = new Vector3(-3f, -2f, 0f);
+        bkg.playerCombatLocation = new Vector3(-1f, -2f, 0f);
+        bkg.enemyIdleLocation = new Vector3(3f, -2f, 0f);
+        bkg.enemyCombatLocation = new Vector3(-1.5f, 0f, 0f);
+        bkg.img_combat = Resources.Load<Sprite>("Backgrounds/HuntingGrounds/" + name + "_combat");
         // The cover the stalker hides in thickens with HUNT_COVER.
         FoliageScreenEffect cover = root.AddComponent<FoliageScreenEffect>();
         cover.attributeName = "HUNT_COVER";
