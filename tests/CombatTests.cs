@@ -281,4 +281,31 @@ public class CombatTests : HostTest
         Assert.Equal(20f, Stat("TEMP_ENEMY_HEALTH"));
         Assert.Equal("", PlayerAttributes.Instance.GetAttributeString("TEMP_ENEMYSTATE"));
     }
+
+    [Fact]
+    public void BlinkTurnsTheRoundAgainstABracedFoeThatThenStrikesAsItMeant()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("WATER", 20));
+        Round(host, "EARTH", "Brace");
+        Assert.Contains("Heat shimmers over the stonehide's hide.", host.Screen());
+        Use(host, "WATER", "Blink");
+        Assert.Contains("Which action will you use with Blink?", host.Screen());
+        Use(host, "EARTH", "Rend");
+        Assert.Equal(30f, Stat("HEALTH"));
+        Click(host, "Continue");
+        Use(host, "EARTH", "Brace");
+        Assert.True(Stat("HEALTH") < 30f);
+    }
+
+    [Fact]
+    public void HyperimmunityTurnsAsideVenomAndTheScaledHideTheBlows()
+    {
+        GameHost host = Fight("Wade after the reedhopper.", () => PlayerAttributes.Instance.SetAttribute("EARTH", 60));
+        Round(host, "EARTH", "Brace");
+        Assert.Contains("You were unaffected by your foe's attack.", host.Screen());
+        Assert.False(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+        Use(host, "EARTH", "Brace");
+        // 16 x 0.5 x 0.7 rounds up to 6, braced to 3; the scaled hide leaves the least, 1.
+        Assert.Equal(59f, Stat("HEALTH"));
+    }
 }
