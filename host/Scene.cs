@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "e939343cae590f144beb5f9434214311";
+    public const string DataChecksum = "e4385763fc90f60c73a49e288d343d28";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -81,6 +81,7 @@ public static class Scene
         StoryScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
+        TutorialScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>

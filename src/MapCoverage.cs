@@ -15,7 +15,7 @@ public class MapCoverage : MonoBehaviour {
 
     public GameObject revealParticle;
 
-	void Start () {
+	void Awake () {
         // GetComponentsInChildren includes this object itself, so it is also sorted into one of
         // the lists in the reveal.
         Transform[] childTransforms = GetComponentsInChildren<Transform>();
@@ -25,7 +25,7 @@ public class MapCoverage : MonoBehaviour {
             childObjects.Add(childTransforms[i].gameObject);
         }
         // The managers are cleared here, so the fading flags at the end are only reset if
-        // something assigns them after Start.
+        // something assigns them after Awake, as the zones do in their Start.
         zoneManager = null;
         tzManager = null;
 	}

@@ -1,0 +1,87 @@
+// The tutorial's screens, as their prefab files would hold them: the den whose handle opens the
+// in-game menu (TutorialLairStuff), the tutorial map (TutorialMapManager, its TutorialZoneManager
+// zones and the Rotating_Indicator), the tutorial ambush (TutorialAmbushQTE) and the tutorial
+// fight (TutorialCombatManager). The tutorial's events bring them on screen. Art stays blank.
+using UnityEngine;
+
+public static class TutorialScreens
+{
+    public static void Register()
+    {
+        EngineHost.RegisterPrefab("Backgrounds/Tutorial/Den", () => Den("Den", UI_Manager.MenuTab.Status, "MENU"));
+        EngineHost.RegisterPrefab("Backgrounds/Tutorial/Hoard", () => Den("Hoard", UI_Manager.MenuTab.Treasure, "HOARD"));
+        EngineHost.RegisterPrefab("Effects/TutorialMap", BuildMap);
+    }
+
+    /// <summary>The tutorial den: its handle opens one tab of the in-game menu, found by name when it starts.</summary>
+    static GameObject Den(string name, UI_Manager.MenuTab tab, string label)
+    {
+        GameObject root = Scene.Make(name);
+        GameObject handle = Scene.Make("Menu", root.transform);
+        handle.transform.localPosition = new Vector3(-6f, 3.5f, 0f);
+        handle.AddComponent<BoxCollider>();
+        EventUIDrawerSeparator opener = handle.AddComponent<EventUIDrawerSeparator>();
+        opener.uiSet = tab;
+        opener.isToggle = true;
+        Scene.Text("Label", handle.transform, label);
+        TutorialLairStuff stuff = root.AddComponent<TutorialLairStuff>();
+        stuff.menuToOpenName = "GameMenu";
+        stuff.treasureOpener = opener;
+        return root;
+    }
+
+    /// <summary>The tutorial map: the valley (zone 1, shown at once) and the marsh (zone 5, which takes a click at its step), their covers and the indicator.</summary>
+    static GameObject BuildMap()
+    {
+        GameObject root = Scene.Make("TutorialMap");
+        root.AddComponent<TutorialMapManager>();
+        GameObject image = Scene.Make("MapImage", root.transform);
+        image.AddComponent<SpriteRenderer>();
+        GameObject zones = Scene.Make("Zones", root.transform);
+        GameObject reveal = Scene.Make("Reveal", root.transform);
+        reveal.AddComponent<MapRevealManager>().revealTime = new[] { 0.5f, 0.5f };
+        // Zone 1 is shown from the start and zoomed by the story; it takes no click.
+        TutorialZoneManager valley = Zone(zones, reveal, image, 1, "Your Valley", new Vector3(-3f, 0f, 0f), "Your Den");
+        TutorialZoneManager marsh = Zone(zones, reveal, image, 5, "The Misty Marsh", new Vector3(3f, 2f, 0f), "The Reed Beds");
+        marsh.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3f, 2f);
+
+        GameObject indicator = Scene.Make("Indicator", root.transform);
+        indicator.AddComponent<SpriteRenderer>();
+        Rotating_Indicator pointer = indicator.AddComponent<Rotating_Indicator>();
+        pointer.speed = 90f;
+        pointer.watchVariable = "TEMP_MAP_TUTORIAL";
+        pointer.useFind = true;
+        // A step a target: the valley while it is shown and zoomed, nothing while the story speaks, the marsh to click.
+        pointer.targets = new[] { "1", "1", "1", "", "", "", "5" };
+        return root;
+    }
+
+    static TutorialZoneManager Zone(GameObject zones, GameObject reveal, GameObject image, int number, string label, Vector3 position, string location)
+    {
+        GameObject go = Scene.Make(number.ToString(), zones.transform);
+        go.transform.localPosition = position;
+        Scene.Text("Label", go.transform, label);
+        TutorialZoneManager zone = go.AddComponent<TutorialZoneManager>();
+        zone.zone_num = number;
+        zone.map_image = image;
+        zone.center = position * -2f;
+        zone.zoom = new Vector3(2f, 2f, 1f);
+        zone.initial_center = Vector3.zero;
+        zone.initial_zoom = Vector3.one;
+        zone.popinDelay = 1f;
+        zone.reveal = go.AddComponent<FMODUnity.StudioEventEmitter>();
+        zone.mapHighlight = Scene.Make("Highlight", go.transform).AddComponent<UI_Element>();
+        zone.interactables = Scene.Make("Interactables", go.transform);
+        GameObject place = Scene.Make(location.Replace(" ", ""), zone.interactables.transform);
+        place.AddComponent<SpriteRenderer>();
+        place.AddComponent<LocationDisplayElement>().duration = 0.3f;
+        Scene.Text("Label", place.transform, location);
+        zone.interactables.SetActive(false);
+
+        GameObject cover = Scene.Make("Cover" + number, reveal.transform);
+        cover.transform.localPosition = position;
+        cover.AddComponent<SpriteRenderer>();
+        zone.coverage = cover.AddComponent<MapCoverage>();
+        return zone;
+    }
+}
