@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "e4385763fc90f60c73a49e288d343d28";
+    public const string DataChecksum = "f6b93b959ff8e32052d25e865cba5cef";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -81,6 +81,7 @@ public static class Scene
         StoryScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
+        CombatScreens.Register();
         TutorialScreens.Register();
     }
 
@@ -226,7 +227,9 @@ public static class Scene
         screen.lowerBounds = new Vector2(-100f, -100f);
 
         GameObject player = Make("Player");
-        player.AddComponent<StatusEffectsManager>();
+        // The poison's effect plays while the player is poisoned.
+        player.AddComponent<StatusEffectsManager>().effectFX = new[] { new StatusEffectsManager.ActiveEffectFX { effectId = "POISONED", effect = (GameObject)Resources.Load("Effects/StatusEffects/Poisoned") } };
+        player.AddComponent<HealthManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
         player.AddComponent<PlayerTemporaryEffectsManager>();
@@ -289,7 +292,7 @@ public static class Scene
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase", "HuntingBaseCombat" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
