@@ -308,4 +308,16 @@ public class CombatTests : HostTest
         // 16 x 0.5 x 0.7 rounds up to 6, braced to 3; the scaled hide leaves the least, 1.
         Assert.Equal(59f, Stat("HEALTH"));
     }
+
+    [Fact]
+    public void AQueueOfPreyIsFoughtOneAfterAnother()
+    {
+        GameHost host = Fight("Drop on the treetail.");
+        PlayerAttributes.Instance.SetAttribute("CURRENT_PREY", "treetail;stonehide");
+        Use(host, "FIRE", "Power Strike");
+        Assert.Equal("stonehide", PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY"));
+        Assert.Equal(1f, Stat("TEMP_COMBAT_NUM"));
+        Assert.Equal("Stonehide", ActionManager.Instance.ai.selfInfo.prey_name);
+        Assert.DoesNotContain("Your prey lies still.", host.Screen());
+    }
 }
