@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "e92e8e5c8fc131c935327ddb25a58143";
+    public const string DataChecksum = "302046bf86213515ca19907a7a44d17d";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

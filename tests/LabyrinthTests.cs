@@ -60,7 +60,7 @@ public class LabyrinthTests : HostTest
 
         Click(host, "East, to the spring");
         Assert.Equal("huntingbasecombat", EventChanger.Instance.event_prefab_name_cache);
-        Assert.Equal("treetail", PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY"));
+        Assert.Equal("stonehide", PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY"));
         Assert.Equal("heartbone_flee", PlayerAttributes.Instance.GetAttributeString("HUNT_FAIL_LOCATION"));
         Assert.Equal("Backgrounds/Labyrinths/HeartboneValley/heartbonevalley", PlayerAttributes.Instance.GetAttributeString("HUNT_SUCCESS_LOCATION"));
         Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("TEMP_CURRENT_ENCOUNTERLEVEL"));
