@@ -11,6 +11,8 @@ public static class AfterScreens
     public static void Register()
     {
         EngineHost.RegisterPrefab("Results", BuildResults);
+        // Closes the menus before a grade-up panel, as HideMenus does between events.
+        EngineHost.RegisterPrefab("Effects/FunctionCalls/MainMenuCloser", () => Scene.WithScript("MainMenuCloser", typeof(HideMenu)));
         EngineHost.RegisterPrefab("Effects/GainStat_Waiter", () => Waiter("GainStat_Waiter", 1f));
         EngineHost.RegisterPrefab("Effects/ShortStatGainWaiter", () => Waiter("ShortStatGainWaiter", 0.5f));
         EngineHost.RegisterPrefab("Effects/PreyMasteryGain", BuildMasteryGain);
@@ -131,7 +133,7 @@ public static class AfterScreens
         controller.fromColor = new Color(0f, 0f, 0f, 0f);
         controller.toColor = new Color(0f, 0f, 0f, 0.8f);
         controller.fadeTime = 0.5f;
-        controller.sitTime = 3f;
+        controller.sitTime = 1.5f;
         controller.endFadeSpeed = 2f;
         controller.betweenDelay = 0.3f;
         controller.skipCooldown = 0.5f;
