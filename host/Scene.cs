@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "c81177e2680d645c513ad682660238cc";
+    public const string DataChecksum = "fe0c38e2864cb4f4f57d78c0dd468e4b";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -81,6 +81,7 @@ public static class Scene
         StoryScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
+        CombatScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -225,7 +226,9 @@ public static class Scene
         screen.lowerBounds = new Vector2(-100f, -100f);
 
         GameObject player = Make("Player");
-        player.AddComponent<StatusEffectsManager>();
+        // The poison's effect plays while the player is poisoned.
+        player.AddComponent<StatusEffectsManager>().effectFX = new[] { new StatusEffectsManager.ActiveEffectFX { effectId = "POISONED", effect = (GameObject)Resources.Load("Effects/StatusEffects/Poisoned") } };
+        player.AddComponent<HealthManager>();
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
         player.AddComponent<PlayerTemporaryEffectsManager>();
@@ -288,7 +291,7 @@ public static class Scene
         ec.bottom_line = "<img : UI/line : 6 : 0.2>";
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
-        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase" };
+        ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase", "HuntingBaseCombat" };
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();
