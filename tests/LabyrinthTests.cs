@@ -49,10 +49,9 @@ public class LabyrinthTests : HostTest
     }
 
     [Fact]
-    public void TheDaysStepsEndInTheNewDayAndThenAnEncounterLeadsIntoCombat()
+    public void TheDaysStepsEndInTheNewDayAndThenAnEncounterIsFoughtAndFled()
     {
         GameHost host = IntoTheLabyrinth();
-        EngineHost.RegisterPrefab("HuntingBaseCombat", () => new GameObject("HuntingBaseCombat"));
         Click(host, "North, to the bone hollow");
         Click(host, "South, to the valley mouth");
         Assert.Contains("The Sun rises over Heartbone Valley.", host.Screen());
@@ -60,10 +59,15 @@ public class LabyrinthTests : HostTest
 
         Click(host, "East, to the spring");
         Assert.Equal("huntingbasecombat", EventChanger.Instance.event_prefab_name_cache);
+        Assert.Contains("The stonehide lowers its head", host.Screen());
         Assert.Equal("stonehide", PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY"));
-        Assert.Equal("heartbone_flee", PlayerAttributes.Instance.GetAttributeString("HUNT_FAIL_LOCATION"));
         Assert.Equal("Backgrounds/Labyrinths/HeartboneValley/heartbonevalley", PlayerAttributes.Instance.GetAttributeString("HUNT_SUCCESS_LOCATION"));
         Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("TEMP_CURRENT_ENCOUNTERLEVEL"));
+
+        Click(host, "Continue");
+        Click(host, "Retreat");
+        Click(host, "UI_Message(Clone)");
+        Assert.Contains("climb out of Heartbone Valley", host.Screen());
     }
 
     [Fact]
