@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "fe0c38e2864cb4f4f57d78c0dd468e4b";
+    public const string DataChecksum = "cc8a7ee23fbad0af3b6bd29a652298c6";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -82,6 +82,7 @@ public static class Scene
         PreyScreens.Register();
         HuntScreens.Register();
         CombatScreens.Register();
+        TutorialScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
