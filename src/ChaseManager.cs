@@ -238,7 +238,7 @@ public class ChaseManager : MonoBehaviour
 			prey = GameObject.FindGameObjectWithTag("Prey");
 			if (prey == null)
 			{
-				prey = Instantiate(Resources.Load(ResourceCalls.Prey(PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY")))) as GameObject;
+				prey = Instantiate(Resources.Load(ResourceCalls.Prey(PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY").Split(';')[0]))) as GameObject;
 				makeObjs = true;
 			}
 
@@ -449,7 +449,7 @@ public class ChaseManager : MonoBehaviour
 			}
 
 			ApplySpeedChange(gMod);
-			if (preyContainer.clicks == preyContainer.clicksToContinue)
+			if (tutorial && preyContainer.clicks == preyContainer.clicksToContinue)
 			{
 				tutorialHolder.GetComponent<TutorialChaseText>().SetPhase(1);
 			}

@@ -699,11 +699,10 @@ public class PreyInformation : MonoBehaviour
             if (attackType == "Physical")
             {
                 //Check if the spikes passive is active
-                if (ActiveAbilities.Contains("PASSIVE_SPIKES"))
+                if (ActiveAbilities.Contains("SPIKES"))
                 {
                     // Player FIRE at or below the prey's earth blocks physical damage completely;
-                    // higher FIRE halves it. This check reads "PASSIVE_SPIKES" with its prefix,
-                    // while Awake strips the prefix from passives.
+                    // higher FIRE halves it.
                     if (PlayerAttributes.Instance.GetAttribute("FIRE") <= earth)
                     {
                         damage = 0;
@@ -723,7 +722,7 @@ public class PreyInformation : MonoBehaviour
 
         // Armour applies on its own after the ball defence step, so when both trigger a physical
         // hit can be halved twice, e.g. 10 becomes 2.5 and is floored to 2.
-        if (ActiveAbilities.Contains("PASSIVE_ARMOR") && attackType == "Physical")
+        if (ActiveAbilities.Contains("ARMOR") && attackType == "Physical")
         {
             if (PlayerAttributes.Instance.GetAttribute("FIRE") <= earth)
             {

@@ -102,6 +102,7 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
     public static StalkingPhaseEventGenerator Instance;
 
     void Awake() {
+        master_prey_list = prey_list;
         if (Instance == null) {
             Instance = this;
         }
@@ -143,7 +144,7 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
         // CURRENT_PREY may hold a prey name instead of an index. The string form is checked first
         // because the int read above is meaningless for it.
         if (PlayerAttributes.Instance.GetAttributeType("CURRENT_PREY") == typeof(string)) { //static prey as seen in "Hunt Mountain Lion" in initialization
-            prey = Instantiate(Resources.Load(ResourceCalls.Prey(PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY")))) as GameObject;
+            prey = Instantiate(Resources.Load(ResourceCalls.Prey(PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY").Split(';')[0]))) as GameObject;
         } else
             prey = Instantiate(Resources.Load(ResourceCalls.Prey(a)) as GameObject) as GameObject;
         prey.transform.parent = gameObject.transform;
@@ -431,7 +432,7 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
         }
         // Only on the first event, a prey with no mastery is seeded with mastery 1.
         if (mastery_level <= 0 && isFirstEventActor) {
-            PlayerAttributes.Instance.SetAttribute(prey_info.mastery.ToUpper().Replace(" ", String.Empty) + "_MASTERY", 1f);
+            PlayerAttributes.Instance.SetAttribute(prey_info.mastery.ToUpper().Replace(" ", "_") + "_MASTERY", 1f);
         }
         int ran;
         // Range(int, int) excludes the upper bound, so this picks one of the five openings, 0 to
@@ -833,11 +834,11 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
 				new_event.options[0].option_destinations[0].transition_type = "fadewhite";  
 				if (prey_info.HasActiveAbility("TAILBREAK")) {
 					float r = UnityEngine.Random.Range(0f, 1f);
-					// The tailbreak escape chance falls by 10% per point of the prey's mastery
+					// The tailbreak escape chance falls by 10% per point of the prey's _MASTERY
 					// attribute. For example, 3 gives 70%, and 10 or more gives none.
-					float chance = 1 - .1f*(PlayerAttributes.Instance.GetAttribute(prey_info.mastery));
+					float chance = 1 - .1f*(PlayerAttributes.Instance.GetAttribute(prey_info.mastery + "_MASTERY"));
 					if (r < chance) {
-						PlayerAttributes.Instance.SetAttribute(prey_info.mastery, PlayerAttributes.Instance.GetAttribute(prey_info.mastery) + 1);
+						PlayerAttributes.Instance.SetAttribute(prey_info.mastery + "_MASTERY", PlayerAttributes.Instance.GetAttribute(prey_info.mastery + "_MASTERY") + 1);
 						PlayerAttributes.Instance.SetAttribute("PREY_NAME", prey_info.prey_name);
                         new_event = EventXMLParser.ParseFromFile("hunt_tailbreak_escape");
 					}
@@ -864,9 +865,9 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
 			new_event.options[0].option_destinations[0].transition_type = "fadewhite";
 			if (prey_info.HasActiveAbility("TAILBREAK")) {
 				float r = UnityEngine.Random.Range(0f, 1f);
-				float chance = 1 - .1f*(PlayerAttributes.Instance.GetAttribute(prey_info.mastery));
+				float chance = 1 - .1f*(PlayerAttributes.Instance.GetAttribute(prey_info.mastery + "_MASTERY"));
 				if (r < chance) {
-					PlayerAttributes.Instance.SetAttribute(prey_info.mastery, PlayerAttributes.Instance.GetAttribute(prey_info.mastery) + 1);
+					PlayerAttributes.Instance.SetAttribute(prey_info.mastery + "_MASTERY", PlayerAttributes.Instance.GetAttribute(prey_info.mastery + "_MASTERY") + 1);
 					PlayerAttributes.Instance.SetAttribute("PREY_NAME", prey_info.prey_name);
                     new_event = EventXMLParser.ParseFromFile("hunt_tailbreak_escape");
 				}

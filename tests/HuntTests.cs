@@ -50,4 +50,28 @@ public class HuntTests : HostTest
         Assert.False(qte.completed);
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("AMBUSH_ACTIVE"));
     }
+
+    [Fact]
+    public void APressInTheStrikeWindowWoundsThePrey()
+    {
+        GameHost host = Stalk("The Valley Floor", "The Cedar Forest");
+        AmbushQTE qte = Ambush(host);
+        while (!qte.strike) host.Command("wait 0.05");
+        Assert.True(host.Command("press"));
+        host.Command("wait 2");
+        Assert.Contains("Your prey yet lives. Finish it!", host.Screen());
+        Assert.Equal(2f, PlayerAttributes.Instance.GetAttribute("STALK_TRANSITION"));
+    }
+
+    [Fact]
+    public void APressAtOnceMissesAndTheFightStillFollows()
+    {
+        GameHost host = Stalk("The Valley Floor", "The Cedar Forest");
+        Ambush(host);
+        Assert.True(host.Command("press"));
+        host.Command("wait 2");
+        Assert.Contains("You missed your moment", host.Screen());
+        Click(host, "Begin the Dance of Destruction.");
+        Assert.Contains("The Dance of Destruction begins.", host.Screen());
+    }
 }
