@@ -19,7 +19,15 @@ public static class PreyScreens
         }
         EngineHost.RegisterPrefab("GemHolder", BuildGemHolder);
         EngineHost.RegisterPrefab("Prey/AmbushCircle", BuildAmbushCircle);
-        GameObject foliage = EngineHost.RegisterPrefab("Backgrounds/HuntingGrounds/Foliage/StalkingFoliage", BuildFoliage);
+        GameObject[] foliage = {
+            EngineHost.RegisterPrefab("Backgrounds/HuntingGrounds/Foliage/StalkingFoliage", BuildFoliage),
+            EngineHost.RegisterPrefab("Backgrounds/HuntingGrounds/Foliage/GroundFoliage", () => GroundBall("GroundFoliage")),
+            EngineHost.RegisterPrefab("Backgrounds/HuntingGrounds/Foliage/Obstacle", () => {
+                GameObject obstacle = GroundBall("Obstacle");
+                obstacle.AddComponent<ObstacleElement>();
+                return obstacle;
+            })
+        };
         EngineHost.RegisterPrefab("Backgrounds/HuntingGrounds/HeartboneValleyBkg", () => BuildBackground("HeartboneValleyBkg", StalkingPhaseEventGenerator.ProvinceType.PLAINS, foliage));
         EngineHost.RegisterPrefab("Backgrounds/HuntingGrounds/forest", () => BuildBackground("forest", StalkingPhaseEventGenerator.ProvinceType.FOREST, foliage));
         EngineHost.RegisterPrefab("Backgrounds/HuntingGrounds/marsh", () => BuildBackground("marsh", StalkingPhaseEventGenerator.ProvinceType.WATER, foliage));
@@ -62,11 +70,13 @@ public static class PreyScreens
     static GameObject BuildChasePrey(string name)
     {
         GameObject root = Scene.Make(name + "_Chase");
-        root.AddComponent<SpriteRenderer>();
+        root.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Prey/" + name + "/" + name + "_run");
+        root.AddComponent<Animator>();
         ChaseActor actor = root.AddComponent<ChaseActor>();
         actor.movementX = Flat(0f);
         actor.movementY = Flat(0f);
-        actor.laneMovement = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        // It keeps to the middle lane, then breaks to the right.
+        actor.laneMovement = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(2f, 0f), new Keyframe(2.01f, 1f));
         actor.animationSpeed = 1f;
         GameObject running = Sprite("running1", root.transform).gameObject;
         running.AddComponent<CircleCollider2D>();
@@ -139,8 +149,27 @@ public static class PreyScreens
         return root;
     }
 
-    /// <summary>A hunting ground's background: where the prey stands at each distance, and its foliage.</summary>
-    static GameObject BuildBackground(string name, StalkingPhaseEventGenerator.ProvinceType type, GameObject foliage)
+    /// <summary>A plant or an obstacle growing out of the chase's running ground as it nears.</summary>
+    static GameObject GroundBall(string name)
+    {
+        GameObject root = Scene.Make(name);
+        root.AddComponent<SpriteRenderer>();
+        GroundBallFoliage ball = root.AddComponent<GroundBallFoliage>();
+        ball.farRange = 30f;
+        ball.closeRange = -10f;
+        ball.sizeBase = 1f;
+        ball.alphaCurve = Flat(1f);
+        ball.scaleCurve = Flat(1f);
+        ball.colorOverTime = new Gradient();
+        ball.colorGradient = new Gradient();
+        return root;
+    }
+
+    /// <summary>
+    /// A hunting ground's background: where the prey stands at each distance, its foliage (the
+    /// stalking's screens, the chase's plants and obstacle), and the chase's ground and trees.
+    /// </summary>
+    static GameObject BuildBackground(string name, StalkingPhaseEventGenerator.ProvinceType type, GameObject[] foliage)
     {
         GameObject root = Scene.Make(name, null, "HuntingGround");
         root.AddComponent<SpriteRenderer>();
@@ -150,7 +179,7 @@ public static class PreyScreens
         bkg.preyLocation_near = new Vector3(0f, -1f, 0f);
         bkg.preyLocation_immediate = new Vector3(0f, -2f, 0f);
         bkg.far_scale = bkg.near_scale = bkg.immediate_scale = Vector3.one;
-        bkg.stalkingFoliage = foliage;
+        bkg.stalkingFoliage = foliage[0];
         bkg.foliageLayers = 2;
         bkg.firePosition = new Vector3(-3f, 3f, 0f);
         bkg.waterPosition = new Vector3(-1f, 3f, 0f);
@@ -160,10 +189,18 @@ public static class PreyScreens
         bkg.combat_scale_max = bkg.combat_scale_min = Vector3.one;
         bkg.sizeThreshold = 3;
         bkg.maxAllowedSize = 6;
+        bkg.backgroundImage = Resources.Load<Sprite>("Backgrounds/" + name + "_chase");
+        bkg.backgroundTrees = new[] { Resources.Load<Sprite>("Backgrounds/" + name + "_tree") };
+        bkg.foliage = bkg.clutter = new[] { foliage[1] };
+        bkg.foliageWeights = new[] { 1f };
+        bkg.clutterWeights = new[] { 1f };
+        bkg.obstaclePrefab = foliage[2];
+        bkg.obstacles = new[] { Resources.Load<Sprite>("Backgrounds/" + name + "_obstacle") };
+        bkg.leftTexture = bkg.middleTexture = bkg.rightTexture = Resources.Load<Material>("Backgrounds/" + name + "_ground");
         // The cover the stalker hides in thickens with HUNT_COVER.
         FoliageScreenEffect cover = root.AddComponent<FoliageScreenEffect>();
         cover.attributeName = "HUNT_COVER";
-        cover.stalkingFoliage = foliage;
+        cover.stalkingFoliage = foliage[0];
         return root;
     }
 }

@@ -81,6 +81,7 @@ public static class Scene
         StoryScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
+        ChaseScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
