@@ -63,6 +63,7 @@ public static class PreyScreens
         anim.recolorRenderers = new[] { idle, attack };
         anim.idleCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         anim.attackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        if (id == "STONEHIDE") CombatScreens.StonehideCombat(root);
         return root;
     }
 
@@ -197,9 +198,15 @@ public static class PreyScreens
         bkg.obstaclePrefab = foliage[2];
         bkg.obstacles = new[] { Resources.Load<Sprite>("Backgrounds/" + name + "_obstacle") };
         bkg.leftTexture = bkg.middleTexture = bkg.rightTexture = Resources.Load<Material>("Backgrounds/" + name + "_ground");
-        // The cover the stalker hides in thickens with HUNT_COVER.
+        // Where the fighters stand in combat, and the ground's combat view.
+        bkg.playerIdleLocation = new Vector3(-3f, -2f, 0f);
+        bkg.playerCombatLocation = new Vector3(-1f, -2f, 0f);
+        bkg.enemyIdleLocation = new Vector3(3f, -2f, 0f);
+        bkg.enemyCombatLocation = new Vector3(-1.5f, 0f, 0f);
+        bkg.img_combat = Resources.Load<Sprite>("Backgrounds/HuntingGrounds/" + name + "_combat");
+        // The cover the stalker hides in thickens as it waits and watches.
         FoliageScreenEffect cover = root.AddComponent<FoliageScreenEffect>();
-        cover.attributeName = "HUNT_COVER";
+        cover.attributeName = "TEMP_HUNT_COVER";
         cover.stalkingFoliage = foliage[0];
         return root;
     }

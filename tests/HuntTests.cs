@@ -73,7 +73,7 @@ public class HuntTests : HostTest
         host.Command("wait 2");
         Assert.Contains("You missed your moment", host.Screen());
         Click(host, "Begin the Dance of Destruction.");
-        Assert.Contains("The Dance of Destruction begins.", host.Screen());
+        Assert.Contains("The Dance begins", host.Screen());
     }
 
     /// <summary>The next prey starts at striking distance and alert, as an event forcing them would set it.</summary>
@@ -120,7 +120,7 @@ public class HuntTests : HostTest
         Assert.True(host.Command("swipe down"));
         host.Command("wait 2");
         Assert.Equal(8f, PlayerAttributes.Instance.GetAttribute("ENEMY_HP"));
-        Assert.Contains("The Dance of Destruction begins.", host.Screen());
+        Assert.Contains("The Dance begins", host.Screen());
     }
 
     [Fact]
@@ -150,7 +150,7 @@ public class HuntTests : HostTest
         Click(host, "The familiar scent of Treetail.");
         Assert.Contains("your Air-mastery gave you victory in the chase!", host.Screen());
         Click(host, "Indeed! Let us Dance!");
-        Assert.Contains("The Dance of Destruction begins.", host.Screen());
+        Assert.Contains("The Dance begins", host.Screen());
     }
 
     /// <summary>A new game's stalking of the given prey, as an event setting CURRENT_PREY would start it.</summary>
