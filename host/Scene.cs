@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "fbbb6c4a600a511d3ce7b86402704892";
+    public const string DataChecksum = "f6b93b959ff8e32052d25e865cba5cef";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -83,6 +83,7 @@ public static class Scene
         HuntScreens.Register();
         ChaseScreens.Register();
         CombatScreens.Register();
+        TutorialScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
