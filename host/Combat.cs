@@ -108,7 +108,7 @@ public static class CombatScreens
     }
 
     /// <summary>The clash of the two gems, which ActionManager.Animate instantiates each round.</summary>
-    static GameObject GemAnimator()
+    internal static GameObject GemAnimator()
     {
         GameObject animator = Scene.Make("CombatGemAnimator");
         animator.AddComponent<Animator>();

@@ -36,7 +36,7 @@ public static class PreyScreens
     }
 
     /// <summary>A prey: its data loads by id; it shows oblivious or suspicious, and its gems on a click.</summary>
-    static GameObject BuildPrey(string name, string id)
+    internal static GameObject BuildPrey(string name, string id)
     {
         GameObject root = Scene.Make(name, null, "Prey");
         BoxCollider2D collider = root.AddComponent<BoxCollider2D>();

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "f6b93b959ff8e32052d25e865cba5cef";
+    public const string DataChecksum = "96d174c7188d39ab45af7cd3b1b04918";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

@@ -11,6 +11,8 @@ public static class TutorialScreens
         EngineHost.RegisterPrefab("Backgrounds/Tutorial/Den", () => Den("Den", UI_Manager.MenuTab.Status, "MENU"));
         EngineHost.RegisterPrefab("Backgrounds/Tutorial/Hoard", () => Den("Hoard", UI_Manager.MenuTab.Treasure, "HOARD"));
         EngineHost.RegisterPrefab("Effects/TutorialMap", BuildMap);
+        EngineHost.RegisterPrefab("Effects/TutorialAmbush", BuildAmbush);
+        EngineHost.RegisterPrefab("Effects/TutorialFight", BuildFight);
     }
 
     /// <summary>The tutorial den: its handle opens one tab of the in-game menu, found by name when it starts.</summary>
@@ -83,5 +85,39 @@ public static class TutorialScreens
         cover.AddComponent<SpriteRenderer>();
         zone.coverage = cover.AddComponent<MapCoverage>();
         return zone;
+    }
+
+    /// <summary>The tutorial ambush: the grazing treetail with the ring's challenge on it, which starts when TEMP_TUTORIAL_AMBUSH is 1.</summary>
+    static GameObject BuildAmbush()
+    {
+        GameObject root = Scene.Make("TutorialAmbush");
+        GameObject prey = Scene.Make("Treetail", root.transform);
+        prey.AddComponent<SpriteRenderer>();
+        TutorialAmbushQTE qte = prey.AddComponent<TutorialAmbushQTE>();
+        qte.watchAttribute = "TEMP_TUTORIAL_AMBUSH";
+        qte.watchValue = 1f;
+        qte.infoTextObject = Scene.Text("Info", root.transform).gameObject;
+        qte.infoTextObject.transform.localPosition = new Vector3(0f, -3f, 0f);
+        qte.slasher = prey.AddComponent<FMODUnity.StudioEventEmitter>();
+        qte.heartbeat = prey.AddComponent<FMODUnity.StudioEventEmitter>();
+        return root;
+    }
+
+    /// <summary>The tutorial fight: the player's figure facing a treetail on the valley's ground; each time TEMP_TUTORIAL_ATTACK turns 1 their elements clash.</summary>
+    static GameObject BuildFight()
+    {
+        GameObject root = Scene.Make("TutorialFight");
+        TutorialCombatManager fight = root.AddComponent<TutorialCombatManager>();
+        fight.attackTrigger = "TEMP_TUTORIAL_ATTACK";
+        fight.backgroundName = "HeartboneValleyBkg";
+        fight.emitter = root.AddComponent<FMODUnity.StudioEventEmitter>();
+        fight.gemAnimatior = CombatScreens.GemAnimator();
+        fight.pc = CombatScreens.Figure("dragonhatchling").GetComponent<CombatAnimationElement>();
+        fight.pc.transform.SetParent(root.transform, false);
+        fight.pc.transform.localPosition = new Vector3(-3f, -1f, 0f);
+        fight.enemy = PreyScreens.BuildPrey("treetail", "TREETAIL").GetComponent<CombatAnimationElement>();
+        fight.enemy.transform.SetParent(root.transform, false);
+        fight.enemy.transform.localPosition = new Vector3(3f, -1f, 0f);
+        return root;
     }
 }

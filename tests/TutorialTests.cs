@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -64,5 +65,57 @@ public class TutorialTests : HostTest
         Assert.Null(GameObject.Find("TutorialMap"));
         Assert.True(host.Command("click Menu"));
         Assert.True(GameObject.Find("TreasurePanel").activeInHierarchy);
+    }
+
+    /// <summary>Runs the loop until the screen shows the text (at most the seconds given).</summary>
+    static void WaitFor(GameHost host, string text, float seconds = 6f)
+    {
+        for (float t = 0f; t < seconds && !host.Screen().Contains(text); t += 0.1f) host.Command("wait 0.1");
+        Assert.Contains(text, host.Screen());
+    }
+
+    [Fact]
+    public void TheTutorialAmbushTakesAnotherRoundAfterAnEarlyStrikeAndTheStrikeInTheWindowLeadsToTheFight()
+    {
+        GameHost host = At("p8a");
+        Click(host, "Continue");
+        Material spotlight = GameObject.Find("AmbushCircle(Clone)").GetComponent<SpriteRenderer>().material;
+        float built = EngineHost.prefabs["Prey/AmbushCircle"].GetComponent<SpriteRenderer>().material.color.a;
+        // A round starts a second and a half after the last one ran out.
+        WaitFor(host, "Too late...");
+        WaitFor(host, "Click when the circles align.");
+        host.Command("wait 1.2");
+        Assert.True(host.Command("press"));
+        WaitFor(host, "Too soon...");
+        host.Command("wait 0.5");
+        Assert.True(spotlight.color.a < 0.01f);
+        // The next round fades the spotlight in again, to its alpha as built.
+        WaitFor(host, "Click when the circles align.");
+        host.Command("wait 1");
+        Assert.Equal(built, spotlight.color.a, 2);
+        WaitFor(host, "Now!");
+        Assert.True(host.Command("press"));
+        host.Settle();
+        Assert.Contains("The treetail turns to fight.", host.Screen());
+        Assert.Null(GameObject.Find("TutorialAmbush"));
+    }
+
+    [Fact]
+    public void TheTutorialClashMirrorsTheGemsWhenTheTreetailWinsAndTheWinningStrikeKillsIt()
+    {
+        GameHost host = At("tutorial_fight");
+        // The clash is looked at while it plays, before the screen settles.
+        host.Screen();
+        EngineHost.Click(GameObject.Find("Messages").transform.parent.GetComponentsInChildren<Message>().First(m => m.GetComponentInChildren<TMPro.TextMeshPro>().text.Contains("Strike with Water.")).gameObject);
+        GameObject clash = null;
+        for (int i = 0; i < 100 && clash == null; i++) { host.Command("wait 0.1"); clash = GameObject.Find("CombatGemAnimator(Clone)"); }
+        Assert.Equal(-1f, clash.transform.localScale.x);
+        Assert.True(clash.transform.Find("PlayerGem/Shaker/Air").gameObject.activeSelf);
+        host.Settle();
+        Assert.Contains("scatters your water", host.Screen());
+        Click(host, "Try again.");
+        Click(host, "Strike with Fire.");
+        Assert.Contains("The treetail lies still.", host.Screen());
+        Assert.Equal(1f, Attribute("TEMP_COMBAT_TUTORIAL_ENEMY_DEAD"));
     }
 }
