@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "96d174c7188d39ab45af7cd3b1b04918";
+    public const string DataChecksum = "b612e409afee676e040bfff67de00ff8";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -81,6 +81,7 @@ public static class Scene
         StoryScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
+        ChaseScreens.Register();
         CombatScreens.Register();
         TutorialScreens.Register();
     }
