@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "cc8a7ee23fbad0af3b6bd29a652298c6";
+    public const string DataChecksum = "b612e409afee676e040bfff67de00ff8";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
