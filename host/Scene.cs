@@ -309,7 +309,7 @@ public static class Scene
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);
-        StoryScreens.AddToScene(player, mm, managers);
+        StoryScreens.AddToScene(mm, managers);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

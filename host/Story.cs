@@ -23,8 +23,9 @@ public static class StoryScreens
             tick.clearTick = new string[0];
             return tick.gameObject;
         });
-        EngineHost.RegisterPrefab("Effects/PoisonDrip", () => {
-            AssetDonate donate = Scene.Make("PoisonDrip").AddComponent<AssetDonate>();
+        // The poison's FX: its drip goes to the camera while the player is poisoned.
+        EngineHost.RegisterPrefab("Effects/StatusEffects/Poisoned", () => {
+            AssetDonate donate = Scene.Make("Poisoned").AddComponent<AssetDonate>();
             GameObject drip = Scene.Make("Drip", donate.transform);
             drip.AddComponent<ParticleSystem>();
             donate.children = new[] { drip };
@@ -56,16 +57,11 @@ public static class StoryScreens
         EngineHost.RegisterPrefab("LoadLastEvent", () => Scene.Make("LoadLastEvent").AddComponent<LoadLastEvent>().gameObject);
     }
 
-    /// <summary>The scene's part of the story: the status effects' FX, the scroll bar's handle and the
-    /// list that screen shakes reach.</summary>
-    internal static void AddToScene(GameObject player, MessageManager mm, GameObject managers)
+    /// <summary>The scene's part of the story: the scroll bar's handle and the list that screen shakes reach.</summary>
+    internal static void AddToScene(MessageManager mm, GameObject managers)
     {
         managers.AddComponent<BackgroundParallaxObjectList>();
         mm.scrollbar_bubble_instance.AddComponent<UI_ScrollBar>().rigid_edges = true;
-        StatusEffectsManager.ActiveEffectFX poison = new StatusEffectsManager.ActiveEffectFX();
-        poison.effectId = "POISONED";
-        poison.effect = EngineHost.prefabs["Effects/PoisonDrip"];
-        player.GetComponent<StatusEffectsManager>().effectFX = new[] { poison };
     }
 
     /// <summary>An effect that the next event's start clears away.</summary>
