@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "fbbb6c4a600a511d3ce7b86402704892";
+    public const string DataChecksum = "12b71ea4ace2d7585bb5dc8bb25019b0";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

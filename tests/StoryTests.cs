@@ -170,8 +170,8 @@ public class StoryTests : HostTest
         Assert.NotNull(GameObject.Find("Drip"));
         Assert.Equal(Camera.main.transform, GameObject.Find("Drip").transform.parent);
         Click(host, "Limp home to the den.");
-        Assert.Contains("It is day 1", host.Screen());
-        Assert.Contains("Poison burns in your blood.", host.Screen());
+        // The friend took half of the owl's blow (past the 1 that no armour stops).
+        Assert.Contains("It is day 1, and you have 18 health. Poison burns in your blood. Your friend's strength is 7.", host.Screen());
 
         Click(host, "Sleep until morning.");
         Assert.Contains("It is day 2", host.Screen());
@@ -278,11 +278,16 @@ public class StoryTests : HostTest
     }
 
     [Fact]
-    public void NoFriendshipStrengthMeansNoFriends()
+    public void NoFriendshipStrengthMeansNoFriendsToShareABlow()
     {
-        Run();
+        GameHost host = Reach("story_den");
         PlayerAttributes.Instance.SetAttribute("FRIENDSHIP_TOTAL", 10f);
+        PlayerAttributes.Instance.SetAttribute("FRIENDSHIP_SHARING", 1f);
         Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("FRIENDSHIP_DERIVED_FRIENDS"));
+        PlayerAttributes.Instance.SetAttribute("DAMAGE", 6f);
+        host.Command("wait 0.5");
+        Assert.Equal(15f, PlayerAttributes.Instance.GetAttribute("HEALTH"));
+        Assert.Equal(10f, PlayerAttributes.Instance.GetAttribute("FRIENDSHIP_TOTAL"));
     }
 
     [Fact]
