@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "12b71ea4ace2d7585bb5dc8bb25019b0";
+    public const string DataChecksum = "63eaebb1136d1c07e390de8773e1e597";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -82,6 +82,7 @@ public static class Scene
         PreyScreens.Register();
         HuntScreens.Register();
         CombatScreens.Register();
+        TutorialScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
