@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "63eaebb1136d1c07e390de8773e1e597";
+    public const string DataChecksum = "29eec95152167eac170c5c33dafa5626";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
