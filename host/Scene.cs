@@ -81,6 +81,7 @@ public static class Scene
         StoryScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
+        ChaseScreens.Register();
         CombatScreens.Register();
         TutorialScreens.Register();
     }
