@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "29eec95152167eac170c5c33dafa5626";
+    public const string DataChecksum = "50ca9b9081316bda596e2095809ba45e";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
