@@ -46,6 +46,11 @@ public class HuntTests : HostTest
         while (host.Screen().Contains("] Button: Continue")) Click(host, "Continue");
         Assert.Contains("Creep closer.", host.Screen());
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("PREY_ALERTNESS"));
+        Click(host, "treetail(Clone)");
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("TEMP_PREY_GEMS_SHOWN"));
+        Assert.True(GameObject.Find("Gems").GetComponent<UI_Element>().isActive);
+        Click(host, "treetail(Clone)");
+        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("TEMP_PREY_GEMS_SHOWN"));
 
         AmbushQTE qte = Ambush(host);
         Assert.False(qte.completed);
