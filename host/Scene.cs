@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "b612e409afee676e040bfff67de00ff8";
+    public const string DataChecksum = "50ca9b9081316bda596e2095809ba45e";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -311,7 +311,7 @@ public static class Scene
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);
-        StoryScreens.AddToScene(player, mm, managers);
+        StoryScreens.AddToScene(mm, managers);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
