@@ -72,7 +72,7 @@ public static class ChaseScreens
     }
 
     /// <summary>ChaseBase: the pursuit, from the prey's flight to the strike.</summary>
-    static GameObject BuildChaseBase(GameObject treeLine)
+    internal static GameObject BuildChaseBase(GameObject treeLine)
     {
         GameObject root = Scene.Make("ChaseBase");
         // The cursor wakes before the manager that changes it.

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "b612e409afee676e040bfff67de00ff8";
+    public const string DataChecksum = "717d7d9d60c5baf3d635f4dd39230766";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

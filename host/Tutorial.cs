@@ -1,7 +1,8 @@
 // The tutorial's screens, as their prefab files would hold them: the den whose handle opens the
 // in-game menu (TutorialLairStuff), the tutorial map (TutorialMapManager, its TutorialZoneManager
 // zones and the Rotating_Indicator), the tutorial ambush (TutorialAmbushQTE) and the tutorial
-// fight (TutorialCombatManager). The tutorial's events bring them on screen. Art stays blank.
+// fight (TutorialCombatManager) and the tutorial chase (ChaseManager with its tutorial on). The
+// tutorial's events bring them on screen. Art stays blank.
 using UnityEngine;
 
 public static class TutorialScreens
@@ -13,6 +14,7 @@ public static class TutorialScreens
         EngineHost.RegisterPrefab("Effects/TutorialMap", BuildMap);
         EngineHost.RegisterPrefab("Effects/TutorialAmbush", BuildAmbush);
         EngineHost.RegisterPrefab("Effects/TutorialFight", BuildFight);
+        EngineHost.RegisterPrefab("TutorialChase", BuildChase);
     }
 
     /// <summary>The tutorial den: its handle opens one tab of the in-game menu, found by name when it starts.</summary>
@@ -118,6 +120,17 @@ public static class TutorialScreens
         fight.enemy = PreyScreens.BuildPrey("treetail", "TREETAIL").GetComponent<CombatAnimationElement>();
         fight.enemy.transform.SetParent(root.transform, false);
         fight.enemy.transform.localPosition = new Vector3(3f, -1f, 0f);
+        return root;
+    }
+
+    /// <summary>The tutorial chase: the chase with its tutorial on, a treetail that waits for three clicks on it before it runs.</summary>
+    static GameObject BuildChase()
+    {
+        GameObject root = ChaseScreens.BuildChaseBase(EngineHost.prefabs["Chase/TreeLine"]);
+        root.name = "TutorialChase";
+        ChaseManager chase = root.GetComponentInChildren<ChaseManager>();
+        chase.tutorial = true;
+        chase.tutorialClicksToStart = 3;
         return root;
     }
 }

@@ -118,4 +118,28 @@ public class TutorialTests : HostTest
         Assert.Contains("The treetail lies still.", host.Screen());
         Assert.Equal(1f, Attribute("TEMP_COMBAT_TUTORIAL_ENEMY_DEAD"));
     }
+
+    [Fact]
+    public void TheTutorialChaseMovesOnThroughItsPhasesAsThePreyIsClickedFollowedAndStruck()
+    {
+        GameHost host = At("tutorial_chase");
+        Click(host, "Chase after it!");
+        ChaseManager chase = ChaseManager.instance;
+        TutorialChaseText text = chase.tutorialHolder.GetComponent<TutorialChaseText>();
+        Assert.Contains("Click the prey to close in!", host.Screen());
+        Assert.Equal(0, text.phase);
+        // The treetail stands in the middle of the screen.
+        Assert.True(host.Command("mouse 960 540"));
+        for (int i = 0; i < 3; i++) Assert.True(host.Command("press"));
+        Assert.Equal(1, text.phase);
+        Assert.Contains("Change lanes to follow it!", host.Screen());
+        // The treetail breaks to the right.
+        Assert.True(host.Command("hold RightArrow 1"));
+        for (int i = 0; i < 60 && !chase.sequenceEnd; i++) host.Command("press");
+        Assert.Equal(2, text.phase);
+        Assert.Contains("Swipe down to strike!", host.Screen());
+        Assert.True(host.Command("swipe down"));
+        host.Settle();
+        Assert.Contains("The Dance begins", host.Screen());
+    }
 }
