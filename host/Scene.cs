@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "717d7d9d60c5baf3d635f4dd39230766";
+    public const string DataChecksum = "36ac765923f08256b63398e1f2a38a12";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -311,7 +311,7 @@ public static class Scene
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);
-        StoryScreens.AddToScene(player, mm, managers);
+        StoryScreens.AddToScene(mm, managers);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)
