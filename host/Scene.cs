@@ -184,6 +184,24 @@ public static class Scene
         QuitButton quitButton = quit.gameObject.AddComponent<QuitButton>();
         quit.OnClick.AddPersistentCall(quitButton, "ExitGame");
 
+        UI_Button website = Button("Website", root.transform, "Website", new Vector3(0f, -4f, 0f));
+        website.gameObject.AddComponent<GoToWebsite>();
+        Text("Version", root.transform).gameObject.AddComponent<VersionToText>();
+        root.AddComponent<MainMenuMusicHandler>();
+        // One pair of arrows slides to the entry under the mouse; the labels turn bold there.
+        GameObject arrowLeft = Make("ArrowLeft", root.transform), arrowRight = Make("ArrowRight", root.transform);
+        foreach (UI_Button entry in new[] { newGame, loadGame, gallery, settings, quit, website })
+        {
+            UI_Menu_Arrow arrows = entry.gameObject.AddComponent<UI_Menu_Arrow>();
+            arrows.arrowLeft = arrowLeft;
+            arrows.arrowRight = arrowRight;
+            arrows.speed = 2f;
+            arrows.start_here = entry == newGame;
+            BoldText bold = entry.GetComponentInChildren<TextMeshPro>().gameObject.AddComponent<BoldText>();
+            entry.OnHoverEnter.AddPersistentCall(bold, "SetBold", true);
+            entry.OnHoverExit.AddPersistentCall(bold, "SetBold", false);
+        }
+
         loader.newGameButton = newGame.gameObject;
         loader.loadGameButton = loadGame.gameObject;
         loader.galleryButton = gallery.gameObject;
@@ -206,6 +224,7 @@ public static class Scene
         camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.AddComponent<SettingsManager>();
         camera.AddComponent<RadialBlur>();
+        camera.AddComponent<CursorSprite>().cursor = Resources.Load<Texture2D>("UI/Cursor");
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
 
@@ -237,6 +256,7 @@ public static class Scene
 
         GameObject managers = Make("Managers");
         managers.AddComponent<GlobalAttributes>();
+        managers.AddComponent<GameVersion>();
         managers.AddComponent<FXManager>();
         managers.AddComponent<TreasureManager>();
         managers.AddComponent<AbilityManager>();
@@ -301,6 +321,10 @@ public static class Scene
         hidden.StatGainManager = registry.AddComponent<StatGainTextManager>();
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
+        // The title music: the main menu turns it on while it is up.
+        hidden.MenuMusic = Make("MenuMusic", registry.transform);
+        hidden.MenuMusic.AddComponent<FMODUnity.StudioEventEmitter>();
+        hidden.MenuMusic.SetActive(false);
         AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
