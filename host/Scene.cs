@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "e939343cae590f144beb5f9434214311";
+    public const string DataChecksum = "54b52e881b8d7864e758d7d791b04cd2";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

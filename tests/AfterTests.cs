@@ -56,6 +56,42 @@ public class AfterTests : HostTest
     }
 
     [Fact]
+    public void APreySlainInTheAmbushLeadsToTheResultsAndBackToTheHuntingGround()
+    {
+        GameHost host = LairTests.EnterLair();
+        Click(host, "EXIT");
+        Click(host, "The Valley Floor");
+        Click(host, "The Cedar Forest");
+        // The prey starts at striking distance, and the strike is strong enough to slay it.
+        PlayerAttributes.Instance.SetAttribute("TEMP_FORCED_DISTANCE", 1f);
+        PlayerAttributes.Instance.SetAttribute("FIRE", 12f);
+        PlayerAttributes.Instance.SetAttribute("TREETAIL_MASTERY", 3f);
+        Click(host, "The familiar scent of " + PlayerAttributes.Instance.GetAttributeString("TEMP_BASE_PREY") + ".");
+        while (host.Screen().Contains("] Button: Continue")) Click(host, "Continue");
+        while (PlayerAttributes.Instance.GetAttribute("TEMP_PREY_ATTENTIVE") == 1) host.Command("wait 0.2");
+        Click(host, "Strike!");
+        AmbushQTE qte = Object.FindObjectsOfType(typeof(AmbushQTE)).Cast<AmbushQTE>().Single();
+        while (!qte.strike) host.Command("wait 0.05");
+        host.Command("press");
+        host.Command("wait 3");
+        Assert.Contains("You strike true", host.Screen());
+        Click(host, "Continue");
+        Assert.Contains("Its Essence flows into you as you feed.", host.Screen());
+        host.Command("wait 1");
+        Click(host, "Continue");
+        Assert.Contains("You understand the ways of the Treetail a little better.", host.Screen());
+
+        // The event's end: the continue sigil, an option without text.
+        Click(host, "UI_Message(Clone)");
+        Assert.Contains("The hunt is over.", host.Screen());
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Prey"));
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetPreyKills("TREETAIL"));
+        host.Wait(4f);
+        Click(host, "Continue");
+        Assert.Contains("Scents drift between the trees. Which will you follow?", host.Screen());
+    }
+
+    [Fact]
     public void ACompletedMasteryPlaysItsPoemAndGivesItsRewardOnce()
     {
         GameHost host = ToTheTrail();
