@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "84babe86fd6a9ac6302f1dfe07ea5892";
+    public const string DataChecksum = "74aae4d9b2763c58f6c5ea84f160faa4";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

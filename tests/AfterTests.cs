@@ -56,6 +56,20 @@ public class AfterTests : HostTest
     }
 
     [Fact]
+    public void AFightWonLeadsToTheResultsAndBackToTheValley()
+    {
+        GameHost host = CombatTests.Fight("Drop on the treetail.");
+        CombatTests.Use(host, "FIRE", "Power Strike");
+        Click(host, "Continue");
+        Click(host, "Look back on the hunt.");
+        Assert.Contains("The hunt is over.", host.Screen());
+        Assert.Equal(1, PreyEnvironmentManager.Instance.GetPreyKills("TREETAIL"));
+        host.Wait(4f);
+        Click(host, "Continue");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+    }
+
+    [Fact]
     public void APreySlainInTheAmbushLeadsToTheResultsAndBackToTheHuntingGround()
     {
         GameHost host = LairTests.EnterLair();

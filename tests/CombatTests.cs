@@ -9,7 +9,7 @@ public class CombatTests : HostTest
     static float Stat(string name) { return PlayerAttributes.Instance.GetAttribute(name); }
 
     /// <summary>From New Game along the valley's trail to the fight with the prey of the option, at its categories.</summary>
-    static GameHost Fight(string option, Action beforeFight = null)
+    internal static GameHost Fight(string option, Action beforeFight = null)
     {
         GameHost host = Run();
         Click(host, "New Game");
@@ -23,7 +23,7 @@ public class CombatTests : HostTest
     }
 
     /// <summary>Picks the category, selects the action on the slide bar and chooses it; the round plays out.</summary>
-    static void Use(GameHost host, string category, string action)
+    internal static void Use(GameHost host, string category, string action)
     {
         Assert.True(host.Screen().Contains("] " + category), host.Screen());
         Click(host, category);
