@@ -82,6 +82,7 @@ public static class Scene
         PreyScreens.Register();
         HuntScreens.Register();
         CombatScreens.Register();
+        TutorialScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
