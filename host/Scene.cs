@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "74aae4d9b2763c58f6c5ea84f160faa4";
+    public const string DataChecksum = "bc42a7758ef70e0decca456d77622428";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
