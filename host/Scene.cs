@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "bc42a7758ef70e0decca456d77622428";
+    public const string DataChecksum = "51556a965484b0e9f8f2503e9cc1746a";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
