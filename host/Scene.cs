@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "51556a965484b0e9f8f2503e9cc1746a";
+    public const string DataChecksum = "0d23b57789a42504fc72acf39957dd42";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
