@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "0d23b57789a42504fc72acf39957dd42";
+    public const string DataChecksum = "f4e8b5ecc165fc125656ea50e7615e5d";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
