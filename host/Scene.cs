@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "f4e8b5ecc165fc125656ea50e7615e5d";
+    public const string DataChecksum = "7024f9775d06a51844fa8904f5da543e";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
