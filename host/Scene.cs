@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "36ac765923f08256b63398e1f2a38a12";
+    public const string DataChecksum = "7024f9775d06a51844fa8904f5da543e";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
