@@ -36,7 +36,7 @@ public static class ChaseScreens
     {
         GameObject go = Scene.Make("Terrain", parent);
         TerrainManager terrain = go.AddComponent<TerrainManager>();
-        terrain.collisionDist = -8f;
+        terrain.collisionDist = 0f;
         terrain.collisionBoxSize = 2f;
         terrain.clicksOnMiss = 2f;
         terrain.fadeTime = 0.5f;
@@ -91,7 +91,7 @@ public static class ChaseScreens
         manager.preyScale = Vector2.one;
         manager.preyContainerSpeed = 0.5f;
         manager.cameraContainerSpeed = 0.5f;
-        manager.velocityCurve = PreyScreens.Flat(1f);
+        manager.velocityCurve = PreyScreens.Flat(0.6f);
         manager.tutorialVelocityCurve = PreyScreens.Flat(0f);
         manager.clickValueCurve = PreyScreens.Flat(2f);
         manager.attributeDelta = new Vector2(-20f, 20f);
@@ -105,7 +105,7 @@ public static class ChaseScreens
         manager.movementRateMin = 6f;
         manager.movementRateMax = 12f;
         manager.minTerrainLoop = -5f;
-        manager.maxTerrainLoop = 15f;
+        manager.maxTerrainLoop = 10f;
         manager.population = 3;
         manager.clutterPop = 1;
         manager.preySlashTime = 2f;

@@ -116,6 +116,11 @@ public class HuntTests : HostTest
         Assert.True(host.Command("hold RightArrow 1"));
         Assert.Equal(2, chase.GetCameraLane());
         Assert.Equal(2, chase.preyContainer.currentLane);
+        Assert.True(host.Command("swipe left"));
+        Assert.Equal(1, chase.GetCameraLane());
+        host.Command("wait 0.4");
+        Assert.True(host.Command("swipe right"));
+        Assert.Equal(2, chase.GetCameraLane());
         // Armour the prey as a PASSIVE_ARMOR in its data would: the strike's claws then glance off.
         chase.preyInfo.Abilities.Add("ARMOR");
         chase.preyInfo.ActivateAbility("ARMOR");
@@ -129,11 +134,19 @@ public class HuntTests : HostTest
     }
 
     [Fact]
-    public void APreyLeftToRunGetsAwayToTheHuntingGround()
+    public void APreyLeftToRunGetsAwayPastTheObstaclesToTheHuntingGround()
     {
+        // This seed's run puts an obstacle in the hunter's lane: it is hit.
+        Random.InitState(3);
         GameHost host = Stalk("The Valley Floor", "The Cedar Forest", true);
         Click(host, "Chase after it!");
-        host.Command("wait 15");
+        bool hit = false;
+        for (int i = 0; i < 80 && !host.Screen().Contains("The forest is quiet"); i++)
+        {
+            host.Command("wait 0.25");
+            hit |= Object.FindObjectsOfType(typeof(ObstacleElement)).Cast<ObstacleElement>().Any(o => o.hit && o.laneIndex >= 0);
+        }
+        Assert.True(hit);
         Assert.Contains("The forest is quiet under the Sun.", host.Screen());
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("TREETAIL_MASTERY"));
     }
