@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "50ca9b9081316bda596e2095809ba45e";
+    public const string DataChecksum = "36ac765923f08256b63398e1f2a38a12";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
