@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "36ac765923f08256b63398e1f2a38a12";
+    public const string DataChecksum = "b546c52ebe29a95fda6fc18e3b4abc7f";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

@@ -7,11 +7,12 @@ public class TutorialTests : HostTest
 {
     static float Attribute(string name) { return PlayerAttributes.Instance.GetAttribute(name); }
 
-    /// <summary>A tutorial event of the story, loaded as the story loads it.</summary>
+    /// <summary>A tutorial event of the story, loaded as the story loads it, in a new game's tutorial.</summary>
     static GameHost At(string eventName)
     {
         GameHost host = Run();
         Click(host, "New Game");
+        Click(host, "Ask the old dragon to teach you the hunt.");
         EventChanger.Instance.LoadNewEvent(eventName, "fade");
         host.Settle();
         return host;
@@ -138,8 +139,22 @@ public class TutorialTests : HostTest
         for (int i = 0; i < 60 && !chase.sequenceEnd; i++) host.Command("press");
         Assert.Equal(2, text.phase);
         Assert.Contains("Swipe down to strike!", host.Screen());
+        // The hatchling's Fire of the tutorial kills the treetail at the strike; the tutorial ends in the valley.
         Assert.True(host.Command("swipe down"));
         host.Settle();
-        Assert.Contains("The Dance begins", host.Screen());
+        Click(host, "Follow the scent into the valley.");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+        Assert.Equal(0f, Attribute("TUTORIAL"));
+    }
+
+    [Fact]
+    public void TheTutorialChaseOffersItsSkipAfterHalfAMinuteAndTakingItWinsThePursuit()
+    {
+        GameHost host = At("tutorial_chase");
+        Click(host, "Chase after it!");
+        host.Command("wait 30");
+        Assert.Contains("Skipping pursuits makes every chase end as if you had won it.", host.Screen());
+        Click(host, "Yes");
+        Assert.Contains("Now you know the ways of the hunt", host.Screen());
     }
 }
