@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "fbbb6c4a600a511d3ce7b86402704892";
+    public const string DataChecksum = "048fdf057dd4c6db348840f1c6a74a92";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -82,7 +82,9 @@ public static class Scene
         StoryScreens.Register();
         PreyScreens.Register();
         HuntScreens.Register();
+        ChaseScreens.Register();
         CombatScreens.Register();
+        TutorialScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -183,6 +185,24 @@ public static class Scene
         QuitButton quitButton = quit.gameObject.AddComponent<QuitButton>();
         quit.OnClick.AddPersistentCall(quitButton, "ExitGame");
 
+        UI_Button website = Button("Website", root.transform, "Website", new Vector3(0f, -4f, 0f));
+        website.gameObject.AddComponent<GoToWebsite>();
+        Text("Version", root.transform).gameObject.AddComponent<VersionToText>();
+        root.AddComponent<MainMenuMusicHandler>();
+        // One pair of arrows slides to the entry under the mouse; the labels turn bold there.
+        GameObject arrowLeft = Make("ArrowLeft", root.transform), arrowRight = Make("ArrowRight", root.transform);
+        foreach (UI_Button entry in new[] { newGame, loadGame, gallery, settings, quit, website })
+        {
+            UI_Menu_Arrow arrows = entry.gameObject.AddComponent<UI_Menu_Arrow>();
+            arrows.arrowLeft = arrowLeft;
+            arrows.arrowRight = arrowRight;
+            arrows.speed = 2f;
+            arrows.start_here = entry == newGame;
+            BoldText bold = entry.GetComponentInChildren<TextMeshPro>().gameObject.AddComponent<BoldText>();
+            entry.OnHoverEnter.AddPersistentCall(bold, "SetBold", true);
+            entry.OnHoverExit.AddPersistentCall(bold, "SetBold", false);
+        }
+
         loader.newGameButton = newGame.gameObject;
         loader.loadGameButton = loadGame.gameObject;
         loader.galleryButton = gallery.gameObject;
@@ -207,6 +227,7 @@ public static class Scene
         camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.AddComponent<SettingsManager>();
         camera.AddComponent<RadialBlur>();
+        camera.AddComponent<CursorSprite>().cursor = Resources.Load<Texture2D>("UI/Cursor");
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
 
@@ -238,6 +259,7 @@ public static class Scene
 
         GameObject managers = Make("Managers");
         managers.AddComponent<GlobalAttributes>();
+        managers.AddComponent<GameVersion>();
         managers.AddComponent<FXManager>();
         managers.AddComponent<TreasureManager>();
         managers.AddComponent<AbilityManager>();
@@ -302,6 +324,10 @@ public static class Scene
         hidden.StatGainManager = registry.AddComponent<StatGainTextManager>();
         hidden.PriorityBarrier = BuildBarrier(registry.transform);
         hidden.LairMessages = registry.AddComponent<PriorityTextManager>();
+        // The title music: the main menu turns it on while it is up.
+        hidden.MenuMusic = Make("MenuMusic", registry.transform);
+        hidden.MenuMusic.AddComponent<FMODUnity.StudioEventEmitter>();
+        hidden.MenuMusic.SetActive(false);
         AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
@@ -313,7 +339,7 @@ public static class Scene
         DevToolsScreens.Build(hidden);
         AfterScreens.BuildSceneParts(hidden.StatGainManager, managers.GetComponent<PreyMasteryManager>(), managers.GetComponent<TarotManager>(), eventUI.transform);
         LairScreens.Build(ec, hidden);
-        StoryScreens.AddToScene(player, mm, managers);
+        StoryScreens.AddToScene(mm, managers);
     }
 
     static GameObject ContinueButton(string name, Transform parent, Vector3 position, MessageManager mm)

@@ -9,7 +9,7 @@ public class CombatTests : HostTest
     static float Stat(string name) { return PlayerAttributes.Instance.GetAttribute(name); }
 
     /// <summary>From New Game along the valley's trail to the fight with the prey of the option, at its categories.</summary>
-    static GameHost Fight(string option, Action beforeFight = null)
+    internal static GameHost Fight(string option, Action beforeFight = null)
     {
         GameHost host = Run();
         Click(host, "New Game");
@@ -23,7 +23,7 @@ public class CombatTests : HostTest
     }
 
     /// <summary>Picks the category, selects the action on the slide bar and chooses it; the round plays out.</summary>
-    static void Use(GameHost host, string category, string action)
+    internal static void Use(GameHost host, string category, string action)
     {
         Assert.True(host.Screen().Contains("] " + category), host.Screen());
         Click(host, category);
@@ -280,5 +280,44 @@ public class CombatTests : HostTest
         // No armour: 12 x 0.6 against its brace, halved and rounded up.
         Assert.Equal(20f, Stat("TEMP_ENEMY_HEALTH"));
         Assert.Equal("", PlayerAttributes.Instance.GetAttributeString("TEMP_ENEMYSTATE"));
+    }
+
+    [Fact]
+    public void BlinkTurnsTheRoundAgainstABracedFoeThatThenStrikesAsItMeant()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("WATER", 20));
+        Round(host, "EARTH", "Brace");
+        Assert.Contains("Heat shimmers over the stonehide's hide.", host.Screen());
+        Use(host, "WATER", "Blink");
+        Assert.Contains("Which action will you use with Blink?", host.Screen());
+        Use(host, "EARTH", "Rend");
+        Assert.Equal(30f, Stat("HEALTH"));
+        Click(host, "Continue");
+        Use(host, "EARTH", "Brace");
+        Assert.True(Stat("HEALTH") < 30f);
+    }
+
+    [Fact]
+    public void HyperimmunityTurnsAsideVenomAndTheScaledHideTheBlows()
+    {
+        GameHost host = Fight("Wade after the reedhopper.", () => PlayerAttributes.Instance.SetAttribute("EARTH", 60));
+        Round(host, "EARTH", "Brace");
+        Assert.Contains("You were unaffected by your foe's attack.", host.Screen());
+        Assert.False(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+        Use(host, "EARTH", "Brace");
+        // 16 x 0.5 x 0.7 rounds up to 6, braced to 3; the scaled hide leaves the least, 1.
+        Assert.Equal(59f, Stat("HEALTH"));
+    }
+
+    [Fact]
+    public void AQueueOfPreyIsFoughtOneAfterAnother()
+    {
+        GameHost host = Fight("Drop on the treetail.");
+        PlayerAttributes.Instance.SetAttribute("CURRENT_PREY", "treetail;stonehide");
+        Use(host, "FIRE", "Power Strike");
+        Assert.Equal("stonehide", PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY"));
+        Assert.Equal(1f, Stat("TEMP_COMBAT_NUM"));
+        Assert.Equal("Stonehide", ActionManager.Instance.ai.selfInfo.prey_name);
+        Assert.DoesNotContain("Your prey lies still.", host.Screen());
     }
 }
