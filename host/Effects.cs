@@ -34,15 +34,48 @@ public static class EffectsScreens
         RegisterMotion();
         RegisterSprites();
         RegisterTriggers();
+        RegisterAttributeDisplays();
+    }
+
+    /// <summary>What shows the player's state: the shine over the health display, the glow and the motes that
+    /// follow an attribute, and the text of a prey's mastery that the editor's "Get Mastery Poems from
+    /// Resources" reads (Prey/NAME/NAME_MASTERY).</summary>
+    static void RegisterAttributeDisplays()
+    {
+        Effect("ShineHealthUI", true, go => {
+            Health_UI_Shine shine = go.AddComponent<Health_UI_Shine>();
+            shine.speed = 1f;
+            shine.time_between = 2f;
+        });
+        Effect("AttributeGlow", true, go => {
+            AttributeSpriteController glow = go.AddComponent<AttributeSpriteController>();
+            glow.playerAttributeToUse = "HEALTH";
+            glow.max = 10f;
+            glow.colorGradient = new Gradient();
+        });
+        Effect("HatchMotes", false, go => {
+            ApplyAttributeToParticleMoteHatch hatch = go.AddComponent<ApplyAttributeToParticleMoteHatch>();
+            hatch.statToInfluence = "FIRE";
+            hatch.mul = 2f;
+            hatch.moteMult = 0.5f;
+            hatch.trails = Scene.Make("Trails", go.transform).AddComponent<ParticleSystem>();
+            hatch.motes = Scene.Make("Motes", go.transform).AddComponent<ParticleSystem>();
+        });
+        foreach (string prey in new[] { "treetail", "reedhopper", "stonehide" })
+            EngineHost.RegisterPrefab(ResourceCalls.MasteryText(prey), () => {
+                GameObject go = Scene.Make(prey + "_MASTERY");
+                go.AddComponent<TextData>().text = "The " + prey + " knows you now, as you know it.";
+                return go;
+            });
     }
 
     /// <summary>Effects that act on a schedule or on the player's attributes.</summary>
     static void RegisterTriggers()
     {
-        // Now and then the screen shakes: a random delay spawns the shake through FXManager.
-        Effect("RandomScreenShakes", false, go => {
+        // Now and then something shakes: a random delay spawns the shake through FXManager.
+        Effect("RandomShakes", false, go => {
             InstantiatePrefab spawn = go.AddComponent<InstantiatePrefab>();
-            spawn.prefab = EngineHost.prefabs["Effects/ScreenShake"];
+            spawn.prefab = EngineHost.prefabs["Effects/ObjectShake"];
             spawn.useFXManager = true;
             DelayRandomizer delay = go.AddComponent<DelayRandomizer>();
             delay.minDelayTime = 0.5f;
@@ -96,7 +129,6 @@ public static class EffectsScreens
             AnimateColor textColor = text.gameObject.AddComponent<AnimateColor>();
             textColor.color_original = new Color(1f, 1f, 1f, 0f);
             textColor.color_destination = Color.white;
-            text.gameObject.AddComponent<BoldText>();
             AnimateScale scale = go.AddComponent<AnimateScale>();
             scale.x_original = scale.y_original = 0.5f;
             scale.z_original = scale.x_destination = scale.y_destination = scale.z_destination = 1f;
@@ -218,10 +250,6 @@ public static class EffectsScreens
             dissolve.animated = true;
             dissolve.dissolveTexture = Resources.Load<Texture2D>("Textures/Noise");
         });
-        Effect("DissolveFade", true, go => {
-            go.AddComponent<DissolveFadeController>();
-            go.AddComponent<DissolveFadeTransition>().on = true;
-        });
         Effect("Ripple", true, go => {
             go.AddComponent<RippleController>().speed = 1f;
             go.AddComponent<RippleTransition>().on = true;
@@ -272,13 +300,6 @@ public static class EffectsScreens
             map.posMap = new[] { new WeightedVectorMap.WeightedVector(Vector3.zero, 1f), new WeightedVectorMap.WeightedVector(Vector3.up, 1f) };
             map.scaleMap = new[] { new WeightedVectorMap.WeightedVector(Vector3.one, 1f) };
         });
-        // The backgrounds' layers follow the parallax floater; a screen shake shakes every layer.
-        Effect("ParallaxLayers", true, go => {
-            go.AddComponent<BackgroundLayerParallax>().moveSpeed = 0.1f;
-            GameObject layer = Scene.Make("Layer", go.transform);
-            layer.AddComponent<SpriteRenderer>();
-        });
-        Effect("ScreenShake", false, go => go.AddComponent<ScreenShake>());
         Effect("ParticleOutline", false, go => {
             go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
             ParticleOutline outline = go.AddComponent<ParticleOutline>();
@@ -319,21 +340,6 @@ public static class EffectsScreens
             go.AddComponent<SpriteMask>();
             go.AddComponent<SpriteMaskController>();
         });
-        Effect("TextReveal", false, go => {
-            TextReveal reveal = go.AddComponent<TextReveal>();
-            reveal.delay = 0.5f;
-            foreach (string line in new[] { "The forest is old.", "It remembers you." })
-            {
-                TextFade fade = Scene.Text("Line", go.transform, line).gameObject.AddComponent<TextFade>();
-                fade.fade_speed = 1f;
-                fade.useTextMeshInsteadOfMaterial = true;
-            }
-        });
-        Effect("Tooltip", false, go => {
-            Scene.Text("Text", go.transform);
-            TooltipFader tooltip = go.transform.GetChild(0).gameObject.AddComponent<TooltipFader>();
-            tooltip.text = "A tooltip.";
-        });
         // A shine that follows a sprite's alpha: UI_Link ties one value of the object to another.
         Effect("UILink", true, go => {
             UI_Link link = go.AddComponent<UI_Link>();
@@ -354,19 +360,11 @@ public static class EffectsScreens
         return keyed;
     }
 
-    /// <summary>The scene's part: the cursor, the game's version, the ambient sound, the menu music, the
-    /// parallax list, the camera above the story's scroll with its hue effect.</summary>
-    public static void Build(HiddenObjectRegistry hidden, GameObject mainCamera)
+    /// <summary>The scene's part: the ambient sound, the image effect the light shafts switch, the camera
+    /// above the story's scroll with its hue effect.</summary>
+    public static void Build(GameObject mainCamera)
     {
         mainCamera.AddComponent<UnityStandardAssets.ImageEffects.SunShafts>().enabled = false;
-
-        GameObject cursor = Scene.Make("Cursor");
-        cursor.AddComponent<SpriteRenderer>();
-        cursor.AddComponent<CursorChanger>().growAndShrinkCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        cursor.AddComponent<CursorSprite>().cursor = Resources.Load<Texture2D>("UI/cursor");
-
-        Scene.Make("GameVersion").AddComponent<GameVersion>();
-        Scene.Make("BackgroundParallax").AddComponent<BackgroundParallaxObjectList>();
 
         GameObject above = Scene.Make("AboveScrollCamera");
         above.AddComponent<Camera>();
@@ -374,9 +372,5 @@ public static class EffectsScreens
 
         // The bed of ambient sound that an event can silence for a while.
         Emitter(Scene.Make("AmbientSound", null, "AmbientSound"));
-
-        hidden.MenuMusic = Scene.Make("MenuMusic", hidden.transform);
-        Emitter(hidden.MenuMusic);
-        hidden.MenuMusic.SetActive(false);
     }
 }

@@ -54,18 +54,7 @@ public static class MenusScreens
         openSettings.OnClick.AddPersistentCall(openSettings.gameObject.AddComponent<OpenSettingsMenu>(), "OpenSettings");
         UI_Button close = Scene.Button("CloseSystemMenu", panel.transform, "Close", new Vector3(0f, -3f, 0f));
         close.OnClick.AddPersistentCall(menu, "AnimateClose");
-        UI_Button website = Scene.Button("Website", panel.transform, "Website", new Vector3(0f, -4f, 0f));
-        website.gameObject.AddComponent<GoToWebsite>();
-        // The arrows that frame the button the mouse is on.
-        GameObject left = Scene.Make("ArrowLeft", panel.transform), right = Scene.Make("ArrowRight", panel.transform);
-        foreach (UI_Button button in new[] { leave, openSettings, close, website })
-        {
-            Scene.FadesWithPanel(button.gameObject);
-            UI_Menu_Arrow arrows = button.gameObject.AddComponent<UI_Menu_Arrow>();
-            arrows.arrowLeft = left;
-            arrows.arrowRight = right;
-            arrows.speed = 2f;
-        }
+        foreach (UI_Button button in new[] { leave, openSettings, close }) Scene.FadesWithPanel(button.gameObject);
         // The way out of the game trembles a little while the menu is open.
         UI_Shake shake = leave.GetComponentInChildren<TMPro.TextMeshPro>().gameObject.AddComponent<UI_Shake>();
         shake.xPositionRange = new Vector2(-0.02f, 0.02f);

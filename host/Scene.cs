@@ -213,8 +213,6 @@ public static class Scene
         onMainMenu.playerAttributesToSet = new[] { "TEMP_MAIN_MENU" };
         onMainMenu.valueToSetTo = 1f;
         onMainMenu.setOnLoad = true;
-        root.AddComponent<MainMenuMusicHandler>();
-        Text("Version", root.transform).gameObject.AddComponent<VersionToText>();
         return root;
     }
 
@@ -331,7 +329,7 @@ public static class Scene
         AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
-        EffectsScreens.Build(hidden, camera);
+        EffectsScreens.Build(camera);
 
         // The button that hides and shows the event UI; the ambush hides it while the ring runs.
         Make("HideShowButton", eventUI.transform, "Hide/ShowButton");

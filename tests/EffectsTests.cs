@@ -40,14 +40,4 @@ public class EffectsTests : HostTest
         host.Command("wait 3");
         Assert.DoesNotContain("Heartbone Valley", host.Screen());
     }
-
-    [Fact]
-    public void TheMainMenuPlaysItsMusicAndShowsTheVersionUntilTheGameBegins()
-    {
-        GameHost host = Run();
-        Assert.Contains("v" + GameVersion.VERSION, host.Screen());
-        Assert.True(HiddenObjectRegistry.Instance.MenuMusic.activeSelf);
-        Click(host, "New Game");
-        Assert.False(HiddenObjectRegistry.Instance.MenuMusic.activeSelf);
-    }
 }
