@@ -252,6 +252,25 @@ public static class CombatScreens
         GameObject hud = Scene.Make("HUD", root);
         HealthAndEnergy health = hud.AddComponent<HealthAndEnergy>();
         health.healthEffects = Scene.Make("FullHealthGlow", hud.transform);
+        // The wounds' red shows through as the player's health falls.
+        AttributeSpriteController wounds = Sprite("Wounds", hud.transform).AddComponent<AttributeSpriteController>();
+        wounds.playerAttributeToUse = "HEALTH";
+        wounds.max = 10f;
+        wounds.outOfBoundsBehaviour = AttributeSpriteController.OutOfBoundsBehaviour.Clamp;
+        wounds.colorGradient = new Gradient();
+        wounds.colorGradient.alphaKeys = new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(0f, 1f) };
+        wounds.alphaOnly = true;
+        wounds.materialPropertyEffects = new AttributeSpriteController.MaterialPropertyShift[0];
+        // The HUD's controller follows health and energy, and plays its deaths-door state when the player nears death.
+        hud.AddComponent<Animator>();
+        AnimatorParameterAttributes parameters = hud.AddComponent<AnimatorParameterAttributes>();
+        parameters.parameters = new[] {
+            new AnimatorParameterAttributes.ParameterAttribute { parameterName = "Health", attributeName = "HEALTH", type = AnimatorControllerParameterType.Float },
+            new AnimatorParameterAttributes.ParameterAttribute { parameterName = "Energy", attributeName = "ENERGY", type = AnimatorControllerParameterType.Float },
+            new AnimatorParameterAttributes.ParameterAttribute { parameterName = "DeathsDoor", attributeName = "DEATHS_DOOR", type = AnimatorControllerParameterType.Bool } };
+        AnimationTrigger deathsDoor = hud.AddComponent<AnimationTrigger>();
+        deathsDoor.attributeTrigger = "DEATHS_DOOR";
+        deathsDoor.animationToPlay = new[] { "DeathsDoor" };
         health.flash_object = Sprite("Flash", hud.transform).GetComponent<SpriteRenderer>();
         health.flash_object_2 = Sprite("Flash2", hud.transform).GetComponent<SpriteRenderer>();
         health.flash_curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
@@ -260,6 +279,11 @@ public static class CombatScreens
         for (int i = 0; i < states.Length; i++)
         {
             health.health_textures[i] = Sprite("Health" + states[i], hud.transform);
+            // A shine runs across the health state now and then.
+            Health_UI_Shine shine = health.health_textures[i].AddComponent<Health_UI_Shine>();
+            shine.speed = 1f;
+            shine.time_between = 3f;
+            shine.random_start = 1f;
             Scene.Text("Label", health.health_textures[i].transform, "Your health: " + states[i]);
         }
         health.health_colors = new[] { Color.white, Color.yellow, new Color(1f, 0.5f, 0f, 1f), Color.red };

@@ -474,6 +474,8 @@ public static class LairScreens
             pulse.fromColor = new Color(1f, 1f, 1f, 0f);
             pulse.toColor = Color.white;
             pulse.period = 1f;
+            // Its shine flickers; the handler lowers its brightest as the points are given.
+            glow.AddComponent<ShinePulse>().rate = 1f;
         }
         handler.diamondFill = Scene.Make("Fill", handler.diamondObject.transform);
         handler.diamondFill.AddComponent<SpriteRenderer>();

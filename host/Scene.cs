@@ -230,7 +230,11 @@ public static class Scene
         GameObject player = Make("Player");
         // The poison's effect plays while the player is poisoned.
         player.AddComponent<StatusEffectsManager>().effectFX = new[] { new StatusEffectsManager.ActiveEffectFX { effectId = "POISONED", effect = (GameObject)Resources.Load("Effects/StatusEffects/Poisoned") } };
-        player.AddComponent<HealthManager>();
+        // The slashes of the blows the player takes, scattered over the screen.
+        HealthManager playerHealth = player.AddComponent<HealthManager>();
+        player.AddComponent<ParticleRandomSpawner>().y_range = new Vector2(-1f, 1f);
+        playerHealth.areasToSpawnSlashes = new[] { new ParticleRandomSpawner.AreaDefinition(new Vector3(-3f, 2f, 0f), new Vector3(3f, 2f, 0f)), new ParticleRandomSpawner.AreaDefinition(new Vector3(-3f, -2f, 0f), new Vector3(3f, -2f, 0f)) };
+        playerHealth.slash = (GameObject)Resources.Load("Effects/slash_particle_kill");
         player.AddComponent<AttributeHardCap>();
         player.AddComponent<PlayerAttributes>();
         player.AddComponent<PlayerTemporaryEffectsManager>();

@@ -1,0 +1,26 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The effects that follow the player's attributes on the screens.</summary>
+public class VisualEffectsTests : HostTest
+{
+    [Fact]
+    public void TheCombatHudFollowsThePlayersHealth()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        Click(host, "Follow the scent into the valley.");
+        Click(host, "Continue");
+        Click(host, "Follow the musk to the clearing.");
+        Click(host, "Drop on the treetail.");
+        Click(host, "Continue");
+        PlayerAttributes.Instance.SetAttribute("HEALTH", 1f);
+        Assert.True(host.Command("wait 2"));
+        GameObject hud = GameObject.Find("HUD");
+        AnimatorControllerParameter[] parameters = hud.GetComponent<Animator>().parameters;
+        Assert.Equal(1f, parameters.First(p => p.name == "Health").defaultFloat);
+        Assert.True(parameters.First(p => p.name == "DeathsDoor").defaultBool);
+        Assert.Equal(0.9f, hud.transform.Find("Wounds").GetComponent<SpriteRenderer>().color.a, 3);
+    }
+}
