@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "7024f9775d06a51844fa8904f5da543e";
+    public const string DataChecksum = "048fdf057dd4c6db348840f1c6a74a92";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
