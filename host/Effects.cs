@@ -37,22 +37,10 @@ public static class EffectsScreens
         RegisterAttributeDisplays();
     }
 
-    /// <summary>What shows the player's state: the shine over the health display, the glow and the motes that
-    /// follow an attribute, and the text of a prey's mastery that the editor's "Get Mastery Poems from
-    /// Resources" reads (Prey/NAME/NAME_MASTERY).</summary>
+    /// <summary>What shows the player's state: the motes that follow an attribute, and the text of a prey's
+    /// mastery that the editor's "Get Mastery Poems from Resources" reads (Prey/NAME/NAME_MASTERY).</summary>
     static void RegisterAttributeDisplays()
     {
-        Effect("ShineHealthUI", true, go => {
-            Health_UI_Shine shine = go.AddComponent<Health_UI_Shine>();
-            shine.speed = 1f;
-            shine.time_between = 2f;
-        });
-        Effect("AttributeGlow", true, go => {
-            AttributeSpriteController glow = go.AddComponent<AttributeSpriteController>();
-            glow.playerAttributeToUse = "HEALTH";
-            glow.max = 10f;
-            glow.colorGradient = new Gradient();
-        });
         Effect("HatchMotes", false, go => {
             ApplyAttributeToParticleMoteHatch hatch = go.AddComponent<ApplyAttributeToParticleMoteHatch>();
             hatch.statToInfluence = "FIRE";
@@ -199,16 +187,13 @@ public static class EffectsScreens
             thunder.thunder = Emitter(go);
             thunder.cutoffThreshold = 0.3f;
         });
-        // A creature whose animator follows its attributes, plays a state on a trigger and sounds from its clips.
+        // A creature whose animator follows its attributes and sounds from its clips.
         Effect("AttributeAnimation", true, go => {
             Animator animator = go.AddComponent<Animator>();
             animator.SetFloat("Health", 0f);
             animator.SetBool("InGame", false);
             AnimatorParameterAttributes parameters = go.AddComponent<AnimatorParameterAttributes>();
             parameters.parameters = new[] { Parameter("Health", "HEALTH"), Parameter("InGame", "IN_GAME") };
-            AnimationTrigger trigger = go.AddComponent<AnimationTrigger>();
-            trigger.attributeTrigger = "CREATURE";
-            trigger.animationToPlay = new[] { "Idle", "Rear" };
             go.AddComponent<AnimationSound>();
         });
     }
@@ -234,7 +219,6 @@ public static class EffectsScreens
             shine.rate = 1f;
             shine.time_between = 2f;
         });
-        Effect("ShinePulse", true, go => go.AddComponent<ShinePulse>().rate = 1f);
         Effect("ShineStrobe", true, go => {
             ShineStrobe shine = go.AddComponent<ShineStrobe>();
             shine.rate = 1f;
@@ -308,7 +292,6 @@ public static class EffectsScreens
             outline.particles.AddComponent<ParticleSystem>();
             outline.particle_speed = 1f;
         });
-        Effect("ParticleSpawner", false, go => go.AddComponent<ParticleRandomSpawner>());
         Effect("ParticleTrigger", false, go => {
             ParticleTrigger trigger = go.AddComponent<ParticleTrigger>();
             trigger.playerAttribute = "PARTICLES";
