@@ -187,23 +187,11 @@ public static class EffectsScreens
             thunder.thunder = Emitter(go);
             thunder.cutoffThreshold = 0.3f;
         });
-        // A creature whose animator follows its attributes and sounds from its clips.
-        Effect("AttributeAnimation", true, go => {
-            Animator animator = go.AddComponent<Animator>();
-            animator.SetFloat("Health", 0f);
-            animator.SetBool("InGame", false);
-            AnimatorParameterAttributes parameters = go.AddComponent<AnimatorParameterAttributes>();
-            parameters.parameters = new[] { Parameter("Health", "HEALTH"), Parameter("InGame", "IN_GAME") };
+        // A creature whose animation clips call for its sounds.
+        Effect("AnimatedCreature", true, go => {
+            go.AddComponent<Animator>();
             go.AddComponent<AnimationSound>();
         });
-    }
-
-    static AnimatorParameterAttributes.ParameterAttribute Parameter(string parameter, string attribute)
-    {
-        AnimatorParameterAttributes.ParameterAttribute pair = new AnimatorParameterAttributes.ParameterAttribute();
-        pair.parameterName = parameter;
-        pair.attributeName = attribute;
-        return pair;
     }
 
     static void RegisterLightAndShine()
