@@ -141,6 +141,15 @@ public static class CombatScreens
         go.AddComponent<SpriteRenderer>();
         go.AddComponent<UI_Element>();
         AnimationQueue queue = go.AddComponent<AnimationQueue>();
+        // The button fades and swells in as it enters.
+        AnimateColor fade = go.AddComponent<AnimateColor>();
+        fade.color_original = Color.clear;
+        fade.color_destination = Color.white;
+        queue.on_update.AddPersistentCall(fade, "Animate");
+        AnimateScale swell = go.AddComponent<AnimateScale>();
+        swell.x_original = swell.y_original = 0.9f;
+        swell.z_original = swell.x_destination = swell.y_destination = swell.z_destination = 1f;
+        queue.on_update.AddPersistentCall(swell, "Animate");
         GameObject visual = go.transform.Find("Visual").gameObject;
         queue.on_enter.AddPersistentCall(visual, "SetActive", true);
         queue.on_exit.AddPersistentCall(visual, "SetActive", false);
@@ -213,6 +222,11 @@ public static class CombatScreens
         queue.on_enter.AddPersistentCall(label, "SetActive", true);
         queue.on_exit.AddPersistentCall(label, "SetActive", false);
         pc.continueButton = cont;
+        // Its ring turns a half turn as the button enters.
+        GameObject ring = Sprite("Ring", cont.transform);
+        AnimateRotation turn = ring.AddComponent<AnimateRotation>();
+        turn.z_original = -180f;
+        queue.on_update.AddPersistentCall(turn, "Animate");
 
         pc.categoryTooltip = Fader("CategoryTooltip", ui.transform, new Vector3(0f, 3f, 0f)).gameObject;
         pc.categoryPrompt = Fader("CategoryPrompt", ui.transform, new Vector3(0f, 3.5f, 0f)).gameObject;

@@ -97,7 +97,17 @@ public static class LairScreens
         options.dragon_tail_ui = Scene.Make("TailOptions", tail.transform);
         options.dragon_tail_panel = Scene.Make("Panel", options.dragon_tail_ui.transform);
         options.dragon_tail_panel.AddComponent<SpriteRenderer>();
-        options.dragon_tail_panel.AddComponent<AnimationQueue>();
+        AnimationQueue panelQueue = options.dragon_tail_panel.AddComponent<AnimationQueue>();
+        // The panel rises and widens out of the tail as it enters.
+        AnimatePosition rise = options.dragon_tail_panel.AddComponent<AnimatePosition>();
+        rise.y_original = -1f;
+        panelQueue.on_update.AddPersistentCall(rise, "Animate");
+        AnimateSize widen = options.dragon_tail_panel.AddComponent<AnimateSize>();
+        widen.width_original = 0.5f;
+        widen.height_original = 4f;
+        widen.width_destination = 4f;
+        widen.height_destination = 4f;
+        panelQueue.on_update.AddPersistentCall(widen, "Animate");
 
         GameObject dial = Scene.Make("SunDial", root.transform);
         SunDialBase sun = dial.AddComponent<SunDialBase>();
