@@ -3,7 +3,6 @@
 // sounds stay blank; each script gets the components and fields its code reads.
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 
 public static class EffectsScreens
@@ -99,36 +98,6 @@ public static class EffectsScreens
             attach.gameObjectPathName = "Main Camera";
             attach.setLocation = true;
             attach.localLocation = new Vector3(0f, 0f, 10f);
-        });
-        // A banner that slides, turns, grows and fades in while BANNER is set, and out when it is
-        // cleared: its queue's progress drives the Animate* scripts.
-        Effect("Banner", true, go => {
-            GameObject background = Scene.Make("Background", go.transform);
-            background.AddComponent<SpriteRenderer>();
-            AnimateColor backgroundColor = background.AddComponent<AnimateColor>();
-            backgroundColor.color_original = new Color(1f, 1f, 1f, 0f);
-            backgroundColor.color_destination = Color.white;
-            AnimateSize size = background.AddComponent<AnimateSize>();
-            size.width_original = 2f;
-            size.height_original = 0.5f;
-            size.width_destination = 8f;
-            size.height_destination = 1.5f;
-            TextMeshPro text = Scene.Text("Text", go.transform, "Heartbone Valley");
-            AnimateColor textColor = text.gameObject.AddComponent<AnimateColor>();
-            textColor.color_original = new Color(1f, 1f, 1f, 0f);
-            textColor.color_destination = Color.white;
-            AnimateScale scale = go.AddComponent<AnimateScale>();
-            scale.x_original = scale.y_original = 0.5f;
-            scale.z_original = scale.x_destination = scale.y_destination = scale.z_destination = 1f;
-            AnimatePosition position = go.AddComponent<AnimatePosition>();
-            position.y_original = 6f;
-            position.y_destination = 3f;
-            AnimateRotation rotation = go.AddComponent<AnimateRotation>();
-            rotation.z_original = -10f;
-            AnimationQueue queue = go.AddComponent<AnimationQueue>();
-            foreach (Component animate in new Component[] { position, scale, rotation, backgroundColor, size, textColor })
-                queue.on_update.AddPersistentCall(animate, "Animate");
-            go.AddComponent<UI_Element>().attributeTrigger = "BANNER";
         });
     }
 

@@ -10,7 +10,6 @@ public class EffectsTests : HostTest
     public void EveryEffectStartsRunsAndEndsWithoutAnError()
     {
         GameHost host = Run();
-        PlayerAttributes.Instance.SetAttribute("BANNER", 1f);
         List<string> errors = new List<string>();
         Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack); };
         Application.logMessageReceived += log;
@@ -23,21 +22,5 @@ public class EffectsTests : HostTest
             Assert.True(errors.Count == 0, string.Join("\n", errors));
         }
         finally { Application.logMessageReceived -= log; }
-    }
-
-    [Fact]
-    public void TheBannerAnimatesInWhileItsAttributeIsSetAndOutWhenCleared()
-    {
-        GameHost host = Run();
-        GameObject banner = FXManager.Instance.StartEffect("Banner");
-        host.Command("wait 0.5");
-        PlayerAttributes.Instance.SetAttribute("BANNER", 1f);
-        host.Command("wait 3");
-        Assert.Equal(3f, banner.transform.localPosition.y, 3);
-        Assert.Equal(1f, banner.GetComponentInChildren<TMPro.TextMeshPro>().color.a, 3);
-        Assert.Contains("Heartbone Valley", host.Screen());
-        PlayerAttributes.Instance.SetAttribute("BANNER", 0f);
-        host.Command("wait 3");
-        Assert.DoesNotContain("Heartbone Valley", host.Screen());
     }
 }
