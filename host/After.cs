@@ -387,6 +387,8 @@ public static class AfterScreens
         get.playbackSpeed = 1f;
         Animator anim = root.AddComponent<Animator>();
         EngineHost.AddAnimationEvent(anim, "StartDraw", 0.1f);
+        root.AddComponent<AnimationSound>();
+        EngineHost.AddAnimationEvent(anim, "PlaySound", 0.1f, "", "SFX/SFX_TarotDraw");
         EngineHost.AddAnimationEvent(anim, "StartPlace", 0.6f);
         EngineHost.AddAnimationEvent(anim, "StartShimmer", 1f);
         EngineHost.AddAnimatedValue(anim, "canContinue", true, 1.2f);

@@ -32,6 +32,11 @@ public static class LabyrinthScreens
         root.AddComponent<LabyrinthManager>();
         EventOptionStatInfluence seen = Scene.StartingStat("BG_LABYRINTHS_HEARTBONEVALLEY");
         root.AddComponent<SetGlobal>().globalInfluence = new[] { seen };
+        // The valley's wind blows while its ambience is not muted.
+        AudioTriggerOnAttribute wind = root.AddComponent<AudioTriggerOnAttribute>();
+        wind.attributeTrigger = "LAB_MUTE_AMB";
+        wind.checkEqual = true;
+        wind.em = AudioEffectScreens.Emitter("Wind", root.transform);
         return root;
     }
 
@@ -88,6 +93,10 @@ public static class LabyrinthScreens
         Animator animator = root.AddComponent<Animator>();
         BloomAdjustment bloom = root.AddComponent<BloomAdjustment>();
         bloom.upSpeed = 1f;
+        // The signs' hum sweeps one way and back while they hang above the ridge.
+        MandalaAudioSpinner hum = root.AddComponent<MandalaAudioSpinner>();
+        hum.paramName = "Spin";
+        hum.em = AudioEffectScreens.Emitter("Hum", root.transform);
         bloom.downSpeed = 1f;
         bloom.fade_curve1 = Scene.Curve(1.5f);
         bloom.fade_curve2 = Scene.Curve(1.5f);

@@ -66,6 +66,7 @@ public static class LairScreens
         GameObject root = Scene.Make("LairUI");
         LairUIManager lair = root.AddComponent<LairUIManager>();
         lair.goodMorning = "Morning light reaches into the den.";
+        AudioEffectScreens.DenAmbience(root);
         TimedEventManager timed = root.AddComponent<TimedEventManager>();
         EventUIOptionSelect exit = root.AddComponent<EventUIOptionSelect>();
         exit.storeInPlayerAttribute = false;

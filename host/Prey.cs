@@ -176,6 +176,7 @@ public static class PreyScreens
         root.AddComponent<SpriteRenderer>();
         HuntingBackground bkg = root.AddComponent<HuntingBackground>();
         bkg.type = type;
+        AudioEffectScreens.GroundAmbience(root);
         bkg.preyLocation_far = new Vector3(0f, 0f, 0f);
         bkg.preyLocation_near = new Vector3(0f, -1f, 0f);
         bkg.preyLocation_immediate = new Vector3(0f, -2f, 0f);

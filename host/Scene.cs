@@ -84,6 +84,7 @@ public static class Scene
         ChaseScreens.Register();
         CombatScreens.Register();
         TutorialScreens.Register();
+        AudioEffectScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>

@@ -11,7 +11,13 @@ public static class StoryScreens
     {
         EngineHost.RegisterPrefab("UI/UI_Input", BuildInput);
         EngineHost.RegisterPrefab("Backgrounds/cedar", BuildCedar);
-        EngineHost.RegisterPrefab("Effects/Embers", () => Effect("Embers").gameObject.AddComponent<ParticleSystem>().gameObject);
+        EngineHost.RegisterPrefab("Effects/Embers", () => {
+            // The embers crackle while they rise.
+            AudioParticleIntegration crackle = Effect("Embers").gameObject.AddComponent<AudioParticleIntegration>();
+            crackle.part = crackle.gameObject.AddComponent<ParticleSystem>();
+            crackle.em = AudioEffectScreens.Emitter("Crackle", crackle.transform);
+            return crackle.gameObject;
+        });
         EngineHost.RegisterPrefab("Effects/ScreenShake", () => Effect("ScreenShake").gameObject.AddComponent<ScreenShake>().gameObject);
         EngineHost.RegisterPrefab("Effects/CedarVision", BuildVision);
         EngineHost.RegisterPrefab("Effects/Timer", BuildTimer);

@@ -29,6 +29,7 @@ namespace UnityEngine {
         public string stateName = "";
         public float time;
         public string functionName;
+        public string stringParameter;
         // A curve of the clip on a script's field instead: the value the field takes at the time.
         internal string field;
         internal object value;
@@ -66,6 +67,7 @@ namespace UnityEngine {
             foreach (AnimationEvent e in events.Where(e => e.stateName == state && e.time >= before && e.time < stateTime).ToList())
                 foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
                     if (!this || !m) continue;
+                    else if (e.field == null && e.stringParameter != null) EngineHost.SendMessage(m, e.functionName, e.stringParameter);
                     else if (e.field == null) EngineHost.SendMessage(m, e.functionName);
                     else if (m.GetType().GetField(e.field) != null) m.GetType().GetField(e.field).SetValue(m, e.value);
         }
@@ -94,8 +96,8 @@ namespace UnityEngine {
 
     public static partial class EngineHost {
         /// <summary>Registers an animation event on the Animator: the clip of the state calls the method at the time.</summary>
-        public static void AddAnimationEvent(Animator animator, string functionName, float time, string stateName = "") {
-            animator.events.Add(new AnimationEvent { stateName = stateName, time = time, functionName = functionName });
+        public static void AddAnimationEvent(Animator animator, string functionName, float time, string stateName = "", string stringParameter = null) {
+            animator.events.Add(new AnimationEvent { stateName = stateName, time = time, functionName = functionName, stringParameter = stringParameter });
         }
 
         /// <summary>Registers a curve of the state's clip on a public field of the object's scripts: the field takes the value at the time.</summary>
