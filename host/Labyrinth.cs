@@ -96,7 +96,7 @@ public static class LabyrinthScreens
         // The signs' hum sweeps one way and back while they hang above the ridge.
         MandalaAudioSpinner hum = root.AddComponent<MandalaAudioSpinner>();
         hum.paramName = "Spin";
-        hum.em = AudioEffectScreens.Emitter("Hum", root.transform);
+        hum.em = root.AddComponent<FMODUnity.StudioEventEmitter>();
         bloom.downSpeed = 1f;
         bloom.fade_curve1 = Scene.Curve(1.5f);
         bloom.fade_curve2 = Scene.Curve(1.5f);
