@@ -1,4 +1,4 @@
-// The sound and the effects that only draw, sound or animate: effect prefabs (Effects/..., started by
+// The effects that only draw or animate: effect prefabs (Effects/..., started by
 // FXManager from events and the console's `effect NAME`) and the scene objects they look for. Art and
 // sounds stay blank; each script gets the components and fields its code reads.
 using System;
@@ -22,13 +22,10 @@ public static class EffectsScreens
         });
     }
 
-    static AudioClip Clip(string name) { return Resources.Load<AudioClip>("Audio/" + name); }
-
     static FMODUnity.StudioEventEmitter Emitter(GameObject go) { return go.AddComponent<FMODUnity.StudioEventEmitter>(); }
 
     public static void Register()
     {
-        RegisterAudio();
         RegisterLightAndShine();
         RegisterMotion();
         RegisterSprites();
@@ -59,16 +56,6 @@ public static class EffectsScreens
     /// <summary>Effects that act on a schedule or on the player's attributes.</summary>
     static void RegisterTriggers()
     {
-        // Now and then something shakes: a random delay spawns the shake through FXManager.
-        Effect("RandomShakes", false, go => {
-            InstantiatePrefab spawn = go.AddComponent<InstantiatePrefab>();
-            spawn.prefab = EngineHost.prefabs["Effects/ObjectShake"];
-            spawn.useFXManager = true;
-            DelayRandomizer delay = go.AddComponent<DelayRandomizer>();
-            delay.minDelayTime = 0.5f;
-            delay.maxDelayTime = 1f;
-            delay.onDelay.AddPersistentCall(spawn, "BeginInstantiate", 0f);
-        });
         // A shake when SHAKE reaches 1, checked once a second.
         Effect("ShakeOnAttribute", true, go => {
             ObjectShake shake = go.AddComponent<ObjectShake>();
@@ -98,68 +85,6 @@ public static class EffectsScreens
             attach.gameObjectPathName = "Main Camera";
             attach.setLocation = true;
             attach.localLocation = new Vector3(0f, 0f, 10f);
-        });
-    }
-
-    static void RegisterAudio()
-    {
-        Effect("ForestAmbience", false, go => {
-            go.tag = "Audio";
-            AmbientAudioPlayer player = go.AddComponent<AmbientAudioPlayer>();
-            player.waitMin = 3f;
-            player.waitMax = 8f;
-            player.ambbase.soundname = Clip("Ambience/Forest");
-            player.ambbase.volume = 0.6f;
-            AmbientAudioPlayer.AmbientOneShot bird = new AmbientAudioPlayer.AmbientOneShot();
-            bird.soundname = Clip("Ambience/Birdcall");
-            bird.volume_max = 0.6f;
-            bird.pitch_min = bird.pitch_max = 1f;
-            player.oneShots = new[] { bird };
-        });
-        Effect("ValleyAmbience", false, go => {
-            go.tag = "Audio";
-            Audio_Ambience ambience = go.AddComponent<Audio_Ambience>();
-            ambience.Wait_min = 3f;
-            ambience.Wait_max = 8f;
-            ambience.ambBase.name = Clip("Ambience/Valley");
-            ambience.ambBase.vol = 0.6f;
-            Audio_Ambience.AmbOneShot wind = new Audio_Ambience.AmbOneShot();
-            wind.name = Clip("Ambience/Wind");
-            wind.vol_Max = 0.6f;
-            wind.pitch_min = wind.pitch_max = 1f;
-            ambience.oneShots = new[] { wind };
-        });
-        // Rain whose sound plays while its particles fall.
-        Effect("Rain", false, go => {
-            go.tag = "Audio";
-            AudioParticleIntegration rain = go.AddComponent<AudioParticleIntegration>();
-            rain.part = go.AddComponent<ParticleSystem>();
-            rain.em = Emitter(go);
-        });
-        Effect("Storm", false, go => {
-            go.tag = "Audio";
-            AudioTriggerOnAttribute storm = go.AddComponent<AudioTriggerOnAttribute>();
-            storm.attributeTrigger = "STORM";
-            storm.attributeAmount = 1f;
-            storm.em = Emitter(go);
-        });
-        Effect("ClearAllAudioEffects", false, go => go.AddComponent<ClearAllAudioEffects>());
-        Effect("MandalaSpin", false, go => {
-            go.tag = "Audio";
-            MandalaAudioSpinner spinner = go.AddComponent<MandalaAudioSpinner>();
-            spinner.paramName = "Spin";
-            spinner.em = Emitter(go);
-        });
-        // The flash of the Spirit Wood's storm, following the loudness of its thunder.
-        Effect("SpiritWoodThunder", true, go => {
-            SpiritWoodThunderController thunder = go.AddComponent<SpiritWoodThunderController>();
-            thunder.thunder = Emitter(go);
-            thunder.cutoffThreshold = 0.3f;
-        });
-        // A creature whose animation clips call for its sounds.
-        Effect("AnimatedCreature", true, go => {
-            go.AddComponent<Animator>();
-            go.AddComponent<AnimationSound>();
         });
     }
 
