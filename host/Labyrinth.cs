@@ -115,6 +115,12 @@ public static class LabyrinthScreens
         SigilBloomFade glow = Sigil("Glow", root.transform, Vector3.zero).gameObject.AddComponent<SigilBloomFade>();
         glow.GetComponent<Renderer>().material.SetFloat("_Bloom", 1f);
         glow.fadeSpeed = 0.5f;
+        // The glow's rays wheel slowly, gathering speed.
+        GameObject rays = Scene.Make("Rays", glow.transform);
+        rays.AddComponent<SpriteRenderer>();
+        ObjectRotate wheel = rays.AddComponent<ObjectRotate>();
+        wheel.rotationSpeed = 10f;
+        wheel.accelerateSpeed = true;
         SigilPainSpawner pain = Sigil("Pain", root.transform, Vector3.zero).gameObject.AddComponent<SigilPainSpawner>();
         SigilEnterIntro painSigil = Sigil("PainSigil", null, Vector3.zero);
         painSigil.gameObject.AddComponent<SigilPainRemover>().timeOnScreen = 2f;

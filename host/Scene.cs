@@ -224,6 +224,7 @@ public static class Scene
         camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.AddComponent<SettingsManager>();
         camera.AddComponent<RadialBlur>();
+        camera.AddComponent<UnityStandardAssets.ImageEffects.SunShafts>().enabled = false;
         camera.AddComponent<CursorSprite>().cursor = Resources.Load<Texture2D>("UI/Cursor");
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");

@@ -97,6 +97,27 @@ public static class StoryScreens
         trunk.AddComponent<SpriteRenderer>();
         trunk.AddComponent<BoxCollider>().size = new Vector3(1f, 6f, 0.1f);
         trunk.AddComponent<ContinueOnClick>();
+        // The light through the branches: the camera's shafts, a glow and its halo breathing, motes drifting, mist rolling by.
+        root.AddComponent<EnableLightShafts>();
+        GameObject glow = Scene.Make("Glow", parallax.transform);
+        glow.AddComponent<SpriteRenderer>();
+        LightPulse pulse = glow.AddComponent<LightPulse>();
+        pulse.rate = 0.5f;
+        pulse.isSprite = true;
+        GameObject halo = Scene.Make("Halo", glow.transform);
+        halo.AddComponent<SpriteRenderer>();
+        LightPulseScale breathe = halo.AddComponent<LightPulseScale>();
+        breathe.rate = 0.5f;
+        breathe.scaleOffset = 0.5f;
+        FloatMovement drift = Scene.Make("Motes", parallax.transform).AddComponent<FloatMovement>();
+        drift.amplitude1 = new Vector2(0.1f, 0.2f);
+        drift.amplitude2 = new Vector2(0.3f, 0.5f);
+        drift.speed1 = new Vector2(0.2f, 0.3f);
+        drift.speed2 = new Vector2(0.5f, 0.6f);
+        drift.randomOffset = new Vector2(-3f, -3f);
+        GameObject mist = Scene.Make("Mist", parallax.transform);
+        mist.AddComponent<MeshRenderer>();
+        mist.AddComponent<TextureLoopScroll>().horSpeeds = new Vector2(0.05f, 0f);
         return root;
     }
 
