@@ -108,9 +108,6 @@ public static class EffectsScreens
             shine.time_burst = 0.5f;
         });
         Effect("LightFlicker", true, go => go.AddComponent<LightFlickerCurve>().fade_curve = Scene.Curve(1f));
-        Effect("LightPulse", true, go => go.AddComponent<LightPulse>().rate = 1f);
-        Effect("LightPulseScale", true, go => go.AddComponent<LightPulseScale>().rate = 1f);
-        Effect("LightShafts", false, go => go.AddComponent<EnableLightShafts>());
         Effect("Dissolve", true, go => {
             DissolveEffectController dissolve = go.AddComponent<DissolveEffectController>();
             dissolve.animated = true;
@@ -125,7 +122,6 @@ public static class EffectsScreens
             recolor.tex = Resources.Load<Texture2D>("Textures/RecolorMask");
             recolor.baseDuration = 1f;
         });
-        Effect("TextureScroll", true, go => go.AddComponent<TextureLoopScroll>().horRate = 0.1f);
         // An image effect on the main camera, and the hue shift of the camera above the story's scroll.
         Effect("RenderedImageEffect", false, go => go.AddComponent<RenderedImageEffect>().EffectMaterial = new Material { name = "ImageEffect" });
         Effect("HueShift", false, go => go.AddComponent<HueShiftController>().rate = 0.5f);
@@ -133,11 +129,6 @@ public static class EffectsScreens
 
     static void RegisterMotion()
     {
-        Effect("FloatingMote", true, go => {
-            FloatMovement mote = go.AddComponent<FloatMovement>();
-            mote.amplitude1 = new Vector2(0.3f, 0.2f);
-            mote.speed1 = new Vector2(0.5f, 0.7f);
-        });
         Effect("LerpToPoint", true, go => {
             LerpToPoint lerp = go.AddComponent<LerpToPoint>();
             lerp.position = new Vector3(0f, 2f, 0f);
@@ -151,7 +142,6 @@ public static class EffectsScreens
             lerp.deltaScale = 1f;
             lerp.deltaRotation = 1f;
         });
-        Effect("ObjectRotate", true, go => go.AddComponent<ObjectRotate>().rotationSpeed = 30f);
         Effect("ObjectShake", true, go => {
             ObjectShake shake = go.AddComponent<ObjectShake>();
             shake.positionDeltas = new[] { new Vector3(0.1f, 0f, 0f), new Vector3(-0.1f, 0.05f, 0f) };
@@ -225,12 +215,9 @@ public static class EffectsScreens
         return keyed;
     }
 
-    /// <summary>The scene's part: the ambient sound, the image effect the light shafts switch, the camera
-    /// above the story's scroll with its hue effect.</summary>
-    public static void Build(GameObject mainCamera)
+    /// <summary>The scene's part: the ambient sound and the camera above the story's scroll with its hue effect.</summary>
+    public static void Build()
     {
-        mainCamera.AddComponent<UnityStandardAssets.ImageEffects.SunShafts>().enabled = false;
-
         GameObject above = Scene.Make("AboveScrollCamera");
         above.AddComponent<Camera>();
         above.AddComponent<CameraEffect>().EffectMaterial = new Material { name = "HSBMaterial" };

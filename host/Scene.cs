@@ -335,7 +335,7 @@ public static class Scene
         AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
-        EffectsScreens.Build(camera);
+        EffectsScreens.Build();
 
         // The button that hides and shows the event UI; the ambush hides it while the ring runs.
         Make("HideShowButton", eventUI.transform, "Hide/ShowButton");
