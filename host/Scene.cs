@@ -8,7 +8,7 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
-    public const string DataChecksum = "048fdf057dd4c6db348840f1c6a74a92";
+    public const string DataChecksum = "8810c9fcd448ca8b6546619e4d7839be";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -85,6 +85,7 @@ public static class Scene
         CombatScreens.Register();
         TutorialScreens.Register();
         AudioEffectScreens.Register();
+        VisualEffectScreens.Register();
     }
 
     /// <summary>UI/UI_Message: one message of the story drawer, as src/Message.cs reads it.</summary>
@@ -229,6 +230,8 @@ public static class Scene
         camera.AddComponent<CursorSprite>().cursor = Resources.Load<Texture2D>("UI/Cursor");
 
         clickBlocker = Make("ClickBlocker", null, "ClickBlocker");
+        // The camera that draws what lies above the scroll; the hue shift colours it.
+        Make("AboveScrollCamera", null, "AboveScrollCamera").AddComponent<Camera>();
 
         // The camera whose bloom the intro sigils adjust.
         GameObject bloomCamera = Make("BloomCamera", null, "BloomCamera");
