@@ -108,23 +108,11 @@ public static class EffectsScreens
             shine.time_burst = 0.5f;
         });
         Effect("LightFlicker", true, go => go.AddComponent<LightFlickerCurve>().fade_curve = Scene.Curve(1f));
-        Effect("Dissolve", true, go => {
-            DissolveEffectController dissolve = go.AddComponent<DissolveEffectController>();
-            dissolve.animated = true;
-            dissolve.dissolveTexture = Resources.Load<Texture2D>("Textures/Noise");
-        });
-        Effect("Ripple", true, go => {
-            go.AddComponent<RippleController>().speed = 1f;
-            go.AddComponent<RippleTransition>().on = true;
-        });
         Effect("RecolorMask", true, go => {
             RecolorMaskController recolor = go.AddComponent<RecolorMaskController>();
             recolor.tex = Resources.Load<Texture2D>("Textures/RecolorMask");
             recolor.baseDuration = 1f;
         });
-        // An image effect on the main camera, and the hue shift of the camera above the story's scroll.
-        Effect("RenderedImageEffect", false, go => go.AddComponent<RenderedImageEffect>().EffectMaterial = new Material { name = "ImageEffect" });
-        Effect("HueShift", false, go => go.AddComponent<HueShiftController>().rate = 0.5f);
     }
 
     static void RegisterMotion()
@@ -215,13 +203,9 @@ public static class EffectsScreens
         return keyed;
     }
 
-    /// <summary>The scene's part: the ambient sound and the camera above the story's scroll with its hue effect.</summary>
+    /// <summary>The scene's part: the ambient sound.</summary>
     public static void Build()
     {
-        GameObject above = Scene.Make("AboveScrollCamera");
-        above.AddComponent<Camera>();
-        above.AddComponent<CameraEffect>().EffectMaterial = new Material { name = "HSBMaterial" };
-
         // The bed of ambient sound that an event can silence for a while.
         Emitter(Scene.Make("AmbientSound", null, "AmbientSound"));
     }
