@@ -10,7 +10,7 @@ public static class TutorialScreens
     public static void Register()
     {
         EngineHost.RegisterPrefab("Backgrounds/Tutorial/Den", () => Den("Den", UI_Manager.MenuTab.Status, "MENU"));
-        EngineHost.RegisterPrefab("Backgrounds/Tutorial/Hoard", () => Den("Hoard", UI_Manager.MenuTab.Treasure, "HOARD"));
+        EngineHost.RegisterPrefab("Backgrounds/Tutorial/Hoard", () => Hoard(Den("Hoard", UI_Manager.MenuTab.Treasure, "HOARD")));
         EngineHost.RegisterPrefab("Effects/TutorialMap", BuildMap);
         EngineHost.RegisterPrefab("Effects/TutorialAmbush", BuildAmbush);
         EngineHost.RegisterPrefab("Effects/TutorialFight", BuildFight);
@@ -32,6 +32,45 @@ public static class TutorialScreens
         stuff.menuToOpenName = "GameMenu";
         stuff.treasureOpener = opener;
         return root;
+    }
+
+    /// <summary>The hoard's gold: it fades in, its mask follows its sprite, and glints grow, sweep and strobe over it.</summary>
+    static GameObject Hoard(GameObject root)
+    {
+        GameObject gold = Scene.Make("Gold", root.transform);
+        gold.AddComponent<SpriteRenderer>();
+        SpriteFade fade = gold.AddComponent<SpriteFade>();
+        fade.startalpha = 0f;
+        fade.endalpha = 1f;
+        fade.fadespeed = 1f;
+        fade.attributeTrigger = "IN_GAME";
+        fade.attributeAmount = 1f;
+        gold.AddComponent<SpriteMask>();
+        gold.AddComponent<SpriteMaskController>();
+        ShineGrow grow = Glint("GrowingGlint", gold.transform).AddComponent<ShineGrow>();
+        grow.rate = 1f;
+        grow.fadeoutRate = 1f;
+        grow.time_between = 3f;
+        grow.random_start = 2f;
+        ShineLinear sweep = Glint("SweepingGlint", gold.transform).AddComponent<ShineLinear>();
+        sweep.rate = 0.5f;
+        sweep.time_between = 4f;
+        sweep.random_start = 2f;
+        sweep.widthShine = 0.2f;
+        ShineStrobe strobe = Glint("StrobingGlint", gold.transform).AddComponent<ShineStrobe>();
+        strobe.rate = 2f;
+        strobe.time_between = 5f;
+        strobe.random_start = 2f;
+        strobe.time_burst = 0.5f;
+        strobe.widthShine = 0.1f;
+        return root;
+    }
+
+    static GameObject Glint(string name, Transform parent)
+    {
+        GameObject go = Scene.Make(name, parent);
+        go.AddComponent<SpriteRenderer>();
+        return go;
     }
 
     /// <summary>The tutorial map: the valley (zone 1, shown at once) and the marsh (zone 5, which takes a click at its step), their covers and the indicator.</summary>
