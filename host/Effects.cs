@@ -90,23 +90,6 @@ public static class EffectsScreens
 
     static void RegisterLightAndShine()
     {
-        Effect("ShineGrow", true, go => {
-            ShineGrow shine = go.AddComponent<ShineGrow>();
-            shine.rate = 1f;
-            shine.fadeoutRate = 1f;
-            shine.time_between = 2f;
-        });
-        Effect("ShineLinear", true, go => {
-            ShineLinear shine = go.AddComponent<ShineLinear>();
-            shine.rate = 1f;
-            shine.time_between = 2f;
-        });
-        Effect("ShineStrobe", true, go => {
-            ShineStrobe shine = go.AddComponent<ShineStrobe>();
-            shine.rate = 1f;
-            shine.time_between = 1f;
-            shine.time_burst = 0.5f;
-        });
         Effect("LightFlicker", true, go => go.AddComponent<LightFlickerCurve>().fade_curve = Scene.Curve(1f));
         Effect("RecolorMask", true, go => {
             RecolorMaskController recolor = go.AddComponent<RecolorMaskController>();
@@ -173,11 +156,6 @@ public static class EffectsScreens
             SpriteCrossfade crossfade = go.AddComponent<SpriteCrossfade>();
             crossfade.fadeTime = 1f;
             crossfade.allSprites = new[] { Keyed(go, "Day", 1f), Keyed(go, "Night", 0f) };
-        });
-        Effect("SpriteFade", true, go => {
-            SpriteFade fade = go.AddComponent<SpriteFade>();
-            fade.canfade = true;
-            fade.fadespeed = 1f;
         });
         Effect("SpriteMask", true, go => {
             go.AddComponent<SpriteMask>();
