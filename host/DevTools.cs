@@ -71,6 +71,10 @@ public static class DevToolsScreens
         room.AddComponent<LoadEffectDevRoom>();
         room.AddComponent<RaycastFromMouse>();
         room.AddComponent<OnEnableWatcher>();
+        // A circle that shrinks and bursts over and over, to look at the timing of effects against.
+        GameObject circle = Scene.Make("TestCircle", room.transform);
+        circle.AddComponent<SpriteRenderer>();
+        circle.AddComponent<TestCircles>();
         room.SetActive(false);
 
         // The console: a line of typed text that goes to TEMP_DEV_COMMAND_ATTRIBUTE; Return runs it.

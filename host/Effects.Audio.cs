@@ -57,6 +57,22 @@ public static class AudioEffectScreens
         ambience.oneShots = new[] { new Audio_Ambience.AmbOneShot { name = Clip("Amb_Den_Drip"), vol_Min = 0.4f, vol_Max = 0.8f, pan_min = -0.5f, pan_max = 0.5f, pitch_min = 0.9f, pitch_max = 1.1f } };
     }
 
+    /// <summary>The heartbeat in the den: each second, while the player is hurt, it beats.</summary>
+    internal static void Heartbeat(GameObject lair)
+    {
+        FunctionTrigger trigger = lair.AddComponent<FunctionTrigger>();
+        trigger.period = 1f;
+        trigger.onStart = true;
+        FunctionTrigger.FunctionTriggerPair hurt = new FunctionTrigger.FunctionTriggerPair();
+        hurt.key = "hurt";
+        hurt.trigger = "DAMAGE";
+        hurt.triggerComparison = FunctionTrigger.Operation.Greater;
+        hurt.repeatable = true;
+        hurt.function = new UnityEngine.Events.UnityEvent();
+        hurt.function.AddPersistentCall(Emitter("Heartbeat", lair.transform), "Play");
+        trigger.functionList = new[] { hurt };
+    }
+
     /// <summary>A hunting ground's ambience while it is up: a looping bed and now and then a call over it.</summary>
     internal static void GroundAmbience(GameObject ground)
     {

@@ -67,6 +67,7 @@ public static class LairScreens
         LairUIManager lair = root.AddComponent<LairUIManager>();
         lair.goodMorning = "Morning light reaches into the den.";
         AudioEffectScreens.DenAmbience(root);
+        AudioEffectScreens.Heartbeat(root);
         TimedEventManager timed = root.AddComponent<TimedEventManager>();
         EventUIOptionSelect exit = root.AddComponent<EventUIOptionSelect>();
         exit.storeInPlayerAttribute = false;
@@ -474,6 +475,7 @@ public static class LairScreens
         handler.emissionPercent = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         handler.warning_message = "You still have [number] point[s] to give. Go on anyway?";
         handler.godRays = Scene.Make("GodRays", root.transform).AddComponent<ParticleSystem>();
+        Scene.Text("Energy", root.transform).gameObject.AddComponent<SelfInformation>();
         Scene.Text("Title", root.transform, "Give your strength to the Four Elements.");
 
         handler.diamondObject = Scene.Make("Diamond", root.transform);

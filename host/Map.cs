@@ -84,6 +84,22 @@ public static class MapScreens
 
         map.zones = new[] { valley.gameObject, marsh.gameObject, burnt.gameObject };
 
+        // The mist drifts to the weighted middle of the marsh and the valley, and thins as it spreads.
+        GameObject mist = Scene.Make("Mist", root.transform);
+        mist.AddComponent<SpriteRenderer>();
+        WeightedVectorMap drift = mist.AddComponent<WeightedVectorMap>();
+        drift.posMap = new[] { new WeightedVectorMap.WeightedVector(new Vector3(0f, 2f, 0f), 0.8f), new WeightedVectorMap.WeightedVector(new Vector3(-4f, 0f, 0f), 0.2f) };
+        drift.scaleMap = new[] { new WeightedVectorMap.WeightedVector(new Vector3(3f, 2f, 1f), 1f) };
+        drift.speed = 0.5f;
+        drift.scaleSpeed = 0.5f;
+        UI_Link.LinkPair thins = new UI_Link.LinkPair();
+        thins.from = UI_Link.LinkOption.XScale;
+        thins.to = UI_Link.LinkOption.Alpha;
+        thins.fromRange = new Vector2(1f, 3f);
+        thins.toRange = new Vector2(0.8f, 0.4f);
+        thins.controlCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        mist.AddComponent<UI_Link>().links = new System.Collections.Generic.List<UI_Link.LinkPair> { thins };
+
         // The overlook: a click moves the camera onto it and opens the view from there.
         GameObject overlook = Scene.Make("Overlook", root.transform);
         overlook.transform.localPosition = new Vector3(0f, -3.5f, 0f);

@@ -367,6 +367,13 @@ public static class Scene
         go.AddComponent<UI_Element>();
         PriorityBarrier barrier = go.AddComponent<PriorityBarrier>();
         barrier.textBox = Text("Text", go.transform);
+        // The question trembles a little now and then while the barrier is up.
+        UI_Shake shake = barrier.textBox.gameObject.AddComponent<UI_Shake>();
+        shake.xPositionRange = shake.yPositionRange = new Vector2(-0.03f, 0.03f);
+        shake.angleRotationRange = new Vector2(-1f, 1f);
+        shake.shakeduration = new Vector2(0.2f, 0.4f);
+        shake.shakedelay = new Vector2(2f, 5f);
+        shake.shakerate = new Vector2(10f, 20f);
         barrier.bounds = new Vector2(8f, 4f);
         barrier.startingFontSize = 6f;
         barrier.fontSizeGradient = 0.9f;
