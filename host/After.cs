@@ -385,6 +385,10 @@ public static class AfterScreens
         root.AddComponent<BoxCollider2D>().size = new Vector2(16f, 10f);
         TarotCardGet get = root.AddComponent<TarotCardGet>();
         get.playbackSpeed = 1f;
+        // The button that hides the story's drawer is away while the card is up, and back after.
+        DisableContainer hideShow = root.AddComponent<DisableContainer>();
+        hideShow.targetTag = "Hide/ShowButton";
+        hideShow.resumeSound = true;
         Animator anim = root.AddComponent<Animator>();
         EngineHost.AddAnimationEvent(anim, "StartDraw", 0.1f);
         root.AddComponent<AnimationSound>();

@@ -23,10 +23,6 @@ public static class GalleryScreens
     {
         GameObject root = Scene.Make("Gallery");
         GalleryManager gallery = root.AddComponent<GalleryManager>();
-        // The button that hides the story's drawer is away while the pictures are up, and back after.
-        DisableContainer hideShow = root.AddComponent<DisableContainer>();
-        hideShow.targetTag = "Hide/ShowButton";
-        hideShow.resumeSound = true;
         gallery.useXML = true;
         gallery.numColumns = 2;
         gallery.numRows = 1;
