@@ -71,7 +71,7 @@ public static class DevToolsScreens
         room.AddComponent<LoadEffectDevRoom>();
         room.AddComponent<RaycastFromMouse>();
         room.AddComponent<OnEnableWatcher>();
-        Scene.Text("SelfInformation", room.transform).gameObject.AddComponent<SelfInformation>();
+        // A circle that shrinks and bursts over and over, to look at the timing of effects against.
         GameObject circle = Scene.Make("TestCircle", room.transform);
         circle.AddComponent<SpriteRenderer>();
         circle.AddComponent<TestCircles>();

@@ -1,5 +1,5 @@
 // The effects that only draw or animate: effect prefabs (Effects/..., started by
-// FXManager from events and the console's `effect NAME`) and the scene objects they look for. Art and
+// FXManager from events and the console's `effect NAME`). Art and
 // sounds stay blank; each script gets the components and fields its code reads.
 using System;
 using System.Collections.Generic;
@@ -21,8 +21,6 @@ public static class EffectsScreens
             return go;
         });
     }
-
-    static FMODUnity.StudioEventEmitter Emitter(GameObject go) { return go.AddComponent<FMODUnity.StudioEventEmitter>(); }
 
     public static void Register()
     {
@@ -56,29 +54,6 @@ public static class EffectsScreens
     /// <summary>Effects that act on a schedule or on the player's attributes.</summary>
     static void RegisterTriggers()
     {
-        // A shake when SHAKE reaches 1, checked once a second.
-        Effect("ShakeOnAttribute", true, go => {
-            ObjectShake shake = go.AddComponent<ObjectShake>();
-            shake.positionDeltas = new[] { new Vector3(0.1f, 0f, 0f) };
-            shake.scaleDeltas = new[] { Vector3.zero };
-            shake.effectTime = 0.5f;
-            shake.delay = -1f;
-            FunctionTrigger trigger = go.AddComponent<FunctionTrigger>();
-            trigger.period = 1f;
-            FunctionTrigger.FunctionTriggerPair pair = new FunctionTrigger.FunctionTriggerPair();
-            pair.key = "shake";
-            pair.trigger = "SHAKE";
-            pair.triggerValue = 1f;
-            pair.repeatable = true;
-            pair.function = new UnityEngine.Events.UnityEvent();
-            pair.function.AddPersistentCall(shake, "BeginShake", 0f);
-            trigger.functionList = new[] { pair };
-        });
-        Effect("SilenceAmbience", false, go => {
-            DisableContainer silence = go.AddComponent<DisableContainer>();
-            silence.targetTag = "AmbientSound";
-            silence.resumeSound = true;
-        });
         // Something that stays with the camera.
         Effect("AttachToCamera", true, go => {
             ParentToObject attach = go.AddComponent<ParentToObject>();
@@ -120,13 +95,6 @@ public static class EffectsScreens
             shake.effectTime = 0.5f;
             shake.removewhendone = true;
         });
-        Effect("WeightedVectorMap", true, go => {
-            WeightedVectorMap map = go.AddComponent<WeightedVectorMap>();
-            map.speed = 1f;
-            map.scaleSpeed = 1f;
-            map.posMap = new[] { new WeightedVectorMap.WeightedVector(Vector3.zero, 1f), new WeightedVectorMap.WeightedVector(Vector3.up, 1f) };
-            map.scaleMap = new[] { new WeightedVectorMap.WeightedVector(Vector3.one, 1f) };
-        });
         Effect("ParticleOutline", false, go => {
             go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
             ParticleOutline outline = go.AddComponent<ParticleOutline>();
@@ -161,15 +129,6 @@ public static class EffectsScreens
             go.AddComponent<SpriteMask>();
             go.AddComponent<SpriteMaskController>();
         });
-        // A shine that follows a sprite's alpha: UI_Link ties one value of the object to another.
-        Effect("UILink", true, go => {
-            UI_Link link = go.AddComponent<UI_Link>();
-            UI_Link.LinkPair pair = new UI_Link.LinkPair();
-            pair.from = UI_Link.LinkOption.Alpha;
-            pair.to = UI_Link.LinkOption.XScale;
-            pair.controlCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-            link.links = new List<UI_Link.LinkPair> { pair };
-        });
     }
 
     static SpriteCrossfade.KeyedSprite Keyed(GameObject parent, string key, float alpha)
@@ -179,12 +138,5 @@ public static class EffectsScreens
         keyed.spriteObject = Scene.Make(key, parent.transform);
         keyed.spriteObject.AddComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, alpha);
         return keyed;
-    }
-
-    /// <summary>The scene's part: the ambient sound.</summary>
-    public static void Build()
-    {
-        // The bed of ambient sound that an event can silence for a while.
-        Emitter(Scene.Make("AmbientSound", null, "AmbientSound"));
     }
 }

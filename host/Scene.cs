@@ -338,7 +338,6 @@ public static class Scene
         AudioManager audio = Make("AudioManager").AddComponent<AudioManager>();
         hidden.SettingsMenu = BuildSettingsMenu(camera.GetComponent<SettingsManager>(), audio);
         MenusScreens.Build(hidden.SettingsMenu, camera.GetComponent<SettingsManager>());
-        EffectsScreens.Build();
 
         // The button that hides and shows the event UI; the ambush hides it while the ring runs.
         Make("HideShowButton", eventUI.transform, "Hide/ShowButton");
@@ -373,6 +372,13 @@ public static class Scene
         go.AddComponent<UI_Element>();
         PriorityBarrier barrier = go.AddComponent<PriorityBarrier>();
         barrier.textBox = Text("Text", go.transform);
+        // The question trembles a little now and then while the barrier is up.
+        UI_Shake shake = barrier.textBox.gameObject.AddComponent<UI_Shake>();
+        shake.xPositionRange = shake.yPositionRange = new Vector2(-0.03f, 0.03f);
+        shake.angleRotationRange = new Vector2(-1f, 1f);
+        shake.shakeduration = new Vector2(0.2f, 0.4f);
+        shake.shakedelay = new Vector2(2f, 5f);
+        shake.shakerate = new Vector2(10f, 20f);
         barrier.bounds = new Vector2(8f, 4f);
         barrier.startingFontSize = 6f;
         barrier.fontSizeGradient = 0.9f;
