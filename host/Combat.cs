@@ -112,6 +112,13 @@ public static class CombatScreens
     {
         GameObject animator = Scene.Make("CombatGemAnimator");
         animator.AddComponent<Animator>();
+        // The clash jolts as the gems meet.
+        ObjectShake jolt = animator.AddComponent<ObjectShake>();
+        jolt.positionDeltas = new[] { new Vector3(0.1f, 0.1f, 0f) };
+        jolt.scaleDeltas = new Vector3[0];
+        jolt.effectTime = 0.5f;
+        jolt.period = 0.05f;
+        jolt.removewhendone = true;
         foreach (string side in new[] { "PlayerGem", "EnemyGem" })
         {
             GameObject go = Scene.Make(side, animator.transform);
@@ -303,6 +310,16 @@ public static class CombatScreens
         health.health_colors = new[] { Color.white, Color.yellow, new Color(1f, 0.5f, 0f, 1f), Color.red };
         health.gems = new GameObject[0];
         health.energy_bar = Sprite("EnergyBar", hud.transform);
+        // Sparks fly from the bar, thicker as the energy grows.
+        ParticleTrigger sparks = Scene.Make("Sparks", health.energy_bar.transform).AddComponent<ParticleTrigger>();
+        sparks.gameObject.AddComponent<ParticleSystem>();
+        sparks.playerAttribute = "ENERGY";
+        sparks.maxRateOverTime = 20f;
+        sparks.lerpCurve = AnimationCurve.Linear(0f, 0f, 10f, 1f);
+        sparks.changeTime = 0.5f;
+        sparks.deleteOnZero = false;
+        sparks.burstCount = new short[0];
+        sparks.burstDelay = new float[0];
         health.fade_rate = 2f;
         health.energy_rate = 2f;
         health.color_rate = 1f;

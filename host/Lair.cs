@@ -512,6 +512,13 @@ public static class LairScreens
             gem.transform.localPosition = new Vector3(-4.5f + 3f * i, 0f, 0f);
             gem.AddComponent<SpriteRenderer>();
             gem.AddComponent<StatDistributionGem>().element = Elements[i];
+            // Trails and motes stream from the gem as its element grows.
+            ApplyAttributeToParticleMoteHatch motes = gem.AddComponent<ApplyAttributeToParticleMoteHatch>();
+            motes.statToInfluence = Elements[i];
+            motes.trails = Scene.Make("Trails", gem.transform).AddComponent<ParticleSystem>();
+            motes.motes = Scene.Make("Motes", gem.transform).AddComponent<ParticleSystem>();
+            motes.mul = 3f;
+            motes.moteMult = 0.5f;
             StatArrow(handler, gem.transform, Elements[i], StatDistributionArrow.ArrowDirection.UP, 1f);
             StatArrow(handler, gem.transform, Elements[i], StatDistributionArrow.ArrowDirection.DOWN, -1f);
         }

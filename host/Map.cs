@@ -52,7 +52,37 @@ public static class MapScreens
         day.load.event_option.option_destinations = new[] { new EventDestination("{LAST_LOCATION}", "fadeIn") };
         EventOptionStatInfluence time = new EventOptionStatInfluence("TIME", 1f, EventOptionStatInfluence.InfluenceType.Add);
         day.influencesOnDayPassing = new[] { time };
+        // The sky: the day crossfades to night, the sun sinks, the moon rises, the land dims and the dawn's light flickers.
+        SpriteCrossfade sky = Scene.Make("Sky", root.transform).AddComponent<SpriteCrossfade>();
+        sky.fadeTime = 1f;
+        sky.allSprites = new[] { SkySprite(sky, "day", 1f), SkySprite(sky, "night", 0f) };
+        GameObject sun = SkySprite(sky, "Sun", 1f).spriteObject;
+        LerpToPoint sink = sun.AddComponent<LerpToPoint>();
+        sink.position = new Vector3(6f, -3f, 0f);
+        sink.duration = 2f;
+        LerpTransform rise = SkySprite(sky, "Moon", 1f).spriteObject.AddComponent<LerpTransform>();
+        rise.transform.localPosition = new Vector3(-6f, -3f, 0f);
+        rise.localPosition = new Vector3(-3f, 3f, 0f);
+        rise.deltaPosition = 4f;
+        rise.localScale = Vector3.one;
+        rise.deltaScale = 1f;
+        RecolorMaskController land = SkySprite(sky, "Land", 1f).spriteObject.AddComponent<RecolorMaskController>();
+        land.brightness = 1f;
+        land.contrast = 1f;
+        land.saturation = 1f;
+        land.tint = Color.white;
+        land.baseDuration = 1f;
+        GameObject dawn = Scene.Make("Dawn", sky.transform);
+        dawn.AddComponent<MeshRenderer>();
+        dawn.AddComponent<LightFlickerCurve>().fade_curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 0.8f), new Keyframe(0.3f, 0.3f), new Keyframe(0.5f, 1f), new Keyframe(2f, 0f));
         return root;
+    }
+
+    static SpriteCrossfade.KeyedSprite SkySprite(SpriteCrossfade sky, string key, float alpha)
+    {
+        GameObject go = Scene.Make(key, sky.transform);
+        go.AddComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, alpha);
+        return new SpriteCrossfade.KeyedSprite { key = key, spriteObject = go };
     }
 
     /// <summary>The map of the Cedar Vale: three zones, the first explored, the third behind the second.</summary>
