@@ -47,7 +47,7 @@ public static class VisualEffectScreens
         return go;
     }
 
-    /// <summary>Effects/Dissolve: an image dissolving away into its noise.</summary>
+    /// <summary>Effects/Dissolve: an image dissolving away into its noise, among the intro's sigils.</summary>
     static GameObject BuildDissolve()
     {
         GameObject go = Scene.Make("Dissolve", null, "TemporaryEffect");
@@ -57,6 +57,8 @@ public static class VisualEffectScreens
         dissolve.animated = true;
         dissolve.duration = 2f;
         dissolve.randomDelayMin = dissolve.randomDelayMax = 10f;
+        // It dissolves among the signs of the sky.
+        go.AddComponent<ParentToObject>().gameObjectPathName = "IntroSigils(Clone)";
         return go;
     }
 }

@@ -170,6 +170,14 @@ public static class MapScreens
         button.OnClick.AddPersistentCall(zone, "ClickZone");
         Scene.Text("Label", go.transform, name);
 
+        // Sparks run round the zone's edge, along its outline.
+        ParticleOutline outline = go.AddComponent<ParticleOutline>();
+        outline.lr = Scene.Make("Outline", go.transform).AddComponent<LineRenderer>();
+        outline.particles = Scene.Make("Sparks", go.transform);
+        outline.particles.AddComponent<ParticleSystem>();
+        outline.particle_speed = 2f;
+        outline.move_threshold = 0.1f;
+
         zone.interactables = Scene.Make("Interactables", go.transform);
         zone.interactables.AddComponent<BoxCollider2D>().size = new Vector2(16f, 9f);
         zone.interactables.AddComponent<UI_Button>().OnClick.AddPersistentCall(zone, "ClickAway");

@@ -2,6 +2,7 @@
 // (`Prey/<p>/<p>`) that stalking and combat load, its chase figure (`Prey/<p>/<p>_Chase`), the gems
 // it shows (`GemHolder`), the ambush ring (`Prey/AmbushCircle`) and the backgrounds
 // (`Backgrounds/HuntingGrounds/<ground>`) with their foliage. Art stays blank.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class PreyScreens
@@ -79,6 +80,10 @@ public static class PreyScreens
         // It keeps to the middle lane, then breaks to the right.
         actor.laneMovement = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(2f, 0f), new Keyframe(2.01f, 1f));
         actor.animationSpeed = 1f;
+        // Its legs run through the frames of its run.
+        FrameAnimator legs = root.AddComponent<FrameAnimator>();
+        legs.frameDuration = 0.1f;
+        legs.animations = new List<FrameAnimator.AnimationFrames> { new FrameAnimator.AnimationFrames("run", new List<Sprite> { root.GetComponent<SpriteRenderer>().sprite, Resources.Load<Sprite>("Prey/" + name + "/" + name + "_run2") }) };
         GameObject running = Sprite("running1", root.transform).gameObject;
         running.AddComponent<CircleCollider2D>();
         return root;
