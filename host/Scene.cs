@@ -73,6 +73,7 @@ public static class Scene
         });
         DevToolsScreens.Register();
         MenusScreens.Register();
+        EffectsScreens.Register();
         LairScreens.Register();
         MapScreens.Register();
         LabyrinthScreens.Register();

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The effect prefabs and the scene's sound and effect objects, run as the game starts them.</summary>
+public class EffectsTests : HostTest
+{
+    [Fact]
+    public void EveryEffectStartsRunsAndEndsWithoutAnError()
+    {
+        GameHost host = Run();
+        List<string> errors = new List<string>();
+        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack); };
+        Application.logMessageReceived += log;
+        try
+        {
+            foreach (string name in EffectsScreens.Names) Assert.True(FXManager.Instance.StartEffect(name, name) != null, name);
+            host.Command("wait 1");
+            foreach (string name in EffectsScreens.Names) FXManager.Instance.RemoveEffect(name);
+            host.Command("wait 0.1");
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+        }
+        finally { Application.logMessageReceived -= log; }
+    }
+}
