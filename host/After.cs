@@ -6,8 +6,6 @@ using UnityEngine;
 
 public static class AfterScreens
 {
-    static readonly string[] elements = { "FIRE", "WATER", "EARTH", "AIR" };
-
     public static void Register()
     {
         EngineHost.RegisterPrefab("Results", BuildResults);
@@ -39,7 +37,7 @@ public static class AfterScreens
     /// <summary>The scene's parts for these screens: the stat gains that the story reports, the mastery message, the tarot cards, the stat sigils.</summary>
     internal static void BuildSceneParts(StatGainTextManager gains, PreyMasteryManager mastery, TarotManager tarot, Transform eventUI)
     {
-        foreach (string element in elements)
+        foreach (string element in Scene.Elements)
         {
             StatGainTextManager.WatchStat watch = new StatGainTextManager.WatchStat("RAW_" + element, "Your " + Helpers.Capitalize(element.ToLower()) + " grows [DESCRIPTOR].");
             watch.levels = new[] { 1, 15 };
@@ -125,9 +123,9 @@ public static class AfterScreens
         controller.waitForTrigger = true;
         // The results' opening animation asks for the grade-up check once the screen is in.
         EngineHost.AddAnimationEvent(gradeUps.AddComponent<Animator>(), "TriggerCheckStats", 1.5f);
-        controller.elements = elements;
-        controller.elementprefabs = new GameObject[elements.Length];
-        for (int i = 0; i < elements.Length; i++) controller.elementprefabs[i] = BuildGemSigil(elements[i]);
+        controller.elements = Scene.Elements;
+        controller.elementprefabs = new GameObject[Scene.Elements.Length];
+        for (int i = 0; i < Scene.Elements.Length; i++) controller.elementprefabs[i] = BuildGemSigil(Scene.Elements[i]);
         controller.gradeupprefab = BuildGradeUpPanel();
         controller.darken = Scene.Make("Darken", gradeUps.transform).AddComponent<SpriteRenderer>();
         controller.fromColor = new Color(0f, 0f, 0f, 0f);

@@ -180,7 +180,7 @@ public static class CombatScreens
         GameObject ui = Scene.Make("CombatInterface", root);
         pc.combatUI = ui;
 
-        string[] elements = { "FIRE", "WATER", "EARTH", "AIR" };
+        string[] elements = Scene.Elements;
         for (int i = 0; i < elements.Length; i++)
         {
             GameObject go = UIButton(elements[i], ui.transform, elements[i], new Vector3(-4.5f + 3f * i, 2f, 0f));

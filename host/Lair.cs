@@ -6,8 +6,6 @@ using UnityEngine;
 
 public static class LairScreens
 {
-    static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
-
     public static void Register()
     {
         EngineHost.RegisterPrefab("LairUI", BuildLair);
@@ -308,7 +306,7 @@ public static class LairScreens
         SpriteRenderer[] sigils = new SpriteRenderer[4];
         for (int i = 0; i < 4; i++)
         {
-            GameObject sigil = Scene.Make(Elements[i] + "Sigil", gems.transform);
+            GameObject sigil = Scene.Make(Scene.Elements[i] + "Sigil", gems.transform);
             sigils[i] = sigil.AddComponent<SpriteRenderer>();
             gems.gems[i] = sigil.AddComponent<UI_Object>();
         }
@@ -363,9 +361,9 @@ public static class LairScreens
         string[] colors = { "DD3333", "3377DD", "33DD33", "CCCCCC" };
         for (int i = 0; i < 4; i++)
         {
-            MiddleManager middle = List(Elements[i] + "Abilities", panel.transform, new Vector3(-6f + 2.2f * i, 3f, 0f));
+            MiddleManager middle = List(Scene.Elements[i] + "Abilities", panel.transform, new Vector3(-6f + 2.2f * i, 3f, 0f));
             AbilityUIManager abilities = middle.gameObject.AddComponent<AbilityUIManager>();
-            abilities.stat = Elements[i];
+            abilities.stat = Scene.Elements[i];
             abilities.textColor = colors[i];
             abilities.container = middle.gameObject;
             abilities.verticalSeparation = 0.5f;
@@ -400,10 +398,10 @@ public static class LairScreens
         UI_MenuScroll scroll = Scroll(column, new Vector3(5f, 0f, 0f));
         for (int i = 0; i < 4; i++)
         {
-            GameObject gem = Clickable(Elements[i] + "Gem", gems.transform, new Vector3(-5f, 2f - i, 0f));
+            GameObject gem = Clickable(Scene.Elements[i] + "Gem", gems.transform, new Vector3(-5f, 2f - i, 0f));
             gem.AddComponent<SpriteRenderer>();
             GemUI ui = gem.AddComponent<GemUI>();
-            ui.gemAttribute = Elements[i];
+            ui.gemAttribute = Scene.Elements[i];
             ui.requirementDisplaySigil = Scene.Make("Requirement", gem.transform);
             ui.requirementDisplaySigil.AddComponent<SpriteRenderer>();
             ui.statFillObject = Scene.Make("Fill", gem.transform);
@@ -412,18 +410,18 @@ public static class LairScreens
             ui.glowEffect.AddComponent<SpriteRenderer>();
             display.gems[i] = ui;
             UI_Button button = gem.AddComponent<UI_Button>();
-            button.OnClick.AddPersistentCall(reflection, "UpdateStatusText", Elements[i]);
-            Scene.Text("Label", gem.transform, Elements[i].Substring(0, 1) + Elements[i].Substring(1).ToLower());
+            button.OnClick.AddPersistentCall(reflection, "UpdateStatusText", Scene.Elements[i]);
+            Scene.Text("Label", gem.transform, Scene.Elements[i].Substring(0, 1) + Scene.Elements[i].Substring(1).ToLower());
             Scene.FadesWithPanel(gem);
 
-            TextMeshPro text = Parsed(Elements[i] + "Status", column.transform, new Vector3(0f, -i, 0f));
+            TextMeshPro text = Parsed(Scene.Elements[i] + "Status", column.transform, new Vector3(0f, -i, 0f));
             text.gameObject.AddComponent<BoxCollider>().enabled = false;
             MessageResizer resizer = text.gameObject.AddComponent<MessageResizer>();
             resizer.width = 4f;
             resizer.moveBoxCollider = false;
             resizer.scroll = scroll;
             GemMenuUpdater updater = text.gameObject.AddComponent<GemMenuUpdater>();
-            updater.stat = Elements[i];
+            updater.stat = Scene.Elements[i];
             panel.OnActivate.AddPersistentCall(updater, "UpdateStatusText");
         }
 
@@ -510,19 +508,19 @@ public static class LairScreens
 
         for (int i = 0; i < 4; i++)
         {
-            GameObject gem = Scene.Make(Elements[i], root.transform);
+            GameObject gem = Scene.Make(Scene.Elements[i], root.transform);
             gem.transform.localPosition = new Vector3(-4.5f + 3f * i, 0f, 0f);
             gem.AddComponent<SpriteRenderer>();
-            gem.AddComponent<StatDistributionGem>().element = Elements[i];
+            gem.AddComponent<StatDistributionGem>().element = Scene.Elements[i];
             // Trails and motes stream from the gem as its element grows.
             ApplyAttributeToParticleMoteHatch motes = gem.AddComponent<ApplyAttributeToParticleMoteHatch>();
-            motes.statToInfluence = Elements[i];
+            motes.statToInfluence = Scene.Elements[i];
             motes.trails = Scene.Make("Trails", gem.transform).AddComponent<ParticleSystem>();
             motes.motes = Scene.Make("Motes", gem.transform).AddComponent<ParticleSystem>();
             motes.mul = 3f;
             motes.moteMult = 0.5f;
-            StatArrow(handler, gem.transform, Elements[i], StatDistributionArrow.ArrowDirection.UP, 1f);
-            StatArrow(handler, gem.transform, Elements[i], StatDistributionArrow.ArrowDirection.DOWN, -1f);
+            StatArrow(handler, gem.transform, Scene.Elements[i], StatDistributionArrow.ArrowDirection.UP, 1f);
+            StatArrow(handler, gem.transform, Scene.Elements[i], StatDistributionArrow.ArrowDirection.DOWN, -1f);
         }
 
         UI_Button finish = Scene.Button("Finish", root.transform, "Finish", new Vector3(0f, -3.5f, 0f));

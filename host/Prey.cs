@@ -97,7 +97,7 @@ public static class PreyScreens
         GameObject panel = Scene.Make("Gems", root.transform);
         panel.AddComponent<UI_Element>();
         menu.bg_elements = new[] { panel };
-        foreach (string stat in new[] { "FIRE", "WATER", "EARTH", "AIR" })
+        foreach (string stat in Scene.Elements)
         {
             SpriteRenderer gem = Sprite(stat, panel.transform);
             PreyGemSigil sigil = gem.gameObject.AddComponent<PreyGemSigil>();

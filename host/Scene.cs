@@ -8,6 +8,8 @@ using UnityEngine.Events;
 public static class Scene
 {
     public static GameObject clickBlocker;
+    /// <summary>The four elements, in the order the screens lay them out.</summary>
+    internal static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
     public const string DataChecksum = "8810c9fcd448ca8b6546619e4d7839be";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
