@@ -118,11 +118,18 @@ public static class AfterScreens
         Scene.Text("ResultsText", root.transform).gameObject.tag = "Results Text";
         OptionButton("ResultsContinue", root.transform, "Continue", "hunt_results", new Vector3(0f, -3f, 0f));
 
-        GameObject gradeUps = Scene.Make("GradeUps", root.transform);
-        GradeUpController controller = gradeUps.AddComponent<GradeUpController>();
-        controller.waitForTrigger = true;
+        GameObject gradeUps = BuildGradeUps(root.transform, true);
         // The results' opening animation asks for the grade-up check once the screen is in.
         EngineHost.AddAnimationEvent(gradeUps.AddComponent<Animator>(), "TriggerCheckStats", 1.5f);
+        return root;
+    }
+
+    /// <summary>The grade-up check: a panel for each grade gained since the last, over a darkening, skipped with a click.</summary>
+    internal static GameObject BuildGradeUps(Transform parent, bool waitForTrigger)
+    {
+        GameObject gradeUps = Scene.Make("GradeUps", parent);
+        GradeUpController controller = gradeUps.AddComponent<GradeUpController>();
+        controller.waitForTrigger = waitForTrigger;
         controller.elements = Scene.Elements;
         controller.elementprefabs = new GameObject[Scene.Elements.Length];
         for (int i = 0; i < Scene.Elements.Length; i++) controller.elementprefabs[i] = BuildGemSigil(Scene.Elements[i]);
@@ -139,7 +146,7 @@ public static class AfterScreens
         blocker.AddComponent<BoxCollider2D>().size = new Vector2(20f, 12f);
         blocker.AddComponent<UI_Button>().OnClick.AddPersistentCall(controller, "Skip");
         controller.clickBlocker = blocker;
-        return root;
+        return gradeUps;
     }
 
     /// <summary>The grade-up panel: its title, the ability it opens and the ability's text appear one by one.</summary>

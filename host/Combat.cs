@@ -103,7 +103,6 @@ public static class CombatScreens
         am.pc = pc;
         pc.introMessages = new[] { "How will you strike?", "Choose your move." };
         BuildInterface(pc, root.transform);
-        BuildHud(root.transform);
         return root;
     }
 
@@ -267,8 +266,8 @@ public static class CombatScreens
         return go;
     }
 
-    /// <summary>The HUD: the player's health state and energy bar, as HealthAndEnergy draws them.</summary>
-    static void BuildHud(Transform root)
+    /// <summary>The HUD under the EventChanger: the player's health state and energy bar, as HealthAndEnergy draws them.</summary>
+    internal static void BuildHud(Transform root)
     {
         GameObject hud = Scene.Make("HUD", root);
         HealthAndEnergy health = hud.AddComponent<HealthAndEnergy>();

@@ -1,4 +1,4 @@
-// The sound's effect prefabs (the spirit wood's storm and its thunder, the clearing of every sound effect)
+// The sound's effect prefabs (the spirit wood's storm and its thunder, the clearing of every sound effect, the HUD's health sounds)
 // and the sound parts of the screens (the den's and the hunting grounds' ambience), built as the prefab
 // files would hold them: only the objects, components and inspector fields their code reads. Sound
 // effects are tagged "Audio", which ClearAllAudioEffects clears.
@@ -11,6 +11,20 @@ public static class AudioEffectScreens
         GameObject thunder = EngineHost.RegisterPrefab("Effects/SpiritWoodThunder", BuildThunder);
         EngineHost.RegisterPrefab("Effects/SpiritWoodStorm", () => BuildStorm(thunder));
         EngineHost.RegisterPrefab("Effects/ClearAllAudioEffects", () => Scene.WithScript("ClearAllAudioEffects", typeof(ClearAllAudioEffects)));
+        // The HUD's crack and boost as the player's health state worsens or mends.
+        EngineHost.RegisterPrefab("Effects/Audio/HealthCrack", () => Sound("HealthCrack"));
+        EngineHost.RegisterPrefab("Effects/Audio/HealthBoost", () => Sound("HealthBoost"));
+    }
+
+    /// <summary>A sound effect: its emitter plays once, and it goes when the sound is over.</summary>
+    static GameObject Sound(string name)
+    {
+        GameObject go = Scene.Make(name, null, "Audio");
+        go.AddComponent<FMODUnity.StudioEventEmitter>();
+        DestroyAfterSeconds destroy = go.AddComponent<DestroyAfterSeconds>();
+        destroy.destroy_after_seconds = true;
+        destroy.seconds = 2f;
+        return go;
     }
 
     internal static FMODUnity.StudioEventEmitter Emitter(string name, Transform parent)

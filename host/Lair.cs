@@ -12,6 +12,8 @@ public static class LairScreens
         EngineHost.RegisterPrefab("StatDistribution", BuildStatDistribution);
         EngineHost.RegisterPrefab("Effects/TreasureGain", BuildTreasureGain);
         EngineHost.RegisterPrefab("Effects/ShinyGain", BuildShinyGain);
+        // The lair's own grade-up check: it waits for the fade in, then shows what was gained since the last.
+        EngineHost.RegisterPrefab("Effects/GradeUps", () => AfterScreens.BuildGradeUps(null, false));
     }
 
     /// <summary>The scene's part of the lair: the exit's timed events, the lair messages, the tarot cards, the dial's states, the menu and the keys.</summary>
@@ -64,6 +66,7 @@ public static class LairScreens
         GameObject root = Scene.Make("LairUI");
         LairUIManager lair = root.AddComponent<LairUIManager>();
         lair.goodMorning = "Morning light reaches into the den.";
+        lair.gradeUp = "GradeUps";
         AudioEffectScreens.DenAmbience(root);
         AudioEffectScreens.Heartbeat(root);
         TimedEventManager timed = root.AddComponent<TimedEventManager>();
@@ -463,7 +466,6 @@ public static class LairScreens
     static GameObject BuildStatDistribution()
     {
         GameObject root = Scene.Make("StatDistribution");
-        root.AddComponent<StatDistributer>();
         StatDistributionHandler handler = root.AddComponent<StatDistributionHandler>();
         handler.pointTransferToWaitTime = 0.3f;
         handler.pointRemoveWaitTime = 0.3f;
@@ -498,6 +500,7 @@ public static class LairScreens
             effect.scale = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             effect.movementX = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             effect.movementY = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            effect.color = new Gradient();
             effect.minScale = Vector3.one * 0.2f;
             effect.maxScale = Vector3.one;
             effect.animationTime = 0.5f;

@@ -10,7 +10,7 @@ public static class Scene
     public static GameObject clickBlocker;
     /// <summary>The four elements, in the order the screens lay them out.</summary>
     internal static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
-    public const string DataChecksum = "8810c9fcd448ca8b6546619e4d7839be";
+    public const string DataChecksum = "b2ab5de90ac03335308604bf38fd9470";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -326,6 +326,8 @@ public static class Scene
         // A save at the day's end would pass the day again when loaded.
         ec.ignored_save_events = new[] { "SceneLoader", "DayTransition", "MainMenu", "LoadStoneWalls", "LoadLastEvent" };
         ec.prefab_events = new[] { "LairUI", "Map", "HuntingGroundGenerator", "heartbonevalley", "Results", "MasteryDisplay", "HuntingBase", "HuntingBaseCombat" };
+        // The HUD, where EventChanger finds it for the options' energy previews.
+        CombatScreens.BuildHud(changer.transform);
 
         GameObject registry = Make("HiddenObjectRegistry");
         HiddenObjectRegistry hidden = registry.AddComponent<HiddenObjectRegistry>();

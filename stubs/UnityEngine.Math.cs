@@ -637,6 +637,7 @@ namespace UnityEngine {
     }
 
     // Blends linearly between colour keys and between alpha keys (default: opaque white).
+    [Serializable]
     public class Gradient {
         public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };

@@ -81,6 +81,16 @@ public class CombatTests : HostTest
         Use(host, "EARTH", "Rend");
         Assert.Contains("Your legs give way beneath you, and the forest goes dark.", host.Screen());
         Assert.Equal(2f, Stat("DEATH"));
+        Assert.Contains("Your health: Crippled", host.Screen());
+
+        // The new life starts whole: the crippled state of the death is not carried into it.
+        Click(host, "Look back on your life.");
+        Click(host, "Continue");
+        host.Wait(10f);
+        Click(host, "Wake in the hollow of the old cedar.");
+        Click(host, "Yes");
+        Assert.Equal(2f, Stat("FIRE"));
+        Assert.Contains("Your health: Healthy", host.Screen());
     }
 
     [Fact]

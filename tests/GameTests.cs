@@ -39,8 +39,14 @@ public class GameTests : HostTest
 
         Click(host, "Follow the scent into the valley.");
         Click(host, "Continue");
+        // Hovered, the option's energy change shows on the HUD's energy bar before it is taken.
+        string rest = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.EndsWith("Rest on the sun-warmed stones, then climb back up."));
+        host.Command("hover " + rest.Substring(1, rest.IndexOf(']') - 1));
+        host.Command("wait 1");
+        Assert.True(GameObject.Find("EnergyBar").GetComponent<SpriteRenderer>().material.GetFloat("_Edges") > 0.05f);
         Click(host, "Rest on the sun-warmed stones, then climb back up.");
         Assert.Equal(3f, PlayerAttributes.Instance.GetAttribute("FIRE"));
+        Assert.Equal(10f, PlayerAttributes.Instance.GetAttribute("ENERGY"));
         Click(host, "Climb to the burning ridge.");
         Assert.Contains("Heat rises from the stones", host.Screen());
     }

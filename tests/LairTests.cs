@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -190,21 +191,31 @@ public class LairTests : HostTest
     }
 
     [Fact]
-    public void TheStatDistributionSpendsItsPointsAndLeadsOn()
+    public void TheStatDistributionSpendsItsPointsOnTheElementsAsTheyAreAndTheLairShowsTheGradeGained()
     {
         GameHost host = EnterLair();
+        PlayerAttributes.Instance.SetAttribute("FIRE", 15f);
+        float water = PlayerAttributes.Instance.GetAttribute("WATER");
         Click(host, "REST");
         Click(host, "Meditate on the Four Elements.");
         Assert.Contains("Give your strength to the Four Elements.", host.Screen());
         Click(host, "Finish");
         Assert.Contains("You still have 3 points to give.", host.Screen());
         Click(host, "No");
-        Do(host, "click FIREUp", "click FIREUp", "click WATERUp", "wait 1");
-        Assert.Equal(12f, PlayerAttributes.Instance.GetAttribute("FIRE"));
-        Assert.Equal(11f, PlayerAttributes.Instance.GetAttribute("WATER"));
+        List<string> errors = new List<string>();
+        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+        Application.logMessageReceived += log;
+        try { Do(host, "click FIREUp", "click FIREUp", "click WATERUp", "wait 1"); }
+        finally { Application.logMessageReceived -= log; }
+        Assert.Empty(errors);
+        Assert.Equal(17f, PlayerAttributes.Instance.GetAttribute("FIRE"));
+        Assert.Equal(water + 1f, PlayerAttributes.Instance.GetAttribute("WATER"));
         Assert.DoesNotContain("FIREUp", host.Screen());
         Click(host, "Finish");
+        // Back in the den, the grade that the Fire reached shows.
         Assert.Contains("Morning light reaches into the den.", host.Screen());
+        Assert.Contains("You have achieved the first grade of mastery in the Fire element.", host.Screen());
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("GRADEUP_FIRE"));
     }
 
     [Fact]
