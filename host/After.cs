@@ -342,10 +342,10 @@ public static class AfterScreens
         selector.warning_message = "You still have [number] point[s] to spend. Leave the rest behind?";
         selector.textbox = Scene.Text("Message", root.transform);
         selector.textbox.transform.localPosition = new Vector3(0f, 3f, 0f);
-        TreasureElement(selector, "BEZOAR", "Bezoar", new Vector3(-2f, 0f, 0f), "A stone from the gut of a beast. Costs 5.", "Taken from the gut of a large beast.");
-        TreasureElement(selector, "WARM_STONE", "Warm Stone", new Vector3(2f, 0f, 0f), "A stone that stays warm. Costs 3.", "Found where the Sun sleeps on the ridge.");
-
+        // The treasures sit among the controls, which go away while the gains play.
         GameObject controls = Scene.Make("Controls", root.transform);
+        TreasureElement(selector, controls.transform, "BEZOAR", "Bezoar", new Vector3(-2f, 0f, 0f), "A stone from the gut of a beast. Costs 2.", "Taken from the gut of a large beast.");
+        TreasureElement(selector, controls.transform, "WARM_STONE", "Warm Stone", new Vector3(2f, 0f, 0f), "A stone that stays warm. Costs 1.", "Found where the Sun sleeps on the ridge.");
         UI_Button finish = Scene.Button("Finish", controls.transform, "Finish", new Vector3(0f, -3f, 0f));
         finish.OnClick.AddPersistentCall(selector, "CheckFinished");
         selector.finish_button = finish.gameObject.AddComponent<UI_Element>();
@@ -355,9 +355,9 @@ public static class AfterScreens
         return root;
     }
 
-    static void TreasureElement(NewLifeTreasureSelector selector, string id, string name, Vector3 position, string desc, string where)
+    static void TreasureElement(NewLifeTreasureSelector selector, Transform parent, string id, string name, Vector3 position, string desc, string where)
     {
-        GameObject go = Scene.Make(id, selector.transform);
+        GameObject go = Scene.Make(id, parent);
         go.transform.localPosition = position;
         go.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1f);
         go.AddComponent<SpriteRenderer>();

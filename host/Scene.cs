@@ -10,7 +10,7 @@ public static class Scene
     public static GameObject clickBlocker;
     /// <summary>The four elements, in the order the screens lay them out.</summary>
     internal static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
-    public const string DataChecksum = "b2ab5de90ac03335308604bf38fd9470";
+    public const string DataChecksum = "fbe8c0f5b47ea80fafed435400b119cc";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

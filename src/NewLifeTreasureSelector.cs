@@ -73,6 +73,7 @@ public class NewLifeTreasureSelector : MonoBehaviour{
         }
 
         ShowMessage();
+        HighlightPurchasableTreasures();
     }
 
     /// <summary>

@@ -131,10 +131,10 @@ public class StatGainTextManager : MonoBehaviour {
         if (extraGains != null) {
             foreach (string stat in extraGains.Keys) {
                 if (statsToWatch.Find(x => x.statName == "RAW_" + stat) != null) {
-                    changedAttributes.Add("RAW_" + stat);
-                    if (miniPlayerAttributes.Contains("RAW_" + stat)) {
-                        float current_value = (float)miniPlayerAttributes["RAW_" + stat];
-                        miniPlayerAttributes["RAW_" + stat] = current_value - extraGains[stat];
+                    changedAttributes.Add(stat);
+                    if (miniPlayerAttributes.Contains(stat)) {
+                        int current_value = (int)miniPlayerAttributes[stat];
+                        miniPlayerAttributes[stat] = current_value - extraGains[stat];
                     }
                 }
             }

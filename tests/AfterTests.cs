@@ -36,8 +36,8 @@ public class AfterTests : HostTest
         GameHost host = ToTheTrail();
         Click(host, "Run the treetail down.");
         Click(host, "Continue");
-        // The Essence's +10 Fire, counted once as the event's gain and once as the stat's change.
-        Assert.Contains("Your Fire grows a great deal.", host.Screen());
+        // The Essence's +10 Fire on the continue reads as a gain of 10, not 20.
+        Assert.Contains("Your Fire grows a little.", host.Screen());
         Click(host, "Continue");
         Assert.Contains("You understand the ways of the Treetail a little better.", host.Screen());
 
@@ -192,7 +192,7 @@ public class AfterTests : HostTest
     }
 
     [Fact]
-    public void ANewLifeKeepsTheTreasurePickedAndFinishesAtASpentPool()
+    public void ANewLifeKeepsTheTreasuresPickedAndFinishesAtASpentPool()
     {
         // Treasures collected in earlier lives.
         GameHost host = Run();
@@ -206,15 +206,30 @@ public class AfterTests : HostTest
         Click(host, "No");
 
         Click(host, "Warm Stone");
+        Click(host, "Bezoar");
         Click(host, "Finish");
         Assert.DoesNotContain("Leave the rest behind?", host.Screen());
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("TREASURE_WARM_STONE"));
+        // While the gains play, the treasures are away with the controls.
         Assert.Contains("Warm Stone", host.Screen());
+        Assert.DoesNotContain("] WARM_STONE", host.Screen());
         Assert.DoesNotContain("You wake in the hollow", host.Screen());
-        host.Command("press");
-        host.Wait(4f);
+        while (host.Screen().Contains("TreasureGain")) host.Command("click TreasureGain");
         Assert.Contains("You wake in the hollow of an old cedar.", host.Screen());
-        Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("TREASURE_BEZOAR"));
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("TREASURE_BEZOAR"));
+    }
+
+    [Fact]
+    public void ANewLifeOffersNoTreasureDearerThanItsPool()
+    {
+        // One treasure collected: a pool of 1, and the Bezoar costs 2.
+        GameHost host = Run();
+        GlobalAttributes.Instance.SetAttribute("TREASURE_COLLECTED_BEZOAR", 2f);
+        host = ToANewLife();
+        Click(host, "Wake in the hollow of the old cedar.");
+        Click(host, "Yes");
+        Assert.Contains("You have 1 points to spend.", host.Screen());
+        Assert.DoesNotContain("] BEZOAR", host.Screen());
     }
 
     [Fact]
