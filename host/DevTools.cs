@@ -6,7 +6,7 @@ using UnityEngine;
 public static class DevToolsScreens
 {
     /// <summary>The word that unlocks the console's commands (CheatManager.DevPassword).</summary>
-    public const string DevPassword = "goldenkey";
+    public const string DevPassword = "lantern";
 
     /// <summary>Where PostLog sends the test report: the receiver in stubs/ReportReceiver on this machine,
     /// or the address in GAME_REPORT_URI.</summary>

@@ -124,7 +124,7 @@ public class GameHost
         else if (parts[0] == "click")
         {
             Screen();
-            GameObject target = clickables.FirstOrDefault(go => go.name == arg) ?? GameObject.Find(arg);
+            GameObject target = clickables.FirstOrDefault(go => go.name == arg);
             if (target == null) return false;
             EngineHost.Click(target);
             Settle();

@@ -10,7 +10,7 @@ public static class Scene
     public static GameObject clickBlocker;
     /// <summary>The four elements, in the order the screens lay them out.</summary>
     internal static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
-    public const string DataChecksum = "8810c9fcd448ca8b6546619e4d7839be";
+    public const string DataChecksum = "dd2d80b204b56c799d4fbeaff1a2457f";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -422,7 +422,7 @@ public static class Scene
 
         UI_Toggle skip = SettingToggle("SKIP_PURSUIT", panel.transform, "Skip pursuits", new Vector3(0f, 1f, 0f), settings);
         RequiresConfirmation confirm = skip.gameObject.AddComponent<RequiresConfirmation>();
-        confirm.barrierText = "Skipping pursuits makes every chase end as if you had won it. Are you sure?";
+        confirm.barrierText = "Skipping pursuits settles every chase by Air: a prey with more Air than yours escapes. Are you sure?";
         settings.skipPursuitCheckbox = skip.gameObject;
         UI_Toggle white = SettingToggle("WHITE_TEXT", panel.transform, "White text", new Vector3(0f, 0f, 0f), settings);
         UI_Toggle mute = SettingToggle("MUTE", panel.transform, "Mute", new Vector3(0f, -1f, 0f), settings);

@@ -195,7 +195,7 @@ public class CheatManager : MonoBehaviour {
 					
 						// Fail and success locations default to the scene currently loaded, so a
 						// test hunt returns where it started.
-						PlayerAttributes.Instance.SetAttribute("HUNT_FAIL_LOCATION", EventChanger.Instance.event_prefab_name_cache);
+						PlayerAttributes.Instance.SetAttribute("HUNT_FAIL_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
 					}
 
 					if(parseString.Length >= 6 && parseString[5] != string.Empty && parseString[5] != "null")
@@ -203,12 +203,12 @@ public class CheatManager : MonoBehaviour {
 						PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION",parseString[5]);	
 					}else{
 					
-						PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION", EventChanger.Instance.event_prefab_name_cache);
+						PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
 					}
 
 					// LAST_LOCATION must be set before the new event is loaded, while the cache
 					// still holds the current scene name.
-					PlayerAttributes.Instance.SetAttribute("LAST_LOCATION", EventChanger.Instance.event_prefab_name_cache);
+					PlayerAttributes.Instance.SetAttribute("LAST_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
 
 					string test = parseString [0].ToLower ();
 
@@ -266,7 +266,7 @@ public class CheatManager : MonoBehaviour {
 						PlayerAttributes.Instance.SetAttribute("HUNT_FAIL_LOCATION",parseString[4]);	
 					}else{
 						
-						PlayerAttributes.Instance.SetAttribute("HUNT_FAIL_LOCATION", EventChanger.Instance.event_prefab_name_cache);
+						PlayerAttributes.Instance.SetAttribute("HUNT_FAIL_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
 					}
 
 					if(parseString.Length >= 6 && parseString[5] != string.Empty && parseString[5] != "null")
@@ -274,10 +274,10 @@ public class CheatManager : MonoBehaviour {
 						PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION",parseString[5]);	
 					}else{
 						
-						PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION", EventChanger.Instance.event_prefab_name_cache);
+						PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
 					}
 
-					PlayerAttributes.Instance.SetAttribute("LAST_LOCATION", EventChanger.Instance.event_prefab_name_cache);
+					PlayerAttributes.Instance.SetAttribute("LAST_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
 
 					string test = parseString [0].ToLower ();
 
@@ -323,8 +323,8 @@ public class CheatManager : MonoBehaviour {
 						}
 					}
 						
-					PlayerAttributes.Instance.SetAttribute("HUNT_FAIL_LOCATION", EventChanger.Instance.event_prefab_name_cache);
-					PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION", EventChanger.Instance.event_prefab_name_cache);
+					PlayerAttributes.Instance.SetAttribute("HUNT_FAIL_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
+					PlayerAttributes.Instance.SetAttribute("HUNT_SUCCESS_LOCATION", EventChanger.Instance.event_prefab_name_cache.Replace("xml/", string.Empty));
 
 					EventChanger.Instance.LoadNewEvent("ChaseBase","fade",0);
 				}

@@ -144,7 +144,7 @@ public class KnowledgeManager : MonoBehaviour {
 
 	public void InsertAnimalInformation(AnimalInformation animal) {
 		animal_list.Add(animal);
-		// The table is written as given; it must exist, which it only does once Start has run.
+		// The table is written as given; it exists once Awake has run.
 		animal_table[animal.attribute_id] = animal;
 	}
 }

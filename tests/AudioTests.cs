@@ -13,13 +13,4 @@ public class AudioTests : HostTest
         Click(host, "New Game");
         Assert.False(HiddenObjectRegistry.Instance.MenuMusic.activeSelf);
     }
-
-    [Fact]
-    public void TheStatDistributionSaysHowMuchEnergyThePlayerHas()
-    {
-        GameHost host = LairTests.EnterLair();
-        Click(host, "REST");
-        Click(host, "Meditate on the Four Elements.");
-        Assert.Contains("You have 0 energy", host.Screen());
-    }
 }

@@ -174,9 +174,11 @@ public class CombatTests : HostTest
     [Fact]
     public void AnUnknownFreeActionDoesNothing()
     {
-        Fight("Charge the stonehide.");
-        ActionManager.Instance.PerformFreeAction("NO_SUCH_ACTION", true);
-        Assert.Equal(-1, ActionManager.Instance.playerBid);
+        GameHost host = Fight("Charge the stonehide.");
+        string screen = host.Screen();
+        Assert.Null(Record.Exception(() => ActionManager.Instance.PerformFreeAction("NO_SUCH_ACTION", true)));
+        host.Settle();
+        Assert.Equal(screen, host.Screen());
     }
 
     [Fact]

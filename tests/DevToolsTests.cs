@@ -50,6 +50,28 @@ public class DevToolsTests : HostTest
         Assert.Equal("MainMenu", SceneReloader.Instance.loadOnStart);
     }
 
+    [Fact]
+    public void TheConsolesHuntFightAndChaseLeadBackToTheEventTheyStartedFrom()
+    {
+        GameHost host = InTheValley();
+        host.Command("key BackQuote");
+        host.Command("type " + DevToolsScreens.DevPassword + " hunt Treetail");
+        Click(host, "Continue");
+        Click(host, "Give up the hunt.");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+
+        host.Command("type fight Treetail");
+        Click(host, "Continue");
+        Click(host, "Retreat");
+        Click(host, "UI_Message(Clone)");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+
+        // Left alone, the chased prey escapes.
+        host.Command("type chase Treetail");
+        host.Command("wait 30");
+        Assert.Contains("The valley floor is soft with moss.", host.Screen());
+    }
+
     static string Option(string destination, string stat, int add, string requires = "")
     {
         return "<option><option_text>" + destination + "</option_text><destinations><destination><destination_id>" + destination + "</destination_id>" +
@@ -88,7 +110,7 @@ public class DevToolsTests : HostTest
         GameHost host = Run();
         Click(host, "New Game");
         Assert.True(host.Command("key F9"));
-        string folder = Path.Combine(saves, "Documents", "Golden Treasure");
+        string folder = Directory.GetDirectories(Path.Combine(saves, "Documents")).Single();
         string report = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "Logs"), "log-*.log").Single());
         Assert.Contains("Current event: xml/intro", report);
         Assert.Contains("Event path:\r\nmainmenu  ->  intro  ->  xml/intro", report);

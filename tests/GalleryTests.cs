@@ -15,7 +15,7 @@ public class GalleryTests : HostTest
         Click(host, "Gallery");
         Assert.Contains("Page 1 of 2", host.Screen());
         Assert.Equal(1, Locked(host));
-        Click(host, "The Lair at Dawn");
+        Click(host, "The Old Cedar");
         Assert.DoesNotContain("Close", host.Screen());
         Click(host, "Page >");
         Assert.Contains("Page 2 of 2", host.Screen());
@@ -47,11 +47,12 @@ public class GalleryTests : HostTest
         Click(host, "Back");
         Click(host, "New Game");
         Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("BG_SIGILS_INTROSIGILS"));
+        Click(host, "Listen to the old cedar.");
 
         host = Run();
         Click(host, "Gallery");
-        Assert.Equal(2, Locked(host));
-        Click(host, "The Two Signs");
-        Assert.Contains("The sun and the earth over the ridge", host.Screen());
+        Assert.Equal(1, Locked(host));
+        Click(host, "The Old Cedar");
+        Assert.Contains("The old cedar above the valley", host.Screen());
     }
 }

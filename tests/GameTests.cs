@@ -13,6 +13,8 @@ public class GameTests : HostTest
         GameHost host = Run();
         Assert.Contains("[1] NewGame: New Game", host.Screen());
         Assert.DoesNotContain("LoadGame: Load Game", host.Screen());
+        // A button that the screen does not list takes no click.
+        Assert.False(host.Command("click LoadGame"));
 
         Click(host, "New Game");
         string screen = host.Screen();

@@ -193,9 +193,11 @@ public class LairTests : HostTest
     public void TheStatDistributionSpendsItsPointsAndLeadsOn()
     {
         GameHost host = EnterLair();
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 7f);
         Click(host, "REST");
         Click(host, "Meditate on the Four Elements.");
         Assert.Contains("Give your strength to the Four Elements.", host.Screen());
+        Assert.Contains("You have 7 energy", host.Screen());
         Click(host, "Finish");
         Assert.Contains("You still have 3 points to give.", host.Screen());
         Click(host, "No");

@@ -82,7 +82,7 @@ public class SettingsTests : HostTest
     {
         GameHost host = OpenSettings();
         Click(host, "Skip pursuits");
-        Assert.Contains("Skipping pursuits makes every chase end", host.Screen());
+        Assert.Contains("Skipping pursuits settles every chase by Air", host.Screen());
         Click(host, "Yes");
         Assert.Equal(1f, SettingsManager.Instance.skipPursuit);
     }

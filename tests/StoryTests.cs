@@ -188,18 +188,18 @@ public class StoryTests : HostTest
     {
         GameHost host = Reach("story_history");
         Assert.True(SaveAndLoad.HasSaveState("STONE_WALLS"));
-        UI_SlideBarButton water = Object.FindObjectsOfType(typeof(UI_SlideBarButton)).Cast<UI_SlideBarButton>().First(b => b.text.StartsWith("The wall of water"));
-        // A wall not yet selected takes a first click to be read; the selected one is chosen.
-        EngineHost.Click(water.gameObject);
-        host.Settle();
-        if (!host.Screen().Contains("You read"))
-        {
-            Assert.Contains("The wall of water: foxes who wandered and returned.", host.Screen());
-            host.Command("wait 2");
-            EngineHost.Click(water.gameObject);
-            host.Settle();
-        }
-        Assert.Contains("You read the wall of water", host.Screen());
+        UI_SlideBar bar = GameObject.Find("TestOfHistory").GetComponent<UI_SlideBar>();
+        // A wall not yet selected takes a first click to be read, and a second to be chosen.
+        int wall = bar.selectedButton == 0 ? 1 : 0;
+        string text = bar.buttons[wall].text;
+        string line = host.Screen().Split('\n').Where(l => l.TrimEnd().EndsWith("] Wall(Clone)")).ElementAt(wall);
+        string number = line.Substring(1, line.IndexOf(']') - 1);
+        Assert.True(host.Command(number));
+        Assert.Contains(text, host.Screen());
+        Assert.DoesNotContain("You read", host.Screen());
+        host.Command("wait 2");
+        Assert.True(host.Command(number));
+        Assert.Contains("You read the " + text.Substring(4, text.IndexOf(':') - 4) + ",", host.Screen());
     }
 
     [Fact]

@@ -153,7 +153,7 @@ public class TutorialTests : HostTest
         GameHost host = At("tutorial_chase");
         Click(host, "Chase after it!");
         host.Command("wait 30");
-        Assert.Contains("Skipping pursuits makes every chase end as if you had won it.", host.Screen());
+        Assert.Contains("Skipping pursuits settles every chase by Air", host.Screen());
         Click(host, "Yes");
         Assert.Contains("Now you know the ways of the hunt", host.Screen());
     }
