@@ -10,7 +10,7 @@ public static class Scene
     public static GameObject clickBlocker;
     /// <summary>The four elements, in the order the screens lay them out.</summary>
     internal static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
-    public const string DataChecksum = "fbe8c0f5b47ea80fafed435400b119cc";
+    public const string DataChecksum = "c1c25e924806cb7085c05c121e0e12b6";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
@@ -424,7 +424,7 @@ public static class Scene
 
         UI_Toggle skip = SettingToggle("SKIP_PURSUIT", panel.transform, "Skip pursuits", new Vector3(0f, 1f, 0f), settings);
         RequiresConfirmation confirm = skip.gameObject.AddComponent<RequiresConfirmation>();
-        confirm.barrierText = "Skipping pursuits makes every chase end as if you had won it. Are you sure?";
+        confirm.barrierText = "Skipping pursuits settles every chase by Air: a prey with more Air than yours escapes. Are you sure?";
         settings.skipPursuitCheckbox = skip.gameObject;
         UI_Toggle white = SettingToggle("WHITE_TEXT", panel.transform, "White text", new Vector3(0f, 0f, 0f), settings);
         UI_Toggle mute = SettingToggle("MUTE", panel.transform, "Mute", new Vector3(0f, -1f, 0f), settings);

@@ -196,9 +196,11 @@ public class LairTests : HostTest
         GameHost host = EnterLair();
         PlayerAttributes.Instance.SetAttribute("FIRE", 15f);
         float water = PlayerAttributes.Instance.GetAttribute("WATER");
+        PlayerAttributes.Instance.SetAttribute("ENERGY", 7f);
         Click(host, "REST");
         Click(host, "Meditate on the Four Elements.");
         Assert.Contains("Give your strength to the Four Elements.", host.Screen());
+        Assert.Contains("You have 7 energy", host.Screen());
         Click(host, "Finish");
         Assert.Contains("You still have 3 points to give.", host.Screen());
         Click(host, "No");
