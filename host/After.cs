@@ -9,6 +9,8 @@ public static class AfterScreens
     public static void Register()
     {
         EngineHost.RegisterPrefab("Results", BuildResults);
+        // The grade-ups gained away from the hunt, which the lair checks for when it opens.
+        EngineHost.RegisterPrefab("Effects/GradeUps", () => GradeUps(null).gameObject);
         // Closes the menus before a grade-up panel, as HideMenus does between events.
         EngineHost.RegisterPrefab("Effects/FunctionCalls/MainMenuCloser", () => Scene.WithScript("MainMenuCloser", typeof(HideMenu)));
         EngineHost.RegisterPrefab("Effects/GainStat_Waiter", () => Waiter("GainStat_Waiter", 1f));
@@ -118,11 +120,18 @@ public static class AfterScreens
         Scene.Text("ResultsText", root.transform).gameObject.tag = "Results Text";
         OptionButton("ResultsContinue", root.transform, "Continue", "hunt_results", new Vector3(0f, -3f, 0f));
 
-        GameObject gradeUps = Scene.Make("GradeUps", root.transform);
-        GradeUpController controller = gradeUps.AddComponent<GradeUpController>();
+        GradeUpController controller = GradeUps(root.transform);
         controller.waitForTrigger = true;
         // The results' opening animation asks for the grade-up check once the screen is in.
-        EngineHost.AddAnimationEvent(gradeUps.AddComponent<Animator>(), "TriggerCheckStats", 1.5f);
+        EngineHost.AddAnimationEvent(controller.gameObject.AddComponent<Animator>(), "TriggerCheckStats", 1.5f);
+        return root;
+    }
+
+    /// <summary>The grade-ups: a panel and the element's sigil for each grade gained since the last check, over a darkened screen that a click skips.</summary>
+    static GradeUpController GradeUps(Transform parent)
+    {
+        GameObject gradeUps = Scene.Make("GradeUps", parent);
+        GradeUpController controller = gradeUps.AddComponent<GradeUpController>();
         controller.elements = Scene.Elements;
         controller.elementprefabs = new GameObject[Scene.Elements.Length];
         for (int i = 0; i < Scene.Elements.Length; i++) controller.elementprefabs[i] = BuildGemSigil(Scene.Elements[i]);
@@ -139,7 +148,7 @@ public static class AfterScreens
         blocker.AddComponent<BoxCollider2D>().size = new Vector2(20f, 12f);
         blocker.AddComponent<UI_Button>().OnClick.AddPersistentCall(controller, "Skip");
         controller.clickBlocker = blocker;
-        return root;
+        return controller;
     }
 
     /// <summary>The grade-up panel: its title, the ability it opens and the ability's text appear one by one.</summary>

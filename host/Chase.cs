@@ -116,6 +116,10 @@ public static class ChaseScreens
         manager.camShakePercent = 0.3f;
         manager.maxPulseRate = 8f;
         manager.minPulseRate = 2f;
+        manager.chaseName = manager.chaseEffectName = "ChaseFootsteps";
+        manager.musicName = manager.musicEffectName = "ChaseMusic";
+        manager.fmodIntensityName = "CHASE_INTENSITY";
+        manager.fmodEndName = "CHASE_END";
 
         manager.lightSource = Scene.Make("Light", chase.transform).AddComponent<Light>();
         SpriteRenderer spotlight = Scene.Make("spotlight", chase.transform).AddComponent<SpriteRenderer>();

@@ -11,11 +11,36 @@ public static class AudioEffectScreens
         GameObject thunder = EngineHost.RegisterPrefab("Effects/SpiritWoodThunder", BuildThunder);
         EngineHost.RegisterPrefab("Effects/SpiritWoodStorm", () => BuildStorm(thunder));
         EngineHost.RegisterPrefab("Effects/ClearAllAudioEffects", () => Scene.WithScript("ClearAllAudioEffects", typeof(ClearAllAudioEffects)));
+        // The sounds that the scripts start as "Audio/" + a name: the stalking's heartbeat, the chase's
+        // footsteps and music (which follow its intensity and its end), the combat's blast, the gems' click.
+        EngineHost.RegisterPrefab("Effects/Audio/Heartbeat", () => Emitter("Heartbeat", null).gameObject);
+        EngineHost.RegisterPrefab("Effects/Audio/ChaseFootsteps", () => Follows(Emitter("ChaseFootsteps", null), "CHASE_INTENSITY"));
+        EngineHost.RegisterPrefab("Effects/Audio/ChaseMusic", () => Follows(Emitter("ChaseMusic", null), "CHASE_INTENSITY", "CHASE_END"));
+        EngineHost.RegisterPrefab("Effects/Audio/CombatExplode", () => OneShot("CombatExplode"));
+        EngineHost.RegisterPrefab("Effects/Audio/UI_GemClick", () => OneShot("UI_GemClick"));
     }
 
     internal static FMODUnity.StudioEventEmitter Emitter(string name, Transform parent)
     {
         return Scene.Make(name, parent).AddComponent<FMODUnity.StudioEventEmitter>();
+    }
+
+    /// <summary>An emitter whose FMOD parameters follow the player's attributes of those names.</summary>
+    static GameObject Follows(FMODUnity.StudioEventEmitter emitter, params string[] attributes)
+    {
+        foreach (string attribute in attributes) emitter.gameObject.AddComponent<AudioEffect>().paramName = attribute;
+        return emitter.gameObject;
+    }
+
+    /// <summary>A sound played once, gone when it has sounded.</summary>
+    static GameObject OneShot(string name)
+    {
+        GameObject go = Emitter(name, null).gameObject;
+        DestroyAfterSeconds destroy = go.AddComponent<DestroyAfterSeconds>();
+        destroy.destroy_after_seconds = true;
+        destroy.prevent_transition = false;
+        destroy.seconds = 1f;
+        return go;
     }
 
     static AudioClip Clip(string name) { return Resources.Load<AudioClip>("Audio/" + name); }

@@ -39,6 +39,7 @@ public static class EffectsScreens
             outline.particles = Scene.Make("Particles", go.transform);
             outline.particles.AddComponent<ParticleSystem>();
             outline.particle_speed = 1f;
+            outline.move_threshold = 0.1f;
         });
         Effect("FrameAnimation", go => {
             FrameAnimator frames = go.AddComponent<FrameAnimator>();

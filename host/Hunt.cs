@@ -77,6 +77,8 @@ public static class HuntScreens
         EventDestination sneak = Destination(closer, "", Add("PREY_DISTANCE", -1f));
         EventOptionStatDependence check = new EventOptionStatDependence();
         check.stat = "WATER";
+        // The generator writes only the lower bound (the sneak's difficulty, below 0 from far).
+        check.stat_dependence_max = 1000f;
         sneak.stat_check = new[] { check };
         actor.options = new[] {
             Watch("Keep still and watch it.", here),
@@ -106,6 +108,7 @@ public static class HuntScreens
         gen.alphaDistCurve = AnimationCurve.Linear(1f, 1f, 3f, 0.3f);
         gen.prey_list = new[] { "Treetail", "Reedhopper", "Stonehide" };
         gen.stalkTransition = "STALK_TRANSITION";
+        gen.heartbeatName = gen.heartbeatEffectName = "Heartbeat";
 
         StalkingTimerElement timer = root.AddComponent<StalkingTimerElement>();
         timer.time_per_turn = 10f;

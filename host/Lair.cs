@@ -64,6 +64,7 @@ public static class LairScreens
         GameObject root = Scene.Make("LairUI");
         LairUIManager lair = root.AddComponent<LairUIManager>();
         lair.goodMorning = "Morning light reaches into the den.";
+        lair.gradeUp = "GradeUps";
         AudioEffectScreens.DenAmbience(root);
         AudioEffectScreens.Heartbeat(root);
         TimedEventManager timed = root.AddComponent<TimedEventManager>();
@@ -402,6 +403,8 @@ public static class LairScreens
             gem.AddComponent<SpriteRenderer>();
             GemUI ui = gem.AddComponent<GemUI>();
             ui.gemAttribute = Scene.Elements[i];
+            ui.successColor = Color.green;
+            ui.failColor = Color.red;
             ui.requirementDisplaySigil = Scene.Make("Requirement", gem.transform);
             ui.requirementDisplaySigil.AddComponent<SpriteRenderer>();
             ui.statFillObject = Scene.Make("Fill", gem.transform);

@@ -10,7 +10,7 @@ public static class Scene
     public static GameObject clickBlocker;
     /// <summary>The four elements, in the order the screens lay them out.</summary>
     internal static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
-    public const string DataChecksum = "8810c9fcd448ca8b6546619e4d7839be";
+    public const string DataChecksum = "c2436502ca91f488bf8f6ceb2f328d4c";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {

@@ -25,7 +25,7 @@ public static class StoryScreens
         EngineHost.RegisterPrefab("Effects/CallRequirements", () => Effect("CallRequirements").gameObject.AddComponent<CallRequirements>().gameObject);
         EngineHost.RegisterPrefab("Effects/StatusEffectTick", () => {
             StatusEffectTick tick = Scene.Make("StatusEffectTick").AddComponent<StatusEffectTick>();
-            tick.applyTick = new[] { "DAY" };
+            tick.applyTick = new[] { "TIME", "EFFECT_TICK" };
             tick.clearTick = new string[0];
             return tick.gameObject;
         });

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's ParticleSystem and its modules, written for this project: a system
-// keeps the values set on it and emits nothing. As in Unity, the modules are small structs that
+// keeps the values set on it and draws nothing. As in Unity, the modules are small structs that
 // write through to their system, so `var em = ps.emission; em.rateOverTime = 3;` changes ps.
 using System;
 
@@ -14,7 +14,8 @@ namespace UnityEngine {
         internal MinMaxCurve rateOverTime = 10f;
         internal Burst[] bursts = new Burst[0];
 
-        public bool isEmitting { get; private set; }
+        // Unity's default plays on awake: a system emits from the start until it is stopped.
+        public bool isEmitting { get; private set; } = true;
 
         public EmissionModule emission => new EmissionModule(this);
         public MainModule main => new MainModule(this);

@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         string objectName = "";
         internal bool destroyed;
-        internal bool destroyQueued;
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
@@ -972,8 +971,6 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj, float delay)
         {
-            if (obj.destroyQueued && delay <= 0f) return;
-            obj.destroyQueued = true;
             destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 

@@ -15,6 +15,19 @@ public class AudioTests : HostTest
     }
 
     [Fact]
+    public void ClearingTheSoundEffectsEndsTheStormWhileItsThunderSounds()
+    {
+        GameHost host = Run();
+        host.Command("key BackQuote");
+        host.Command("type " + DevToolsScreens.DevPassword + " effect SpiritWoodStorm");
+        for (int i = 0; i < 100 && GameObject.Find("SpiritWoodThunder(Clone)") == null; i++) host.Command("wait 0.1");
+        Assert.NotNull(GameObject.Find("SpiritWoodThunder(Clone)"));
+        host.Command("type effect ClearAllAudioEffects");
+        Assert.Null(GameObject.Find("SpiritWoodThunder(Clone)"));
+        Assert.Null(GameObject.Find("SpiritWoodStorm"));
+    }
+
+    [Fact]
     public void TheStatDistributionSaysHowMuchEnergyThePlayerHas()
     {
         GameHost host = LairTests.EnterLair();

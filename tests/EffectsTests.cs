@@ -17,6 +17,8 @@ public class EffectsTests : HostTest
         {
             foreach (string name in EffectsScreens.Names) Assert.True(FXManager.Instance.StartEffect(name, name) != null, name);
             host.Command("wait 1");
+            // The outline's particles have left their first corner for the next.
+            Assert.NotEqual(0, GameObject.Find("ParticleOutline").GetComponent<ParticleOutline>().current_particle_point);
             foreach (string name in EffectsScreens.Names) FXManager.Instance.RemoveEffect(name);
             host.Command("wait 0.1");
             Assert.True(errors.Count == 0, string.Join("\n", errors));

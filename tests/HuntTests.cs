@@ -52,9 +52,15 @@ public class HuntTests : HostTest
         Click(host, "treetail(Clone)");
         Assert.Equal(0f, PlayerAttributes.Instance.GetAttribute("TEMP_PREY_GEMS_SHOWN"));
 
+        // From far the sneak's difficulty is below 0: a WATER of 10 passes it as well as none does.
+        PlayerAttributes.Instance.SetAttribute("WATER", 10f);
+        Choose(host, "Creep closer.");
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("PREY_ALERTNESS"));
         AmbushQTE qte = Ambush(host);
         Assert.False(qte.completed);
         Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("AMBUSH_ACTIVE"));
+        // The heartbeat sounds while the ring waits.
+        Assert.True(FXManager.Instance.effect_references.ContainsKey("Heartbeat"));
     }
 
     [Fact]
@@ -112,6 +118,7 @@ public class HuntTests : HostTest
     {
         GameHost host = Stalk("The Valley Floor", "The Cedar Forest");
         ChaseManager chase = Chase(host);
+        Assert.True(FXManager.Instance.effect_references.ContainsKey("ChaseMusic"));
         Assert.Equal(1, chase.GetCameraLane());
         Assert.True(host.Command("hold RightArrow 1"));
         Assert.Equal(2, chase.GetCameraLane());
@@ -131,6 +138,7 @@ public class HuntTests : HostTest
         host.Command("wait 2");
         Assert.Equal(8f, PlayerAttributes.Instance.GetAttribute("ENEMY_HP"));
         Assert.Contains("The Dance begins", host.Screen());
+        Assert.False(FXManager.Instance.effect_references.ContainsKey("ChaseMusic"));
     }
 
     [Fact]

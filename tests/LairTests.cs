@@ -47,6 +47,16 @@ public class LairTests : HostTest
     }
 
     [Fact]
+    public void TheLairShowsAGradeGainedAwayFromTheHunt()
+    {
+        GameHost host = InTheValley();
+        PlayerAttributes.Instance.SetAttribute("FIRE", 12f);
+        Click(host, "Make the dry den your lair.");
+        Assert.Equal(1f, PlayerAttributes.Instance.GetAttribute("GRADEUP_FIRE"));
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+    }
+
+    [Fact]
     public void RestLeadsToSleep()
     {
         GameHost host = EnterLair();

@@ -184,6 +184,23 @@ public class StoryTests : HostTest
     }
 
     [Fact]
+    public void TheStorysPoisonWearsOffOverTheLairsNights()
+    {
+        GameHost host = Reach("story_owl");
+        Click(host, "Continue");
+        host.Command("wait 7");
+        EventChanger.Instance.LoadNewEvent("LairUI", "fade");
+        host.Settle();
+        for (int night = 0; night < 3; night++)
+        {
+            Assert.True(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+            Click(host, "REST");
+            Click(host, "Sleep until the next sun.");
+        }
+        Assert.False(PlayerAttributes.Instance.statusEffects.HasEffect("POISONED"));
+    }
+
+    [Fact]
     public void TheChosenWallOfHistoryTellsItsOwnTale()
     {
         GameHost host = Reach("story_history");
@@ -219,7 +236,18 @@ public class StoryTests : HostTest
         host.Command("wait 0.5");
         Assert.True(fire.requirementDisplaySigil.GetComponent<Renderer>().material.color.a > 0f);
         Assert.Equal(0.7f, fire.requirementDisplaySigil.GetComponent<Renderer>().material.GetFloat("_Level"), 3);
+
+        // FIRE 30 is above the player's grade and fails; EARTH 1 is below a grade of 10 and passes.
+        PlayerAttributes.Instance.SetAttribute("EARTH", 10f);
+        string path = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.EndsWith("Walk the stone path."));
+        host.Command("hover " + path.Substring(1, path.IndexOf(']') - 1));
+        host.Command("wait 0.5");
+        Assert.Equal(Rgb(fire.failColor), Rgb(fire.requirementDisplaySigil.GetComponent<Renderer>().material.color));
+        Assert.Equal(Rgb(earth.successColor), Rgb(earth.requirementDisplaySigil.GetComponent<Renderer>().material.color));
+        Assert.NotEqual(Rgb(fire.failColor), Rgb(earth.successColor));
     }
+
+    static Vector3 Rgb(Color c) { return new Vector3(c.r, c.g, c.b); }
 
     [Fact]
     public void TheEndSigilEndsTheTaleAndTheForestRemembersItInANewGame()
