@@ -9,6 +9,8 @@ public static class AfterScreens
     public static void Register()
     {
         EngineHost.RegisterPrefab("Results", BuildResults);
+        // The grade-ups gained away from the hunt, which the lair checks for when it opens.
+        EngineHost.RegisterPrefab("Effects/GradeUps", () => BuildGradeUps(null, false));
         // Closes the menus before a grade-up panel, as HideMenus does between events.
         EngineHost.RegisterPrefab("Effects/FunctionCalls/MainMenuCloser", () => Scene.WithScript("MainMenuCloser", typeof(HideMenu)));
         EngineHost.RegisterPrefab("Effects/GainStat_Waiter", () => Waiter("GainStat_Waiter", 1f));
@@ -125,7 +127,7 @@ public static class AfterScreens
     }
 
     /// <summary>The grade-up check: a panel for each grade gained since the last, over a darkening, skipped with a click.</summary>
-    internal static GameObject BuildGradeUps(Transform parent, bool waitForTrigger)
+    static GameObject BuildGradeUps(Transform parent, bool waitForTrigger)
     {
         GameObject gradeUps = Scene.Make("GradeUps", parent);
         GradeUpController controller = gradeUps.AddComponent<GradeUpController>();

@@ -11,25 +11,39 @@ public static class AudioEffectScreens
         GameObject thunder = EngineHost.RegisterPrefab("Effects/SpiritWoodThunder", BuildThunder);
         EngineHost.RegisterPrefab("Effects/SpiritWoodStorm", () => BuildStorm(thunder));
         EngineHost.RegisterPrefab("Effects/ClearAllAudioEffects", () => Scene.WithScript("ClearAllAudioEffects", typeof(ClearAllAudioEffects)));
+        // The sounds that the scripts start as "Audio/" + a name: the stalking's heartbeat, the chase's
+        // footsteps and music (which follow its intensity and its end), the combat's blast, the gems' click.
+        EngineHost.RegisterPrefab("Effects/Audio/Heartbeat", () => Emitter("Heartbeat", null).gameObject);
+        EngineHost.RegisterPrefab("Effects/Audio/ChaseFootsteps", () => Follows(Emitter("ChaseFootsteps", null), "CHASE_INTENSITY"));
+        EngineHost.RegisterPrefab("Effects/Audio/ChaseMusic", () => Follows(Emitter("ChaseMusic", null), "CHASE_INTENSITY", "CHASE_END"));
+        EngineHost.RegisterPrefab("Effects/Audio/CombatExplode", () => OneShot("CombatExplode"));
+        EngineHost.RegisterPrefab("Effects/Audio/UI_GemClick", () => OneShot("UI_GemClick"));
         // The HUD's crack and boost as the player's health state worsens or mends.
-        EngineHost.RegisterPrefab("Effects/Audio/HealthCrack", () => Sound("HealthCrack"));
-        EngineHost.RegisterPrefab("Effects/Audio/HealthBoost", () => Sound("HealthBoost"));
-    }
-
-    /// <summary>A sound effect: its emitter plays once, and it goes when the sound is over.</summary>
-    static GameObject Sound(string name)
-    {
-        GameObject go = Scene.Make(name, null, "Audio");
-        go.AddComponent<FMODUnity.StudioEventEmitter>();
-        DestroyAfterSeconds destroy = go.AddComponent<DestroyAfterSeconds>();
-        destroy.destroy_after_seconds = true;
-        destroy.seconds = 2f;
-        return go;
+        EngineHost.RegisterPrefab("Effects/Audio/HealthCrack", () => OneShot("HealthCrack"));
+        EngineHost.RegisterPrefab("Effects/Audio/HealthBoost", () => OneShot("HealthBoost"));
     }
 
     internal static FMODUnity.StudioEventEmitter Emitter(string name, Transform parent)
     {
         return Scene.Make(name, parent).AddComponent<FMODUnity.StudioEventEmitter>();
+    }
+
+    /// <summary>An emitter whose FMOD parameters follow the player's attributes of those names.</summary>
+    static GameObject Follows(FMODUnity.StudioEventEmitter emitter, params string[] attributes)
+    {
+        foreach (string attribute in attributes) emitter.gameObject.AddComponent<AudioEffect>().paramName = attribute;
+        return emitter.gameObject;
+    }
+
+    /// <summary>A sound played once, gone when it has sounded.</summary>
+    static GameObject OneShot(string name)
+    {
+        GameObject go = Emitter(name, null).gameObject;
+        DestroyAfterSeconds destroy = go.AddComponent<DestroyAfterSeconds>();
+        destroy.destroy_after_seconds = true;
+        destroy.prevent_transition = false;
+        destroy.seconds = 1f;
+        return go;
     }
 
     static AudioClip Clip(string name) { return Resources.Load<AudioClip>("Audio/" + name); }

@@ -12,8 +12,6 @@ public static class LairScreens
         EngineHost.RegisterPrefab("StatDistribution", BuildStatDistribution);
         EngineHost.RegisterPrefab("Effects/TreasureGain", BuildTreasureGain);
         EngineHost.RegisterPrefab("Effects/ShinyGain", BuildShinyGain);
-        // The lair's own grade-up check: it waits for the fade in, then shows what was gained since the last.
-        EngineHost.RegisterPrefab("Effects/GradeUps", () => AfterScreens.BuildGradeUps(null, false));
     }
 
     /// <summary>The scene's part of the lair: the exit's timed events, the lair messages, the tarot cards, the dial's states, the menu and the keys.</summary>
@@ -405,6 +403,8 @@ public static class LairScreens
             gem.AddComponent<SpriteRenderer>();
             GemUI ui = gem.AddComponent<GemUI>();
             ui.gemAttribute = Scene.Elements[i];
+            ui.successColor = Color.green;
+            ui.failColor = Color.red;
             ui.requirementDisplaySigil = Scene.Make("Requirement", gem.transform);
             ui.requirementDisplaySigil.AddComponent<SpriteRenderer>();
             ui.statFillObject = Scene.Make("Fill", gem.transform);

@@ -10,7 +10,7 @@ public static class Scene
     public static GameObject clickBlocker;
     /// <summary>The four elements, in the order the screens lay them out.</summary>
     internal static readonly string[] Elements = { "FIRE", "WATER", "EARTH", "AIR" };
-    public const string DataChecksum = "c1c25e924806cb7085c05c121e0e12b6";
+    public const string DataChecksum = "6a5e843eff15f03a3a567d41ae457d5d";
 
     internal static GameObject Make(string name, Transform parent = null, string tag = null)
     {
