@@ -1,7 +1,8 @@
-// The sound's effect prefabs (the spirit wood's storm and its thunder, the clearing of every sound effect, the HUD's health sounds)
-// and the sound parts of the screens (the den's and the hunting grounds' ambience), built as the prefab
-// files would hold them: only the objects, components and inspector fields their code reads. Sound
-// effects are tagged "Audio", which ClearAllAudioEffects clears.
+// The sound's effect prefabs (the spirit wood's storm and its thunder, the clearing of every sound effect,
+// the sounds the scripts start as "Audio/" + a name) and the sound parts of the screens (the den's and the
+// hunting grounds' ambience), built as the prefab files would hold them: only the objects, components and
+// inspector fields their code reads. The storm and its thunder are tagged "Audio", which
+// ClearAllAudioEffects clears.
 using UnityEngine;
 
 public static class AudioEffectScreens

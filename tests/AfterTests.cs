@@ -9,10 +9,7 @@ public class AfterTests : HostTest
     /// <summary>New Game, then the valley's trail to the treetail and the stonehide.</summary>
     static GameHost ToTheTrail()
     {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
+        GameHost host = InTheValley();
         Click(host, "Follow the deer's trail.");
         return host;
     }
@@ -161,10 +158,7 @@ public class AfterTests : HostTest
     [Fact]
     public void TheLairsReawakeningLosesALifeAndRestoresTheLairsSave()
     {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
+        GameHost host = InTheValley();
         // What a story's narrow escape sets before the den.
         PlayerAttributes.Instance.SetAttribute("REAWAKENING", 1f);
         Click(host, "Make the dry den your lair.");

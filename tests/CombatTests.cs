@@ -11,10 +11,7 @@ public class CombatTests : HostTest
     /// <summary>From New Game along the valley's trail to the fight with the prey of the option, at its categories.</summary>
     internal static GameHost Fight(string option, Action beforeFight = null)
     {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
+        GameHost host = InTheValley();
         Click(host, "Follow the musk to the clearing.");
         if (beforeFight != null) beforeFight();
         Click(host, option);

@@ -42,8 +42,7 @@ public class GameTests : HostTest
         Click(host, "Follow the scent into the valley.");
         Click(host, "Continue");
         // Hovered, the option's energy change shows on the HUD's energy bar before it is taken.
-        string rest = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.EndsWith("Rest on the sun-warmed stones, then climb back up."));
-        host.Command("hover " + rest.Substring(1, rest.IndexOf(']') - 1));
+        host.Command("hover " + NumberOf(host, "Rest on the sun-warmed stones, then climb back up."));
         host.Command("wait 1");
         Assert.True(GameObject.Find("EnergyBar").GetComponent<SpriteRenderer>().material.GetFloat("_Edges") > 0.05f);
         Click(host, "Rest on the sun-warmed stones, then climb back up.");

@@ -57,10 +57,16 @@ public abstract class HostTest : IDisposable
         return host;
     }
 
+    /// <summary>The number of the first clickable whose line on the screen ends with the text.</summary>
+    protected static string NumberOf(GameHost host, string text)
+    {
+        string line = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.TrimEnd().EndsWith(text));
+        return line.Substring(1, line.IndexOf(']') - 1);
+    }
+
     /// <summary>Clicks the clickable whose line on the screen ends with the text.</summary>
     protected static void Click(GameHost host, string text)
     {
-        string line = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.TrimEnd().EndsWith(text));
-        Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
+        Assert.True(host.Command(NumberOf(host, text)));
     }
 }

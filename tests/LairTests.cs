@@ -264,10 +264,7 @@ public class LairTests : HostTest
     [Fact]
     public void TheLairWarnsOfAnEmptyCoreOnceAndWakesTheReawakened()
     {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
+        GameHost host = InTheValley();
         PlayerAttributes.Instance.SetAttribute("ENERGY_DEATH_LOCK", 1f);
         Click(host, "Make the dry den your lair.");
         Assert.Contains("Your Core is empty, and the Void calls.", host.Screen());

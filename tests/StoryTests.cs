@@ -231,16 +231,14 @@ public class StoryTests : HostTest
         Click(host, "Continue");
         Assert.Equal(1, Lines(host, "Follow the glint."));
 
-        string ridge = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.EndsWith("Climb the burning ridge."));
-        host.Command("hover " + ridge.Substring(1, ridge.IndexOf(']') - 1));
+        host.Command("hover " + NumberOf(host, "Climb the burning ridge."));
         host.Command("wait 0.5");
         Assert.True(fire.requirementDisplaySigil.GetComponent<Renderer>().material.color.a > 0f);
         Assert.Equal(0.7f, fire.requirementDisplaySigil.GetComponent<Renderer>().material.GetFloat("_Level"), 3);
 
         // FIRE 30 is above the player's grade and fails; EARTH 1 is below a grade of 10 and passes.
         PlayerAttributes.Instance.SetAttribute("EARTH", 10f);
-        string path = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.EndsWith("Walk the stone path."));
-        host.Command("hover " + path.Substring(1, path.IndexOf(']') - 1));
+        host.Command("hover " + NumberOf(host, "Walk the stone path."));
         host.Command("wait 0.5");
         Assert.Equal(Rgb(fire.failColor), Rgb(fire.requirementDisplaySigil.GetComponent<Renderer>().material.color));
         Assert.Equal(Rgb(earth.successColor), Rgb(earth.requirementDisplaySigil.GetComponent<Renderer>().material.color));

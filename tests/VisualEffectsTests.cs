@@ -6,15 +6,9 @@ using Xunit;
 public class VisualEffectsTests : HostTest
 {
     [Fact]
-    public void TheCombatHudFollowsThePlayersHealth()
+    public void TheHudFollowsThePlayersHealthInAFight()
     {
-        GameHost host = Run();
-        Click(host, "New Game");
-        Click(host, "Follow the scent into the valley.");
-        Click(host, "Continue");
-        Click(host, "Follow the musk to the clearing.");
-        Click(host, "Drop on the treetail.");
-        Click(host, "Continue");
+        GameHost host = CombatTests.Fight("Drop on the treetail.");
         PlayerAttributes.Instance.SetAttribute("HEALTH", 1f);
         Assert.True(host.Command("wait 2"));
         GameObject hud = GameObject.Find("HUD");
