@@ -398,10 +398,10 @@ public class AICombatController : MonoBehaviour
             }
 
                 // The first round starts at a random slot of the main pattern unless stableStart
-                // pins it to 0; ChooseAction rebases the index to the opener when one is in use.
+                // pins it to 0; an opener in use also starts at its first move.
                 seqeuenceIndex = UnityEngine.Random.Range(0, selfInfo.actions.Length);
 
-                if (selfInfo.stableStart)
+                if (selfInfo.stableStart || !openerComplete)
                 {
                     seqeuenceIndex = 0;
                 }
@@ -465,6 +465,7 @@ public class AICombatController : MonoBehaviour
             while (HasAbility("RAGE"))
             {
                 selfInfo.Abilities.Remove("RAGE");
+                selfInfo.Abilities.Remove("PASSIVE_RAGE");
             }
         }
     }

@@ -219,6 +219,15 @@ public class CombatTests : HostTest
     }
 
     [Fact]
+    public void APassiveRageTheStoryGivesEnragesThePreyAndIsSpent()
+    {
+        Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "PASSIVE_RAGE"));
+        AICombatController ai = ActionManager.Instance.ai;
+        Assert.True(ai.statusEffects.HasEffect("ENRAGED"));
+        Assert.False(ai.HasAbility("RAGE"));
+    }
+
+    [Fact]
     public void ADiseasedPreyChargesItsDiseaseOnceAKill()
     {
         GameHost host = Fight("Drop on the treetail.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "DISEASE_RIDDEN"));
