@@ -55,7 +55,7 @@ public class AnimateColor : MonoBehaviour
     {
         Color intermediate_position = color_original * (1 - percent) + color_destination * (percent);
 
-        if (is_text)
+        if (is_text || GetComponent<TextMeshPro>())
         {
             GetComponent<TextMeshPro>().color = intermediate_position;
         }

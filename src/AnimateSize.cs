@@ -60,7 +60,7 @@ public class AnimateSize : MonoBehaviour
         float width_intermediate = width_original * (1 - percent) + width_destination * (percent);
         float height_intermediate = height_original * (1 - percent) + height_destination * (percent);
 
-        if (is_text)
+        if (is_text || GetComponent<TextMeshPro>())
         {
             GetComponent<TextMeshPro>().margin = new Vector4(0, 0, -width_intermediate, -height_intermediate);
         }
