@@ -64,6 +64,19 @@ public class AnimationQueue : MonoBehaviour
         return currentAnimation;
     }
 
+    private void OnDisable()
+    {
+        StopAllCoroutines();
+    }
+
+    private void OnEnable()
+    {
+        if (animation_queue.Count > 0)
+        {
+            StartCoroutine(AnimationCoroutine());
+        }
+    }
+
 
     
 

@@ -17,4 +17,24 @@ public class VisualEffectsTests : HostTest
         Assert.True(parameters.First(p => p.name == "DeathsDoor").defaultBool);
         Assert.Equal(0.9f, hud.transform.Find("Wounds").GetComponent<SpriteRenderer>().color.a, 3);
     }
+
+    [Fact]
+    public void AQueueHiddenAndShownInTheMiddleOfAStepFinishesItAndTakesTheNext()
+    {
+        GameHost host = Run();
+        AnimationQueue queue = new GameObject("Queue").AddComponent<AnimationQueue>();
+        queue.on_update = new AnimationFunctionUpdateEvent();
+        queue.on_enter = queue.on_exit = new AnimationFunctionArrivalEvent();
+        queue.Enter(1f);
+        host.Command("wait 0.3");
+        queue.gameObject.SetActive(false);
+        queue.gameObject.SetActive(true);
+        host.Command("wait 1.5");
+        Assert.True(queue.isEnteredVisually);
+
+        queue.Exit(0.5f);
+        host.Command("wait 1");
+        Assert.False(queue.isEnteredVisually);
+        Assert.False(queue.hasQueue);
+    }
 }
