@@ -145,6 +145,7 @@ public class AttributeSpriteController : MonoBehaviour
     public void UpdatePercentage()
     {
 
+        float prevOldPerc = oldPerc;
         oldPerc = perc;
         perc = 0f;
 
@@ -167,6 +168,8 @@ public class AttributeSpriteController : MonoBehaviour
             }
             else if (outOfBoundsBehaviour == OutOfBoundsBehaviour.DoNothing)
             {
+                perc = oldPerc;
+                oldPerc = prevOldPerc;
                 return;
             }
 
