@@ -38,7 +38,7 @@ public class AudioEffect : MonoBehaviour
         paramVal = PlayerAttributes.Instance.GetAttribute(paramName);//Update start value
 
         // Exact float compare, so any change at all is sent.
-        if (paramVal != paramVal_last)
+        if (em != null && paramVal != paramVal_last)
         {
             em.SetParameter(seperateParamName ? fmodParamName : paramName, paramVal);
         }
