@@ -25,8 +25,7 @@ public class AudioParticleIntegration : MonoBehaviour
     {
         if (part.isEmitting)
         {
-            // Called every frame while emitting, so the emitter gets Play on each frame.
-            em.Play();
+            if (!em.IsPlaying()) em.Play();
         }
         else
         {

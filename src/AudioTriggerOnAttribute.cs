@@ -29,7 +29,7 @@ public class AudioTriggerOnAttribute : MonoBehaviour
         {
             if (this.CheckAttribute(this.attributeTrigger) != attributeAmount)
             {
-                em.Play();
+                if (!em.IsPlaying()) em.Play();
             }
             else
             {
@@ -38,7 +38,7 @@ public class AudioTriggerOnAttribute : MonoBehaviour
         }
         else if (this.CheckAttribute(this.attributeTrigger) == attributeAmount)
         {
-            em.Play();
+            if (!em.IsPlaying()) em.Play();
         }
         else
         {

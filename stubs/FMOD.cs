@@ -130,6 +130,10 @@ namespace FMODUnity {
             playing = false;
         }
 
+        public bool IsPlaying() {
+            return playing;
+        }
+
         public void SetParameter(string name, float value) {
             EventInstance.setParameterValue(name, value);
         }
