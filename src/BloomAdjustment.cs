@@ -112,6 +112,7 @@ public class BloomAdjustment : MonoBehaviour
         {
             // Repeat starts a new run each time one finishes, so the loop never ends while
             // enabled.
+            yield return null;
             StartCoroutine(BloomItUp());
         }
 

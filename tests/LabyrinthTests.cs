@@ -101,4 +101,21 @@ public class LabyrinthTests : HostTest
         Assert.False(sigils.Find("Earth").GetComponent<Renderer>().enabled);
         Assert.Equal(3f, PlayerAttributes.Instance.GetAttribute("SIGIL_CHOSEN"));
     }
+
+    [Fact]
+    public void ARepeatingBloomWithNoCurveYetKeepsRunningUntilItGetsOne()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        BloomAdjustment bloom = GameObject.Find("IntroSigils(Clone)").GetComponent<BloomAdjustment>();
+        bloom.repeat = true;
+        bloom.whichCurve = 0;
+        bloom.BloomItUpEvent();
+        Assert.True(host.Command("wait 0.5"));
+
+        bloom.whichCurve = 2;
+        Assert.True(host.Command("wait 0.5"));
+        Assert.True(bloom.t > 0.3f);
+        Assert.True(GameObject.FindWithTag("BloomCamera").GetComponent<PostProcessingBehaviour>().profile.bloom.settings.bloom.intensity > 0f);
+    }
 }
