@@ -380,7 +380,7 @@ public class ChaseActorContainer : MonoBehaviour
         s.pulse_speed = deltaPulseRate * Mathf.Clamp(elapsedTimeRaw / (slashTime * 5), 0, 1) + minPulseRate;
 
 
-        if (swipe.success)
+        if (swipe != null && swipe.success)
         {
             ChaseManager.instance.PursuitSuccess(true);
             s.on = false;
