@@ -364,7 +364,16 @@ public class ChaseManager : MonoBehaviour
 		if(SettingsManager.Instance.GetUserPref("SKIP_PURSUIT") == 1f && !stateChange)
 		{
 			stateChange = true;
-			PursuitFail();
+			// Settled by Air, as the stalking phase settles a skipped pursuit; the tutorial's
+			// chase is always won.
+			if (!tutorial && preyInfo.air > PlayerAttributes.Instance.GetAttribute("AIR"))
+			{
+				PursuitFail();
+			}
+			else
+			{
+				PursuitSuccess(true);
+			}
 		}
 		if(tutorial && tutorialPause == true)
 		{

@@ -179,6 +179,19 @@ public class HuntTests : HostTest
         Assert.Contains("The Dance begins", host.Screen());
     }
 
+    [Fact]
+    public void PursuitsSkippedInTheMiddleOfAChaseSettleItByAir()
+    {
+        GameHost host = Stalk("The Valley Floor", "The Cedar Forest", true);
+        Click(host, "Chase after it!");
+        PlayerAttributes.Instance.SetAttribute("AIR", 20f);
+        host.Command("wait 1");
+        host.Command("key Escape");
+        Click(host, "Skip pursuits");
+        Click(host, "Yes");
+        Assert.Contains("The Dance begins", host.Screen());
+    }
+
     /// <summary>A new game's stalking of the given prey, as an event setting CURRENT_PREY would start it.</summary>
     static GameHost StalkInTheValley(object prey, float mastery = 0f)
     {
