@@ -30,8 +30,8 @@ public class DragonHeadUI : MonoBehaviour
     }
 
     void OnMouseUpAsButton() {
-        // Clicks are accepted only at tutorial step 1 or 6.
-        if(PlayerAttributes.Instance.GetAttribute("TUTORIAL") != 1 && PlayerAttributes.Instance.GetAttribute("TUTORIAL") != 6) {
+        // Clicks are accepted at tutorial step 0, 1, or 6 and above.
+        if(PlayerAttributes.Instance.GetAttribute("TUTORIAL") != 0 && PlayerAttributes.Instance.GetAttribute("TUTORIAL") != 1 && PlayerAttributes.Instance.GetAttribute("TUTORIAL") < 6) {
             return;
         }
         // Ignores the click while any child is still animating, so enter and exit never overlap.
