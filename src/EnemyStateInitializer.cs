@@ -144,10 +144,9 @@ public class EnemyStateInitializer : MonoBehaviour
                                     {
                                         if (rename.add)
                                         {
-                                            // Appending ", name" leaves a leading space on the
-                                            // alias. SetStance/TellStance do not trim, so the new
-                                            // alias does not match its plain name.
-                                            anim.stances[j].name += ", " + rename.newName;
+                                            // Appended with no space after the comma, since
+                                            // SetStance/TellStance do not trim aliases.
+                                            anim.stances[j].name += "," + rename.newName;
                                         }
                                         else
                                         {
@@ -174,7 +173,7 @@ public class EnemyStateInitializer : MonoBehaviour
                                     {
                                         if (rename.add)
                                         {
-                                            tells.actionTell[j].state += ", " + rename.newName;
+                                            tells.actionTell[j].state += "," + rename.newName;
                                         }
                                         else
                                         {
