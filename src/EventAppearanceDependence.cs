@@ -114,8 +114,11 @@ public class EventOptionStatDependence
 
     public bool CalculateOutcome()
     {
-        // Curly-brace parsing rewrites these fields in place, so after the first call the stored
-        // names are the resolved ones.
+        // Curly-brace parsing works on local copies, so the stored names keep their placeholders
+        // and are resolved again on every call.
+        string stat = this.stat;
+        string stat_max_stat = this.stat_max_stat;
+        string stat_min_stat = this.stat_min_stat;
         TextParser.ParseCurlyBraces(ref stat);
         TextParser.ParseCurlyBraces(ref stat_max_stat);
         TextParser.ParseCurlyBraces(ref stat_min_stat);

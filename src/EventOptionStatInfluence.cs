@@ -52,6 +52,10 @@ public class EventOptionStatInfluence
 
     public void ApplyInfluence()
     {
+        // Curly-brace parsing works on local copies, so the stored names keep their placeholders
+        // and are resolved again on every call.
+        string stat = this.stat;
+        string stat_influencer = this.stat_influencer;
         TextParser.ParseCurlyBraces(ref stat);
         TextParser.ParseCurlyBraces(ref stat_influencer);
 
