@@ -91,10 +91,17 @@ public class EventHolder : MonoBehaviour
 
         foreach (System.Xml.XmlNode e in events)
         {
-            allLoadedEvents.Add(EventXMLParser.LoadEvent(e));
-            // Dictionary.Add throws on a duplicate title, even one that differs only in case, and
-            // that stops loading the rest of that file.
-            eventMap.Add(allLoadedEvents[allLoadedEvents.Count - 1].event_title.ToLower(), allLoadedEvents.Count - 1);
+            EventActor loaded = EventXMLParser.LoadEvent(e);
+            // A duplicate title, even one that differs only in case, is skipped and the event
+            // loaded first under that title is kept.
+            string key = loaded.event_title.ToLower();
+            if (eventMap.ContainsKey(key))
+            {
+                Debug.LogWarning("Duplicate event title skipped: " + loaded.event_title + " in " + filename);
+                continue;
+            }
+            allLoadedEvents.Add(loaded);
+            eventMap.Add(key, allLoadedEvents.Count - 1);
         }
     }
 }
