@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Reads story events from XML files in the Events folder, using a name-to-file manifest built
@@ -147,9 +148,13 @@ public class EventXMLParser {
                 }
             }
             else if (eData.Name == "initial_drawer_delay") {
-                // Unlike the TryParse calls elsewhere, float.Parse throws on malformed text and
-                // follows the current culture's decimal separator.
-                return_event.drawer_delay = float.Parse(eData.InnerText);
+                // Read with the invariant culture's decimal separator. Malformed text keeps the
+                // default.
+                float delay;
+                if (float.TryParse(eData.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out delay))
+                {
+                    return_event.drawer_delay = delay;
+                }
             }
         }
 
