@@ -110,7 +110,8 @@ public class FocusFiller : MonoBehaviour
                     {
                         worldScaleToFit = imageBounds;
                     }
-                    Vector2 size = sprite.bounds.size;
+                    Vector2 size = Vector3.Scale(sprite.sprite.bounds.size, sprite.transform.lossyScale);
+                    size = new Vector2(Mathf.Abs(size.x), Mathf.Abs(size.y));
                     if (size.y < size.x)
                     {
                         float scale = worldScaleToFit.x / size.x;
