@@ -132,6 +132,9 @@ public class FunctionTrigger : MonoBehaviour {
 					j++;
 				}
 			}
+			if(currentIndex >= tempList.Length){
+				currentIndex = 0;
+			}
 			functionList = tempList;			
 		}
 	}
