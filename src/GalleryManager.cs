@@ -156,8 +156,7 @@ public class GalleryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Always instantiates a full new set of pages; pages already in the array are overwritten, not
-    /// destroyed.
+    /// Always instantiates a full new set of pages; GetPage destroys the old set before calling it.
     /// </summary>
     void InitializePages()
     {
@@ -304,7 +303,7 @@ public class GalleryManager : MonoBehaviour
         }
 
         // figure out our page
-        int newPage = Mathf.FloorToInt((currentSearch[currentEntry] / entriesPerPage));
+        int newPage = Mathf.FloorToInt((currentEntry / entriesPerPage));
         // Moves at most one page per call, which holds because each advance steps to a single
         // adjacent unlocked entry.
         if (newPage < currentPage)
@@ -433,8 +432,19 @@ public class GalleryManager : MonoBehaviour
             }
         }
         // if we're here, we need to load new pages
+        for (int i = 0; i < pages.Length; i++)
+        {
+            Destroy(pages[i].gameObject);
+        }
         currentPage = pageNum;
         InitializePages();
+        if (isFullscreen)
+        {
+            // The shown picture's page was rebuilt, so its new instance takes over the fullscreen view.
+            GalleryPageEntity current = GetEntity(currentEntry);
+            current.isFullscreen = true;
+            current.fullscreenPercent = 1.0f;
+        }
         return GetPage(pageNum);
     }
 
@@ -444,6 +454,11 @@ public class GalleryManager : MonoBehaviour
         // A negative entryNum, such as -1 for no neighbour, leaves a negative remainder here,
         // which the check below turns into null.
         int entry = entryNum % entriesPerPage;
+        // Only the shown picture loads pages; a neighbour outside them would move the window off it.
+        if (entryNum != currentEntry && !pages.Any(p => p.pageNum == page))
+        {
+            return null;
+        }
         GalleryPage pageGO = GetPage(page);
 
         if (pageGO == null || entry < 0 || entry >= pageGO.pageElements.Length) // Can technically return pages[0], which isn't the right entry, so check pageNum
