@@ -156,9 +156,9 @@ public class GalleryPageEntity : MonoBehaviour
 
 		animatedHolder.SetActive(false);
 		animatedRenderer.isActive = false;
-		// Destruction waits the same half second; a new AddAnimation within that delay overwrites
-		// animationObject, and the pending call then destroys the new instance.
-		Invoke("DestroyAnimation", .5f);
+		// Destruction waits the same half second and targets the current instance, so a new
+		// AddAnimation within that delay keeps its own animationObject.
+		Destroy(animationObject, .5f);
 	}
 
 	void DestroyAnimation()
