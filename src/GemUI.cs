@@ -174,6 +174,12 @@ public class GemUI : MonoBehaviour
         }
     }
     bool isFading = false;
+
+    private void OnDisable()
+    {
+        // Deactivation stops any running fade, so the next request may start a new one.
+        isFading = false;
+    }
     /// <summary>
     /// Fades the sigil in then out over duration, coloured fail above the player's grade, success
     /// below it, and mid within it unless intuition was used.
@@ -202,9 +208,9 @@ public class GemUI : MonoBehaviour
             if (usingIntuition)
             {
 
-                // With intuition a requirement in the band succeeds only if it is not below the
+                // With intuition a requirement in the band succeeds only if it is not above the
                 // exact value.
-                if ((amount < PlayerAttributes.Instance.GetAttribute(gemAttribute)))
+                if ((amount > PlayerAttributes.Instance.GetAttribute(gemAttribute)))
                 {
                     requirementDisplayMat.color = failColor;
                     glow.color = failColor;
