@@ -195,6 +195,9 @@ public class HealthManager:MonoBehaviour {
 				if (prey.HasAbility("IMMUNE_TO_FIRE")) {
 					damage = 0;
 				}
+				if (status == null) {
+					status = GetComponent<StatusEffectsManager>();
+				}
 				if (status.HasEffect("DARKSPINE_IMMUNITY")) {
 					damage = 0;
 				}
