@@ -177,9 +177,9 @@ public class HuntingBackground : MonoBehaviour
 			Vector3 scaleDiff = combat_scale_max - combat_scale_min;
 			Vector3 positionDiff = combat_position_max - combat_position_min;
 			transform.localScale = combat_scale_max  - (scaleDiff * ( multiplier / denominator ));
-			// The position moves from combat_position_min away along (max - min), while the scale
+			// The position moves from combat_position_max toward combat_position_min, while the scale
 			// shrinks from combat_scale_max toward combat_scale_min.
-			transform.localPosition = combat_position_min - (positionDiff * ( multiplier / denominator ));
+			transform.localPosition = combat_position_max - (positionDiff * ( multiplier / denominator ));
 			// A zero scaleChange is derived once from the x axis, so that objectScales reaches
 			// min.x/max.x at full size. For example, max 1 and min 0.6 give scaleChange 0.4, and
 			// objectScales 0.6 at full size.
@@ -188,7 +188,7 @@ public class HuntingBackground : MonoBehaviour
 			}
 
 			objectScales = 1 - (scaleChange * (multiplier / denominator));
-		} else if( currentSize < maxSize ) {
+		} else if( maxSize < sizeThreshold && currentSize < maxSize ) {
 			transform.localScale = combat_scale_max;
 			transform.localPosition = combat_position_max;
 			objectScales = 1.0f;
