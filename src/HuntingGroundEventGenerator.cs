@@ -176,6 +176,9 @@ public class HuntingGroundEventGenerator : MonoBehaviour {
             }
             else {
                 string preyID = PlayerAttributes.Instance.GetAttributeString("TEMP_SCENT_" + i);
+                if(string.IsNullOrEmpty(preyID)){
+                    continue;
+                }
 
                 selectPreyFab = Resources.Load(ResourceCalls.Prey(preyID)) as GameObject;
                 selectPreyFab.GetComponent<PreyInformation>().Load();
@@ -204,8 +207,8 @@ public class HuntingGroundEventGenerator : MonoBehaviour {
         preySelectionEvent.options[scents + 1].option_destinations[0].influences[0].stat_influence = 0;
         preySelectionEvent.options[scents+1].option_destinations[0].influences[0].stat_behavior = EventOptionStatInfluence.InfluenceType.Set;
 
-        // Set only after every option is built. The reread branch depends on each TEMP_SCENT_i
-        // having been stored in this pass.
+        // Set only after every option is built. The reread branch rebuilds each option from its
+        // stored TEMP_SCENT_i and skips one that no roll stored.
         PlayerAttributes.Instance.SetAttribute("TEMP_SCENTS_GENERATED", 1);
     }
 

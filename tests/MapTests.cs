@@ -225,6 +225,15 @@ public class MapTests : HostTest
     }
 
     [Fact]
+    public void AGroundWhoseScentRollsFindNoPreyShowsItsStageAgainAfterAHunt()
+    {
+        GameHost host = ToTheMap();
+        HuntingGroundDataHolder.Instance.GetData("forest").possiblePreyList = new HuntingGroundEventGenerator.PreyListEntry[0];
+        Hunt(host);
+        Assert.Contains("Retire for this Sun.", host.Screen());
+    }
+
+    [Fact]
     public void TheDaysRecoverAGroundsDepletion()
     {
         GameHost host = ToTheMap();
