@@ -217,9 +217,13 @@ public class LabyrinthRoom
                 ls.option = option;
                 ls.Initialize();
             }
-            else
+            else if (final_choose != child)
             {
                 final_choose.SetActive(false);
+            }
+            else
+            {
+                final_choose.GetComponent<Collider2D>().enabled = false;
             }
         }
         
