@@ -15,22 +15,19 @@ public class LightFlickerCurve : MonoBehaviour
 
 	private IEnumerator FadeOut()
 	{
-		// t is static, shared by every instance, so starting one resets the fade of all running
-		// ones.
-		LightFlickerCurve.t = 0f;
+		// t is local to this coroutine, so each instance keeps its own fade time.
+		float t = 0f;
 		// Runs until the time of the curve's last key; an empty curve would fail on this index.
-		while (LightFlickerCurve.t < this.fade_curve.keys[this.fade_curve.length - 1].time)
+		while (t < this.fade_curve.keys[this.fade_curve.length - 1].time)
 		{
-			this.TransitionMaterial.SetColor("_TintColor", new Color(this.TransitionMaterial.GetColor("_TintColor").r, this.TransitionMaterial.GetColor("_TintColor").g, this.TransitionMaterial.GetColor("_TintColor").b, this.fade_curve.Evaluate(LightFlickerCurve.t)));
-			LightFlickerCurve.t += Time.deltaTime;
+			this.TransitionMaterial.SetColor("_TintColor", new Color(this.TransitionMaterial.GetColor("_TintColor").r, this.TransitionMaterial.GetColor("_TintColor").g, this.TransitionMaterial.GetColor("_TintColor").b, this.fade_curve.Evaluate(t)));
+			t += Time.deltaTime;
 			yield return new WaitForSeconds(0.01f);
 		}
 		yield break;
 	}
 
 	public Material TransitionMaterial;
-
-	private static float t = 0f;
 
 	public AnimationCurve fade_curve;
 }
