@@ -139,7 +139,8 @@ public class LocationDisplayElement : MonoBehaviour
         Color startColor = new Color(1, 1, 1, 0);
         // The end color keeps the sprite's current tint at full alpha, so a ground colored in
         // Start keeps its color after popping in.
-        Color endColor = new Color(1, 1, 1, 1) * GetComponent<SpriteRenderer>().color;
+        Color endColor = GetComponent<SpriteRenderer>().color;
+        endColor.a = 1f;
 
         SpriteRenderer sr = GetComponent<SpriteRenderer>();
 
