@@ -30,10 +30,10 @@ public class MeritScreenManager : MonoBehaviour
         float where_earth = PlayerAttributes.Instance.GetAttribute("RAW_EARTH") / 10.0f;
         float where_air = PlayerAttributes.Instance.GetAttribute("RAW_AIR") / 10.0f; ;
 
-        elements.text = "<color red>You have achieved " + ((where_fire < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_fire)])) + " grade of Mastery in the Fire Element.\n";
-        elements.text += "<color blue>You have achieved " + ((where_water < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_water)])) + " grade of Mastery in the Water Element.\n";
-        elements.text += "<color green>You have achieved " + ((where_earth < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_earth)])) + " grade of Mastery in the Earth Element.\n";
-        elements.text += "<color grey>You have achieved " + ((where_air < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_air)])) + " grade of Mastery in the Air Element.\n";
+        elements.text = "<color=red>You have achieved " + ((where_fire < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_fire)])) + " grade of Mastery in the Fire Element.\n";
+        elements.text += "<color=blue>You have achieved " + ((where_water < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_water)])) + " grade of Mastery in the Water Element.\n";
+        elements.text += "<color=green>You have achieved " + ((where_earth < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_earth)])) + " grade of Mastery in the Earth Element.\n";
+        elements.text += "<color=grey>You have achieved " + ((where_air < 1) ? "no" : ("the " + numericDescriptors[Mathf.FloorToInt(where_air)])) + " grade of Mastery in the Air Element.\n";
         
 
         // Treasure Masteries
