@@ -198,10 +198,9 @@ public class MessageManager : MonoBehaviour {
 
             tint_color = tint_color == null ? Color.white : tint_color;
             this.tint_color = tint_color;
-            // This constructor always stores zero preferred sizes; the preferred_x and preferred_y
-            // parameters are not stored.
-            this.preferred_x = 0;
-            this.preferred_y = 0;
+            // This constructor stores the given preferred_x and preferred_y sizes.
+            this.preferred_x = preferred_x;
+            this.preferred_y = preferred_y;
             this.image_path = imagePath;
             this.highlight_path = highlightPath;
         }
@@ -619,7 +618,7 @@ public class MessageManager : MonoBehaviour {
             if (!startcountdown) {
                 // Auto-scroll waits until the stick position is reached, then pauses 1 s before
                 // drifting down at auto_scroll_amount per second.
-                if (stick_to_bottom && Mathf.Abs(scrolled_position - where_to_stick) < 0.009f) {
+                if (stick_to_bottom && Mathf.Abs(scrolled_position + padding_below_panel_separator - where_to_stick) < 0.009f) {
                     this.startcountdown = true;
                     scrollcountdown = 1f;
                 }
