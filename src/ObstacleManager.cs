@@ -257,7 +257,7 @@ public class ObstacleManager : MonoBehaviour
             renSpot.material.SetFloat("_Level", percent);
             // Lerp clamps t to 1, so with fadeTime above 1 the flash is already clear before
             // percent reaches 1.
-            renFlash.color = Color.Lerp(new Color(1, 0, 0, 1), new Color(1, 1, 1, 0), percent * fadeTime);
+            renFlash.color = Color.Lerp(new Color(1, 0, 0, 1), new Color(1, 1, 1, 0), Mathf.Max(percent * fadeTime, percent));
             if (percent < camShakePercent)
             {
                 cam.transform.localEulerAngles = new Vector3(Random.Range(-camShakeMax, camShakeMax),
