@@ -59,9 +59,9 @@ public class ParticleOutline : MonoBehaviour
             }
 		} else {
             BoxCollider2D box = GetComponent<BoxCollider2D>();
-            // Box bounds are world-space, unlike polygon points, which are local to the collider.
-            maxBound = box.bounds.max;
-            minBound = box.bounds.min;
+            // Box corners are taken in the collider's local space, like polygon points.
+            maxBound = box.offset + box.size / 2;
+            minBound = box.offset - box.size / 2;
 
             colliderBoundPoints = new Vector2[4];
 
