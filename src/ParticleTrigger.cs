@@ -80,7 +80,10 @@ public class ParticleTrigger : MonoBehaviour {
 
 			cachedValue = Attributes.GetAttribute (playerAttribute);
 			if (cachedValue <= 0 && deleteOnZero) {
-				StartCoroutine (TriggerChange (0, true));
+				if (effect != null)
+					StopCoroutine (effect);
+				effect = StartCoroutine (TriggerChange (0, true));
+				return;
 			}
 
 			// The raw attribute is the curve's time input. Example: min 5, max 25, curve gives
