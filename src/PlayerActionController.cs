@@ -468,9 +468,9 @@ public class PlayerActionController : MonoBehaviour
         treasureButton.GetComponent<BoxCollider>().enabled = true;
         scene = "categories";
 
-        // Treasure is blocked when removed, or when disallowed unless
+        // Treasure is blocked when removed, when disallowed, or when
         // DISABLE_COMBAT_CATEGORY_TREASURE is nonzero.
-        bool state = !(removedCategories.Contains("TREASURE") || (disallowedCategories.Contains("TREASURE") && PlayerAttributes.Instance.GetAttribute("DISABLE_COMBAT_CATEGORY_TREASURE") == 0));
+        bool state = !(removedCategories.Contains("TREASURE") || disallowedCategories.Contains("TREASURE") || PlayerAttributes.Instance.GetAttribute("DISABLE_COMBAT_CATEGORY_TREASURE") != 0);
 
 
         if(GetActionsByCategory("TREASURE").Count == 0)
