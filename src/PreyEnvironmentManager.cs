@@ -582,6 +582,7 @@ public class PreyEnvironmentManager : MonoBehaviour
             string[] split = uid.Split(new char[] { '_' }, 2);
             this.ZoneId = int.Parse(split[0]);
             this.ZonePreyName = split[1];
+            this.uniqueId = SetUniqueId();
             groundName = string.Empty;
             depletionLevel = 0;
             permanentDepletionLevels = 0;
