@@ -127,10 +127,10 @@ public class RenderedImageEffect : MonoBehaviour {
 
 	void Update () {
 		if (EffectMaterial != null && !initOnly) {
-			// Unless initOnly, a fresh copy is built every frame so edits to floats, including
+			// Unless initOnly, the copy made in Start is updated every frame so edits to floats, including
 			// LerpFloat writes, reach the camera. A value set directly through UpdateFloat(name,
-			// value) is replaced on the next frame.
-			Material mat = new Material (EffectMaterial);
+			// value) is replaced on the next frame when the name is listed in floats.
+			Material mat = effect.EffectMaterial != null ? effect.EffectMaterial : new Material (EffectMaterial);
 
 			foreach (MaterialTexture texture in textures) {
 				mat.SetTexture (texture.name, texture.texture);
