@@ -70,9 +70,10 @@ public class RippleController : MonoBehaviour {
 		if (mat == null) return;
 
 		if (useRendererColor) {
-			// The colour is read from a SpriteRenderer. Start clears useRendererColor only when
-			// there is no Renderer at all.
-			mat.SetColor("_Color", GetComponent<SpriteRenderer>().color);
+			// The colour is read from a SpriteRenderer; without one (a mesh renderer, say) the
+			// color field is used. Start clears useRendererColor only when there is no Renderer at all.
+			SpriteRenderer spriteRend = GetComponent<SpriteRenderer>();
+			mat.SetColor("_Color", spriteRend != null ? spriteRend.color : color);
 		} else {
 			mat.SetColor("_Color", color);
 		}
