@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,11 +43,12 @@ public static class SaveAndLoad
             object loaded = null;
             try
             {
+                bf.Binder = new SaveFileBinder();
                 loaded = bf.Deserialize(file);
             }
             catch
             {
-                /// if this is a new version, just load a blank file
+                /// if this is a new version, or holds a type no save is made of, just load a blank file
                 loaded = new object();
             }
             file.Close();
@@ -243,6 +245,7 @@ public static class SaveAndLoad
         if (File.Exists(Application.persistentDataPath + DEFAULT_GLOBAL_PATH))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveFileBinder();
             FileStream file = File.Open(Application.persistentDataPath + DEFAULT_GLOBAL_PATH, FileMode.Open);
             GlobalData global_data = (GlobalData)bf.Deserialize(file);
             file.Close();
@@ -268,6 +271,7 @@ public static class SaveAndLoad
         if (File.Exists(Application.persistentDataPath + DEFAULT_SETTINGS_PATH))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveFileBinder();
             FileStream file = File.Open(Application.persistentDataPath + DEFAULT_SETTINGS_PATH, FileMode.Open);
             UserSettings userSettings = (UserSettings)bf.Deserialize(file);
             file.Close();
@@ -299,6 +303,51 @@ public static class SaveAndLoad
     public static float TimeSinceLastSave()
     {
         return Time.time - timeOfLastSave;
+    }
+
+    /// <summary>
+    /// Only resolves types that a save file is made of.
+    /// </summary>
+    private sealed class SaveFileBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type t = Type.GetType(typeName + ", " + assemblyName);
+            if (t == null || !IsAllowedType(t))
+            {
+                throw new SerializationException("Unexpected type in save file: " + typeName);
+            }
+            return t;
+        }
+
+        private static bool IsAllowedType(Type t)
+        {
+            if (t.IsArray)
+            {
+                return IsAllowedType(t.GetElementType());
+            }
+            if (t.IsGenericType)
+            {
+                foreach (Type arg in t.GetGenericArguments())
+                {
+                    if (!IsAllowedType(arg))
+                    {
+                        return false;
+                    }
+                }
+                t = t.GetGenericTypeDefinition();
+            }
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(DateTime) || t == typeof(decimal))
+            {
+                return true;
+            }
+            if (t.Assembly == typeof(SaveFile).Assembly)
+            {
+                return true;
+            }
+            return t == typeof(Hashtable) || t == typeof(List<>) || t == typeof(Dictionary<,>) || t == typeof(KeyValuePair<,>)
+                || (t.Namespace == "System.Collections.Generic" && t.Name.EndsWith("EqualityComparer`1"));
+        }
     }
 
 }
