@@ -27,12 +27,14 @@ public class SigilEnterIntro : MonoBehaviour {
 	Vector3 previousOffset;
 	public UnityEvent onDrawComplete;
 	bool invokedEvent;
+	bool appliedFadeOut;
 	public bool shouldMove;
 
 
 	void Awake()
 	{
 		ren = GetComponent<Renderer>();
+		appliedFadeOut = fadeOut;
 		if (drawinMat != null && drawoutMat != null)
 		{
 			if (fadeOut)
@@ -63,9 +65,10 @@ public class SigilEnterIntro : MonoBehaviour {
 
 	void Update()
 	{
-		// Setting the material each frame makes a change of fadeOut switch shaders right away.
-		if (drawinMat != null && drawoutMat != null)
+		// Setting the material when fadeOut changes makes it switch shaders right away.
+		if (drawinMat != null && drawoutMat != null && fadeOut != appliedFadeOut)
 		{
+			appliedFadeOut = fadeOut;
 			if (fadeOut)
 			{
 				ren.material = drawoutMat;
