@@ -114,7 +114,7 @@ public class SpriteFade : MonoBehaviour
                     return -1;
                 }
             }
-            else return (Mathf.FloorToInt(floatVal - attributeAmount));
+            else return (Mathf.Max(0, Mathf.FloorToInt(floatVal - attributeAmount)));
         }
         else
         {
