@@ -178,8 +178,8 @@ public class StatDistributionHandler : MonoBehaviour {
 
     public void IncreaseStat(string statName) {
         if (CanIncreaseStat(statName)) {
-            // The stat changes at once but the pool changes only after a delay, so checks in
-            // between still see the old pool.
+            // The stat changes at once but the pool changes only after a delay, so
+            // CanIncreaseStat counts the points already committed instead of the pool.
             resultStatValues[statName] += pointsPerClick;
            
             StartCoroutine(DoStatChange(statName, true, resultStatValues[statName], pointTransferToWaitTime));
@@ -201,7 +201,11 @@ public class StatDistributionHandler : MonoBehaviour {
     }
 
     public bool CanIncreaseStat(string statName) {
-        if (pointsToDistribute >= pointsPerClick) {
+        int committed = 0;
+        foreach (KeyValuePair<string, int> kvp in resultStatValues) {
+            committed += kvp.Value - minStatValues[kvp.Key];
+        }
+        if (maxPoints - committed >= pointsPerClick) {
             // The cap is measured above the global bonus, so a stat may reach maximumCap plus its
             // bonus.
             if (resultStatValues[statName] >= maximumCap + bonusFromGlobals[statName]) {

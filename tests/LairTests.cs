@@ -249,6 +249,19 @@ public class LairTests : HostTest
     }
 
     [Fact]
+    public void QuickRaisesSpendOnlyThePoolAndTheDistributionStillFinishes()
+    {
+        GameHost host = EnterStatDistribution();
+        float earth = PlayerAttributes.Instance.GetAttribute("EARTH");
+        StatDistributionHandler handler = GameObject.Find("EARTH").GetComponentInParent<StatDistributionHandler>();
+        for (int i = 0; i < 4; i++) handler.IncreaseStat("EARTH");
+        Do(host, "wait 1");
+        Assert.Equal(earth + 3f, PlayerAttributes.Instance.GetAttribute("EARTH"));
+        Click(host, "Finish");
+        Assert.Contains("Morning light reaches into the den.", host.Screen());
+    }
+
+    [Fact]
     public void TheDiamondStopsPulsingOnceThePointsAreSpent()
     {
         GameHost host = EnterStatDistribution();
