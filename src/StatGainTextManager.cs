@@ -133,7 +133,7 @@ public class StatGainTextManager : MonoBehaviour {
                 if (statsToWatch.Find(x => x.statName == "RAW_" + stat) != null) {
                     changedAttributes.Add(stat);
                     if (miniPlayerAttributes.Contains(stat)) {
-                        int current_value = (int)miniPlayerAttributes[stat];
+                        float current_value = (float)miniPlayerAttributes[stat];
                         miniPlayerAttributes[stat] = current_value - extraGains[stat];
                     }
                 }
