@@ -403,9 +403,10 @@ public class StatusEffectsManager : MonoBehaviour
         }
         aE.effectName = effectName;
         // The watched stat is TEMP_PERMANENT but its start value is read from RAW_TEMP_PERMANENT;
-        // checkAbove stays false, so the effect ends once TEMP_PERMANENT is at or below the
+        // checkAbove is set, so the effect ends only once TEMP_PERMANENT reaches the
         // threshold.
         aE.statToCheck = "TEMP_PERMANENT";
+        aE.checkAbove = true;
         aE.finalCheckValue = PlayerAttributes.Instance.GetAttribute("RAW_TEMP_PERMANENT") + 100;
         int index = effects.FindIndex(x => x.effectName == effectName);
         if(index == -1)
@@ -633,7 +634,7 @@ public class StatusEffectsManager : MonoBehaviour
     ///<summary>Used with arguments to status effect descriptions.</summary>
     public string ReplaceArguments(string desc, string args)
     {
-        if(args == string.Empty)
+        if(string.IsNullOrEmpty(args))
             return desc;
         
         // "[ARGUMENTS n]" takes the n-th piece when split on ';', and "[ARGUMENTS]" takes the
