@@ -181,7 +181,7 @@ public class SwipeMovement : MonoBehaviour
                 }
             }
         }
-        else if( (leftButton || rightButton) && cooldown > 0)
+        else if (leftButton || rightButton)
         {
             leftButton = false;
             rightButton = false;
