@@ -123,9 +123,15 @@ public class TerrainManager : MonoBehaviour
         UpdateTerrain(zOffset);
     }
 
+    private Coroutine rateRoutine;
+
     public void UpdateMovementRate(float newRate)
     {
-        StartCoroutine(LerpRate(movementRate, newRate));
+        if (rateRoutine != null)
+        {
+            StopCoroutine(rateRoutine);
+        }
+        rateRoutine = StartCoroutine(LerpRate(movementRate, newRate));
     }
 
 
@@ -163,7 +169,7 @@ public class TerrainManager : MonoBehaviour
 
     /// <summary>
     /// Eases the rate over about one second. If UpdateMovementRate is called again before this
-    /// finishes, both coroutines write movementRate at the same time.
+    /// finishes, the earlier coroutine is stopped and the new one eases from the current rate.
     /// </summary>
     IEnumerator LerpRate(float from, float to)
     {
