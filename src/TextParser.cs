@@ -372,7 +372,7 @@ public class TextParser : MonoBehaviour
                 .Replace(inner_body.Substring(animation_type.Length).Trim(), @"\s+", " ").Split(' ');
 
             // check if it is an ending tag
-            if (animation_type.Substring(0, 1) == "/")
+            if (animation_type.StartsWith("/"))
             {
                 animation_type = animation_type.Substring(1);
 

@@ -326,4 +326,13 @@ public class StoryTests : HostTest
         Assert.Same(first, GlobalAttributes.Instance);
         Assert.Equal(1f, GlobalAttributes.Instance.GetAttribute("TALE_TOLD"));
     }
+
+    [Fact]
+    public void AMessageWithALoneLessThanSignIsStillSet()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        MessageManager.Instance.AddMessage(new MessageManager.MessageType("The stag stands < 3 paces away."));
+        Assert.Contains("The stag stands", host.Screen());
+    }
 }
