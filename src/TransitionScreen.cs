@@ -310,8 +310,10 @@ public class TransitionScreen : MonoBehaviour {
 			t += Time.deltaTime;
 			yield return new WaitForEndOfFrame();
 		}
-		clickBlocker.SetActive(false);
-		currentState = TransitionState.NoTransition;
+		if (f != FadeDirection.FadeOut) {
+			clickBlocker.SetActive(false);
+			currentState = TransitionState.NoTransition;
+		}
 	}
 
 	// just fade to clear
@@ -446,7 +448,7 @@ public class TransitionScreen : MonoBehaviour {
 				}
 			}
 
-			if (fadeOutOld) {
+			if (fadeOutOld && t_local < fadeEndTime) {
 				foreach (Renderer t in oldRenderers) {
 					// Moves 5% of the remaining way each frame, so speed depends on frame rate.
 					// After 20 frames, about 36% of the starting alpha is left.
@@ -463,12 +465,18 @@ public class TransitionScreen : MonoBehaviour {
 				}
 			}
 
-			// From this point on, the old objects are destroyed and both fades stop, whatever
-			// alpha they have reached.
+			// From this point on, the old objects are destroyed and both fades stop. The new
+			// renderers are set to their recorded alpha.
 			if (t_local >= fadeEndTime) {
 				DestroyImmediate(oldObject);
 				DestroyImmediate(oldBackground);
 				fadeOutOld = false;
+				if (fadeInNew) {
+					for (int i = 0; i < newRenderers.Length; i++) {
+						Renderer r = newRenderers[i];
+						r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, newEndingAlpha[i]);
+					}
+				}
 				fadeInNew = false;
 			}
 
@@ -542,7 +550,7 @@ public class TransitionScreen : MonoBehaviour {
 				}
 			}
 
-			if (fadeOutOld) {
+			if (fadeOutOld && t_local < fadeEndTime) {
 				foreach (Renderer t in oldRenderers) {
 					t.material.color = new Color(t.material.color.r, t.material.color.g, t.material.color.b,
 						Mathf.Lerp(t.material.color.a, 0, 0.05f));
@@ -561,6 +569,12 @@ public class TransitionScreen : MonoBehaviour {
 				DestroyImmediate(oldObject);
 				DestroyImmediate(oldBackground);
 				fadeOutOld = false;
+				if (fadeInNew) {
+					for (int i = 0; i < newRenderers.Length; i++) {
+						Renderer r = newRenderers[i];
+						r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, newEndingAlpha[i]);
+					}
+				}
 				fadeInNew = false;
 			}
 

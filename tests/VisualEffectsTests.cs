@@ -37,4 +37,22 @@ public class VisualEffectsTests : HostTest
         Assert.False(queue.isEnteredVisually);
         Assert.False(queue.hasQueue);
     }
+
+    [Theory]
+    [InlineData(TransitionScreen.TransitionType.CrossFade)]
+    [InlineData(TransitionScreen.TransitionType.BlurredCrossFade)]
+    public void ACrossfadeGivenItsNewPictureLateEndsWithThePictureFullyShown(TransitionScreen.TransitionType type)
+    {
+        GameHost host = Run();
+        EventChanger.Instance.prefab_to_load = new GameObject("Old").AddComponent<SpriteRenderer>().gameObject;
+        EventChanger.Instance.image_to_load = null;
+        TransitionScreen.Instance.Transition(type);
+        host.Command("wait 1");
+        SpriteRenderer picture = new GameObject("New").AddComponent<SpriteRenderer>();
+        EventChanger.Instance.prefab_to_load = picture.gameObject;
+        TransitionScreen.Instance.GrabNewObjectFromEventChanger();
+        host.Command("wait 2");
+        Assert.Equal(TransitionScreen.TransitionState.NoTransition, TransitionScreen.Instance.GetTransitionState());
+        Assert.Equal(1f, picture.material.color.a);
+    }
 }
