@@ -99,6 +99,7 @@ public class TreasureGainManager : MonoBehaviour
 	{
 		if (canSkip)
 		{
+			canSkip = false;
 			if (drawer != null)
             {
                 drawer.Enter(0.5f);
