@@ -94,7 +94,7 @@ public class TreasureManager : MonoBehaviour
 		TreasureManager.TreasureInformation treasureInformation = this.GetTreasureInformation(attribute_id);
 		treasureInformation.ApplyCostsOn(TreasureManager.TreasureInformation.CostFrequency.OnRemove);
 		// The prefix is stripped first so "TREASURE_X" and "X" both write to TREASURE_X.
-		attribute_id = this.AssertAttributeFormatting("TREASURE_" + attribute_id);
+		attribute_id = this.AssertAttributeFormatting(attribute_id);
 		PlayerAttributes.Instance.SetAttribute("TREASURE_" + attribute_id, Mathf.Max(0f, this.HasTreasure(attribute_id) - amount));
 	}
 
