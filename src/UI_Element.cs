@@ -30,7 +30,7 @@ public class UI_Element : MonoBehaviour
 	{
         animation_queue = GetComponent<AnimationQueue>();
         if(animation_queue == null) {
-            animation_queue = GetComponent<AnimationQueue>();
+            animation_queue = GetComponentInParent<AnimationQueue>();
             parentqueue = true;
         }
 
@@ -49,11 +49,12 @@ public class UI_Element : MonoBehaviour
         if (attributeTrigger != string.Empty)
         {
             attributes = PlayerAttributes.Instance;
-            // The cache starts at 0, so start activation is judged as if the attribute were 0, and
-            // Update then picks up the real value.
+            // The cache starts at 0, so without activateOnStart Update picks up the real value on
+            // the first frame; with it, start activation is judged on the current value.
             cachedVal = 0;
             if (activateOnStart)
             {
+                cachedVal = attributes.GetAttribute(attributeTrigger);
                 if (useSpecifiedValue)
                 {
                     Activate(cachedVal == attributeValue);
@@ -118,8 +119,8 @@ public class UI_Element : MonoBehaviour
             return;
 
 
-		// Enter and Exit go to the nearest AnimationQueue on this object or a parent, and only
-		// when no animation is already queued.
+		// Enter and Exit go only to a queue on this object, never to a parent's (a child such as a
+		// message's highlight must not open or close its parent), and only when none is queued.
 		if(canUse && !animation_queue.hasQueue && !parentqueue)
 		{
 			if(isActive)
