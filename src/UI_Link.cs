@@ -211,15 +211,15 @@ public class UI_Link : MonoBehaviour {
 			this.transform.localPosition = new Vector3 (this.transform.localPosition.x, this.transform.localPosition.y, linked);
 			break;
 		case LinkOption.LocalXRotation:
-			// The other two arguments are quaternion components, not Euler angles, so the
-			// untouched axes are not kept as the same angles.
-			this.transform.localRotation = Quaternion.Euler (linked, this.transform.localRotation.y, this.transform.localRotation.z);
+			// The other two arguments are the current Euler angles, so the
+			// untouched axes are kept as the same angles.
+			this.transform.localRotation = Quaternion.Euler (linked, this.transform.localRotation.eulerAngles.y, this.transform.localRotation.eulerAngles.z);
 			break;
 		case LinkOption.LocalYRotation:
-			this.transform.localRotation = Quaternion.Euler (this.transform.localRotation.x, linked, this.transform.localRotation.z);
+			this.transform.localRotation = Quaternion.Euler (this.transform.localRotation.eulerAngles.x, linked, this.transform.localRotation.eulerAngles.z);
 			break;
 		case LinkOption.LocalZRotation:
-			this.transform.localRotation = Quaternion.Euler (this.transform.localRotation.x, this.transform.localRotation.y, linked);
+			this.transform.localRotation = Quaternion.Euler (this.transform.localRotation.eulerAngles.x, this.transform.localRotation.eulerAngles.y, linked);
 			break;
 		case LinkOption.WorldXPosition:
 			this.transform.position = new Vector3 (linked , this.transform.position.y, this.transform.position.z);
@@ -231,13 +231,13 @@ public class UI_Link : MonoBehaviour {
 			this.transform.position = new Vector3 (this.transform.position.x, this.transform.position.y, linked);
 			break;
 		case LinkOption.WorldXRotation:
-			this.transform.rotation = Quaternion.Euler (linked, this.transform.rotation.y, this.transform.rotation.z);
+			this.transform.rotation = Quaternion.Euler (linked, this.transform.rotation.eulerAngles.y, this.transform.rotation.eulerAngles.z);
 			break;
 		case LinkOption.WorldYRotation:
-			this.transform.rotation = Quaternion.Euler (this.transform.rotation.x, linked, this.transform.rotation.z);
+			this.transform.rotation = Quaternion.Euler (this.transform.rotation.eulerAngles.x, linked, this.transform.rotation.eulerAngles.z);
 			break;
 		case LinkOption.WorldZRotation:
-			this.transform.rotation = Quaternion.Euler (this.transform.rotation.x, this.transform.rotation.y, linked);
+			this.transform.rotation = Quaternion.Euler (this.transform.rotation.eulerAngles.x, this.transform.rotation.eulerAngles.y, linked);
 			break;
 		case LinkOption.XScale:
 			this.transform.localScale = new Vector3 (linked, this.transform.localScale.y, this.transform.localScale.z);
