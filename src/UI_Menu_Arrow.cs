@@ -21,16 +21,21 @@ public class UI_Menu_Arrow : MonoBehaviour {
 	}
 	
 	void OnMouseEnter () {
+		// The arrows are shared by the menu's entries, so every entry moving them is stopped.
+		foreach (UI_Menu_Arrow entry in FindObjectsOfType (typeof (UI_Menu_Arrow))) {
+			if (entry.arrowLeft == arrowLeft)
+				entry.StopAllCoroutines ();
+		}
 		StartCoroutine (ScaleArrows ());
 	}
 	IEnumerator ScaleArrows(){
 		float t = 0f;
 		Vector3 left = arrowLeft.transform.position;
 		Vector3 right = arrowRight.transform.position;
-		// The loop ends only when the left arrow lands exactly on the collider's minimum corner,
-		// while it is steered to 0.3 left of that corner; each hover also starts another coroutine
-		// alongside any still running.
-		while (arrowLeft.transform.position != GetComponent<BoxCollider>().bounds.min) {
+		// The loop ends when the left arrow lands 0.3 left of the collider's minimum corner,
+		// at the collider's centre height; each hover first stops every coroutine still
+		// moving these arrows.
+		while (arrowLeft.transform.position != new Vector3 (GetComponent<BoxCollider>().bounds.min.x - .3f, GetComponent<BoxCollider>().bounds.center.y, left.z)) {
 			left.x = Mathf.Lerp (left.x, GetComponent<BoxCollider>().bounds.min.x - .3f, t);
 			right.x = Mathf.Lerp (right.x, GetComponent<BoxCollider>().bounds.max.x + .3f, t);
 			left.y = Mathf.Lerp (left.y, GetComponent<BoxCollider>().bounds.center.y, t);
