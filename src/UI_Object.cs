@@ -162,6 +162,11 @@ public class UI_Object : MonoBehaviour
 				tmp.faceColor = LerpColor(tmp.faceColor, fromColor, toColor, colorCurve.Evaluate(0));
 				tmp.color = LerpColor(tmp.color, fromColor, toColor, colorCurve.Evaluate(0));
 			}
+
+			if (materialFloats.Length > 0)
+			{
+				material = GetComponent<Renderer>().material;
+			}
 		}
 		else if (GetComponent<Renderer>() != null)
 		{
@@ -424,9 +429,9 @@ public class UI_Object : MonoBehaviour
 			}
 			else
 			{
-				// Converts the target's world position into this object's own local space before
-				// the lerp.
-				targetPosition = transform.worldToLocalMatrix * target.transform.position;
+				// Converts the target's world position into the parent's space, the space of
+				// localPosition, before the lerp.
+				targetPosition = transform.parent != null ? transform.parent.InverseTransformPoint(target.transform.position) : target.transform.position;
 				Vector3 inputPosition = new Vector3(positonOffsetX, positonOffsetY, positonOffsetZ);
 
 				transform.localPosition = Vector3.Lerp(ogPosition, targetPosition + inputPosition, lerp);
