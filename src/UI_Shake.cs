@@ -92,7 +92,7 @@ public class UI_Shake : MonoBehaviour {
 
                 // While a tick still falls within the duration a new random target is picked;
                 // otherwise the last leg heads back to the start.
-                if(nextTick > duration || shakeContinuously)
+                if(nextTick <= duration || shakeContinuously)
                 {
                     RandomizeAll();
                 }
@@ -110,9 +110,9 @@ public class UI_Shake : MonoBehaviour {
             }
             
 
-            // This divides by rate, not by the tick length. For example with a rate of 4, a tick
-            // of 0.25 s only reaches a percent of 0.0625.
-            percent = (t - previousTick) / rate;
+            // Multiplying by rate divides by the tick length, so with a rate of 4 a tick of
+            // 0.25 s reaches a percent of 1.
+            percent = (t - previousTick) * rate;
             LerpAll(percent);
 
             yield return new WaitForEndOfFrame();
