@@ -284,8 +284,9 @@ public class UI_SlideBar : MonoBehaviour
 
 	public void RemoveButton(int buttonNumber)
 	{
-		// Keeps selectedButton pointing at the same button when one before it is removed.
-		if (buttonNumber < selectedButton)
+		// Keeps selectedButton pointing at the same button when one before it is removed, and on
+		// the new last button when the selected last one is removed.
+		if (buttonNumber < selectedButton || (selectedButton == buttons.Count-1 && selectedButton > 0))
 			selectedButton--;
 
 		UI_SlideBarButton thingToRemove = buttons[buttonNumber];
