@@ -274,10 +274,13 @@ public class ZoneManager : MonoBehaviour
 
     public void Explore()
     {
-        // The influences are applied here at once, and again by the "/EndEvent" macro callback if
-        // reveal text is shown.
+        // The influences are applied here at once, unless reveal text is shown and the "/EndEvent"
+        // macro callback will apply them.
         StartCoroutine(RevealMap(true));
-        ApplyInfluenceCaller();
+        if (revealText == string.Empty || !EventChanger.Instance.textMacros.ContainsKey("/EndEvent"))
+        {
+            ApplyInfluenceCaller();
+        }
     }
 
     public void ApplyInfluenceCaller()

@@ -62,6 +62,18 @@ public class MapTests : HostTest
     }
 
     [Fact]
+    public void ExploringAZoneWithRevealTextAppliesItsInfluencesOnce()
+    {
+        GameHost host = ToTheMap();
+        Click(host, "The Mist Marsh");
+        MapManager.Instance.ExploreLocation();
+        host.Settle();
+        Assert.Contains("The mist parts over the marsh.", host.Screen());
+        Click(host, "UI_Message(Clone)");
+        Assert.Equal("0;3;", PlayerAttributes.Instance.GetAttributeString("CEDAR_VALE_BLOCKED"));
+    }
+
+    [Fact]
     public void TheDayEndTicksStatusEffectsOnTime()
     {
         GameHost host = ToTheMap();
