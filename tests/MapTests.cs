@@ -62,6 +62,18 @@ public class MapTests : HostTest
     }
 
     [Fact]
+    public void ExploringAZoneWithRevealTextAppliesItsInfluencesOnce()
+    {
+        GameHost host = ToTheMap();
+        Click(host, "The Mist Marsh");
+        MapManager.Instance.ExploreLocation();
+        host.Settle();
+        Assert.Contains("The mist parts over the marsh.", host.Screen());
+        Click(host, "UI_Message(Clone)");
+        Assert.Equal("0;3;", PlayerAttributes.Instance.GetAttributeString("CEDAR_VALE_BLOCKED"));
+    }
+
+    [Fact]
     public void TheDayEndTicksStatusEffectsOnTime()
     {
         GameHost host = ToTheMap();
@@ -222,6 +234,15 @@ public class MapTests : HostTest
         Click(host, "The Valley Floor");
         Click(host, "The Cedar Forest");
         Assert.Equal("map", EventChanger.Instance.event_prefab_name_cache);
+    }
+
+    [Fact]
+    public void AGroundWhoseScentRollsFindNoPreyShowsItsStageAgainAfterAHunt()
+    {
+        GameHost host = ToTheMap();
+        HuntingGroundDataHolder.Instance.GetData("forest").possiblePreyList = new HuntingGroundEventGenerator.PreyListEntry[0];
+        Hunt(host);
+        Assert.Contains("Retire for this Sun.", host.Screen());
     }
 
     [Fact]

@@ -17,4 +17,42 @@ public class VisualEffectsTests : HostTest
         Assert.True(parameters.First(p => p.name == "DeathsDoor").defaultBool);
         Assert.Equal(0.9f, hud.transform.Find("Wounds").GetComponent<SpriteRenderer>().color.a, 3);
     }
+
+    [Fact]
+    public void AQueueHiddenAndShownInTheMiddleOfAStepFinishesItAndTakesTheNext()
+    {
+        GameHost host = Run();
+        AnimationQueue queue = new GameObject("Queue").AddComponent<AnimationQueue>();
+        queue.on_update = new AnimationFunctionUpdateEvent();
+        queue.on_enter = queue.on_exit = new AnimationFunctionArrivalEvent();
+        queue.Enter(1f);
+        host.Command("wait 0.3");
+        queue.gameObject.SetActive(false);
+        queue.gameObject.SetActive(true);
+        host.Command("wait 1.5");
+        Assert.True(queue.isEnteredVisually);
+
+        queue.Exit(0.5f);
+        host.Command("wait 1");
+        Assert.False(queue.isEnteredVisually);
+        Assert.False(queue.hasQueue);
+    }
+
+    [Theory]
+    [InlineData(TransitionScreen.TransitionType.CrossFade)]
+    [InlineData(TransitionScreen.TransitionType.BlurredCrossFade)]
+    public void ACrossfadeGivenItsNewPictureLateEndsWithThePictureFullyShown(TransitionScreen.TransitionType type)
+    {
+        GameHost host = Run();
+        EventChanger.Instance.prefab_to_load = new GameObject("Old").AddComponent<SpriteRenderer>().gameObject;
+        EventChanger.Instance.image_to_load = null;
+        TransitionScreen.Instance.Transition(type);
+        host.Command("wait 1");
+        SpriteRenderer picture = new GameObject("New").AddComponent<SpriteRenderer>();
+        EventChanger.Instance.prefab_to_load = picture.gameObject;
+        TransitionScreen.Instance.GrabNewObjectFromEventChanger();
+        host.Command("wait 2");
+        Assert.Equal(TransitionScreen.TransitionState.NoTransition, TransitionScreen.Instance.GetTransitionState());
+        Assert.Equal(1f, picture.material.color.a);
+    }
 }
