@@ -166,8 +166,6 @@ public class CombatTests : HostTest
         Assert.True(Stat("HEALTH") < 30f);
     }
 
-    // The slips mended on this path.
-
     [Fact]
     public void ArmourIgnoringDamageDoesNotCountPendingDamageAgain()
     {
