@@ -54,7 +54,7 @@ public class DataExportTests : HostTest
     }
 
     [Fact]
-    public void TheMendedSaversKeepWhatTheyUsedToDropOrThrowOn()
+    public void SavedThenLoadedDataKeepsDestinationsOffsetsNullListsMuteNamesAndRequirements()
     {
         CopyTheData();
         GameHost host = Run();
