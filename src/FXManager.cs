@@ -92,15 +92,15 @@ public class FXManager : MonoBehaviour
 		{
 			// With entries still queued, effects count as complete only if every remaining entry
 			// is a pending removal.
-			bool flag = false;
+			bool anyEffectToStart = false;
 			foreach (FXEffect fxeffect in this.effect_queue)
 			{
 				if (!fxeffect.destroy_effect)
 				{
-					flag = true;
+					anyEffectToStart = true;
 				}
 			}
-			this.effects_completed = !flag;
+			this.effects_completed = !anyEffectToStart;
 		}
 		else
 		{
@@ -134,13 +134,13 @@ public class FXManager : MonoBehaviour
 			// before the id is reused.
 			this.effect_references.Remove(effect_id);
 		}
-		GameObject gameObject = null;
+		GameObject effect = null;
 		try
 		{
 			// Prefabs load from Resources/Effects; a failed load or cast makes the next line
 			// throw, which is caught and returns null.
-			gameObject = (UnityEngine.Object.Instantiate(Resources.Load("Effects/" + effect_prefab_name)) as GameObject);
-			gameObject.name = effect_prefab_name;
+			effect = (UnityEngine.Object.Instantiate(Resources.Load("Effects/" + effect_prefab_name)) as GameObject);
+			effect.name = effect_prefab_name;
 		}
 		catch
 		{
@@ -149,20 +149,20 @@ public class FXManager : MonoBehaviour
 		}
 		if (overwrite_layer != string.Empty)
 		{
-			gameObject.layer = LayerMask.NameToLayer(overwrite_layer);
+			effect.layer = LayerMask.NameToLayer(overwrite_layer);
 		}
 		// Only a self-destroying effect marked prevent_transition can extend the blocking timer,
 		// and only to a longer duration than what remains.
-		if (gameObject.GetComponent<DestroyAfterSeconds>() != null && gameObject.GetComponent<DestroyAfterSeconds>().seconds > this.time_until_effect_ends && gameObject.GetComponent<DestroyAfterSeconds>().destroy_after_seconds && gameObject.GetComponent<DestroyAfterSeconds>().prevent_transition)
+		if (effect.GetComponent<DestroyAfterSeconds>() != null && effect.GetComponent<DestroyAfterSeconds>().seconds > this.time_until_effect_ends && effect.GetComponent<DestroyAfterSeconds>().destroy_after_seconds && effect.GetComponent<DestroyAfterSeconds>().prevent_transition)
 		{
-			this.time_until_effect_ends = gameObject.GetComponent<DestroyAfterSeconds>().seconds;
+			this.time_until_effect_ends = effect.GetComponent<DestroyAfterSeconds>().seconds;
 			if (this.time_until_effect_ends > 0f)
 			{
 				this.effects_completed = false;
 			}
 		}
-		this.effect_references.Add(effect_id, gameObject);
-		return gameObject;
+		this.effect_references.Add(effect_id, effect);
+		return effect;
 	}
 
 	public void PauseforSeconds(float seconds)
@@ -193,32 +193,31 @@ public class FXManager : MonoBehaviour
 
 	public void RemoveAllActiveEffects()
 	{
-		foreach (GameObject gameObject in GameObject.FindGameObjectsWithTag("TemporaryEffect"))
+		foreach (GameObject temporaryEffect in GameObject.FindGameObjectsWithTag("TemporaryEffect"))
 		{
 			// Removing ends the enumeration at once, so the table is not read again after it changes.
 			foreach (object key in this.effect_references.Keys)
 			{
-				if (this.effect_references[key] == gameObject)
+				if (this.effect_references[key] == temporaryEffect)
 				{
 					this.effect_references.Remove(key);
 					break;
 				}
 			}
-			UnityEngine.Object.Destroy(gameObject.gameObject);
+			UnityEngine.Object.Destroy(temporaryEffect);
 		}
 	}
 
 	public void RemoveAllEffects()
 	{
-		List<string> list = new List<string>();
+		List<string> keys = new List<string>();
 		// Keys are copied first because a Hashtable cannot be changed while its Keys are
 		// enumerated.
-		foreach (object obj in this.effect_references.Keys)
+		foreach (string key in this.effect_references.Keys)
 		{
-			string item = (string)obj;
-			list.Add(item);
+			keys.Add(key);
 		}
-		foreach (string key in list)
+		foreach (string key in keys)
 		{
 			UnityEngine.Object.Destroy(this.effect_references[key] as GameObject);
 			this.effect_references.Remove(key);
@@ -274,15 +273,14 @@ public class FXManager : MonoBehaviour
 
 	public void ClearEffects()
 	{
-		foreach (object obj in this.effect_references.Keys)
+		foreach (string key in this.effect_references.Keys)
 		{
-			string key = (string)obj;
-			object obj2 = this.effect_references[key];
-			if (obj2 != null)
+			object effect = this.effect_references[key];
+			if (effect != null)
 			{
-				if (obj2.GetType() == typeof(GameObject))
+				if (effect.GetType() == typeof(GameObject))
 				{
-					UnityEngine.Object.DestroyImmediate((GameObject)obj2);
+					UnityEngine.Object.DestroyImmediate((GameObject)effect);
 				}
 			}
 		}
@@ -293,21 +291,20 @@ public class FXManager : MonoBehaviour
 
 	public void CleanHashtable()
 	{
-		List<string> list = new List<string>();
-		foreach (object obj in this.effect_references.Keys)
+		List<string> staleKeys = new List<string>();
+		foreach (string key in this.effect_references.Keys)
 		{
-			string text = (string)obj;
-			object obj2 = this.effect_references[text];
-			if (obj2 == null)
+			object effect = this.effect_references[key];
+			if (effect == null)
 			{
-				list.Add(text);
+				staleKeys.Add(key);
 			}
-			else if (obj2.GetType() == typeof(GameObject) && (GameObject)obj2 == null)
+			else if (effect.GetType() == typeof(GameObject) && (GameObject)effect == null)
 			{
-				list.Add(text);
+				staleKeys.Add(key);
 			}
 		}
-		foreach (string key in list)
+		foreach (string key in staleKeys)
 		{
 			this.effect_references.Remove(key);
 		}
@@ -315,21 +312,20 @@ public class FXManager : MonoBehaviour
 
 	public List<FXEffect> ExportState()
 	{
-		List<FXEffect> list = new List<FXEffect>();
+		List<FXEffect> savedEffects = new List<FXEffect>();
 		this.CleanHashtable();
-		foreach (object obj in this.effect_references.Keys)
+		foreach (string key in this.effect_references.Keys)
 		{
-			string key = (string)obj;
-			object obj2 = this.effect_references[key];
-			if (obj2 != null)
+			object effect = this.effect_references[key];
+			if (effect != null)
 			{
 				// Self-destroying effects are left out of the saved state, as they are expected to
 				// end on their own.
-				if (obj2.GetType() == typeof(GameObject) && !((GameObject)obj2).GetComponent<DestroyAfterSeconds>())
+				if (effect.GetType() == typeof(GameObject) && !((GameObject)effect).GetComponent<DestroyAfterSeconds>())
 				{
 					// The saved name drops "(Clone)" so it can be reloaded as an Effects/ prefab
 					// name.
-					list.Add(new FXEffect(((GameObject)obj2).name.Replace("(Clone)", string.Empty), 0f, key, false));
+					savedEffects.Add(new FXEffect(((GameObject)effect).name.Replace("(Clone)", string.Empty), 0f, key, false));
 				}
 			}
 		}
@@ -339,18 +335,18 @@ public class FXManager : MonoBehaviour
 			// still pending.
 			if (fxeffect.destroy_effect)
 			{
-				int num = list.FindIndex((FXEffect e) => e.effect_id == fxeffect.effect_id);
-				if (num >= 0)
+				int savedIndex = savedEffects.FindIndex((FXEffect e) => e.effect_id == fxeffect.effect_id);
+				if (savedIndex >= 0)
 				{
-					list.RemoveAt(num);
+					savedEffects.RemoveAt(savedIndex);
 				}
 			}
 			else
 			{
-				list.Add(fxeffect);
+				savedEffects.Add(fxeffect);
 			}
 		}
-		return list;
+		return savedEffects;
 	}
 
 	public void ImportState(List<FXEffect> state)
