@@ -178,10 +178,7 @@ public class FXManager : MonoBehaviour
 		yield break;
 	}
 
-	/// <summary>
-	/// Returns true while effects are running, the opposite of what setPause accepts.
-	/// </summary>
-	public bool isPaused()
+	public bool isRunning()
 	{
 		return this.run_effects;
 	}
