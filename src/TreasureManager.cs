@@ -55,7 +55,7 @@ public class TreasureManager : MonoBehaviour
 	{
 		TreasureManager.TreasureInformation treasureInformation = this.GetTreasureInformation(attribute_id);
 		// "SHIN" gets its own gain effect instead of the generic treasure popup.
-		bool flag = attribute_id == "SHIN";
+		bool isShin = attribute_id == "SHIN";
 		if (amount > 0f)
 		{
 			treasureInformation.ApplyCostsOn(TreasureManager.TreasureInformation.CostFrequency.OnPickup);
@@ -64,22 +64,22 @@ public class TreasureManager : MonoBehaviour
 		{
 			treasureInformation.ApplyCostsOn(TreasureManager.TreasureInformation.CostFrequency.OnRemove);
 		}
-		if (!flag)
+		if (!isShin)
 		{
 			// The popup shows only while TEMP_HIDETREASURES is 0 and no debug controller asks to
 			// hide it.
 			if (PlayerAttributes.Instance.GetAttribute("TEMP_HIDETREASURES".ToUpper()) == 0f && (DebugController.instance == null || !DebugController.instance.hideTreasureAnimations))
 			{
-				TreasureGainManager component = FXManager.Instance.StartEffect("TreasureGain", string.Empty, string.Empty).GetComponent<TreasureGainManager>();
-				component.info = this.GetTreasureInformation(attribute_id);
-				component.amount = amount;
+				TreasureGainManager treasureGain = FXManager.Instance.StartEffect("TreasureGain", string.Empty, string.Empty).GetComponent<TreasureGainManager>();
+				treasureGain.info = this.GetTreasureInformation(attribute_id);
+				treasureGain.amount = amount;
 			}
 		}
 		else if (PlayerAttributes.Instance.GetAttribute("TEMP_HIDETREASURES".ToUpper()) == 0f && (DebugController.instance == null || !DebugController.instance.hideTreasureAnimations))
 		{
-			ShinyGainManager component2 = FXManager.Instance.StartEffect("ShinyGain", string.Empty, string.Empty).GetComponent<ShinyGainManager>();
-			component2.amount = amount;
-			component2.Initialize();
+			ShinyGainManager shinyGain = FXManager.Instance.StartEffect("ShinyGain", string.Empty, string.Empty).GetComponent<ShinyGainManager>();
+			shinyGain.amount = amount;
+			shinyGain.Initialize();
 		}
 		// Runs on every call, so any treasure currently held is flagged as collected in global
 		// attributes.
@@ -127,17 +127,17 @@ public class TreasureManager : MonoBehaviour
 
 	public List<TreasureManager.TreasureInformation> GetAllPlayerTreasures()
 	{
-		List<TreasureManager.TreasureInformation> list = new List<TreasureManager.TreasureInformation>();
+		List<TreasureManager.TreasureInformation> treasures = new List<TreasureManager.TreasureInformation>();
 		foreach (TreasureManager.TreasureInformation treasureInformation in this.treasure_list)
 		{
 			if (this.HasTreasure(treasureInformation.attribute_id) > 0f)
 			{
 				// This rewrites the shared catalogue entry's id, not a copy.
 				treasureInformation.attribute_id = this.AssertAttributeFormatting(treasureInformation.attribute_id);
-				list.Add(treasureInformation);
+				treasures.Add(treasureInformation);
 			}
 		}
-		return list;
+		return treasures;
 	}
 
 	/// <summary>
@@ -172,31 +172,31 @@ public class TreasureManager : MonoBehaviour
 
 	public List<TreasureManager.TreasureInformation> GetAllCollectedTreasures(bool onlyNewTreasures = false)
 	{
-		List<TreasureManager.TreasureInformation> list = new List<TreasureManager.TreasureInformation>();
+		List<TreasureManager.TreasureInformation> treasures = new List<TreasureManager.TreasureInformation>();
 		foreach (TreasureManager.TreasureInformation treasureInformation in this.treasure_list)
 		{
 			// With onlyNewTreasures, only flag 1 passes; otherwise both 1 and 2 pass.
 			if (GlobalAttributes.Instance.GetAttribute("TREASURE_COLLECTED_" + treasureInformation.attribute_id) >= 1f && (!onlyNewTreasures || GlobalAttributes.Instance.GetAttribute("TREASURE_COLLECTED_" + treasureInformation.attribute_id) == 1f))
 			{
-				list.Add(treasureInformation);
+				treasures.Add(treasureInformation);
 			}
 		}
-		return list;
+		return treasures;
 	}
 
 	public List<TreasureManager.TreasureInformation> GetUsableTreasures()
 	{
-		List<TreasureManager.TreasureInformation> list = new List<TreasureManager.TreasureInformation>();
+		List<TreasureManager.TreasureInformation> treasures = new List<TreasureManager.TreasureInformation>();
 		foreach (TreasureManager.TreasureInformation treasureInformation in this.treasure_list)
 		{
 			// Usable means held, researched or not needing research, and either uses left or
 			// maxUses of 0 for unlimited.
 			if (PlayerAttributes.Instance.GetAttribute("TREASURE_" + treasureInformation.attribute_id) > 0f && (PlayerAttributes.Instance.GetAttribute("TREASURE_RESEARCHED_" + treasureInformation.attribute_id) == 1f || !treasureInformation.requiresResearchToUse) && (PlayerAttributes.Instance.GetAttribute("TREASURE_USES_" + treasureInformation.attribute_id) > 0f || treasureInformation.maxUses == 0f))
 			{
-				list.Add(treasureInformation);
+				treasures.Add(treasureInformation);
 			}
 		}
-		return list;
+		return treasures;
 	}
 
 	/// <summary>
@@ -205,7 +205,7 @@ public class TreasureManager : MonoBehaviour
 	/// </summary>
 	public EventOption[] ResearchOptions()
 	{
-		List<EventOption> list = new List<EventOption>();
+		List<EventOption> options = new List<EventOption>();
 		foreach (TreasureManager.TreasureInformation treasureInformation in this.treasure_list)
 		{
 			if (treasureInformation.attribute_id != "SHIN" && this.HasTreasure(treasureInformation.attribute_id) > 0f && PlayerAttributes.Instance.GetAttribute("TREASURE_RESEARCHED_" + treasureInformation.attribute_id) < 1f)
@@ -221,32 +221,32 @@ public class TreasureManager : MonoBehaviour
 				eventOption.option_destinations[0].influences[0].stat = "TREASURE_RESEARCHED_" + treasureInformation.attribute_id;
 				eventOption.option_destinations[0].influences[0].stat_behavior = EventOptionStatInfluence.InfluenceType.Set;
 				eventOption.option_destinations[0].influences[0].stat_influence = 1f;
-				list.Add(eventOption);
+				options.Add(eventOption);
 			}
 		}
 		// The decline choice's first destination needs ACT of at least 2; the second one has no
 		// check.
-		EventOption eventOption2 = new EventOption();
-		eventOption2.option_destinations = new EventDestination[2];
-		eventOption2.option_destinations[0] = new EventDestination();
-		eventOption2.option_text = "Nothing this Sun.";
-		eventOption2.option_destinations[0].destination_ID = "lair_treasure";
-		eventOption2.option_destinations[0].transition_type = string.Empty;
-		eventOption2.option_destinations[0].effects_to_apply = new FXEffect[1];
-		eventOption2.option_destinations[0].effects_to_apply[0] = new FXEffect();
-		eventOption2.option_destinations[0].effects_to_apply[0].effect_id = "CloseTray";
-		eventOption2.option_destinations[0].stat_check = new EventOptionStatDependence[1];
-		eventOption2.option_destinations[0].stat_check[0] = new EventOptionStatDependence();
-		eventOption2.option_destinations[0].stat_check[0].stat = "ACT";
-		eventOption2.option_destinations[0].stat_check[0].stat_dependence_min = 2f;
-		eventOption2.option_destinations[1] = new EventDestination();
-		eventOption2.option_destinations[1].destination_ID = "lair_base";
-		eventOption2.option_destinations[1].transition_type = string.Empty;
-		eventOption2.option_destinations[1].effects_to_apply = new FXEffect[1];
-		eventOption2.option_destinations[1].effects_to_apply[0] = new FXEffect();
-		eventOption2.option_destinations[1].effects_to_apply[0].effect_id = "CloseTray";
-		list.Add(eventOption2);
-		return list.ToArray();
+		EventOption declineOption = new EventOption();
+		declineOption.option_destinations = new EventDestination[2];
+		declineOption.option_destinations[0] = new EventDestination();
+		declineOption.option_text = "Nothing this Sun.";
+		declineOption.option_destinations[0].destination_ID = "lair_treasure";
+		declineOption.option_destinations[0].transition_type = string.Empty;
+		declineOption.option_destinations[0].effects_to_apply = new FXEffect[1];
+		declineOption.option_destinations[0].effects_to_apply[0] = new FXEffect();
+		declineOption.option_destinations[0].effects_to_apply[0].effect_id = "CloseTray";
+		declineOption.option_destinations[0].stat_check = new EventOptionStatDependence[1];
+		declineOption.option_destinations[0].stat_check[0] = new EventOptionStatDependence();
+		declineOption.option_destinations[0].stat_check[0].stat = "ACT";
+		declineOption.option_destinations[0].stat_check[0].stat_dependence_min = 2f;
+		declineOption.option_destinations[1] = new EventDestination();
+		declineOption.option_destinations[1].destination_ID = "lair_base";
+		declineOption.option_destinations[1].transition_type = string.Empty;
+		declineOption.option_destinations[1].effects_to_apply = new FXEffect[1];
+		declineOption.option_destinations[1].effects_to_apply[0] = new FXEffect();
+		declineOption.option_destinations[1].effects_to_apply[0].effect_id = "CloseTray";
+		options.Add(declineOption);
+		return options.ToArray();
 	}
 
 	/// <summary>
@@ -255,7 +255,7 @@ public class TreasureManager : MonoBehaviour
 	/// </summary>
 	public EventOption[] DarktoothResearch()
 	{
-		List<EventOption> list = new List<EventOption>();
+		List<EventOption> options = new List<EventOption>();
 		foreach (TreasureManager.TreasureInformation treasureInformation in this.treasure_list)
 		{
 			if (treasureInformation.attribute_id != "SHIN" && this.HasTreasure(treasureInformation.attribute_id) > 0f && PlayerAttributes.Instance.GetAttribute("TREASURE_RESEARCHED_" + treasureInformation.attribute_id) < 1f)
@@ -314,18 +314,18 @@ public class TreasureManager : MonoBehaviour
 				eventOption.option_destinations[2].stat_check[0] = new EventOptionStatDependence();
 				eventOption.option_destinations[2].stat_check[0].stat = "TREASURE_SHIN";
 				eventOption.option_destinations[2].stat_check[0].stat_dependence_min = 5f;
-				list.Add(eventOption);
+				options.Add(eventOption);
 			}
 		}
 		// The cancel choice returns to "darktooth" starting at break 1.
-		EventOption eventOption2 = new EventOption();
-		eventOption2.option_destinations = new EventDestination[1];
-		eventOption2.option_destinations[0] = new EventDestination();
-		eventOption2.option_text = "Nevermind...";
-		eventOption2.option_destinations[0].destination_ID = "darktooth";
-		eventOption2.option_destinations[0].start_on_break_number = 1;
-		list.Add(eventOption2);
-		return list.ToArray();
+		EventOption cancelOption = new EventOption();
+		cancelOption.option_destinations = new EventDestination[1];
+		cancelOption.option_destinations[0] = new EventDestination();
+		cancelOption.option_text = "Nevermind...";
+		cancelOption.option_destinations[0].destination_ID = "darktooth";
+		cancelOption.option_destinations[0].start_on_break_number = 1;
+		options.Add(cancelOption);
+		return options.ToArray();
 	}
 
 	/// <summary>
@@ -334,7 +334,7 @@ public class TreasureManager : MonoBehaviour
 	/// </summary>
 	public EventOption[] ChooseOneTreasure()
 	{
-		List<EventOption> list = new List<EventOption>();
+		List<EventOption> options = new List<EventOption>();
 		foreach (TreasureManager.TreasureInformation treasureInformation in this.treasure_list)
 		{
 			if (treasureInformation.attribute_id != "SHIN" && this.HasTreasure(treasureInformation.attribute_id) > 0f)
@@ -354,10 +354,10 @@ public class TreasureManager : MonoBehaviour
 				eventOption.option_destinations[0].influences[1].stat = "TREASURE_" + treasureInformation.attribute_id;
 				eventOption.option_destinations[0].influences[1].stat_behavior = EventOptionStatInfluence.InfluenceType.Set;
 				eventOption.option_destinations[0].influences[1].stat_influence = 1f;
-				list.Add(eventOption);
+				options.Add(eventOption);
 			}
 		}
-		return list.ToArray();
+		return options.ToArray();
 	}
 
 	[ContextMenu("Print Player Treasures")]
@@ -455,10 +455,9 @@ public class TreasureManager : MonoBehaviour
 			text += "\t\t<appearance_dependencies>\n";
 			text += "\t\t\t<dependence>\n";
 			text = text + "\t\t\t\t<stat>TREASURE_" + treasureInformation.attribute_id + "</stat>\n";
-			string text2 = text;
 			text = string.Concat(new object[]
 			{
-				text2,
+				text,
 				"\t\t\t\t<min>",
 				1,
 				"</min>"
@@ -478,8 +477,7 @@ public class TreasureManager : MonoBehaviour
 			text += "\t\t\t\t<influence>\n";
 			text += "\t\t\t\t\t<stat>TEMP_F13_VALUE</stat>\n";
 			text += "\t\t\t\t\t<type>set</type>\n";
-			text2 = text;
-			text = text2 + "\t\t\t\t\t<offset>" + treasureInformation.value + "</offset>\n";
+			text = text + "\t\t\t\t\t<offset>" + treasureInformation.value + "</offset>\n";
 			text += "\t\t\t\t</influence>\n";
 			text += "\t\t\t\t<influence>\n";
 			text += "\t\t\t\t\t<stat>TEMP_F13_SELECTED_NAME</stat>\n";
@@ -555,7 +553,7 @@ public class TreasureManager : MonoBehaviour
 		{
 			foreach (TreasureManager.TreasureInformation.Cost cost in this.costs)
 			{
-				bool flag = true;
+				bool dependencesMet = true;
 				if (cost.frequency == frequency)
 				{
 					global::UnityEngine.Debug.Log(cost.influence.Count);
@@ -563,10 +561,10 @@ public class TreasureManager : MonoBehaviour
 					{
 						if (!cost.dependences[j].CalculateOutcome())
 						{
-							flag = false;
+							dependencesMet = false;
 						}
 					}
-					if (flag)
+					if (dependencesMet)
 					{
 						for (int k = 0; k < cost.influence.Count; k++)
 						{
