@@ -17,22 +17,22 @@ public class MasteryGainAnimator : MonoBehaviour
 	{
 		// Target is detached so moving this object does not move the destination.
 		this.target.transform.parent = null;
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Prey");
-		if (gameObject != null)
+		GameObject preyObject = GameObject.FindGameObjectWithTag("Prey");
+		if (preyObject != null)
 		{
-			PreyInformation component = gameObject.GetComponent<PreyInformation>();
-			if (component != null)
+			PreyInformation preyInfo = preyObject.GetComponent<PreyInformation>();
+			if (preyInfo != null)
 			{
 				// The tagged prey is used as a start point only if its id matches,
 				// case-insensitively; otherwise the start is the world origin.
-				if (component.load_from_id.ToLower() != preyID.ToLower())
+				if (preyInfo.load_from_id.ToLower() != preyID.ToLower())
 				{
-					gameObject = null;
+					preyObject = null;
 				}
 			}
 			else
 			{
-				gameObject = null;
+				preyObject = null;
 			}
 		}
 		this.prey = PreyDataHolder.Instance.GetPreyData(preyID);
@@ -44,29 +44,29 @@ public class MasteryGainAnimator : MonoBehaviour
 			UnityEngine.Object.Destroy(base.gameObject);
 			return;
 		}
-		Sprite sprite = Resources.Load<Sprite>(this.prey.mastery_sprite);
-		if (gameObject != null)
+		Sprite masterySprite = Resources.Load<Sprite>(this.prey.mastery_sprite);
+		if (preyObject != null)
 		{
-			this.startingLocation = gameObject.transform.position;
+			this.startingLocation = preyObject.transform.position;
 		}
 		else
 		{
 			this.startingLocation = Vector3.zero;
 		}
-		this.sprite.sprite = sprite;
+		this.sprite.sprite = masterySprite;
 		this.sprite.drawMode = SpriteDrawMode.Sliced;
-		Vector2 size = sprite.bounds.size;
-		float num;
+		Vector2 size = masterySprite.bounds.size;
+		float shrinkFactor;
 		// Scales the longer side to maxSideSize: a 4x2 sprite with maxSideSize 2 becomes 2x1.
 		if (size.x > size.y)
 		{
-			num = size.x / this.maxSideSize;
+			shrinkFactor = size.x / this.maxSideSize;
 		}
 		else
 		{
-			num = size.y / this.maxSideSize;
+			shrinkFactor = size.y / this.maxSideSize;
 		}
-		this.sprite.size = size / num;
+		this.sprite.size = size / shrinkFactor;
 		Vector2 extents = this.sprite.bounds.extents;
 		// Shifts the sprite left and up by half its size so its corner, not its centre, sits on
 		// this object's origin.
@@ -74,8 +74,8 @@ public class MasteryGainAnimator : MonoBehaviour
 		this.sprite.gameObject.transform.localScale = Vector3.one;
 		// Starts above the prey by its vertical distance to target, so the flight begins from the
 		// mirrored height.
-		float num2 = Mathf.Abs(this.startingLocation.y - this.target.transform.position.y);
-		this.startingLocation += new Vector3(0f, num2);
+		float heightToTarget = Mathf.Abs(this.startingLocation.y - this.target.transform.position.y);
+		this.startingLocation += new Vector3(0f, heightToTarget);
 		base.transform.localScale = new Vector3(0f, 0f, 0f);
 		base.transform.position = this.startingLocation;
 		this.targetPosition = this.target.transform.position;
@@ -96,7 +96,7 @@ public class MasteryGainAnimator : MonoBehaviour
 		if (this.percent < 1f)
 		{
 			// Particles start once, after a tenth of the animation has run.
-			if ((double)this.percent > 0.1 && !this.particlesOn)
+			if (this.percent > 0.1 && !this.particlesOn)
 			{
 				this.particlesOn = true;
 				ParticleSystem[] componentsInChildren = this.particles.GetComponentsInChildren<ParticleSystem>();
