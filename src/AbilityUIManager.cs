@@ -102,26 +102,26 @@ public class AbilityUIManager : MonoBehaviour
         elements[0].GetComponent<UI_Object>().objectName = "none";
         // Row 0 becomes a header and no longer takes clicks; Destroy runs at the end of the frame.
         Destroy(elements[0].GetComponent<UI_Button>());
-        TextMeshPro component = elements[0].GetComponent<TextMeshPro>();
-        component.text = "<color " + textColor + "><bold><underline><size 110>Abilities\n";
+        TextMeshPro headerText = elements[0].GetComponent<TextMeshPro>();
+        headerText.text = "<color " + textColor + "><bold><underline><size 110>Abilities\n";
         // The mesh is rebuilt now so textBounds gives this frame's header height.
-        component.ForceMeshUpdate();
+        headerText.ForceMeshUpdate();
         if (elements[0].GetComponent<TextParser>())
         {
-            elements[0].GetComponent<TextParser>().Parse(component.text);
+            elements[0].GetComponent<TextParser>().Parse(headerText.text);
         }
-        float height = component.textBounds.size.y;
+        float height = headerText.textBounds.size.y;
         i++;
         foreach (Ability ability in availableAbilities)
         {
             elements[i].SetActive(true);
             elements[i].GetComponent<UI_Object>().objectName = ability.abilityID;
             elements[i].GetComponent<UI_Button>().SetEnabled(true);
-            TextMeshPro component2 = elements[i].GetComponent<TextMeshPro>();
-            component2.text = "<color " + textColor + ">" + ability.abilityName;
+            TextMeshPro abilityText = elements[i].GetComponent<TextMeshPro>();
+            abilityText.text = "<color " + textColor + ">" + ability.abilityName;
             if (elements[i].GetComponent<TextParser>())
             {
-                elements[i].GetComponent<TextParser>().Parse(component2.text);
+                elements[i].GetComponent<TextParser>().Parse(abilityText.text);
             }
             i++;
         }
@@ -131,12 +131,12 @@ public class AbilityUIManager : MonoBehaviour
             elements[1].SetActive(true);
             elements[1].GetComponent<UI_Object>().objectName = "none";
             elements[1].GetComponent<UI_Button>().SetEnabled(false);
-            TextMeshPro component3 = elements[1].GetComponent<TextMeshPro>();
-            component3.text = "<italic><size 85>None yet.";
-            component3.ForceMeshUpdate();
+            TextMeshPro noneYetText = elements[1].GetComponent<TextMeshPro>();
+            noneYetText.text = "<italic><size 85>None yet.";
+            noneYetText.ForceMeshUpdate();
             if (elements[1].GetComponent<TextParser>())
             {
-                elements[1].GetComponent<TextParser>().Parse(component3.text);
+                elements[1].GetComponent<TextParser>().Parse(noneYetText.text);
             }
             i++;
         }
@@ -145,16 +145,16 @@ public class AbilityUIManager : MonoBehaviour
         {
             elements[i].SetActive(false);
             elements[i].GetComponent<UI_Object>().objectName = "Empty Gameobject";
-            TextMeshPro component4 = elements[i].GetComponent<TextMeshPro>();
-            component4.text = "Empty";
+            TextMeshPro emptyRowText = elements[i].GetComponent<TextMeshPro>();
+            emptyRowText.text = "Empty";
             i++;
         }
-        BoxCollider component5 = GetComponent<BoxCollider>();
+        BoxCollider listCollider = GetComponent<BoxCollider>();
         // The collider spans one separation per ability plus one more, plus the header height, and
         // hangs down from colliderVerticalStart; e.g. 3 abilities at 0.5 spacing with a 0.4 header
         // give 2.4.
-        component5.size = new Vector2(component5.size.x, (float)(availableAbilities.Count + 1) * verticalSeparation + height);
-        component5.center = new Vector2(component5.center.x, colliderVerticalStart - component5.size.y / 2f);
+        listCollider.size = new Vector2(listCollider.size.x, (availableAbilities.Count + 1) * verticalSeparation + height);
+        listCollider.center = new Vector2(listCollider.center.x, colliderVerticalStart - listCollider.size.y / 2f);
         scroll.SetValues();
 
     }
