@@ -100,13 +100,13 @@ public class AICombatController : MonoBehaviour
             {
                 string[] dat = addAbilities[i].Split(',');
                 string ability = dat[0];
-                int num = loadEffectsNumber;
+                int fightNumber = loadEffectsNumber;
                 if (dat.Length > 1)
                 {
-                    num = int.Parse(dat[1]);
+                    fightNumber = int.Parse(dat[1]);
                 }
                 bool rem = false;
-                if (num == loadEffectsNumber)
+                if (fightNumber == loadEffectsNumber)
                 {
                     selfInfo.Abilities.Add(ability);
                     rem = true;
@@ -121,19 +121,19 @@ public class AICombatController : MonoBehaviour
         // Rebuilds the queue without applied entries. The separator is added by position, so
         // skipping the last entry can leave a trailing ';', which later splits into an empty
         // entry.
-        string newVals = string.Empty;
+        string pendingAddAbilities = string.Empty;
         for (int i = 0; i < addAbilities.Length; i++)
         {
             if (addAbilities[i] != "remove")
             {
-                newVals += addAbilities[i];
+                pendingAddAbilities += addAbilities[i];
                 if (i < addAbilities.Length - 1)
                 {
-                    newVals += ";";
+                    pendingAddAbilities += ";";
                 }
             }
         }
-        PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", newVals);
+        PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", pendingAddAbilities);
 
 
         string[] remAbilities = PlayerAttributes.Instance.GetAttributeString("TEMP_REMOVEENEMYABILITIES").Split(';');
@@ -144,15 +144,15 @@ public class AICombatController : MonoBehaviour
             {
                 string[] dat = remAbilities[i].Split(',');
                 string ability = dat[0];
-                int num = loadEffectsNumber;
+                int fightNumber = loadEffectsNumber;
                 if (dat.Length > 1)
                 {
-                    num = int.Parse(dat[1]);
+                    fightNumber = int.Parse(dat[1]);
                 }
                 bool rem = false;
                 // Repeats until no copy remains, so duplicated abilities are all stripped, whether
                 // listed plainly or with the "PASSIVE_" prefix.
-                while (selfInfo.HasAbility(ability) && num == loadEffectsNumber)
+                while (selfInfo.HasAbility(ability) && fightNumber == loadEffectsNumber)
                 {
                     if (selfInfo.Abilities.Contains(ability))
                     {
@@ -173,19 +173,19 @@ public class AICombatController : MonoBehaviour
                 }
             }
         }
-        string newVals1 = string.Empty;
+        string pendingRemoveAbilities = string.Empty;
         for (int i = 0; i < remAbilities.Length; i++)
         {
             if (remAbilities[i] != "remove")
             {
-                newVals1 += remAbilities[i];
+                pendingRemoveAbilities += remAbilities[i];
                 if (i < remAbilities.Length - 1)
                 {
-                    newVals1 += ";";
+                    pendingRemoveAbilities += ";";
                 }
             }
         }
-        PlayerAttributes.Instance.SetAttribute("TEMP_REMOVEENEMYABILITIES", newVals1);
+        PlayerAttributes.Instance.SetAttribute("TEMP_REMOVEENEMYABILITIES", pendingRemoveAbilities);
 
 
         // Entries are "stat,factor[,fightNumber]"; a factor that is not a number is read as the
@@ -210,13 +210,13 @@ public class AICombatController : MonoBehaviour
                     mod = PlayerAttributes.Instance.GetAttribute(dat[1]);
                 }
 
-                int num = loadEffectsNumber;
+                int fightNumber = loadEffectsNumber;
                 if (dat.Length > 2)
                 {
-                    num = int.Parse(dat[2]);
+                    fightNumber = int.Parse(dat[2]);
                 }
                 bool rem = false;
-                if (num == loadEffectsNumber)
+                if (fightNumber == loadEffectsNumber)
                 {
                     // Unknown stat names leave rem false, so the entry stays queued for every
                     // later load.
@@ -254,19 +254,19 @@ public class AICombatController : MonoBehaviour
                 }
             }
         }
-        string newVals2 = string.Empty;
+        string pendingMultiplyStats = string.Empty;
         for (int i = 0; i < modStats.Length; i++)
         {
             if (modStats[i] != "remove")
             {
-                newVals2 += modStats[i];
+                pendingMultiplyStats += modStats[i];
                 if (i < modStats.Length - 1)
                 {
-                    newVals2 += ";";
+                    pendingMultiplyStats += ";";
                 }
             }
         }
-        PlayerAttributes.Instance.SetAttribute("TEMP_MULTIPLYENEMYSTATS", newVals2);
+        PlayerAttributes.Instance.SetAttribute("TEMP_MULTIPLYENEMYSTATS", pendingMultiplyStats);
 
         // Same format as the multiply queue but adds. Example: "health,-5" on health 40 gives 35.
         // Multiplies run first, so with both queued the added amount is not scaled.
@@ -289,13 +289,13 @@ public class AICombatController : MonoBehaviour
                     mod = PlayerAttributes.Instance.GetAttribute(dat[1]);
                 }
 
-                int num = loadEffectsNumber;
+                int fightNumber = loadEffectsNumber;
                 if (dat.Length > 2)
                 {
-                    num = int.Parse(dat[2]);
+                    fightNumber = int.Parse(dat[2]);
                 }
                 bool rem = false;
-                if (num == loadEffectsNumber)
+                if (fightNumber == loadEffectsNumber)
                 {
                     switch (statToChange.ToLower())
                     {
@@ -331,19 +331,19 @@ public class AICombatController : MonoBehaviour
                 }
             }
         }
-        string newVals3 = string.Empty;
+        string pendingAddStats = string.Empty;
         for (int i = 0; i < addStats.Length; i++)
         {
             if (addStats[i] != "remove")
             {
-                newVals3 += addStats[i];
+                pendingAddStats += addStats[i];
                 if (i < addStats.Length - 1)
                 {
-                    newVals3 += ";";
+                    pendingAddStats += ";";
                 }
             }
         }
-        PlayerAttributes.Instance.SetAttribute("TEMP_ADDTOENEMYSTATS", newVals3);
+        PlayerAttributes.Instance.SetAttribute("TEMP_ADDTOENEMYSTATS", pendingAddStats);
 
         // Earth acts as maximum health here: the foe starts in phase 2 if queued changes left
         // health below the second-phase share of it.
