@@ -52,14 +52,14 @@ public class AudioTriggerOnAttribute : MonoBehaviour
     /// </summary>
     private int CheckAttribute(string attributeName)
     {
-        float num = this.playerAttributes.GetAttribute(attributeName);
+        float attributeValue = this.playerAttributes.GetAttribute(attributeName);
         string attributeString = this.playerAttributes.GetAttributeString(attributeName);
-        bool flag = this.playerAttributes.GetAttributeType(attributeName) == typeof(float);
-        if ((num >= this.attributeAmount && flag) || (attributeString != string.Empty && !flag))
+        bool isFloat = this.playerAttributes.GetAttributeType(attributeName) == typeof(float);
+        if ((attributeValue >= this.attributeAmount && isFloat) || (attributeString != string.Empty && !isFloat))
         {
             if (this.checkEqual)
             {
-                if (num == this.attributeAmount)
+                if (attributeValue == this.attributeAmount)
                 {
                     return 0;
                 }
@@ -67,7 +67,7 @@ public class AudioTriggerOnAttribute : MonoBehaviour
             }
             else
             {
-                return Mathf.FloorToInt(num - this.attributeAmount);
+                return Mathf.FloorToInt(attributeValue - this.attributeAmount);
             }
         }
         else
