@@ -161,10 +161,10 @@ public class ObstacleManager : MonoBehaviour
         {
             if (i < count)
             {
-                int num = Random.Range(0, lanePos.Length);
+                int lane = Random.Range(0, lanePos.Length);
                 
                 //Hacky, but okay
-                num = ChaseManager.instance.cameraContainer.currentLane;
+                lane = ChaseManager.instance.cameraContainer.currentLane;
                 // Drops count to at most 1, so only the first obstacle goes out on each pass.
                 count = (count > 0) ? 1 : 0;
 
@@ -173,22 +173,22 @@ public class ObstacleManager : MonoBehaviour
 
                 // Steps down through lanes already used and wraps once to the top; a second fall
                 // below 0 means no lane is free.
-                while (spots.Contains(num))
+                while (spots.Contains(lane))
                 {
-                    num--;
+                    lane--;
                     // Loop around
-                    if (num < 0 && !warp)
+                    if (lane < 0 && !warp)
                     {
-                        num = lanePos.Length - 1;
+                        lane = lanePos.Length - 1;
                         warp = true;
                     }
-                    else if (num < 0 && warp)
+                    else if (lane < 0 && warp)
                     {
-                        num = -1;
+                        lane = -1;
                         break;
                     }
                 }
-                if (num == -1)
+                if (lane == -1)
                 {
                     obstacles[i].transform.position = new Vector3(0, -100, 0);
                     obstacles[i].laneIndex = -1;
@@ -197,11 +197,11 @@ public class ObstacleManager : MonoBehaviour
                     // loopStage.
                     break;
                 }
-                spots.Add(num);
+                spots.Add(lane);
                 // z is random inside the ground collider's half length, so the obstacle sits on
                 // the current ground piece.
-                obstacles[i].transform.position = new Vector3(lanePos[num].x + obstacleOffset.x, obstacleOffset.y, Random.Range(-offset, offset));
-                obstacles[i].laneIndex = num;
+                obstacles[i].transform.position = new Vector3(lanePos[lane].x + obstacleOffset.x, obstacleOffset.y, Random.Range(-offset, offset));
+                obstacles[i].laneIndex = lane;
                 obstacles[i].hit = false;
                 manager.SetOnMesh(obstacles[i].gameObject, true, false);
             }
