@@ -72,14 +72,14 @@ public class FoliageScreen : MonoBehaviour {
 
 	public void Populate(int level = 0){
 		foliage = new List<GameObject>();
-		int num;
+		int foliageCount;
 		// Level 0 gives percent 1 and the last level 0, e.g. 3 levels: 1, 0.5, 0. foliageLevels
 		// must be above 1 or this divides by zero.
 		float percent = 1f - (1f / (foliageLevels - 1)) * level;
 
-		num = Mathf.RoundToInt(Random.Range(density - densityOffset, density + densityOffset) *  densityCurve.Evaluate(percent));
+		foliageCount = Mathf.RoundToInt(Random.Range(density - densityOffset, density + densityOffset) *  densityCurve.Evaluate(percent));
 
-		for (int i = 0; i < num; i++){
+		for (int i = 0; i < foliageCount; i++){
 			GameObject obj = new GameObject("foliage");
 			obj.transform.parent = transform;
 
