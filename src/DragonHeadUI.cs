@@ -98,7 +98,7 @@ public class DragonHeadUI : MonoBehaviour
             // For example, "FIRE" becomes "Fire".
             string statNameFull = statName[0].ToString().ToUpper() + statName.Substring(1);
             
-            float num = PlayerAttributes.Instance.GetAttribute(stat.ToUpper());
+            float statValue = PlayerAttributes.Instance.GetAttribute(stat.ToUpper());
             string color = "FFFFFF";
 
             switch (stat) {
@@ -140,14 +140,14 @@ public class DragonHeadUI : MonoBehaviour
                     break;
             }
 
-            // Grades appear only when the tutorial counter is 0. For example, num 37 floors to 3
-            // and shows "third"; anything at 100 or above clamps to "ultimate".
+            // Grades appear only when the tutorial counter is 0. For example, statValue 37 floors
+            // to 3 and shows "third"; anything at 100 or above clamps to "ultimate".
             if (PlayerAttributes.Instance.GetAttribute("TUTORIAL") == 0) {
-                if (num < 10) {
+                if (statValue < 10) {
                     displayText += "<color " + color + ">You have <bold>not yet achieved</bold> the first degree of enlightenment in the element of " + statNameFull + ".</color>";
                 } else {
                     string[] romanNumerals = { "lowest", "first", "second", "third", "fourth", "fifth", "sixth", "seventh", "eighth", "nineth", "ultimate" };
-                    displayText += "<color " + color + ">You have reached the <bold>" + romanNumerals[Mathf.Clamp(Mathf.FloorToInt(num / 10), 0, 10)] + "</bold> grade of enlightenment in " + statNameFull + ".</color>";
+                    displayText += "<color " + color + ">You have reached the <bold>" + romanNumerals[Mathf.Clamp(Mathf.FloorToInt(statValue / 10), 0, 10)] + "</bold> grade of enlightenment in " + statNameFull + ".</color>";
                 }
             }
         }
