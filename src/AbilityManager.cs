@@ -247,16 +247,15 @@ public class AbilityManager : MonoBehaviour
     /// </summary>
     public void ActivateConsumeTreasure()
     {
-        float num = (float)PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN");
-        num = Mathf.Clamp(num, (float)0f, (float)10f);
-        PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") + (float)2f * num);
-        PlayerAttributes.Instance.SetAttribute("TREASURE_SHIN", PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN") - num);
+        float shinSpent = (float)PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN");
+        shinSpent = Mathf.Clamp(shinSpent, (float)0f, (float)10f);
+        PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") + (float)2f * shinSpent);
+        PlayerAttributes.Instance.SetAttribute("TREASURE_SHIN", PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN") - shinSpent);
     }
 
     public void ActivateAlterSize()
     {
-        float num = (float)PlayerAttributes.Instance.GetAttribute("SIZE");
-        num = num;
+        float size = PlayerAttributes.Instance.GetAttribute("SIZE");
     }
 
     /// <summary>
