@@ -226,12 +226,12 @@ public class AbilityManager : MonoBehaviour
     public void ActivateConsumeSelf()
     {
         //Need to have enough health
-        if (PlayerAttributes.Instance.GetAttribute("HEALTH") > (float)10f)
+        if (PlayerAttributes.Instance.GetAttribute("HEALTH") > 10f)
         {
             //Cost 10 health
-            PlayerAttributes.Instance.SetAttribute("DAMAGE_FORCED", (float)10f);
+            PlayerAttributes.Instance.SetAttribute("DAMAGE_FORCED", 10f);
             //Gain 20 energy
-            PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") + (float)20f);
+            PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") + 20f);
         }
         else
         {
@@ -247,9 +247,9 @@ public class AbilityManager : MonoBehaviour
     /// </summary>
     public void ActivateConsumeTreasure()
     {
-        float shinSpent = (float)PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN");
-        shinSpent = Mathf.Clamp(shinSpent, (float)0f, (float)10f);
-        PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") + (float)2f * shinSpent);
+        float shinSpent = PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN");
+        shinSpent = Mathf.Clamp(shinSpent, 0f, 10f);
+        PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") + 2f * shinSpent);
         PlayerAttributes.Instance.SetAttribute("TREASURE_SHIN", PlayerAttributes.Instance.GetAttribute("TREASURE_SHIN") - shinSpent);
     }
 
@@ -266,8 +266,8 @@ public class AbilityManager : MonoBehaviour
         //Needs more than 15 energy
         if (PlayerAttributes.Instance.GetAttribute("ENERGY") > 15f)
         {
-            PlayerAttributes.Instance.SetAttribute("TEMP_USED_INTUITION", (float)1f);
-            PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") - (float)15f);
+            PlayerAttributes.Instance.SetAttribute("TEMP_USED_INTUITION", 1f);
+            PlayerAttributes.Instance.SetAttribute("ENERGY", PlayerAttributes.Instance.GetAttribute("ENERGY") - 15f);
         }
         else
         {
