@@ -34,9 +34,9 @@ public class LerpToPoint : MonoBehaviour
 	{
 		// Keeps progress fraction when duration changes: halfway through 10 s, changing to 20 s
 		// sets elapsed time to 10 s.
-		float num = this.start_time / this.duration;
+		float progress = this.start_time / this.duration;
 		this.duration = duration;
-		this.start_time = num * duration;
+		this.start_time = progress * duration;
 	}
 
 	public void ChangeSpeed(float change)
