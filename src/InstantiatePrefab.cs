@@ -14,11 +14,11 @@ public class InstantiatePrefab : MonoBehaviour
 
 	public void AfterSeconds(string seconds)
 	{
-		float num;
+		float delay;
 		// Text that does not parse as a float spawns with no delay.
-		if (float.TryParse(seconds, out num))
+		if (float.TryParse(seconds, out delay))
 		{
-			this.BeginInstantiate(num);
+			this.BeginInstantiate(delay);
 			return;
 		}
 		this.BeginInstantiate(0f);
