@@ -21,12 +21,12 @@ public class LerpTransform : MonoBehaviour
 	/// </summary>
 	public Vector3 CushionedMoveTowards(Vector3 a, Vector3 b, float speed)
 	{
-		float num = Vector3.Distance(a, b);
-		if (num > speed)
+		float distance = Vector3.Distance(a, b);
+		if (distance > speed)
 		{
 			return Vector3.MoveTowards(a, b, speed * Time.deltaTime);
 		}
-		return Vector3.MoveTowards(a, b, (speed + num) / 2f * Time.deltaTime);
+		return Vector3.MoveTowards(a, b, (speed + distance) / 2f * Time.deltaTime);
 	}
 
 	public Vector3 localPosition;
