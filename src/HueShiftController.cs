@@ -9,15 +9,15 @@ public class HueShiftController : MonoBehaviour
 {
 	private void Start()
 	{
-		GameObject gameObject = GameObject.Find("AboveScrollCamera");
+		GameObject aboveScrollCamera = GameObject.Find("AboveScrollCamera");
 		this.effect = null;
-		CameraEffect[] components = gameObject.GetComponents<CameraEffect>();
-		for (int i = 0; i < components.Length; i++)
+		CameraEffect[] cameraEffects = aboveScrollCamera.GetComponents<CameraEffect>();
+		for (int i = 0; i < cameraEffects.Length; i++)
 		{
 			// With several matches, the last one wins.
-			if (components[i].EffectMaterial.name == this.matName)
+			if (cameraEffects[i].EffectMaterial.name == this.matName)
 			{
-				this.effect = components[i];
+				this.effect = cameraEffects[i];
 			}
 		}
 		if (this.effect != null)
