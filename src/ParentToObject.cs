@@ -6,8 +6,8 @@ public class ParentToObject : MonoBehaviour
 	{
 		// Find takes a name or hierarchy path and only finds active objects; a miss makes the next
 		// line throw.
-		GameObject gameObject = GameObject.Find(this.gameObjectPathName);
-		base.transform.parent = gameObject.transform;
+		GameObject newParent = GameObject.Find(this.gameObjectPathName);
+		base.transform.parent = newParent.transform;
 		if (this.setLocation)
 		{
 			base.transform.localPosition = this.localLocation;
