@@ -607,10 +607,10 @@ public class StatusEffectsManager : MonoBehaviour
                 if(effectFX[fx].effectId == a.effectName)
                 {
                     GameObject go = GameObject.Instantiate(effectFX[fx].effect) as GameObject;
-                    AssetDonate a2 = go.GetComponent<AssetDonate>();
-                    if(a2 != null)
-                        a2.Initialize();
-                    effectFX[fx].reference = a2;
+                    AssetDonate donor = go.GetComponent<AssetDonate>();
+                    if(donor != null)
+                        donor.Initialize();
+                    effectFX[fx].reference = donor;
                 }
             }
         }
