@@ -374,8 +374,7 @@ public class StatusEffectsManager : MonoBehaviour
             return false;
         
 		// Matching ignores case here, while Add and Remove match names exactly.
-		bool result = effects.Exists(x => x.effectName.ToLower() == effectName.ToLower());
-		return result;
+		return effects.Exists(x => x.effectName.ToLower() == effectName.ToLower());
 	}
 
     ///<summary>Get the arguments of an effect by name, for use in texts.</summary>
