@@ -181,7 +181,6 @@ public class PreyDataHolder : MonoBehaviour {
     /// </summary>
     public PreyData GetPreyData(string id){
         id = id.ToUpper();
-        PreyData pd = prey_data.Find(o => o.id == id);
-        return pd;
+        return prey_data.Find(o => o.id == id);
     }
 }
