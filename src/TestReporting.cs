@@ -74,9 +74,8 @@ public class TestReporting : MonoBehaviour
     {
         // Produces a file-name-friendly stamp with no colons, e.g. 2024, month 3, day 7, 9:05:02
         // becomes "2024-03-07_09-05-02".
-        string str = dateTime.Year + "-" + dateTime.Month.ToString("00") + "-" + dateTime.Day.ToString("00") + "_" +
+        return dateTime.Year + "-" + dateTime.Month.ToString("00") + "-" + dateTime.Day.ToString("00") + "_" +
                         dateTime.Hour.ToString("00") + "-" + dateTime.Minute.ToString("00") + "-" + dateTime.Second.ToString("00");
-        return str;
     }
 
     /// <summary>
