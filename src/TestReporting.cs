@@ -282,20 +282,20 @@ public class TestReporting : MonoBehaviour
     public string GenerateStatusEffectsSection()
     {
         string effectString = string.Empty;
-        List<string> leggo = new List<string>();
+        List<string> effectNames = new List<string>();
         Dictionary<string, int> dict = new Dictionary<string, int>(); //I can't trust mixing and matching my own data structures like this, but hey, I only need to build the dictionary once and then return to index.
         // A name-to-index map lets the names be sorted and the matching effect found again. Two
         // active effects with the same name make Dictionary.Add throw and abort the report.
         for(int i = 0; i < PlayerAttributes.Instance.statusEffects.effects.Count; i++)
         {
             StatusEffectsManager.ActiveEffect e = PlayerAttributes.Instance.statusEffects.effects[i];
-            leggo.Add(e.effectName);
+            effectNames.Add(e.effectName);
             dict.Add(e.effectName, i);
         }
-        leggo.Sort();
+        effectNames.Sort();
         effectString = "STATUS EFFECT NAME             | DATA\r\n";
         effectString += "-------------------------------|----------------\r\n";
-        foreach(string key in leggo)
+        foreach(string key in effectNames)
         {
             StatusEffectsManager.ActiveEffect e = PlayerAttributes.Instance.statusEffects.effects[dict[key]];
             string effectArgs = string.Empty;
