@@ -137,7 +137,7 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
     /// Initializes the game state.
     /// </summary>
     public void OnBegin() {
-        int a = (int)PlayerAttributes.Instance.GetAttribute("CURRENT_PREY");
+        int preyIndex = (int)PlayerAttributes.Instance.GetAttribute("CURRENT_PREY");
         player_water = (int)PlayerAttributes.Instance.GetAttribute("WATER");
 
         GameObject prey;
@@ -146,7 +146,7 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
         if (PlayerAttributes.Instance.GetAttributeType("CURRENT_PREY") == typeof(string)) { //static prey as seen in "Hunt Mountain Lion" in initialization
             prey = Instantiate(Resources.Load(ResourceCalls.Prey(PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY").Split(';')[0]))) as GameObject;
         } else
-            prey = Instantiate(Resources.Load(ResourceCalls.Prey(a)) as GameObject) as GameObject;
+            prey = Instantiate(Resources.Load(ResourceCalls.Prey(preyIndex)) as GameObject) as GameObject;
         prey.transform.parent = gameObject.transform;
         
         UnityEngine.Object background_to_generate = Resources.Load(ResourceCalls.HuntingBackground(PlayerAttributes.Instance.GetAttributeString("HUNTING_GROUND")));
