@@ -146,7 +146,7 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
         if (PlayerAttributes.Instance.GetAttributeType("CURRENT_PREY") == typeof(string)) { //static prey as seen in "Hunt Mountain Lion" in initialization
             prey = Instantiate(Resources.Load(ResourceCalls.Prey(PlayerAttributes.Instance.GetAttributeString("CURRENT_PREY").Split(';')[0]))) as GameObject;
         } else
-            prey = Instantiate(Resources.Load(ResourceCalls.Prey(preyIndex)) as GameObject) as GameObject;
+            prey = Instantiate(Resources.Load(ResourceCalls.Prey(preyIndex)) as GameObject);
         prey.transform.parent = gameObject.transform;
         
         UnityEngine.Object background_to_generate = Resources.Load(ResourceCalls.HuntingBackground(PlayerAttributes.Instance.GetAttributeString("HUNTING_GROUND")));
@@ -185,10 +185,10 @@ public class StalkingPhaseEventGenerator : MonoBehaviour {
         if (prey_info.water > player_water + 15) {
             // Prey whose water exceeds the player's by more than 15 start already alert. For
             // example, prey water 40 against player water 20 gives alertness 2.
-            PlayerAttributes.Instance.SetAttribute("PREY_ALERTNESS", (float)2);
+            PlayerAttributes.Instance.SetAttribute("PREY_ALERTNESS", 2f);
         }
         else {
-            PlayerAttributes.Instance.SetAttribute("PREY_ALERTNESS", (float)1);
+            PlayerAttributes.Instance.SetAttribute("PREY_ALERTNESS", 1f);
         }
 
         /// Sets the distance of the prey from the predator.
