@@ -296,10 +296,10 @@ public class EventChanger : MonoBehaviour {
             MessageManager.Instance.ImportMessageState(message_manager_state);
         }
         
-        GameObject obj = GameObject.FindGameObjectWithTag("DrawerBase");
-        if (obj == null) return;
+        GameObject drawerBase = GameObject.FindGameObjectWithTag("DrawerBase");
+        if (drawerBase == null) return;
 
-        AnimationQueue queue = obj.GetComponent<AnimationQueue>();
+        AnimationQueue queue = drawerBase.GetComponent<AnimationQueue>();
         if (queue == null) return;
 
         queue.ClearQueue();
