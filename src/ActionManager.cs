@@ -316,14 +316,14 @@ public class ActionManager : MonoBehaviour
 
         if (huntingBackground == null)
         {
-            UnityEngine.Object obj = Resources.Load(ResourceCalls.HuntingBackground(PlayerAttributes.Instance.GetAttributeString("HUNTING_GROUND")));
+            UnityEngine.Object backgroundPrefab = Resources.Load(ResourceCalls.HuntingBackground(PlayerAttributes.Instance.GetAttributeString("HUNTING_GROUND")));
 
             // This falls back to a fixed background when the saved hunting ground cannot be
             // loaded.
-            if (obj == null)
-                obj = Resources.Load(ResourceCalls.HuntingBackground("HeartboneValleyBkg"));
+            if (backgroundPrefab == null)
+                backgroundPrefab = Resources.Load(ResourceCalls.HuntingBackground("HeartboneValleyBkg"));
 
-            huntingBackground = Instantiate(obj) as GameObject;
+            huntingBackground = Instantiate(backgroundPrefab) as GameObject;
         }
 
         huntingBackground.transform.parent = gameObject.transform;
