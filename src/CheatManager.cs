@@ -39,8 +39,8 @@ public class CheatManager : MonoBehaviour {
 	public void CheckDevConsole()
 	{
 		float number;
-		string str = PlayerAttributes.Instance.GetAttributeString ("TEMP_DEV_COMMAND_ATTRIBUTE");
-		string[] parseString = str.Split (' ');
+		string command = PlayerAttributes.Instance.GetAttributeString ("TEMP_DEV_COMMAND_ATTRIBUTE");
+		string[] parseString = command.Split (' ');
 
 		// Once the password has been seen, cheatMode stays on for later calls, so commands work
 		// without repeating it. The password word is stripped so the command becomes the first
@@ -147,8 +147,8 @@ public class CheatManager : MonoBehaviour {
 			case "resource":
 				if(parseString.Length == 2)
 				{
-					GameObject obj = (GameObject)Resources.Load(parseString[1]);
-					Instantiate(obj, Vector3.zero,Quaternion.identity);
+					GameObject prefab = (GameObject)Resources.Load(parseString[1]);
+					Instantiate(prefab, Vector3.zero,Quaternion.identity);
 				}
 				break;
 			case "hunt":
