@@ -71,9 +71,9 @@ public class GalleryPage : MonoBehaviour
             pageElements[i].GetComponentInChildren<TMPro.TextMeshPro>().text = pageEntries[i].name;
             // The still is instantiated here, while the animation asset is passed uninstantiated
             // to the entity.
-            GameObject obj = (Instantiate(Resources.Load(pageEntries[i].path), Vector3.zero, Quaternion.identity)) as GameObject;
+            GameObject still = (Instantiate(Resources.Load(pageEntries[i].path), Vector3.zero, Quaternion.identity)) as GameObject;
 
-            gpe.SetImage(obj, (Resources.Load(pageEntries[i].animationPath)) as GameObject);
+            gpe.SetImage(still, (Resources.Load(pageEntries[i].animationPath)) as GameObject);
             gpe.SetSize(size.x);
             gpe.newGlow.enabled = pageEntries[i].isNew;
         }
