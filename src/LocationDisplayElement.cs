@@ -27,7 +27,7 @@ public class LocationDisplayElement : MonoBehaviour
     public UnityEvent popInComplete;
     public bool popInFinished;
     public string particleName;
-    private GameObject obj;
+    private GameObject particleObject;
 
     [Header("OnHoverData")]
     public float scaleUpAmount = 1.2f;
@@ -52,12 +52,12 @@ public class LocationDisplayElement : MonoBehaviour
         // the entrance animation, not at spawn.
         if(particleName != string.Empty)
         {
-            obj = Instantiate(Resources.Load("Effects/" + particleName), transform) as GameObject;
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.localRotation = Quaternion.identity;
+            particleObject = Instantiate(Resources.Load("Effects/" + particleName), transform) as GameObject;
+            particleObject.transform.localPosition = Vector3.zero;
+            particleObject.transform.localRotation = Quaternion.identity;
 
-            var em = obj.GetComponent<ParticleSystem>();
-            var dropper = obj.GetComponent<FMODUnity.StudioEventEmitter>();
+            var em = particleObject.GetComponent<ParticleSystem>();
+            var dropper = particleObject.GetComponent<FMODUnity.StudioEventEmitter>();
             popInComplete.AddListener(() => { em.Play();  });
             if(dropper)
                 popInComplete.AddListener(() => { dropper.Play(); });
