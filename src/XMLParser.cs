@@ -594,15 +594,15 @@ public class XMLParser
                 // default.
                 ret.possiblePreyList = new HuntingGroundEventGenerator.PreyListEntry[node.ChildNodes.Count];
                 int i=0;
-                foreach (XmlNode node_2 in node.ChildNodes) {
+                foreach (XmlNode entryNode in node.ChildNodes) {
                     HuntingGroundEventGenerator.PreyListEntry entry = new HuntingGroundEventGenerator.PreyListEntry();
-                    foreach (XmlNode node2 in node_2.ChildNodes) {
-                        if (node2.Name == "prey_id") {
-                            entry.preyID = node2.InnerText;
-                        } else if (node2.Name == "prey_probability") {
+                    foreach (XmlNode field in entryNode.ChildNodes) {
+                        if (field.Name == "prey_id") {
+                            entry.preyID = field.InnerText;
+                        } else if (field.Name == "prey_probability") {
                             // Probabilities are read as written. Nothing here normalises them or
                             // checks that they add up to any total.
-                            entry.probability = float.Parse(node2.InnerText);
+                            entry.probability = float.Parse(field.InnerText);
                         }
                     }
                     ret.possiblePreyList[i] = entry;
