@@ -1561,11 +1561,11 @@ public class XMLParser
                 }
                 output += "\t\t\t\t</influences>\n";
                 output += "\t\t\t\t<effects>\n";
-                foreach (FXEffect effect2 in destination.effects_to_apply) {
+                foreach (FXEffect fxEffect in destination.effects_to_apply) {
                     output += "\t\t\t\t\t<effect>\n";
-                    output += "\t\t\t\t\t\t\t<effect_name>" + effect2.effect_name + "</effect_name>\n";
-                    output += "\t\t\t\t\t\t\t<delay_time>" + effect2.start_delay + "</delay_time>\n";
-                    output += "\t\t\t\t\t\t\t<effect_id>" + effect2.effect_id + "</effect_id>\n";
+                    output += "\t\t\t\t\t\t\t<effect_name>" + fxEffect.effect_name + "</effect_name>\n";
+                    output += "\t\t\t\t\t\t\t<delay_time>" + fxEffect.start_delay + "</delay_time>\n";
+                    output += "\t\t\t\t\t\t\t<effect_id>" + fxEffect.effect_id + "</effect_id>\n";
                     output += "\t\t\t\t\t</effect>\n";
                 }
                 output += "\t\t\t\t</effects>\n";
@@ -1606,11 +1606,11 @@ public class XMLParser
                 }
                 output += "\t\t\t\t</influences>\n";
                 output += "\t\t\t\t<effects>\n";
-                foreach (FXEffect effect2 in destination.effects_to_apply) {
+                foreach (FXEffect fxEffect in destination.effects_to_apply) {
                     output += "\t\t\t\t\t<effect>\n";
-                    output += "\t\t\t\t\t\t\t<effect_name>" + effect2.effect_name + "</effect_name>\n";
-                    output += "\t\t\t\t\t\t\t<delay_time>" + effect2.start_delay + "</delay_time>\n";
-                    output += "\t\t\t\t\t\t\t<effect_id>" + effect2.effect_id + "</effect_id>\n";
+                    output += "\t\t\t\t\t\t\t<effect_name>" + fxEffect.effect_name + "</effect_name>\n";
+                    output += "\t\t\t\t\t\t\t<delay_time>" + fxEffect.start_delay + "</delay_time>\n";
+                    output += "\t\t\t\t\t\t\t<effect_id>" + fxEffect.effect_id + "</effect_id>\n";
                     output += "\t\t\t\t\t</effect>\n";
                 }
                 output += "\t\t\t\t</effects>\n";
@@ -1651,11 +1651,11 @@ public class XMLParser
                 }
                 output += "\t\t\t\t</influences>\n";
                 output += "\t\t\t\t<effects>\n";
-                foreach (FXEffect effect2 in destination.effects_to_apply) {
+                foreach (FXEffect fxEffect in destination.effects_to_apply) {
                     output += "\t\t\t\t\t<effect>\n";
-                    output += "\t\t\t\t\t\t\t<effect_name>" + effect2.effect_name + "</effect_name>\n";
-                    output += "\t\t\t\t\t\t\t<delay_time>" + effect2.start_delay + "</delay_time>\n";
-                    output += "\t\t\t\t\t\t\t<effect_id>" + effect2.effect_id + "</effect_id>\n";
+                    output += "\t\t\t\t\t\t\t<effect_name>" + fxEffect.effect_name + "</effect_name>\n";
+                    output += "\t\t\t\t\t\t\t<delay_time>" + fxEffect.start_delay + "</delay_time>\n";
+                    output += "\t\t\t\t\t\t\t<effect_id>" + fxEffect.effect_id + "</effect_id>\n";
                     output += "\t\t\t\t\t</effect>\n";
                 }
                 output += "\t\t\t\t</effects>\n";
