@@ -257,9 +257,9 @@ public class SpriteCrossfade : MonoBehaviour {
                 {
                     // Random.Range with int arguments excludes the upper bound, so the last
                     // remaining element is never picked while others remain.
-                    int index2 = Random.Range(0, allowedSprites.Count - 1);
-                    scrambledList.Add(allowedSprites[index2]);
-                    allowedSprites.Remove(allowedSprites[index2]);
+                    int pick = Random.Range(0, allowedSprites.Count - 1);
+                    scrambledList.Add(allowedSprites[pick]);
+                    allowedSprites.Remove(allowedSprites[pick]);
                 }
                 allowedSprites = scrambledList;
 
