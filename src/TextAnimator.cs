@@ -682,7 +682,7 @@ public class TextAnimator : MonoBehaviour
     IEnumerator FadeText(int start, int end, float fade_time, float letter_time, float grittiness)
     {
         TMP_TextInfo textInfo = text_component.textInfo;
-        float timmy = 0f;
+        float elapsed = 0f;
         float length = end - start;
         int done_offset = 0;
         while (true)
@@ -705,12 +705,12 @@ public class TextAnimator : MonoBehaviour
                 // Alpha before clamping. Example: fade time 5 and delay 0.05 make letter 4 start
                 // at t = 4*0.05*5 = 1 s and reach full alpha at t = 6 s. Grittiness adds Perlin
                 // noise that varies from letter to letter.
-                float coloam = (timmy / fade_time - i * letter_time) + Mathf.PerlinNoise(0f, i / 2f) * grittiness;
+                float alpha = (elapsed / fade_time - i * letter_time) + Mathf.PerlinNoise(0f, i / 2f) * grittiness;
                 
                 if (textInfo.characterInfo[currentCharacter].isVisible)
                 {
                     Color32 c0 = new Color32(newVertexColors[vertexIndex].r, newVertexColors[vertexIndex].g,
-                                            newVertexColors[vertexIndex].b, (byte)(Mathf.Clamp(coloam, 0, 1) * 255));
+                                            newVertexColors[vertexIndex].b, (byte)(Mathf.Clamp(alpha, 0, 1) * 255));
 
                     newVertexColors[vertexIndex] = c0;
                     newVertexColors[vertexIndex + 1] = c0;
@@ -720,7 +720,7 @@ public class TextAnimator : MonoBehaviour
 
                 // done_offset only moves past the leading letter once it is fully opaque, so later
                 // letters are skipped only after every earlier one has finished.
-                if(i == done_offset && coloam >= 1f)
+                if(i == done_offset && alpha >= 1f)
                 {
                     done_offset++;
                 }
@@ -731,7 +731,7 @@ public class TextAnimator : MonoBehaviour
             {
                 break;
             }
-            timmy += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return new WaitForEndOfFrame();
 
         }
@@ -745,7 +745,7 @@ public class TextAnimator : MonoBehaviour
     IEnumerator Shimmer(int start, int end, float speed, float amount, float grittiness)
     {
         TMP_TextInfo textInfo = text_component.textInfo;
-        float timmy = 0f;
+        float elapsed = 0f;
         float length = end - start;
         while (true)
         {
@@ -763,12 +763,12 @@ public class TextAnimator : MonoBehaviour
                 int vertexIndex = textInfo.characterInfo[currentCharacter].vertexIndex;
                 // The noise y coordinate grows by 0.5*grittiness per letter, so higher grittiness
                 // makes neighbouring letters less alike.
-                float coloam = (1 - Mathf.PerlinNoise(timmy * speed, i * 0.5f * grittiness) * amount);
+                float alpha = (1 - Mathf.PerlinNoise(elapsed * speed, i * 0.5f * grittiness) * amount);
               
                 if (textInfo.characterInfo[currentCharacter].isVisible)
                 {
                     Color32 c0 = new Color32(newVertexColors[vertexIndex].r, newVertexColors[vertexIndex].g,
-                                            newVertexColors[vertexIndex].b, (byte)(Mathf.Clamp(coloam, 0, 1) * 255));
+                                            newVertexColors[vertexIndex].b, (byte)(Mathf.Clamp(alpha, 0, 1) * 255));
 
                     newVertexColors[vertexIndex] = c0;
                     newVertexColors[vertexIndex + 1] = c0;
@@ -778,7 +778,7 @@ public class TextAnimator : MonoBehaviour
             }
 
             text_component.UpdateVertexData(TMP_VertexDataUpdateFlags.Colors32);
-            timmy += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
     }
@@ -790,7 +790,7 @@ public class TextAnimator : MonoBehaviour
     IEnumerator Colorshift(int start, int length, float speed, float grittiness, string color1, string color2)
     {
         TMP_TextInfo textInfo = text_component.textInfo;
-        float timmy = 0f;
+        float elapsed = 0f;
         Color c1 = textToColor("#" + color1);
         Color c2 = textToColor("#" + color2);
         while (true)
@@ -808,11 +808,11 @@ public class TextAnimator : MonoBehaviour
                 int materialIndex = textInfo.characterInfo[currentCharacter].materialReferenceIndex;
                 Color32[] newVertexColors = textInfo.meshInfo[materialIndex].colors32;
                 int vertexIndex = textInfo.characterInfo[currentCharacter].vertexIndex;
-                float coloam = (1 - Mathf.PerlinNoise(timmy * speed, i * 0.5f * grittiness));
+                float blend = (1 - Mathf.PerlinNoise(elapsed * speed, i * 0.5f * grittiness));
 
                 if (textInfo.characterInfo[currentCharacter].isVisible)
                 {
-                    Color32 c0 = Color.Lerp(c1, c2, Mathf.Clamp(coloam, 0, 1));
+                    Color32 c0 = Color.Lerp(c1, c2, Mathf.Clamp(blend, 0, 1));
 
                     newVertexColors[vertexIndex] = c0;
                     newVertexColors[vertexIndex + 1] = c0;
@@ -822,7 +822,7 @@ public class TextAnimator : MonoBehaviour
             }
 
             text_component.UpdateVertexData(TMP_VertexDataUpdateFlags.Colors32);
-            timmy += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
     }
