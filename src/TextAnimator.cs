@@ -930,8 +930,8 @@ public class TextAnimator : MonoBehaviour
         int length_per_color = (end - start) / num_colors;
         for(int i = 0; i < colors.Length - 1; i++)
         {
-            Color one = textToColor((colors[i].Substring(0, 1) == "#" ? string.Empty : "#") + colors[i]);
-            Color two = textToColor((colors[i + 1].Substring(0, 1) == "#" ? string.Empty : "#") + colors[i + 1]);
+            Color fromColor = textToColor((colors[i].Substring(0, 1) == "#" ? string.Empty : "#") + colors[i]);
+            Color toColor = textToColor((colors[i + 1].Substring(0, 1) == "#" ? string.Empty : "#") + colors[i + 1]);
 
             start_change = start + (i * length_per_color);
             // The +1 makes each segment reach the first letter of the next segment, so that letter
@@ -941,13 +941,13 @@ public class TextAnimator : MonoBehaviour
             {
                 end_change = end;
             }
-            int offset1 = end_change - start_change;
-            for (int j = 0; j < offset1; j++)
+            int segmentLength = end_change - start_change;
+            for (int j = 0; j < segmentLength; j++)
             {
-                float rate = j / (float)offset1;
-                Color three = Color.Lerp(one, two, rate);
-                string new_1 = colorToText(three);
-                ApplyEffect("color", start_change + j, start_change + j + 1, new string[] { new_1 });
+                float rate = j / (float)segmentLength;
+                Color letterColor = Color.Lerp(fromColor, toColor, rate);
+                string letterColorText = colorToText(letterColor);
+                ApplyEffect("color", start_change + j, start_change + j + 1, new string[] { letterColorText });
             }
         }
     }
