@@ -96,32 +96,32 @@ public class MeritScreenManager : MonoBehaviour
         // group whose requirements all pass. Messages are joined by blank lines.
         foreach (DeathMessageStatusGroup dsg in deathMessages.status_groups)
         {
-            bool yourwholefucked = false;
+            bool groupFails = false;
             foreach (EventOptionStatDependence requirement in dsg.requirements)
             {
                 if (!requirement.CalculateOutcome())
                 {
-                    yourwholefucked = true;
+                    groupFails = true;
                     break;
                 }
             }
 
-            if (yourwholefucked)
+            if (groupFails)
                 continue;
 
             // IS: At this point, the DeathMessageStatusGroup is valid.
             foreach (DeathMessageStatus dm in dsg.statuses)
             {
-                bool shaved = false;
+                bool statusFails = false;
                 foreach (EventOptionStatDependence requirement in dm.requirements)
                 {
                     if (!requirement.CalculateOutcome())
                     {
-                        shaved = true;
+                        statusFails = true;
                         break;
                     }
                 }
-                if (shaved)
+                if (statusFails)
                     continue;
 
                 // IS: At this point, the DeathMessageStatus is valid. Since we're going from top to bottom, this is the correct life status.
