@@ -8,13 +8,13 @@ public class TimedEventManager : MonoBehaviour
     public void RunTimedEventCheck()
     {
         // Only the first event whose stat check passes is run; later passing events are ignored.
-        bool gotosomewhere = false;
+        bool eventRan = false;
         var events = TimedEventHolder.Instance.GetTimedEvents(id);
         foreach (var ev in events)
         {
             if (ev.StatCheck())
             {
-                gotosomewhere = true;
+                eventRan = true;
                 ev.ApplyAllInfluencesAndEffects();
                 ev.GoToDestination();
                 break;
@@ -23,7 +23,7 @@ public class TimedEventManager : MonoBehaviour
 
         // When no timed event fires, the current option's event loads instead so the story still
         // moves on.
-        if (!gotosomewhere)
+        if (!eventRan)
         {
             GetComponent<EventUIOptionSelect>().event_option.LoadEvent(false);
         }
