@@ -261,16 +261,16 @@ public class ChaseManager : MonoBehaviour
 			if (background == null)
 			{
 				// An unknown hunting ground falls back to the default background resource.
-				Object lol = Resources.Load(ResourceCalls.HuntingBackground(PlayerAttributes.Instance.GetAttributeString("HUNTING_GROUND")));
-				if (lol == null)
+				Object backgroundPrefab = Resources.Load(ResourceCalls.HuntingBackground(PlayerAttributes.Instance.GetAttributeString("HUNTING_GROUND")));
+				if (backgroundPrefab == null)
 				{
-					lol = Resources.Load(ResourceCalls.HuntingBackground("HeartboneValleyBkg"));
+					backgroundPrefab = Resources.Load(ResourceCalls.HuntingBackground("HeartboneValleyBkg"));
 
 				}
 
-				GameObject temp = Instantiate(lol) as GameObject;
+				GameObject backgroundObject = Instantiate(backgroundPrefab) as GameObject;
 
-				background = temp.GetComponent<HuntingBackground>();
+				background = backgroundObject.GetComponent<HuntingBackground>();
 			}
 		}
 		else
@@ -279,9 +279,9 @@ public class ChaseManager : MonoBehaviour
             preyInfo = prey.GetComponent<PreyInformation>();
             preyInfo.distance = 1;
             PlayerAttributes.Instance.SetAttribute("HUNTING_DISTANCE", 0);
-            Object lol = Resources.Load(ResourceCalls.HuntingBackground("HeartboneValleyBkg"));
-			GameObject temp = Instantiate(lol) as GameObject;
-			background = temp.GetComponent<HuntingBackground>();
+            Object backgroundPrefab = Resources.Load(ResourceCalls.HuntingBackground("HeartboneValleyBkg"));
+			GameObject backgroundObject = Instantiate(backgroundPrefab) as GameObject;
+			background = backgroundObject.GetComponent<HuntingBackground>();
 		}
 
         // Camera height offsets are added on top of the prey's own offset, so act 3 raises the
