@@ -89,14 +89,14 @@ public class UI_SlideBarButton : MonoBehaviour
 	{
 
 
-		SpriteRenderer thing = whereToPutIt.GetComponent<SpriteRenderer>();
-		thing.sprite = icon;
+		SpriteRenderer iconRenderer = whereToPutIt.GetComponent<SpriteRenderer>();
+		iconRenderer.sprite = icon;
 
 		if (icon != null)
 		{
 			// Scales the sprite to the collider height; the glow gets an extra 2% by default so it
 			// shows around the icon.
-			thing.transform.localScale = new Vector3((colliderz.size.y/icon.bounds.size.y)*((whereToPutIt == middleGlow)?middleGlowScale:1), (colliderz.size.y/icon.bounds.size.y)*((whereToPutIt == middleGlow)?middleGlowScale:1), 1);
+			iconRenderer.transform.localScale = new Vector3((colliderz.size.y/icon.bounds.size.y)*((whereToPutIt == middleGlow)?middleGlowScale:1), (colliderz.size.y/icon.bounds.size.y)*((whereToPutIt == middleGlow)?middleGlowScale:1), 1);
 			float newRatio = icon.bounds.size.x/icon.bounds.size.y;
 			if (newRatio > maxRatio)
 				maxRatio = newRatio;
