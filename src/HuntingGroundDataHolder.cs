@@ -50,15 +50,15 @@ public class HuntingGroundDataHolder : MonoBehaviour {
         foreach(UnityEngine.Object o in allResources) {
             try {
                 GameObject g = (GameObject)o;
-                var ha = g.GetComponent<HuntingGroundEventGenerator>();
-                if ( ha ) {
+                var generator = g.GetComponent<HuntingGroundEventGenerator>();
+                if ( generator ) {
                 
                     huntingGroundData.Add(new HuntingGroundData());
                     huntingGroundData[huntingGroundData.Count-1].id = g.name;
 
-                    huntingGroundData[huntingGroundData.Count-1].eventBody = ha.eventBody;
-                    huntingGroundData[huntingGroundData.Count-1].eventBody_finished = ha.eventBody_finished;
-                    huntingGroundData[huntingGroundData.Count-1].possiblePreyList = ha.possiblePreyList;
+                    huntingGroundData[huntingGroundData.Count-1].eventBody = generator.eventBody;
+                    huntingGroundData[huntingGroundData.Count-1].eventBody_finished = generator.eventBody_finished;
+                    huntingGroundData[huntingGroundData.Count-1].possiblePreyList = generator.possiblePreyList;
                 }
             
 
