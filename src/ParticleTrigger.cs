@@ -89,13 +89,13 @@ public class ParticleTrigger : MonoBehaviour {
 			// The raw attribute is the curve's time input. Example: min 5, max 25, curve gives
 			// 0.5, rate = 5 + 20 * 0.5 = 15.
 			float percent = lerpCurve.Evaluate (cachedValue);
-			float ouput = minRateOverTime + (delta * percent);
+			float rateOverTime = minRateOverTime + (delta * percent);
 
 			// TriggerChange rereads the current rate as its base, so a new ease continues from
 			// wherever the stopped one had reached.
 			if (effect != null)
 				StopCoroutine (effect);
-			effect = StartCoroutine (TriggerChange (ouput));
+			effect = StartCoroutine (TriggerChange (rateOverTime));
 		}
 	}
 
@@ -118,9 +118,9 @@ public class ParticleTrigger : MonoBehaviour {
 			}
 
 			float percent = lerpCurve.Evaluate (cachedValue);
-			float ouput = minRateOverTime + (delta * percent);
+			float rateOverTime = minRateOverTime + (delta * percent);
 
-			Coroutine effect = StartCoroutine (TriggerChange (ouput));
+			Coroutine effect = StartCoroutine (TriggerChange (rateOverTime));
 
 			while (PlayerAttributes.Instance.GetAttribute (playerAttribute) == cachedValue) { //Wait till end of change
 				yield return new WaitForEndOfFrame ();
