@@ -17,7 +17,7 @@ public class DisplayMasteryText : MonoBehaviour
 	public UI_Element darkness;
 
 	public bool isExit;
-	 Transform textArray;
+	 Transform textContainer;
 
 	string masteryText;
 	float padding;
@@ -57,16 +57,16 @@ public class DisplayMasteryText : MonoBehaviour
 
 		masteryText = text_split[0];
 
-		this.textArray = this.textHolder.transform.parent;
+		this.textContainer = this.textHolder.transform.parent;
 		this.text_list = new TextMeshPro[text_length];
 		for (int i = 1; i < text_length; i++)
 		{
 			GameObject new_text = Instantiate(this.textHolder);
-			new_text.transform.parent = this.textArray;
+			new_text.transform.parent = this.textContainer;
 		}
 		// The list is re-read from the parent, so it includes the template holder and any other
 		// TextMeshPro children under it.
-		this.text_list = this.textArray.GetComponentsInChildren<TextMeshPro>();
+		this.text_list = this.textContainer.GetComponentsInChildren<TextMeshPro>();
 		
 		// Segment 0 fades in darkness and spirit lines; each text slot i uses segment i+1.
 		this.sequence.segments = new Segment[text_length + 1];
