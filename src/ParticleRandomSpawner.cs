@@ -38,7 +38,7 @@ public class ParticleRandomSpawner : MonoBehaviour
 	{
 		int i = 0;
 		// A fractional amount rounds up: 2.5 spawns 3 objects.
-		while ((float)i < amountToSpawn)
+		while (i < amountToSpawn)
 		{
 			float random = UnityEngine.Random.Range(0f, 1f);
 			int areaIndex = -1;
@@ -73,8 +73,7 @@ public class ParticleRandomSpawner : MonoBehaviour
 			}
 			UnityEngine.Object.Instantiate<GameObject>(objectToSpawn, pos, rot, base.transform);
 			yield return new WaitForSeconds(staggerOffset);
-			int num = i;
-			i = num + 1;
+			i++;
 		}
 		yield break;
 	}
