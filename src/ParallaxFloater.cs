@@ -10,7 +10,7 @@ public class ParallaxFloater : MonoBehaviour
 			// The modulo binds to the increment only, so t itself keeps growing.
 			this.t += Time.deltaTime * (this.speed / 100f) % 1000f;
 			// Differing frequencies on x and y keep the path from repeating as a simple loop.
-			this.targetPosition = new Vector3(Mathf.Sin(this.t * 3.1415927f * 2f * 0.877f) * this.magnitude.x, Mathf.Sin(this.t * 3.1415927f * 2f * 1.41f) * this.magnitude.y, 0f);
+			this.targetPosition = new Vector3(Mathf.Sin(this.t * Mathf.PI * 2f * 0.877f) * this.magnitude.x, Mathf.Sin(this.t * Mathf.PI * 2f * 1.41f) * this.magnitude.y, 0f);
 			// Each frame moves 10% of the way to the target, smoothing the motion; this depends on
 			// frame rate.
 			base.transform.position = new Vector3(base.transform.position.x * 0.9f + this.targetPosition.x * 0.1f, base.transform.position.y * 0.9f + this.targetPosition.y * 0.1f, 0f);
