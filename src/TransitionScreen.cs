@@ -472,10 +472,7 @@ public class TransitionScreen : MonoBehaviour {
 				DestroyImmediate(oldBackground);
 				fadeOutOld = false;
 				if (fadeInNew) {
-					for (int i = 0; i < newRenderers.Length; i++) {
-						Renderer r = newRenderers[i];
-						r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, newEndingAlpha[i]);
-					}
+					ShowNewAtRecordedAlpha();
 				}
 				fadeInNew = false;
 			}
@@ -570,10 +567,7 @@ public class TransitionScreen : MonoBehaviour {
 				DestroyImmediate(oldBackground);
 				fadeOutOld = false;
 				if (fadeInNew) {
-					for (int i = 0; i < newRenderers.Length; i++) {
-						Renderer r = newRenderers[i];
-						r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, newEndingAlpha[i]);
-					}
+					ShowNewAtRecordedAlpha();
 				}
 				fadeInNew = false;
 			}
@@ -594,6 +588,15 @@ public class TransitionScreen : MonoBehaviour {
 	private GameObject newBackground = null;
 	Renderer[] newRenderers;
 	float[] newEndingAlpha;
+
+	// Ends a fade-in where it should stop: each new renderer at the alpha recorded for it.
+	void ShowNewAtRecordedAlpha() {
+		for (int i = 0; i < newRenderers.Length; i++) {
+			Renderer r = newRenderers[i];
+			r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, newEndingAlpha[i]);
+		}
+	}
+
 	public void GrabNewObjectFromEventChanger() {
 		newObject = EventChanger.Instance.prefab_to_load;
 		newBackground = EventChanger.Instance.image_to_load;
