@@ -27,7 +27,7 @@ public class CombatTests : HostTest
         for (int i = 1; !host.Screen().Contains("ActionSlideBar: " + action); i++)
         {
             string line = host.Screen().Split('\n').Where(l => l.Contains("ActionButton(Clone)")).ElementAt(i);
-            Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
+            Assert.True(host.Command(NumberIn(line)));
         }
         Click(host, "Choose");
     }

@@ -10,19 +10,14 @@ public class EffectsTests : HostTest
     public void EveryEffectStartsRunsAndEndsWithoutAnError()
     {
         GameHost host = Run();
-        List<string> errors = new List<string>();
-        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack); };
-        Application.logMessageReceived += log;
-        try
-        {
+        List<string> errors = Logged(() => {
             foreach (string name in EffectsScreens.Names) Assert.True(FXManager.Instance.StartEffect(name, name) != null, name);
             host.Command("wait 1");
             // The outline's particles have left their first corner for the next.
             Assert.NotEqual(0, GameObject.Find("ParticleOutline").GetComponent<ParticleOutline>().current_particle_point);
             foreach (string name in EffectsScreens.Names) FXManager.Instance.RemoveEffect(name);
             host.Command("wait 0.1");
-            Assert.True(errors.Count == 0, string.Join("\n", errors));
-        }
-        finally { Application.logMessageReceived -= log; }
+        }, LogType.Error, LogType.Exception);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 }

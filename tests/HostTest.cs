@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -60,7 +61,23 @@ public abstract class HostTest : IDisposable
     /// <summary>The number of the first clickable whose line on the screen ends with the text.</summary>
     protected static string NumberOf(GameHost host, string text)
     {
-        string line = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.TrimEnd().EndsWith(text));
+        return NumberIn(host.Screen().Split('\n').First(l => l.StartsWith("[") && l.TrimEnd().EndsWith(text)));
+    }
+
+    /// <summary>Runs the steps and returns what they logged of the given types, each message with its stack.</summary>
+    protected static List<string> Logged(Action steps, params LogType[] types)
+    {
+        List<string> logged = new List<string>();
+        Application.LogCallback log = (message, stack, type) => { if (types.Contains(type)) logged.Add(message + stack); };
+        Application.logMessageReceived += log;
+        try { steps(); }
+        finally { Application.logMessageReceived -= log; }
+        return logged;
+    }
+
+    /// <summary>The number of the clickable that a line of the screen lists, "[N] ...".</summary>
+    protected static string NumberIn(string line)
+    {
         return line.Substring(1, line.IndexOf(']') - 1);
     }
 

@@ -23,7 +23,7 @@ public class HuntTests : HostTest
         while (PlayerAttributes.Instance.GetAttribute("TEMP_PREY_ATTENTIVE") == 1) host.Command("wait 0.2");
         // The newest of the lines: the options chosen before stay in the drawer above.
         string line = host.Screen().Split('\n').Last(l => l.StartsWith("[") && l.TrimEnd().EndsWith(option));
-        Assert.True(host.Command(line.Substring(1, line.IndexOf(']') - 1)));
+        Assert.True(host.Command(NumberIn(line)));
         while (host.Screen().Contains("] Button: Continue")) Click(host, "Continue");
     }
 

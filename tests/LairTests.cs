@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -89,7 +88,7 @@ public class LairTests : HostTest
         PlayerAttributes.Instance.SetAttribute("POISONED", 1f);
         Do(host, "click Menu");
         string bezoar = host.Screen().Split('\n').Where(l => l.Contains("TreasureHolder(Clone)")).ElementAt(1);
-        Do(host, bezoar.Substring(1, bezoar.IndexOf(']') - 1));
+        Do(host, NumberIn(bezoar));
         Assert.Contains("It draws poison out of the blood.", host.Screen());
         Click(host, "Use");
         Assert.Contains("You swallow the bitter stone.", host.Screen());
@@ -204,12 +203,7 @@ public class LairTests : HostTest
         Click(host, "Finish");
         Assert.Contains("You still have 3 points to give.", host.Screen());
         Click(host, "No");
-        List<string> errors = new List<string>();
-        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
-        Application.logMessageReceived += log;
-        try { Do(host, "click FIREUp", "click FIREUp", "click WATERUp", "wait 1"); }
-        finally { Application.logMessageReceived -= log; }
-        Assert.Empty(errors);
+        Assert.Empty(Logged(() => Do(host, "click FIREUp", "click FIREUp", "click WATERUp", "wait 1"), LogType.Exception));
         Assert.Equal(17f, PlayerAttributes.Instance.GetAttribute("FIRE"));
         Assert.Equal(water + 1f, PlayerAttributes.Instance.GetAttribute("WATER"));
         Assert.DoesNotContain("FIREUp", host.Screen());

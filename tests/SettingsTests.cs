@@ -10,8 +10,7 @@ public class SettingsTests : HostTest
 
     static string Number(GameHost host, string name)
     {
-        string line = host.Screen().Split('\n').First(l => l.StartsWith("[") && l.Contains("] " + name));
-        return line.Substring(1, line.IndexOf(']') - 1);
+        return NumberIn(host.Screen().Split('\n').First(l => l.StartsWith("[") && l.Contains("] " + name)));
     }
 
     static GameHost OpenSettings()

@@ -209,8 +209,7 @@ public class StoryTests : HostTest
         // A wall not yet selected takes a first click to be read, and a second to be chosen.
         int wall = bar.selectedButton == 0 ? 1 : 0;
         string text = bar.buttons[wall].text;
-        string line = host.Screen().Split('\n').Where(l => l.TrimEnd().EndsWith("] Wall(Clone)")).ElementAt(wall);
-        string number = line.Substring(1, line.IndexOf(']') - 1);
+        string number = NumberIn(host.Screen().Split('\n').Where(l => l.TrimEnd().EndsWith("] Wall(Clone)")).ElementAt(wall));
         Assert.True(host.Command(number));
         Assert.Contains(text, host.Screen());
         Assert.DoesNotContain("You read", host.Screen());
