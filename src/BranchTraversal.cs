@@ -292,9 +292,9 @@ public class BranchTraversal : MonoBehaviour
 		{
 			return true;
 		}
-		// Within a group, the result comes from the last dependence that was checked; an ignored
-		// dependence leaves the result unchanged. An empty appearance array means the option
-		// always shows.
+		// Within a group, every checked dependence must pass: the first that fails ends the group;
+		// an ignored dependence leaves the result unchanged. An empty appearance array means the
+		// option always shows.
 		bool meetDependencies = false;
 		foreach(EventOptionAppearanceGroup appearanceGroup in appearance)
 		{
@@ -308,6 +308,7 @@ public class BranchTraversal : MonoBehaviour
 				if(!CheckDependence(state, dependence))
 				{
 					meetDependencies = false;
+					break;
 				}
 				else
 				{
@@ -403,7 +404,6 @@ public class BranchTraversal : MonoBehaviour
 	}
 	public bool CheckDependence(TraversalState state, EventOptionStatDependence dependence)
 	{
-		float curStatValue = GetAttribute(state, dependence.stat);
 		// A leading comma in stat_min_stat turns it into a list of allowed strings, compared
 		// without case, for example ",a,b" matches "A".
 		if(dependence.stat_min_stat != string.Empty && dependence.stat_min_stat[0] == ',')
@@ -419,6 +419,7 @@ public class BranchTraversal : MonoBehaviour
 			}
 			return found;
 		}
+		float curStatValue = GetAttribute(state, dependence.stat);
 		// Stat-based bounds read the "RAW_"-prefixed version of the named stat and add it, scaled,
 		// to the fixed bound.
 		float max = dependence.stat_dependence_max + (dependence.stat_max_stat == string.Empty ? 0 : dependence.stat_max_multiplier * GetAttribute(state, "RAW_" + dependence.stat_max_stat));

@@ -105,6 +105,28 @@ public class DevToolsTests : HostTest
     }
 
     [Fact]
+    public void TheStoryGraphAnalysisShowsAnOptionOnlyWhenEveryDependenceOfItsGroupPasses()
+    {
+        // g_start names the prey "fox"; at g_a the wolf's option needs PREY wolf and EARTH at 0, the fox's PREY fox.
+        string group = "<appearance_groups><appearance_dependencies><dependence><stat>PREY</stat><min_stat>,{0}</min_stat></dependence>{1}</appearance_dependencies></appearance_groups>";
+        File.WriteAllText(Path.Combine(CopyTheData(), "Resources/Main/Events/graph.xml"), "<events>" +
+            "<event><event_name>g_start</event_name><event_body>Start.</event_body><event_options><option><option_text>On.</option_text><destinations><destination>" +
+            "<destination_id>g_a</destination_id><influences><influence><stat>PREY</stat><type>set</type><influencer>,fox</influencer></influence></influences></destination></destinations></option></event_options></event>" +
+            "<event><event_name>g_a</event_name><event_body>A.</event_body><event_options>" +
+            Option("g_wolf", "EARTH", 1).Replace("<destinations>", string.Format(group, "wolf", "<dependence><stat>EARTH</stat><min>0</min></dependence>") + "<destinations>") +
+            Option("g_fox", "EARTH", 1).Replace("<destinations>", string.Format(group, "fox", "") + "<destinations>") + "</event_options></event>" +
+            "</events>");
+        GameHost host = Run();
+        BranchTraversal graph = GameObject.Find("StoryGraph").GetComponent<BranchTraversal>();
+        graph.startingLocation = "g_start";
+        graph.terminationEvents = new List<string> { "g_wolf", "g_fox" };
+        graph.importantStats = new List<string> { "EARTH" };
+
+        Assert.True(host.Command("menu StoryGraph Test"));
+        Assert.Equal(new[] { "g_start->g_a->g_fox" }, graph.completedStates.Where(s => s.endState).Select(graph.PrintPath));
+    }
+
+    [Fact]
     public void TheReportKeyAndQuittingWriteAReportAndAScreenshotInTheDocumentsFolder()
     {
         GameHost host = Run();
