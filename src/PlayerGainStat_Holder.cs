@@ -137,7 +137,7 @@ public class PlayerGainStat_Holder : MonoBehaviour{
             
             // The level is inverted against a 0..100 scale, for example fire 30 gives 1 - 0.3 =
             // 0.7; values above 100 give a negative level.
-            fire_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (currentPlayerFire/100.0f));
+            fire_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (PlayerAttributes.Instance.GetAttribute("RAW_FIRE")/100.0f));
             // Waits for the length of whatever state layer 0 of the animator is in right after
             // activation.
             yield return new WaitForSeconds(fire.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).length);
@@ -160,7 +160,7 @@ public class PlayerGainStat_Holder : MonoBehaviour{
                 waterMove.movementTime = 1.42f;
             }
             
-            water_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (currentPlayerWater/100.0f));
+            water_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (PlayerAttributes.Instance.GetAttribute("RAW_WATER")/100.0f));
             yield return new WaitForSeconds(water.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).length);
             water.SetActive(false);
 
@@ -181,7 +181,7 @@ public class PlayerGainStat_Holder : MonoBehaviour{
                 earthMove.movementTime = 1.42f;
             }
             
-            earth_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (currentPlayerEarth/100.0f));
+            earth_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (PlayerAttributes.Instance.GetAttribute("RAW_EARTH")/100.0f));
             // For earth and air, movementTime is restored before the object is hidden, the reverse
             // of fire and water.
             yield return new WaitForSeconds(earth.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).length);
@@ -204,7 +204,7 @@ public class PlayerGainStat_Holder : MonoBehaviour{
                 airMove.movementTime = 1.42f;
             }
 
-            air_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (currentPlayerAir/100.0f));
+            air_sigil.GetComponent<Renderer>().material.SetFloat("_Level", 1.0f - (PlayerAttributes.Instance.GetAttribute("RAW_AIR")/100.0f));
             yield return new WaitForSeconds(air.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).length);
             
             if(!uiElement.isActive)

@@ -53,6 +53,16 @@ public class AfterTests : HostTest
     }
 
     [Fact]
+    public void TheFireSigilFillsToTheFireJustGained()
+    {
+        GameHost host = ToTheTrail();
+        Click(host, "Run the treetail down.");
+        Click(host, "Continue");
+        float level = 1f - PlayerAttributes.Instance.GetAttribute("RAW_FIRE") / 100f;
+        Assert.Equal(level, PlayerGainStat_Holder.Instance.fire_sigil.GetComponent<Renderer>().material.GetFloat("_Level"), 3);
+    }
+
+    [Fact]
     public void AFightWonLeadsToTheResultsAndBackToTheValley()
     {
         GameHost host = CombatTests.Fight("Drop on the treetail.");
