@@ -114,6 +114,11 @@ public class AbilityUIManager : MonoBehaviour
         i++;
         foreach (Ability ability in availableAbilities)
         {
+            // Abilities past the pool's last row are not listed.
+            if (i == elements.Count)
+            {
+                break;
+            }
             elements[i].SetActive(true);
             elements[i].GetComponent<UI_Object>().objectName = ability.abilityID;
             elements[i].GetComponent<UI_Button>().SetEnabled(true);

@@ -156,6 +156,15 @@ public class LairTests : HostTest
     }
 
     [Fact]
+    public void MoreAbilitiesOfAnElementThanItsListHasRowsFillTheRowsWithoutFailing()
+    {
+        GameHost host = EnterLair();
+        Ability rend = AbilityManager.Instance.GetAbilityById("STANDARD_ATK");
+        AbilityManager.Instance.abilities = AbilityManager.Instance.abilities.Concat(Enumerable.Repeat(rend, 14)).ToArray();
+        Assert.Empty(Logged(() => Do(host, "click Menu", "click AbilitiesTab"), LogType.Exception));
+    }
+
+    [Fact]
     public void TheStatusTabTellsEachElementsGradeAndClosingPopsUpTheLairMessages()
     {
         GameHost host = EnterLair();
