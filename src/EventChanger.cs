@@ -909,8 +909,8 @@ public class EventChanger : MonoBehaviour {
             }
             else
             {
-                // An option that fails its check is still loaded; only the return value tells the
-                // caller it failed.
+                // An option that fails its check goes to no event: LoadEvent only applies the
+                // influences of a passing destination that stays on the current event.
                 activatedOptions[activatorID].LoadEvent(false);
                 return false;
             }
