@@ -892,13 +892,13 @@ public class TextAnimator : MonoBehaviour
         
         float current_time = 0f;
         // Seconds per replacement. Example: time 1 over 10 letters replaces one letter every 0.1
-        // s.
+        // s. A time of 0 or less, which an unparsable argument gives, replaces nothing.
         float rate = time / length;
 
         while (true)
         {
             textmeshpro_text = text_component.text;
-            while (current_time > rate) // Is cycle complete?
+            while (rate > 0f && current_time > rate) // Is cycle complete?
             {
                 currentCharacter++;
                 currentCharacter %= length;

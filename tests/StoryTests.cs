@@ -334,4 +334,17 @@ public class StoryTests : HostTest
         MessageManager.Instance.AddMessage(new MessageManager.MessageType("The stag stands < 3 paces away."));
         Assert.Contains("The stag stands", host.Screen());
     }
+
+    [Fact]
+    public void GibberishWithNoTimeLeavesItsWordsAndTheGameRunning()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        MessageManager.Instance.AddMessage(new MessageManager.MessageType("The stone hums <gibberish xyz 0>old words</gibberish>."));
+        // The wait runs beside the test, which would otherwise hang with the game.
+        System.Threading.Thread wait = new System.Threading.Thread(() => host.Command("wait 0.5")) { IsBackground = true };
+        wait.Start();
+        Assert.True(wait.Join(10000));
+        Assert.Contains("The stone hums old words.", host.Screen());
+    }
 }
