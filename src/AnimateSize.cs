@@ -27,16 +27,15 @@ public class AnimateSize : MonoBehaviour
             {
                 // For text, the size is stored as margin z and w; the margin is written back
                 // negated.
-                SetBoundaries(GetComponent<TextMeshPro>().margin.y, GetComponent<TextMeshPro>().margin.z, GetComponent<TextMeshPro>().margin.y, GetComponent<TextMeshPro>().margin.z);
+                SetBoundaries(-GetComponent<TextMeshPro>().margin.z, -GetComponent<TextMeshPro>().margin.w, -GetComponent<TextMeshPro>().margin.z, -GetComponent<TextMeshPro>().margin.w);
             }
         }
         else
         {
             if (width_original == 0 && height_original == 0 && width_destination == 0 && height_destination == 0)
             {
-                // Sprite sizes are stored negated, yet Animate writes them unchanged, so
-                // auto-filled values give a negative size.
-                SetBoundaries(-GetComponent<SpriteRenderer>().size.x, -GetComponent<SpriteRenderer>().size.y, -GetComponent<SpriteRenderer>().size.x, -GetComponent<SpriteRenderer>().size.y);
+                // Sprite sizes are stored as they are, as Animate writes them.
+                SetBoundaries(GetComponent<SpriteRenderer>().size.x, GetComponent<SpriteRenderer>().size.y, GetComponent<SpriteRenderer>().size.x, GetComponent<SpriteRenderer>().size.y);
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -54,5 +55,20 @@ public class VisualEffectsTests : HostTest
         host.Command("wait 2");
         Assert.Equal(TransitionScreen.TransitionState.NoTransition, TransitionScreen.Instance.GetTransitionState());
         Assert.Equal(1f, picture.material.color.a);
+    }
+
+    [Fact]
+    public void ASizeLeftUnsetKeepsTheSizeItFindsOnStart()
+    {
+        GameHost host = Run();
+        TextMeshPro text = new GameObject("Text").AddComponent<TextMeshPro>();
+        text.margin = new Vector4(0f, 0f, -3f, -2f);
+        text.gameObject.AddComponent<AnimateSize>();
+        SpriteRenderer sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+        sprite.size = new Vector2(3f, 2f);
+        sprite.gameObject.AddComponent<AnimateSize>();
+        host.Command("wait 0.1");
+        Assert.Equal(new Vector4(0f, 0f, -3f, -2f), text.margin);
+        Assert.Equal(new Vector2(3f, 2f), sprite.size);
     }
 }
