@@ -115,8 +115,9 @@ public class ShinyGainManager : MonoBehaviour {
 				}
 			}
 			// Closing starts once the spawned count passes amount * shinWaitRatio; for example
-			// with amount 20 and ratio 0.5 that is after the 10th sparkle.
-			if (currentIn > amount * shinWaitRatio)
+			// with amount 20 and ratio 0.5 that is after the 10th sparkle. It waits while every
+			// spawned sparkle is closed.
+			if (currentIn > amount * shinWaitRatio && currentOut < currentIn)
 			{
 				// The close gap goes from maxStagger toward minStagger as staggerTween rises from
 				// 0 to 1, evaluated at the close count.

@@ -279,6 +279,20 @@ public class AfterTests : HostTest
     }
 
     [Fact]
+    public void BrightThingsThatCloseFasterThanTheyAppearStillEnd()
+    {
+        GameHost host = Run();
+        Click(host, "New Game");
+        ShinyGainManager shiny = FXManager.Instance.StartEffect("ShinyGain", string.Empty, string.Empty).GetComponent<ShinyGainManager>();
+        shiny.spawnStagger = 0.5f;
+        shiny.amount = 10f;
+        shiny.Initialize();
+        host.Wait(10f);
+        Assert.Null(GameObject.Find("ShinyGain"));
+        Assert.Equal(0, FXManager.Instance.effectHolders);
+    }
+
+    [Fact]
     public void ASecondTarotManagerLeavesTheFirstInCharge()
     {
         Run();
