@@ -1076,7 +1076,7 @@ public class ActionManager : MonoBehaviour
 
             foreach (Damage d in burn.damages)
             {
-                burnDamage += DealDamage(d, playerSnapshot, true);
+                burnDamage += DealDamage(d, playerSnapshot, false);
             }
 
             // The burn damage uses the same threshold lookup as ResolveAction, and it costs one

@@ -255,6 +255,17 @@ public class CombatTests : HostTest
     }
 
     [Fact]
+    public void ASlowBurnTheStoryGivesThePreyBurnsThePreyAndNotThePlayer()
+    {
+        GameHost host = Fight("Drop on the treetail.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "SLOW_BURN"));
+        Use(host, "EARTH", "Brace");
+        Assert.Contains("You deal light damage to the Treetail.", host.Screen());
+        // Its nip costs 1; the burn's 2 come off its Earth 8.
+        Assert.Equal(29f, Stat("HEALTH"));
+        Assert.Equal(6f, ActionManager.Instance.ai.selfInfo.health);
+    }
+
+    [Fact]
     public void TheMimicStrikesWithTheElementOfThePlayersLastMove()
     {
         GameHost host = Fight("Drop on the treetail.");
