@@ -1670,6 +1670,9 @@ public class ActionManager : MonoBehaviour
         if (user == "Player")
         {
             string attribute = actions[targetBid].GetStatName();
+            // A move with no element, such as a call for help, has none to foretell.
+            if (attribute == string.Empty)
+                return;
             attribute = PlayerAttributes.RelaxString(attribute);
 
             //This logic is a little funny

@@ -255,6 +255,19 @@ public class CombatTests : HostTest
     }
 
     [Fact]
+    public void IntuitionForetellsTheElementOfThePreysNextMoveAndNothingOfACallForHelp()
+    {
+        GameHost host = Fight("Charge the stonehide.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "SUMMON_CREATOR"));
+        ActionManager.Instance.GetAction("BRACE").preEffectString = "Brace;Intuition";
+        Round(host, "EARTH", "Brace");
+        Assert.Contains("Your opponent will next use an Earth ability.", host.Screen());
+        Round(host, "EARTH", "Brace");
+        Round(host, "EARTH", "Brace");
+        Assert.Empty(Logged(() => Use(host, "EARTH", "Brace"), LogType.Exception));
+        Assert.Contains("Your prey calls out, and something answers.", host.Screen());
+    }
+
+    [Fact]
     public void ASlowBurnTheStoryGivesThePreyBurnsThePreyAndNotThePlayer()
     {
         GameHost host = Fight("Drop on the treetail.", () => PlayerAttributes.Instance.SetAttribute("TEMP_ADDENEMYABILITIES", "SLOW_BURN"));
